@@ -1,0 +1,21 @@
+using UnityEngine;
+
+
+/// <summary>
+/// Holds no behaviour; Start and Update are empty.
+/// </summary>
+public class DetailAllUI : MonoBehaviour 
+{
+
+	// Use this for initialization
+	void Start () 
+	{
+	
+	}
+	
+	// Update is called once per frame
+	void Update () 
+	{
+	
+	}
+}

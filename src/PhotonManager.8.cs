@@ -1,0 +1,675 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+
+using UnityEngine;
+
+using ExitGames.Client.Photon;
+
+
+public partial class PhotonManager
+{
+    public List<string> GetUserIdList()
+    {
+        List<string> result = new List<string>();
+        for (int i = 0; i < userIdSlot.Length; i++)
+        {
+            // Skips empty entries and duplicates, keeping order of first appearance.
+            if (!string.IsNullOrEmpty(userIdSlot[i]) && !result.Contains(userIdSlot[i]))
+            {
+                result.Add(userIdSlot[i]);
+            }
+        }
+        return result;
+    }
+
+    private void DumpUserIdSlot()
+    {
+        for (int i = 0; i < userIdSlot.Length; i++)
+        {
+        }
+    }
+
+    public void DumpSenderIdArray()
+    {
+        Console.LogError("===== senderId start =====");
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            Console.LogError(" $i:" + i + " id:" + senderIdSlot[i]);
+        }
+        Console.LogError("===== senderId  end  =====");
+    }
+
+    public string GetUserIdFromPhotonId(int senderId)
+    {
+        // Returns null when room properties are absent or have no user-id key for this sender.
+        if (!ExistsRoomProperties())
+        {
+            return null;
+        }
+        string key = MakePlayerDataKey(senderId, PlayerDataKeyEnum.UserID);
+        if (!PhotonNetwork.room.customProperties.ContainsKey(key))
+        {
+            return null;
+        }
+        // `as` yields null if the stored value is not a string.
+        string result = PhotonNetwork.room.customProperties[key] as string;
+        return result;
+    }
+
+    public string GetDummyId(string userId)
+    {
+        // Dummy ids use a "d_" prefix: user "abc" is looked for as "d_abc". Returns null if no
+        // slot holds it.
+        string dummyId = "d_" + userId;
+        for (int i = 0; i < userIdSlot.Length; i++)
+        {
+            if (dummyId.Equals(userIdSlot[i]))
+            {
+                return dummyId;
+            }
+        }
+        return null;
+    }
+
+    public int GetDummyIdSlotIndex(string dummyId)
+    {
+        for (int i = 0; i < userIdSlot.Length; i++)
+        {
+            // Returns the first matching slot, or -1. A null dummyId throws here.
+            if (dummyId.Equals(userIdSlot[i]))
+            {
+                return i;
+            }
+        }
+        return -1;
+    }
+
+    private void OnWellKnownEventHandler(byte eventCode, object content, int senderId)
+    {
+        switch ((MultiBattleClassificationCode)eventCode)
+        {
+            case MultiBattleClassificationCode.PlayerEventJoin:
+                PhotonWellKnownEventLog(eventCode, senderId, "プレイヤーNo." + senderId + "が入室しました。");
+                if (OnJoinEvent != null)
+                    OnJoinEvent(senderId);
+                break;
+            case MultiBattleClassificationCode.PlayerEventLeave:
+                // Both lists get the id. disconnectedUserList is emptied by
+                // ClearDisconnectedUserList. The continue list is not cleared here and is only
+                // queried through ContainsSenderIdInDisconnectUserListForContinue.
+                disconnectedUserList.Add(senderId);
+                disconnectedUserListForContinue.Add(senderId);
+
+                PhotonWellKnownEventLog(eventCode, senderId, "プレイヤーNo." + senderId + "が退室しました。");
+                if (OnLeaveEvent != null)
+                    OnLeaveEvent(senderId);
+                break;
+            default:
+                break;
+        }
+    }
+
+    public void SyncJoinUser()
+    {
+        // The list is cleared even when no one qualifies and the method returns early.
+        joinUserDataList.Clear();
+        string senderIdsText = string.Empty;
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            int index = i;
+            int senderId = senderIdSlot[i];
+            // A sender id of 0 means the slot is empty.
+            if (senderId == 0)
+                continue;
+            // Only players who have published their complete-user key are reported. That key is
+            // written in the same SetCustomProperties call as their player data.
+            if (!PhotonNetwork.room.customProperties.ContainsKey(GetCompleteUserKey(senderId)))
+                continue;
+
+            senderIdsText += senderId + "-" + index + ",";
+        }
+
+        if (string.IsNullOrEmpty(senderIdsText))
+            return;
+
+        // Drops the trailing comma. Slots [5,0,7] give "5-0,7-2," before this line and "5-0,7-2"
+        // after it, as senderId-slotIndex pairs.
+        senderIdsText = senderIdsText.Substring(0, senderIdsText.Length - 1);
+        SendJoinUserInfoToMaster(senderIdsText);
+    }
+
+    public void SendJoinUserInfoToMaster(string senderIds)
+    {
+        string content = "入室順senderId:" + senderIds;
+        string log = PhotonSendLog(MultiBattleEventCode.ProvideJoinUserToMaster, SendEventReceiver.Master, content, "入室者情報を送信しました。");
+        SendEvent(MultiBattleEventCode.ProvideJoinUserToMaster, SendEventReceiver.Master, log, senderIds);
+    }
+
+    public void SendJoinUserInfoToOthers(string senderIds)
+    {
+        string content = "入室順senderId:" + senderIds;
+        string log = PhotonSendLog(MultiBattleEventCode.ProvideJoinUserToOthers, SendEventReceiver.Others, content, "入室者情報を送信しました。");
+        SendEvent(MultiBattleEventCode.ProvideJoinUserToOthers, SendEventReceiver.Others, log, senderIds);
+    }
+
+    private string GetCompleteUserKey(int senderId)
+    {
+        return CompleteUserKeyPrefix + senderId.ToString();
+    }
+
+    public int SetSenderIdToMinBlankSlot(int senderId)
+    {
+        int ret = -1;
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            if (senderIdSlot[i] == 0)
+            {
+                ret = i;
+                break;
+            }
+        }
+
+        senderIdSlot[ret] = senderId;
+
+        return ret;
+    }
+
+    public void SetSenderIdToSlot(int index, int senderId)
+    {
+        senderIdSlot[index] = senderId;
+    }
+
+    public int GetValidSenderIdNum()
+    {
+        int result = 0;
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            // Counts only positive ids. Zero is empty, and negative values are not counted either.
+            if (senderIdSlot[i] > 0)
+                result++;
+        }
+
+        return result;
+    }
+
+    public void ClearSenderIdSlot()
+    {
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            senderIdSlot[i] = 0;
+        }
+    }
+
+    public int[] GetSenderIdSlot()
+    {
+        // Returns the live array, so callers' writes change the slots directly.
+        return senderIdSlot;
+    }
+
+    public int GetSecondEmptySenderIdIndex(int firstEmptyIndex)
+    {
+        // Marks the first empty slot with a placeholder so the search below skips it, then puts 0
+        // back. The array ends unchanged, so firstEmptyIndex must point at a slot that was 0.
+        // Example: slots [5,0,0,8] with firstEmptyIndex 1 gives 2.
+        senderIdSlot[firstEmptyIndex] = 999;
+        int ret = -1;
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            if (senderIdSlot[i] == 0)
+            {
+                ret = i;
+                break;
+            }
+        }
+
+        // Restores the slot to empty. Without this the placeholder would count as an occupied
+        // sender id.
+        senderIdSlot[firstEmptyIndex] = 0;
+
+        return ret;
+    }
+
+    public bool ContainsSenderIdSlot(int senderId)
+    {
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            if (senderIdSlot[i] == senderId)
+                return true;
+        }
+
+        return false;
+    }
+
+    /// <summary>
+    /// slotから引数のsnederIdを0にする。見つからない場合は-1
+    /// </summary>
+    /// <param name="senderId"></param>
+    /// <returns></returns>
+    public int RemoveSenderIdFromSlot(int senderId)
+    {
+        int ret = -1;
+        for (int i = 0; i < senderIdSlot.Length; i++)
+        {
+            // Empty slots are skipped, so asking to remove 0 returns -1.
+            if (senderIdSlot[i] == 0)
+                continue;
+
+            if (senderId == senderIdSlot[i])
+            {
+                ret = i;
+                break;
+            }
+        }
+
+        // The slot array is untouched when the id is not found.
+        if (ret == -1)
+            return ret;
+
+        senderIdSlot[ret] = 0;
+        return ret;
+    }
+
+    /// <summary>
+    /// マッチングやマルチ出撃決定になったらチャットコントローラーで
+    /// PhotonのMasterClientかどうかを格納しているのでそこから参照する
+    /// </summary>
+    /// <returns></returns>
+    public bool CheckMaster()
+    {
+        bool _IsMaster = IsMeMasterClient();
+        if (ManagePlayType == PlayType.MultiPvp)
+        {
+            // In PvP, host status comes from the stored host flag rather than Photon's master
+            // client.
+            _IsMaster = StaticGameVarbs.IsMultiPlayerHost;
+        }
+        return _IsMaster;
+    }
+
+    public void JoinEventInJoinRoom(int senderId)
+    {
+        if (CheckMaster())
+        {
+            if (GetID() == senderId)
+            {
+                // まずは自分の入室情報とSlotを同期させる
+                int slotIndex = SetSenderIdToMinBlankSlot(senderId);
+                Hashtable sendTable = new Hashtable();
+
+                tempMyPhotonId = GetID();
+
+                sendTable.Merge(MakeMyPlayerData());
+
+                // MasterClient限定で
+                if (StaticGameVarbs.HostQuestData != null)
+                {
+                    sendTable.Merge(MakeQuestData());
+                }
+                sendTable.Merge(MakeMyCharacterData(maxCharacterNum));
+
+                // The complete-user key is added last. Its presence in room properties is what
+                // SyncJoinUser uses to treat a player as fully joined.
+                sendTable.Add(GetCompleteUserKey(senderId), senderId);
+
+                sendTable.Add(MakePlayerDataKey(GetID(), PlayerDataKeyEnum.RoomName), PhotonNetwork.room.name);
+                // The password is shared only when one is set for the current play type.
+                if (!string.IsNullOrEmpty(StaticGameVarbs.MultiPasscodeDict[m_ManagePlayType]))
+                {
+                    sendTable.Add(MakePlayerDataKey(GetID(), PlayerDataKeyEnum.RoomPassword), StaticGameVarbs.MultiPasscodeDict[m_ManagePlayType]);
+                }
+
+                PhotonNetwork.room.SetCustomProperties(sendTable);
+            }
+            else
+            {
+                // While the room is join-locked, the host does not give the new player a slot.
+                if (!IsLockJoinRoom)
+                {
+                    SetSenderIdToMinBlankSlot(senderId);
+                }
+            }
+        }
+        else
+        {
+            // MasterClientでもなく送信者が自分だと
+            if (GetID() == senderId)
+            {
+                // A guest in a locked room publishes nothing, so it never gets a complete-user
+                // key.
+                if (IsLocked())
+                {
+                    return;
+                }
+
+                tempMyPhotonId = GetID();
+
+                Hashtable sendTable = new Hashtable();
+
+                sendTable.Merge(MakeMyPlayerData());
+                sendTable.Merge(MakeMyCharacterData(maxCharacterNum));
+
+                sendTable.Add(GetCompleteUserKey(senderId), senderId);
+
+                PhotonNetwork.room.SetCustomProperties(sendTable);
+            }
+        }
+    }
+
+    public void LeaveEventInJoinRoom(int senderId)
+    {
+        if (CheckMaster())
+        {
+            RemoveSenderIdFromSlot(senderId);
+            RemovePlayerData(senderId);
+        }
+        else
+        {
+            // When the host leaves, a guest on either confirmation scene is forced out of the
+            // room.
+            if (senderId == masterClientId)
+            {
+                if (Toolbox.Get<SceneManager>().CurrentSceneObject.name == "SceneMultiRoomLastConfirmation")
+                {
+                    SceneMultiRoomLastConfirmation scene = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiRoomLastConfirmation;
+                    scene.ForceLeaveRoom();
+                }
+                else if (Toolbox.Get<SceneManager>().CurrentSceneObject.name == "ScenePvPOpponentConfirm")
+                {
+                    ScenePvPOpponentConfirm scene = Toolbox.Get<SceneManager>().CurrentScene as ScenePvPOpponentConfirm;
+                    scene.ForceLeaveRoom();
+                }
+            }
+            if (ManagePlayType == PlayType.MultiPvp)
+            {
+                // In PvP, any other player leaving while this client is on the opponent-confirm
+                // scene also forces it out.
+                if (GetID() != senderId && Toolbox.Get<SceneManager>().CurrentSceneObject.name == "ScenePvPOpponentConfirm")
+                {
+                    ScenePvPOpponentConfirm scene = Toolbox.Get<SceneManager>().CurrentScene as ScenePvPOpponentConfirm;
+                    scene.ForceLeaveRoom();
+                    //ホストが退出した場合でレスポンダー側の人がラスコンにいた場合
+                }
+            }
+        }
+    }
+
+    /// <summary>
+    /// バトル読み込み中でのRoom退室時の処理
+    /// </summary>
+    /// <param name="senderId"></param>
+    public void LeaveEventInBattleLoad( int senderId )
+    {
+        if( StaticGameVarbs.NowPlayType == PlayType.MultiPvp )
+        {
+            PvP.StaticStatus.ResponderLeaveEvent( senderId );
+        }
+    }
+
+    /// <summary>
+    /// Events.OtherPlayerLeftでDisconnectしたメンバーをリストにしとく
+    /// その処理で、masterClientの退室したphotonIdを持ってくる場合があるのでそれも考慮する
+    /// </summary>
+    public void ProcDisconnectedUsers()
+    {
+        for (int i = 0; i < disconnectedUserList.Count; i++)
+        {
+            int disconnectedId = disconnectedUserList[i];
+
+            // Ids no longer in a slot are skipped, so repeated or already-handled leaves are
+            // ignored.
+            if (!ContainsSenderIdSlot(disconnectedId))
+            {
+                continue;
+            }
+
+            if (IsMeMasterClient())
+            {
+                ExpandOtherPlayerIcon(disconnectedId);
+
+                //退室したプレイヤーのアイコンを非表示にする。
+                int slotIndex = GetMinPlayerSlotIndex(disconnectedId);
+                SetActivePlayerHreatIcon(slotIndex, false);
+
+                // Runs while disconnectedId still occupies its slot. The slot is cleared on the
+                // next line.
+                ReplaceSenderIdToMasterId(disconnectedId);
+                RemoveSenderIdFromSlot(disconnectedId);
+
+                PlayerHeartManager playerHeartManager = Toolbox.Get<SceneManager>().CurrentScene.Get<PlayerHeartManager>();
+                // Indexing the dictionary throws KeyNotFoundException if no heart count was synced
+                // for this id.
+                playerHeartManager.PlusHeart(syncPlayerHeartNumDict[disconnectedId]);
+            }
+            else
+            {
+                //退室したプレイヤーのアイコンを非表示にする。
+                int slotIndex = GetMinPlayerSlotIndex(disconnectedId);
+                SetActivePlayerHreatIcon(slotIndex, false);
+                RemoveSenderIdFromSlot(disconnectedId);
+            }
+        }
+    }
+
+    public void ClearDisconnectedUserList()
+    {
+        disconnectedUserList.Clear();
+    }
+
+    public bool ContainsMasterIdInDisconnectedUserList()
+    {
+        return disconnectedUserList.Contains(masterClientId);
+    }
+
+    public bool HasDisconnectedUserName()
+    {
+        return disconnectedUserNameList.Count > 0;
+    }
+
+    public List<int> GetDisconnectedPhotonIdList()
+    {
+        return disconnectedUserList;
+    }
+
+    public List<string> GetDisconnectedUserNameList()
+    {
+        return disconnectedUserNameList;
+    }
+
+    public void ClearDisconnectedUserNameList()
+    {
+        disconnectedUserNameList.Clear();
+    }
+
+    public bool ContainsSenderIdInDisconnectUserListForContinue(int senderId)
+    {
+        return disconnectedUserListForContinue.Contains(senderId);
+    }
+
+    public void JoinEventInBattle(int senderId)
+    {
+
+    }
+
+
+
+    public void LeaveEventInBattle(int senderId)
+    {
+        // PvP leaves are handed to the PvP status and skip all co-op handling.
+        if (StaticGameVarbs.NowPlayType == PlayType.MultiPvp)
+        {
+            PvP.StaticStatus.ResponderLeaveEvent(senderId);
+            return;
+        }
+
+
+        // && binds tighter than ||, so LastWinSide == 0 only qualifies the FinishBattle check. The
+        // win and end states return regardless of LastWinSide.
+        if (SceneMultiBattle == null ||
+            (StaticGameVarbs.LastWinSide == 0) && (SceneMultiBattle.GetGameState() == GameStatus.FinishBattle) ||
+            (SceneMultiBattle.GetGameState() == GameStatus.BattleWin) ||
+            (SceneMultiBattle.GetGameState() == GameStatus.End) ||
+            (SceneMultiBattle.GetGameState() == GameStatus.BattleWinAfter))
+        {
+            return;
+        }
+
+        if (IsMeMasterClient())
+        {
+            int slotIndex = GetMinPlayerSlotIndex(senderId);
+            if (slotIndex < 0)
+            {
+                PhotonErrorLog("slotIndex is -1.");
+            }
+            else
+            {
+                ExpandOtherPlayerIcon(senderId);
+
+                SetActivePlayerHreatIcon(slotIndex, false);
+                List<int> otherSlotList = GetPlayerSlotIndexList(senderId);
+                if (otherSlotList != null && otherSlotList.Count > 0)
+                {
+                    for (int i = 0; i < otherSlotList.Count; i++)
+                    {
+                        // On the host, the leaver's extra slots lose their names.
+                        m_screenBattle.ClearPlayerName(otherSlotList[i]);
+                    }
+                }
+
+
+                ReplaceSenderIdToMasterId(senderId);
+
+                PlayerHeartManager playerHeartManager = Toolbox.Get<SceneManager>().CurrentScene.Get<PlayerHeartManager>();
+                playerHeartManager.PlusHeart(syncPlayerHeartNumDict[senderId]);
+            }
+
+            // Must run before RemoveSenderIdFromSlot. AnnounceLeaveUser shows the notice only
+            // while the id is still in a slot.
+            AnnounceLeaveUser(senderId);
+            RemoveSenderIdFromSlot(senderId);
+        }
+        else
+        {
+            // masterClient
+            if (senderId == masterClientId)
+            {
+                // A guest cannot continue the battle without the host, so it leaves the room.
+                this.SceneMultiBattle.ForceLeaveRoom();
+            }
+            else
+            {
+                int slotIndex = GetMinPlayerSlotIndex(senderId);
+                SetActivePlayerHreatIcon(slotIndex, false);
+                // The leaver's slots are relabelled with the host's name.
+                string masterName = GetUserName(masterClientId);
+
+                List<int> sameSlotIndexList = GetPlayerSlotIndexList(senderId);
+                if (sameSlotIndexList != null && sameSlotIndexList.Count > 0)
+                {
+                    for (int i = 0; i < sameSlotIndexList.Count; i++)
+                    {
+                        m_screenBattle.SetPlayerName(sameSlotIndexList[i], masterName);
+                    }
+                }
+
+                // Same order as the host path: announce first, then free the slot.
+                AnnounceLeaveUser(senderId);
+                RemoveSenderIdFromSlot(senderId);
+            }
+        }
+    }
+
+    private void AnnounceLeaveUser(int senderId)
+    {
+        if (userNameDict.ContainsKey(senderId))
+        {
+            if (ContainsSenderIdSlot(senderId))
+            {
+                m_screenBattle.ShowMultiDisconnectInfo(senderId);
+            }
+        }
+    }
+
+    private void OnEventHandler(byte eventCode, object content, int senderId)
+    {
+        paramTable.Clear();
+
+
+        Hashtable sendDataTable = (Hashtable)content;
+
+        switch ((MultiBattleClassificationCode)eventCode)
+        {
+            case MultiBattleClassificationCode.MultiBattle:
+                // Payload layout: key 0 holds the event code and key 1 the log text. Keys 2 and up
+                // are parameters, moved down by one. Example: a table of count 4 becomes
+                // paramTable keys 1 and 2. Parameter keys must be contiguous, because the loop
+                // runs by Count.
+                MultiBattleEventCode multiEventCode = (MultiBattleEventCode)((int)sendDataTable[(byte)0]);
+                string logContent = (string)sendDataTable[(byte)1];
+                int hashtableCount = sendDataTable.Count;
+
+                for (int i = 2; i < hashtableCount; i++)
+                {
+                    object temp = sendDataTable[(byte)i];
+
+                    paramTable.Add((byte)(i - 1), temp);
+                }
+
+                // In co-op battle after giving up, incoming battle events are dropped and not
+                // processed.
+                if (StaticGameVarbs.NowPlayType == PlayType.MultiCoop && Toolbox.Get<SceneManager>().CurrentSceneObject.name == "SceneMultiBattle" && StaticGameVarbs.fGiveUp == 1)
+                {
+
+                }
+                else
+                {
+                    ProcMultiBattleEvent(multiEventCode, paramTable, senderId, logContent);
+                }
+
+                break;
+            default:
+                break;
+        }
+    }
+
+    private void OnMasterServerEventHandler(Dictionary<byte, object> contentTable)
+    {
+        byte eventCode = (byte)contentTable[(byte)0];
+
+        // Only master-server event code 0x02 is handled; other codes are ignored.
+        if (eventCode == 0x02)
+        {
+            Debug.Log(string.Format("!!!RaiseEvent OnMasterServerEventHandler"));
+            string playerList = contentTable[(byte)1].ToString();
+            List<string> playerNames = playerList.Split('#').ToList();
+
+            Debug.Log(string.Format("Player List : {0}", playerList));
+        }
+    }
+
+    /// <summary>
+    /// otherの子キャラのアイコンを展開する
+    /// </summary>
+    /// <param name="senderId"></param>
+    public void ExpandOtherPlayerIcon(int senderId)
+    {
+        List<int> otherSlotList = GetPlayerSlotIndexList(senderId);
+        for (int i = 0; i < otherSlotList.Count; i++)
+        {
+            ScreenBattle.ExpandPlayerIcon(otherSlotList[i]);
+        }
+    }
+
+    public void ExpandOtherPlayerIcon()
+    {
+        for (int i = 0; i < playersPhotonId.Length; i++)
+        {
+            // Expands every icon index except those holding this client's own Photon id.
+            if (playersPhotonId[i] == GetID())
+            {
+                continue;
+            }
+            ScreenBattle.ExpandPlayerIcon(i);
+        }
+    }
+}
