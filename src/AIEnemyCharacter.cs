@@ -1,4 +1,3 @@
-using VCV;
 
 /// <summary>
 /// Enemy AI whose thinking is a ThinkingEnemyCharacter built from a subject and AI type.

@@ -1,4 +1,3 @@
-using VCV;
 
 /// <summary>
 /// Defender AI that keeps the id of the character it guards.

@@ -1,4 +1,3 @@
-using VCV;
 using System.Collections.Generic;
 
 public class AIEnemyPatrol : AIEnemyCharacter

@@ -1,5 +1,4 @@
 using UnityEngine;
-using Garbeza;
 
 /// <summary>
 /// Loads prefabs and textures from asset bundles held by the AssetBundleManager. Each bundle holds

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections;
-using Schema;
 
 // メインカメラのコントロール
 public class CameraManager : MonoBehaviour

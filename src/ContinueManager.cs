@@ -1,6 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TMMTempGame;
 
 /// <summary>
 /// Resets the battle after the player continues following a defeat. Subclasses decide which steps

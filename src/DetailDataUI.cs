@@ -1,7 +1,5 @@
 using UnityEngine;
 using System.Collections.Generic;
-using TitleDefine;
-using BattleDefine;
 
 //////////////////////////
 ///<summary>詳細画面タブキャラステータス用データクラス</summary>

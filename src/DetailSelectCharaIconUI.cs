@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleDefine;
 
 //////////////////////////
 ///<summary>キャラ選択をした際のキャラアイコン部分のクラス</summary>

@@ -1,5 +1,4 @@
 using UnityEngine;
-using BattleDefine;
 
 //////////////////////////
 ///<summary>詳細画面のタブボタンをクラス</summary>

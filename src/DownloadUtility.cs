@@ -1,7 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections;
-using GarbezaAssetManager;
+using static GarbezaAssetManager;
 
 /// <summary>
 /// DL関連のUtilityクラス

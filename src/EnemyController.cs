@@ -3,7 +3,6 @@ using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 using CielaSpike;
-using Pathfinding;
 
 /// <summary>
 /// 敵の親クラス

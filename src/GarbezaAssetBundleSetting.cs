@@ -1,8 +1,6 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GARBEZA.AssetBundle;
-using SGToolEditor;
 
 /// @brief AssetBundleの格納リストデータ
 [Serializable]

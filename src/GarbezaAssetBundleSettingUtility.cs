@@ -4,8 +4,6 @@ using System.Xml;
 using System;
 using System.Collections.Generic;
 
-using GARBEZA.AssetBundle;
-using SGToolEditor;
 
 
 public class GarbezaAssetBundleSettingUtility {

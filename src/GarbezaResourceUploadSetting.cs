@@ -1,7 +1,5 @@
 using UnityEngine;
 using System;
-using GARBEZA.AssetBundle;
-using SGToolEditor;
 
 
 /// <summary>

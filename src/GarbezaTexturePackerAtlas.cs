@@ -7,7 +7,6 @@ using System.Text.RegularExpressions;
 
 using JsonFx;
 using JsonFx.Json;
-using JsonFx.Json.Resolvers;
 
 public class GarbezaTexturePackerAtlas
 {

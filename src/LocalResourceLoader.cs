@@ -1,5 +1,4 @@
 using UnityEngine;
-using Garbeza;
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using Route;
 
 /// <summary>
 /// Drives one troop unit: start position around its leader, route building, movement orders and

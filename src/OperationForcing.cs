@@ -1,4 +1,3 @@
-using Boss;
 using System;
 using System.Collections.Generic;
 

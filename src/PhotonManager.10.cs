@@ -1,6 +1,5 @@
 using Photon;
 using ExitGames.Client.Photon;
-using RestKit.Json;
 
 /// <summary>
 /// Photonに関するAPi達

@@ -3,7 +3,6 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using ExitGames.Client.Photon;
-using Extend;
 
 /// <summary>
 /// 【コアライブラリ】フォトンマネージャー

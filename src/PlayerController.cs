@@ -1,7 +1,6 @@
 using UnityEngine;
 using System.Collections;
 using System.Collections.Generic;
-using gs.nsroute;
 using System;
 using CielaSpike;
 using System.Linq;

@@ -1,5 +1,4 @@
 using UnityEngine;
-using CalcUtility;
 
 /// <summary>
 /// Registers itself in the scene so heart costs and counts can be reached through it.

@@ -4,7 +4,6 @@ using System.Collections;
 using System.Collections.Generic;
 
 
-using Garbeza;
 
 /// <summary>
 /// ルーム参加シーン sample.

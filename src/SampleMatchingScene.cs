@@ -2,7 +2,6 @@ using UnityEngine;
 using System;
 
 
-using Garbeza;
 
 /// <summary>
 /// マッチング(ルーム参加)シーン.

@@ -1,6 +1,5 @@
 using UnityEngine;
 using System;
-using SH;
 
 /// <summary>
 /// ストーリー読了、ストーリーボス編成選択、ストーリーボス探究パートへのシーンです.

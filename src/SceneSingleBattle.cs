@@ -1,5 +1,4 @@
 using System;
-using App;
 using UnityEngine;
 
 public class SceneSingleBattle : BaseSceneBattle

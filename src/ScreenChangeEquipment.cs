@@ -1,6 +1,3 @@
-using Network.Utility;
-using Server.Common.Packet.Request;
-using Server.Common.Packet.Response;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,7 +1,7 @@
 using UnityEngine;
 using System.Collections.Generic;
 using System;
-using GarbezaAssetManager;
+using static GarbezaAssetManager;
 using System.Linq;
 
 /// <summary>

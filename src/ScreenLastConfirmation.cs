@@ -1,11 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using VoltTest.Anim;
-using VoltTest.Logic;
-using VoltTest.System_.AssetBundle;
-using VoltTest.System_.Path;
-using VoltTest.UI_;
-using VoltTest.Utils;
 
 public class ScreenLastConfirmation : GarbezaScreenBase
 {

@@ -1,6 +1,5 @@
 using System.Collections.Generic;
 using UnityEngine;
-using ElementType = EnumDefine.ElementType;
 
 public class ScreenMultiSelectCharacter : ScreenSingleSelectCharacter
 {

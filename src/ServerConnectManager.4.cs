@@ -3,8 +3,6 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.Linq;
 using MiniJSON;
-using P31RestKit;
-using GarbezaP31;
 using UnityEngine;
 using Object = UnityEngine.Object;
 using Debug = UnityEngine.Debug;

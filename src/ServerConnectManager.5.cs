@@ -1,10 +1,7 @@
 using System;
 using System.Collections.Generic;
 using UnityEngine;
-using JsonFx.Serialization;
-using JsonFx.Serialization.Resolvers;
 using JsonFx.Json;
-using P31RestKit;
 
 
 /// <summary>

@@ -2,10 +2,7 @@ using System;
 using System.Collections;
 using System.Collections.Generic;
 using System.IO;
-using egl;
 using JsonFx.Json;
-using NetworkProcessingLibrary;
-using RestClient;
 using UnityEngine;
 
 public partial class ServerConnectManager : IToolboxSingleton

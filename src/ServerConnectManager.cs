@@ -1,6 +1,4 @@
-using gu3.Context;
 using JsonFx.Json;
-using P31RestKit;
 using System;
 using System.Collections.Generic;
 using UnityEngine;

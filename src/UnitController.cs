@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using UnityEngine;
 using CielaSpike;
 using nsRouteSearch;
-using jp.talnoren;
 
 /// <summary>
 /// ユニットとして動作する際の基本機能のクラス
