@@ -109,7 +109,7 @@ public class GarbezaTexturePackerAtlas
         string text = string.Empty;
 
         text = string.Format("{0} > w = {1} , h = {2}", this.m_atlasName, this.m_atlasSizeW, this.m_atlasSizeH);
-        Crystal.Console.Log(text);
+        Console.Log(text);
 
         foreach (KeyValuePair<string, ImportSpriteData> data in this.m_atlasData)
         {
@@ -137,7 +137,7 @@ public class GarbezaTexturePackerAtlas
         {
             string text = string.Format("@@ {0} : x = {1}, y = {2}, w = {3}, h = {4}",
                 this.name, this.frame[0], this.frame[1], this.frame[2], this.frame[3]);
-            Crystal.Console.Log(text);
+            Console.Log(text);
         }
     }
 };

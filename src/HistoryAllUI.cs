@@ -195,7 +195,7 @@ public class HistoryAllUI : MonoBehaviour
 				// 有効化
 				for (var j = 0; j < stagelist.Count; j++)
 				{
-					if (stagelist[j].State != StageState.Locked)
+					if (stagelist[j].State != StageMaster.State.Lock)
 					{
 						HistoryBtnDict[HistoryBtnArray[i]].SetEnable(true);
 						break;
@@ -269,7 +269,7 @@ public class HistoryAllUI : MonoBehaviour
 				// 有効化
 				for (var j = 0; j < stagelist.Count; j++)
 				{
-					if (stagelist[j].State != StageState.Locked)
+					if (stagelist[j].State != StageMaster.State.Lock)
 					{
 						HistoryBtnDict[HistoryBtnArray[i]].SetEnable(true);
 						break;

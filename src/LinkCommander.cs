@@ -329,7 +329,7 @@ public static class LinkCommander
                 {
                     if (questList[idx].Id == QuestLinkId)
                     {
-                        if (questList[idx].State == OpenState.LOCK)
+                        if (questList[idx].State == QuestState.Hidden)
                         {
                             Console.LogWarning("LinkAction Quest Check. Lock QuestID=" + QuestLinkId);
                             isLinkError = true;
@@ -367,7 +367,7 @@ public static class LinkCommander
                         {
                             if (stageList[idx].Id == stageId)
                             {
-                                if (stageList[idx].State == OpenState.LOCK)
+                                if (stageList[idx].State == StageMaster.State.Lock)
                                 {
                                     Console.LogWarning("LinkAction Quest Check. Lock StageID=" + stageId);
                                     isLinkError = true;

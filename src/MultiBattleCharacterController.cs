@@ -1,5 +1,6 @@
 using System;
 using UnityEngine;
+using static BaseController;
 using System.Collections;
 using System.Collections.Generic;
 

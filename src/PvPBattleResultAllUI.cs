@@ -166,7 +166,7 @@ public class PvPBattleResultAllUI : MonoBehaviour
 	{
 		// One tap ends the private result: input is turned off before finishCallback so further
 		// taps are ignored.
-		m_shield.InputParts.ClickCallback = (GarbezaUI.InputParts.InputPartsUI inp) =>
+		m_shield.InputParts.ClickCallback = (InputPartsUI inp) =>
 			 {
 				 ScreenManager.SetEventReceiver(false);
 				 m_shield.SetEnable(false);
@@ -187,7 +187,7 @@ public class PvPBattleResultAllUI : MonoBehaviour
 		// Two-tap flow. The first tap skips the BP animation, re-enables input and moves the
 		// handler onto the result UI's own input; the second tap closes. If the animation already
 		// ended, one tap closes at once.
-		m_shield.InputParts.ClickCallback = (GarbezaUI.InputParts.InputPartsUI inp) =>
+		m_shield.InputParts.ClickCallback = (InputPartsUI inp) =>
 		{
 			ScreenManager.SetEventReceiver(false);
 			m_shield.SetEnable(false);
@@ -212,7 +212,7 @@ public class PvPBattleResultAllUI : MonoBehaviour
 			m_isBpAnimationFinish = true;
 			ScreenManager.SetEventReceiver(true);
 
-			m_nowPvPResultUI.InputUI.ClickCallback = (GarbezaUI.InputParts.InputPartsUI input) =>
+			m_nowPvPResultUI.InputUI.ClickCallback = (InputPartsUI input) =>
 			{
 				ScreenManager.SetEventReceiver(false);
 				BpAnimFinishCallback();
@@ -784,7 +784,7 @@ public class PvPBattleResultAllUI : MonoBehaviour
 	public static PvPBattleResultAllUI CreateUI(GameObject parentObj, string name = "PvPBattleResultAllUI")
 	{
 		PvPBattleResultAllUI ret = null;
-		var obj = GarbezaUI.GarbezaUIUtility.CreateGameObject(name, parentObj, GameConst.PVPRESULT_RESOURCE_PATH + "PvpBattleResultAll");
+		var obj = GarbezaUIUtility.CreateGameObject(name, parentObj, GameConst.PVPRESULT_RESOURCE_PATH + "PvpBattleResultAll");
 		if (null == obj)
 		{
 			Console.LogError("Miss battleResultAllUI Create");

@@ -694,7 +694,7 @@ public class QuestAllUI : MonoBehaviour
                     {//要素ある
 
                         //未取得
-                        if(m_QuestDataList[i].ItemList[j].QuestRewardState == QuestRewardState.NoGet)
+                        if(m_QuestDataList[i].ItemList[j].QuestRewardState == ItemData.QuestItemState.NotGet)
                         {
                             //？クエスチョンアイコン
                             updater.qIcnAllData[j].IconPos.SetActive(false);

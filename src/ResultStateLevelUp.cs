@@ -82,7 +82,7 @@ public class ResultStateLevelUp : ResultStateBase
                     Console.LogError("Illegal AgeType = " + resultChara.Age);
                     continue;
             }
-            priorityNumberIndex += ((Gender.Female == resultChara.Gender) ? 1 : 0);
+            priorityNumberIndex += ((GenderType.Female == resultChara.Gender) ? 1 : 0);
             // Only a key from 1 to CHARACTER_MAX is filled. A character with no matching slot is
             // dropped without a log.
             if (m_characterUI.ContainsKey(priorityNumberIndex))

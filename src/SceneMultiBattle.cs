@@ -694,7 +694,7 @@ public class SceneMultiBattle : BaseSceneBattle
 			return false;
 		}
 		
-		if (NowLoadProcess == LoadProcess.Init) {
+		if (NowLoadProcess == ABLoadProcess.LoadInit) {
 			if (!m_PhotonManager.IsConnected () || !m_PhotonManager.IsAllPlayerConnected) {
 				if (!m_IsAnnouncedDisconnected) {
 					m_IsAnnouncedDisconnected = true;

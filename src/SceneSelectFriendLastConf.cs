@@ -126,7 +126,7 @@ public class SceneSelectFriendLastConf : SceneBase
 			{
 				SetCharaStatusData();
                 ScreenManager.SetScreen(SCREEN_SELECTFRIEND, null, () => {
-                    m_screenSelectFriend = (GarbezaScreen)ScreenManager.CurrentScreen as ScreenSelectFriend; 
+                    m_screenSelectFriend = (GarbezaScreenBase)ScreenManager.CurrentScreen as ScreenSelectFriend; 
                 });
 			}
 			return m_screenSelectFriend != null && m_screenSelectFriend.IsTaskPlayer; 
@@ -784,7 +784,7 @@ public class SceneSelectFriendLastConf : SceneBase
 				Toolbox.Get<ModelCreator>().Unload();
 			}, () =>
 			{
-				m_screenSelectFriend = (GarbezaScreen)ScreenManager.CurrentScreen as ScreenSelectFriend;
+				m_screenSelectFriend = (GarbezaScreenBase)ScreenManager.CurrentScreen as ScreenSelectFriend;
 			});
 		});
 	}
@@ -865,7 +865,7 @@ public class SceneSelectFriendLastConf : SceneBase
 	/// </summary>
 	private void ScreenLastConfirmationNextScreenInitCallback()
 	{
-		m_screenLastConfirmation = (GarbezaScreen)ScreenManager.CurrentScreen as ScreenLastConfirmation;
+		m_screenLastConfirmation = (GarbezaScreenBase)ScreenManager.CurrentScreen as ScreenLastConfirmation;
 		// The last-confirmation screen calls this delegate to build the party models once it is
 		// ready.
 		m_screenLastConfirmation.CreateModel = CreateLastConfirmationModelAll;

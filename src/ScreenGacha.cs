@@ -310,7 +310,7 @@ public partial class ScreenGacha : GarbezaScreenBase
                 if (Utility.FindChildNullCheck(uiButton.transform, "Root/MarkerAll", out childObject) == false) {
                     return;
                 }
-                if (data.Marker == GachaMarker.None) {
+                if (data.Marker == GachaMaker.None) {
                     childObject.SetActive(false);
                 }
                 else {
