@@ -463,49 +463,6 @@ public partial class PhotonManager
 	
 	private ExitGames.Client.Photon.Hashtable paramTable;
 	
-	/// <summary>
-	/// 部屋内に書いてあるプレイヤーデータのキー
-	/// </summary>
-	private enum PlayerDataKeyEnum
-	{
-		UserID,
-		UserName,
-		UserLevel,
-		UserNiceCount,
-		
-		ClassRank,
-		MapMasterId,
-	};
-	
-	/// <summary>
-	/// プレイヤーに付随し、キャラクターに付随し、キャラクター新発注しようされるデータのキー
-	/// </summary>
-	private enum PlayerCharacterDataKeyEnum
-	{
-		ID,
-		Name,
-		Level,
-		Luck,
-		LuckMax,
-		
-		WLevel,
-		WRarity,
-		WEvoRank,
-		CLevel,
-		CRarity,
-		CEvoRank,
-		
-		HeadModelId,
-		BodyModelId,
-		WeaponModelId,
-		UnitModelId,
-		
-		Hp, Attack, Defense, WeaponAttackType, Ability,
-		
-		SkillName,
-		
-		ParentUserID,
-	};
 	
 	/// <summary>
 	/// 自分のゲストデータを送信するためのハッシュテーブル
