@@ -18,15 +18,10 @@ public class JsonNode : IEnumerable<JsonNode>
 
 	/// <summary>
 	/// Parses JSON text. Never returns null: text that does not parse gives a node holding null.
-	/// Trailing zero bytes (block padding of a decrypted reply) are dropped first.
 	/// </summary>
 	public static JsonNode Parse(string json)
 	{
-		if (json == null)
-		{
-			return new JsonNode(null);
-		}
-		return new JsonNode(MiniJSON.Json.Deserialize(json.TrimEnd('\0')));
+		return new JsonNode(MiniJSON.Json.Deserialize(json));
 	}
 
 	public JsonNode this[string key]

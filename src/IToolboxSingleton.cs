@@ -1,0 +1,13 @@
+// The game's own base behaviour of the managers that register themselves in the Toolbox.
+using UnityEngine;
+
+/// <summary>
+/// Base of the system managers. Despite the name it is a behaviour; each manager calls
+/// Toolbox.Set(this) itself once it is ready.
+/// </summary>
+public abstract class IToolboxSingleton : MonoBehaviour
+{
+	protected virtual void Awake()
+	{
+	}
+}

@@ -1,0 +1,68 @@
+using System.Collections.Generic;
+
+/// <summary>
+/// The loginBonus reply: the day and night reward lists, the next rewards and their dates.
+/// </summary>
+public class LoginBonusData
+{
+	/// <summary>
+	/// Request and reply mode (sent as a number).
+	/// </summary>
+	public enum Mode
+	{
+		None = 0,
+		GetOrder = 1,
+	}
+
+	/// <summary>
+	/// The reply's inType as the handler casts it, (LoginBonusData.Type)(int)value; it turns into
+	/// the InType (day or night board) that the property holds.
+	/// </summary>
+	public struct Type
+	{
+		readonly int m_value;
+
+		Type(int value)
+		{
+			m_value = value;
+		}
+
+		public static explicit operator Type(int value)
+		{
+			return new Type(value);
+		}
+
+		public static implicit operator InType(Type type)
+		{
+			return (InType)type.m_value;
+		}
+	}
+
+	public Mode OpenMode { get; set; }
+	public InType InType { get; set; }
+	public List<ItemData> DaytimeList { get; set; }
+	public List<ItemData> NightList { get; set; }
+	public List<ItemData> NextList { get; set; }
+	public string DaytimeExpirationDate { get; set; }
+	public string NightExpirationDate { get; set; }
+	public bool IsLastGet { get; set; }
+
+	public LoginBonusData()
+	{
+	}
+
+	/// <summary>
+	/// Copies the values and the lists (the items themselves are shared).
+	/// </summary>
+	public LoginBonusData(LoginBonusData source)
+	{
+		OpenMode = source.OpenMode;
+		InType = source.InType;
+		DaytimeList = source.DaytimeList == null ? null : new List<ItemData>(source.DaytimeList);
+		NightList = source.NightList == null ? null : new List<ItemData>(source.NightList);
+		NextList = source.NextList == null ? null : new List<ItemData>(source.NextList);
+		DaytimeExpirationDate = source.DaytimeExpirationDate;
+		NightExpirationDate = source.NightExpirationDate;
+		IsLastGet = source.IsLastGet;
+	}
+}

@@ -1,0 +1,15 @@
+/// <summary>
+/// The mode of play. The number is sent to the server as playType and read back from it;
+/// Solo is 0 (SceneMultiBattle tests NowPlayType != 0 for a connected game), and the three
+/// multi modes follow in BattleMode's order.
+/// </summary>
+public enum PlayType
+{
+	Solo = 0,
+	MultiCoop,
+	MultiPvp,
+	MultiGvg,
+	Single,
+	Story,
+	SingleStory,
+}

@@ -1,0 +1,26 @@
+// The game's own device quality settings: which texture format its asset bundles are built for.
+using UnityEngine;
+
+/// <summary>
+/// Device quality. The game runs as its Android build, whose bundles use ETC textures.
+/// </summary>
+public static class QualityManager
+{
+	public enum TextureCompression
+	{
+		ETC,
+		PVRTC,
+		ATC,
+		DXT,
+	}
+
+	public static TextureCompression GetTextureCompression()
+	{
+		return TextureCompression.ETC;
+	}
+
+	public static void UnloadUnusedAssets()
+	{
+		Resources.UnloadUnusedAssets();
+	}
+}

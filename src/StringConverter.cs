@@ -1,0 +1,13 @@
+// The game's own clean-up of a typed name before it is shown or sent.
+/// <summary>
+/// Cleans a typed name: what the font cannot show goes, line breaks go, and the ends are trimmed.
+/// An empty result means no name.
+/// </summary>
+public static class StringConverter
+{
+	public static string Check(string text)
+	{
+		string checkedText = FontChecker.Check(text).Replace("\n", string.Empty);
+		return checkedText.Trim();
+	}
+}

@@ -1,0 +1,10 @@
+/// <summary>
+/// A unit's animation clips; ModelCreator loads the first four by number.
+/// </summary>
+public enum UnitAnimationType
+{
+	Idle = 0,
+	Run,
+	Attack,
+	Die,
+}

@@ -1,0 +1,477 @@
+// Stand-in for the Photon server (master and game server in one): lobbies, rooms, properties and events on 127.0.0.1.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Text;
+using System.Text.Json.Nodes;
+using System.Threading;
+
+// One line-delimited JSON message per line, each an object with "op" (the client stand-in in stubs/Photon/Client speaks it).
+// Property and event values are typed by the client ({"t":..,"v":..}); the server stores and relays them as they are and
+// reads them only to match lobby filters.
+public static class PhotonServer
+{
+	public const short ErrGameIdAlreadyExists = 32766;
+	public const short ErrGameFull = 32765;
+	public const short ErrGameClosed = 32764;
+	public const short ErrGameDoesNotExist = 32758;
+	public const short ErrNoRandomMatchFound = 32760;
+	public const byte EventJoin = 255;
+	public const byte EventLeave = 254;
+
+	class Peer
+	{
+		public TcpClient Tcp;
+		public StreamWriter Writer;
+		public string Lobby;	// "type:name" while in a lobby, else null
+		public Room Room;
+		public int Actor;
+	}
+
+	class Room
+	{
+		public string Name;
+		public string Lobby;
+		public int MaxPlayers;
+		public bool Visible = true;
+		public bool Open = true;
+		public JsonObject Props = new JsonObject();
+		public string[] LobbyProps;
+		public List<Peer> Players = new List<Peer>();
+		public int NextActor = 1;
+		public int Master;
+	}
+
+	static readonly object sync = new object();
+	static readonly Dictionary<string, Room> rooms = new Dictionary<string, Room>();
+	static readonly List<Peer> peers = new List<Peer>();
+	static readonly Stopwatch clock = Stopwatch.StartNew();
+
+	public static int Main(string[] args)
+	{
+		int port = args.Length > 0 ? int.Parse(args[0]) : 5055;
+		TcpListener listener = new TcpListener(IPAddress.Loopback, port);
+		listener.Start();
+		Console.WriteLine("PhotonServer listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
+		while (true)
+		{
+			TcpClient tcp = listener.AcceptTcpClient();
+			Thread thread = new Thread(() => Serve(tcp));
+			thread.IsBackground = true;
+			thread.Start();
+		}
+	}
+
+	static void Serve(TcpClient tcp)
+	{
+		tcp.NoDelay = true;
+		Peer peer = new Peer();
+		peer.Tcp = tcp;
+		NetworkStream stream = tcp.GetStream();
+		peer.Writer = new StreamWriter(stream, new UTF8Encoding(false));
+		peer.Writer.AutoFlush = true;
+		lock (sync)
+		{
+			peers.Add(peer);
+		}
+		try
+		{
+			StreamReader reader = new StreamReader(stream, Encoding.UTF8);
+			string line;
+			while ((line = reader.ReadLine()) != null)
+			{
+				if (line.Length == 0)
+				{
+					continue;
+				}
+				JsonObject msg = JsonNode.Parse(line).AsObject();
+				lock (sync)
+				{
+					Handle(peer, msg);
+				}
+			}
+		}
+		catch (Exception e)
+		{
+			if (!(e is IOException) && !(e is ObjectDisposedException))
+			{
+				Console.WriteLine("PhotonServer: " + e);
+			}
+		}
+		lock (sync)
+		{
+			LeaveRoom(peer);
+			peers.Remove(peer);
+		}
+		tcp.Close();
+	}
+
+	static void Send(Peer peer, JsonObject msg)
+	{
+		try
+		{
+			peer.Writer.WriteLine(msg.ToJsonString());
+		}
+		catch (Exception)
+		{
+			// The reading thread of that peer sees the broken socket and cleans up.
+		}
+	}
+
+	static void Handle(Peer peer, JsonObject msg)
+	{
+		switch ((string)msg["op"])
+		{
+			case "hello":
+				Send(peer, new JsonObject { ["op"] = "welcome", ["time"] = clock.ElapsedMilliseconds });
+				break;
+			case "joinLobby":
+				if (peer.Room == null)
+				{
+					peer.Lobby = (int)msg["type"] + ":" + (string)msg["lobby"];
+					Send(peer, new JsonObject { ["op"] = "lobby", ["lobby"] = (string)msg["lobby"], ["type"] = (int)msg["type"] });
+					Send(peer, RoomList(peer.Lobby));
+				}
+				break;
+			case "join":
+				Join(peer, msg);
+				break;
+			case "leave":
+				if (peer.Room != null)
+				{
+					LeaveRoom(peer);
+					Send(peer, new JsonObject { ["op"] = "left" });
+				}
+				break;
+			case "setProps":
+				if (peer.Room != null)
+				{
+					JsonObject props = msg["props"].AsObject();
+					Merge(peer.Room.Props, props);
+					JsonObject note = new JsonObject { ["op"] = "props", ["props"] = props.DeepClone() };
+					foreach (Peer other in peer.Room.Players)
+					{
+						if (other != peer)
+						{
+							Send(other, note);
+						}
+					}
+					LobbyChanged(peer.Room.Lobby);
+				}
+				break;
+			case "setRoom":
+				if (peer.Room != null)
+				{
+					peer.Room.Visible = (bool)msg["visible"];
+					LobbyChanged(peer.Room.Lobby);
+				}
+				break;
+			case "raise":
+				Raise(peer, msg);
+				break;
+		}
+	}
+
+	static void Join(Peer peer, JsonObject msg)
+	{
+		if (peer.Room != null)
+		{
+			return;
+		}
+		string mode = (string)msg["mode"];
+		string name = (string)msg["room"];
+		string lobby = (int)msg["type"] + ":" + (string)msg["lobby"];
+		Room room = null;
+		if (name != null)
+		{
+			rooms.TryGetValue(name, out room);
+		}
+		short error = 0;
+		if (mode == "random")
+		{
+			int expectedMax = (int)msg["expectedMax"];
+			JsonObject expected = msg["expected"] as JsonObject;
+			string filter = (string)msg["filter"];
+			room = rooms.Values.FirstOrDefault(r => r.Lobby == lobby && r.Open && r.Visible
+				&& (r.MaxPlayers == 0 || r.Players.Count < r.MaxPlayers)
+				&& (expectedMax == 0 || r.MaxPlayers == expectedMax)
+				&& Matches(r.Props, expected) && Filter.Match(filter, r.Props));
+			if (room == null)
+			{
+				error = ErrNoRandomMatchFound;
+			}
+		}
+		else if (mode == "create" && room != null)
+		{
+			error = ErrGameIdAlreadyExists;
+		}
+		else if (mode == "join" && room == null)
+		{
+			error = ErrGameDoesNotExist;
+		}
+		else if (room == null)
+		{
+			room = new Room();
+			room.Name = name ?? Guid.NewGuid().ToString();
+			room.Lobby = lobby;
+			JsonObject options = msg["options"].AsObject();
+			room.MaxPlayers = (int)options["maxPlayers"];
+			room.Visible = (bool)options["isVisible"];
+			room.Open = (bool)options["isOpen"];
+			Merge(room.Props, options["props"].AsObject());
+			JsonArray lobbyProps = options["lobbyProps"] as JsonArray;
+			room.LobbyProps = lobbyProps == null ? new string[0] : lobbyProps.Select(k => (string)k).ToArray();
+			rooms[room.Name] = room;
+		}
+		else if (!room.Open)
+		{
+			error = ErrGameClosed;
+		}
+		else if (room.MaxPlayers != 0 && room.Players.Count >= room.MaxPlayers)
+		{
+			error = ErrGameFull;
+		}
+
+		if (error != 0)
+		{
+			Send(peer, new JsonObject { ["op"] = "joinFailed", ["code"] = error });
+			return;
+		}
+
+		peer.Lobby = null;
+		peer.Room = room;
+		peer.Actor = room.NextActor++;
+		if (room.Players.Count == 0)
+		{
+			room.Master = peer.Actor;
+		}
+		room.Players.Add(peer);
+		JsonObject info = new JsonObject
+		{
+			["name"] = room.Name,
+			["maxPlayers"] = room.MaxPlayers,
+			["visible"] = room.Visible,
+			["open"] = room.Open,
+			["props"] = room.Props.DeepClone()
+		};
+		Send(peer, new JsonObject { ["op"] = "joined", ["actor"] = peer.Actor, ["room"] = info });
+		PlayerEvent(room, EventJoin, peer.Actor);
+		LobbyChanged(room.Lobby);
+	}
+
+	static void LeaveRoom(Peer peer)
+	{
+		Room room = peer.Room;
+		if (room == null)
+		{
+			return;
+		}
+		peer.Room = null;
+		room.Players.Remove(peer);
+		if (room.Players.Count == 0)
+		{
+			rooms.Remove(room.Name);
+		}
+		else
+		{
+			if (room.Master == peer.Actor)
+			{
+				room.Master = room.Players.Min(p => p.Actor);
+			}
+			PlayerEvent(room, EventLeave, peer.Actor);
+		}
+		LobbyChanged(room.Lobby);
+	}
+
+	// Join and leave go to everyone in the room (the joiner included), with the actors now in it and the master client.
+	static void PlayerEvent(Room room, byte code, int actor)
+	{
+		JsonArray players = new JsonArray();
+		foreach (Peer p in room.Players)
+		{
+			players.Add(p.Actor);
+		}
+		JsonObject msg = new JsonObject { ["op"] = "event", ["well"] = true, ["code"] = code, ["sender"] = actor, ["players"] = players, ["master"] = room.Master };
+		foreach (Peer p in room.Players)
+		{
+			Send(p, msg);
+		}
+	}
+
+	static void Raise(Peer peer, JsonObject msg)
+	{
+		Room room = peer.Room;
+		if (room == null)
+		{
+			return;
+		}
+		JsonObject ev = new JsonObject { ["op"] = "event", ["code"] = (int)msg["code"], ["content"] = msg["content"]?.DeepClone(), ["sender"] = peer.Actor };
+		JsonArray targets = msg["targets"] as JsonArray;
+		int receivers = (int)msg["receivers"];
+		foreach (Peer p in room.Players)
+		{
+			bool send;
+			if (targets != null)
+			{
+				send = targets.Any(t => (int)t == p.Actor);
+			}
+			else if (receivers == 1)	// All
+			{
+				send = true;
+			}
+			else if (receivers == 2)	// MasterClient
+			{
+				send = p.Actor == room.Master;
+			}
+			else	// Others
+			{
+				send = p != peer;
+			}
+			if (send)
+			{
+				Send(p, ev);
+			}
+		}
+	}
+
+	static void Merge(JsonObject target, JsonObject props)
+	{
+		foreach (KeyValuePair<string, JsonNode> pair in props)
+		{
+			if (pair.Value == null)
+			{
+				target.Remove(pair.Key);
+			}
+			else
+			{
+				target[pair.Key] = pair.Value.DeepClone();
+			}
+		}
+	}
+
+	static bool Matches(JsonObject props, JsonObject expected)
+	{
+		if (expected == null)
+		{
+			return true;
+		}
+		foreach (KeyValuePair<string, JsonNode> pair in expected)
+		{
+			if (!props.ContainsKey(pair.Key) || !JsonNode.DeepEquals(props[pair.Key], pair.Value))
+			{
+				return false;
+			}
+		}
+		return true;
+	}
+
+	static JsonObject RoomList(string lobby)
+	{
+		JsonArray list = new JsonArray();
+		foreach (Room room in rooms.Values)
+		{
+			if (room.Lobby != lobby || !room.Visible)
+			{
+				continue;
+			}
+			JsonObject props = new JsonObject();
+			foreach (string key in room.LobbyProps)
+			{
+				if (room.Props.ContainsKey(key))
+				{
+					props[key] = room.Props[key].DeepClone();
+				}
+			}
+			list.Add(new JsonObject
+			{
+				["name"] = room.Name,
+				["maxPlayers"] = room.MaxPlayers,
+				["open"] = room.Open,
+				["playerCount"] = room.Players.Count,
+				["props"] = props
+			});
+		}
+		return new JsonObject { ["op"] = "rooms", ["rooms"] = list };
+	}
+
+	static void LobbyChanged(string lobby)
+	{
+		JsonObject list = null;
+		foreach (Peer p in peers)
+		{
+			if (p.Lobby == lobby)
+			{
+				list = list ?? RoomList(lobby);
+				Send(p, list);
+			}
+		}
+	}
+}
+
+// The SQL-lobby filter: comparisons "KEY op VALUE" (op = <> != <= >= < >; VALUE a number or 'text') joined by AND / OR.
+static class Filter
+{
+	public static bool Match(string filter, JsonObject props)
+	{
+		if (string.IsNullOrWhiteSpace(filter))
+		{
+			return true;
+		}
+		foreach (string any in Split(filter, "OR"))
+		{
+			if (Split(any, "AND").All(c => Compare(c.Trim(), props)))
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	static IEnumerable<string> Split(string text, string word)
+	{
+		return System.Text.RegularExpressions.Regex.Split(text, @"\s+" + word + @"\s+", System.Text.RegularExpressions.RegexOptions.IgnoreCase);
+	}
+
+	static bool Compare(string condition, JsonObject props)
+	{
+		System.Text.RegularExpressions.Match m = System.Text.RegularExpressions.Regex.Match(condition, @"^(\w+)\s*(<>|!=|<=|>=|=|<|>)\s*(.+)$");
+		if (!m.Success || !props.ContainsKey(m.Groups[1].Value))
+		{
+			return false;
+		}
+		JsonNode value = props[m.Groups[1].Value]?["v"];
+		string op = m.Groups[2].Value;
+		string literal = m.Groups[3].Value.Trim();
+		int order;
+		if (literal.StartsWith("'"))
+		{
+			if (value == null || value.GetValueKind() != System.Text.Json.JsonValueKind.String)
+			{
+				return false;
+			}
+			order = string.CompareOrdinal((string)value, literal.Trim('\''));
+		}
+		else
+		{
+			if (value == null || value.GetValueKind() != System.Text.Json.JsonValueKind.Number)
+			{
+				return false;
+			}
+			order = ((double)value).CompareTo(double.Parse(literal, System.Globalization.CultureInfo.InvariantCulture));
+		}
+		switch (op)
+		{
+			case "=": return order == 0;
+			case "<>":
+			case "!=": return order != 0;
+			case "<": return order < 0;
+			case ">": return order > 0;
+			case "<=": return order <= 0;
+			default: return order >= 0;
+		}
+	}
+}

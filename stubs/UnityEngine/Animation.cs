@@ -1,0 +1,125 @@
+// Stand-in for the Unity engine: Animation (legacy clips by name; a clip plays for its length in game time, moving nothing).
+using System.Collections;
+using System.Collections.Generic;
+
+namespace UnityEngine
+{
+	public class Animation : Behaviour, IEnumerable
+	{
+		readonly List<AnimationState> m_states = new List<AnimationState>();
+
+		public AnimationClip clip { get; set; }
+		public WrapMode wrapMode { get; set; }
+		public AnimationCullingType cullingType { get; set; }
+		public bool playAutomatically { get; set; } = true;
+
+		public AnimationState this[string name]
+		{
+			get { return m_states.Find(s => s.name == name); }
+		}
+
+		public bool isPlaying
+		{
+			get { return m_states.Exists(s => s.enabled); }
+		}
+
+		public IEnumerator GetEnumerator()
+		{
+			return new List<AnimationState>(m_states).GetEnumerator();
+		}
+
+		public int GetClipCount()
+		{
+			return m_states.Count;
+		}
+
+		public AnimationClip GetClip(string name)
+		{
+			AnimationState s = this[name];
+			return s != null ? s.clip : null;
+		}
+
+		public void AddClip(AnimationClip clip, string newName)
+		{
+			m_states.RemoveAll(s => s.name == newName);
+			AnimationState state = new AnimationState(clip, newName);
+			if (state.wrapMode == WrapMode.Default)
+			{
+				state.wrapMode = wrapMode;
+			}
+			m_states.Add(state);
+		}
+
+		public void RemoveClip(AnimationClip clip)
+		{
+			m_states.RemoveAll(s => s.clip == clip);
+		}
+
+		public void RemoveClip(string clipName)
+		{
+			m_states.RemoveAll(s => s.name == clipName);
+		}
+
+		public bool Play()
+		{
+			return clip != null && Play(clip.name);
+		}
+
+		public bool Play(string animation)
+		{
+			AnimationState state = this[animation];
+			if (state == null)
+			{
+				return false;
+			}
+			foreach (AnimationState s in m_states)
+			{
+				if (s != state && s.layer == state.layer)
+				{
+					s.enabled = false;
+				}
+			}
+			state.enabled = true;
+			return true;
+		}
+
+		public void CrossFade(string animation)
+		{
+			Play(animation);
+		}
+
+		public void CrossFade(string animation, float fadeLength)
+		{
+			Play(animation);
+		}
+
+		public bool IsPlaying(string name)
+		{
+			AnimationState state = this[name];
+			return state != null && state.enabled;
+		}
+
+		public void Stop()
+		{
+			foreach (AnimationState s in m_states)
+			{
+				s.enabled = false;
+				s.time = 0f;
+			}
+		}
+
+		public void Stop(string name)
+		{
+			AnimationState state = this[name];
+			if (state != null)
+			{
+				state.enabled = false;
+				state.time = 0f;
+			}
+		}
+
+		public void Sample()
+		{
+		}
+	}
+}

@@ -1,0 +1,11 @@
+// Stand-in for the Unity engine: AnimationClip (blank: length 0 unless set).
+namespace UnityEngine
+{
+	public class AnimationClip : Object
+	{
+		public float length { get; set; }
+		public float frameRate { get; set; } = 60f;
+		public WrapMode wrapMode { get; set; }
+		public bool legacy { get; set; } = true;
+	}
+}

@@ -1,0 +1,17 @@
+// Stand-in for the Unity engine: Font (blank) and FontStyle.
+namespace UnityEngine
+{
+	public class Font : Object
+	{
+		public Material material { get; set; }
+		public int fontSize { get; set; }
+	}
+
+	public enum FontStyle
+	{
+		Normal = 0,
+		Bold = 1,
+		Italic = 2,
+		BoldAndItalic = 3,
+	}
+}

@@ -1,0 +1,14 @@
+// Stand-in for the Unity engine: ParticleEmitter (legacy particles; emits nothing).
+namespace UnityEngine
+{
+	public class ParticleEmitter : Component
+	{
+		public bool enabled { get; set; } = true;
+		public bool emit { get; set; }
+		public int particleCount { get { return 0; } }
+
+		public void ClearParticles()
+		{
+		}
+	}
+}
