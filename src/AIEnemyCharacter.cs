@@ -23,9 +23,9 @@ public class AIEnemyCharacter : AIBase<MultiBattleBaseController>
 	}
 	public ThinkingEnemyCharacter.Type type
 	{
-		// Falls back to CharacterDefender whenever the active thinking is not a
+		// Falls back to Defense whenever the active thinking is not a
 		// ThinkingEnemyCharacter.
-		get{ return ( thinkingEnemy == null ) ? ThinkingEnemyCharacter.Type.CharacterDefender : thinkingEnemy.type; }
+		get{ return ( thinkingEnemy == null ) ? ThinkingEnemyCharacter.Type.Defense : thinkingEnemy.type; }
 	}
 	public MultiBattleCharacterController subject
 	{

@@ -2407,11 +2407,11 @@ public abstract class BaseController : MonoBehaviour
         // ③　というか動作もバックに変更する事も可能
         if (isEnableGoingBackward)
         {
-            ChangeStatus(BaseStatus.GOING_BACKWARD);
+            ChangeStatus(BaseStatus.GoBackward);
             animationPlayer.CrossFade(AnimationType.Run, 0.3f);
         }
         else {
-            ChangeStatus(BaseStatus.IDLE);
+            ChangeStatus(BaseStatus.Idle);
             animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
         }
 
@@ -2791,7 +2791,7 @@ public abstract class BaseController : MonoBehaviour
             // three-per-frame batch.
             if (idleUnitOnly)
             {
-                if (uc.GetStatus() == BaseStatus.IDLE)
+                if (uc.GetStatus() == BaseStatus.Idle)
                 {
                     Point unitGrid = gridConverter.ConvertGridPosition(uc.transform.position);
                     List<Point> unitRoute = uc.MakeComplianceRoute(unitGrid, routeList, goal);
@@ -3182,7 +3182,7 @@ public abstract class BaseController : MonoBehaviour
     {
         // Outside idle this always returns false, so a character passing through a cell is not
         // counted as standing on it.
-        if (currentStatus != BaseStatus.IDLE)
+        if (currentStatus != BaseStatus.Idle)
         {
             return false;
         }
@@ -3332,7 +3332,7 @@ public abstract class BaseController : MonoBehaviour
                 icon = ScreenBattle.ActionIconEnum.Move;
                 break;
             // Codes not listed here show no icon.
-            case BaseStatus.IDLE:
+            case BaseStatus.Idle:
                 icon = ScreenBattle.ActionIconEnum.Idle;
                 break;
             case 16:
@@ -3623,7 +3623,7 @@ public abstract class BaseController : MonoBehaviour
         {
             UnitController uc = indivUnitManager.GetUnitController(i);
             // Units that are already idle are skipped so their idle processing is not run again.
-            if (uc.GetStatus() != BaseStatus.IDLE)
+            if (uc.GetStatus() != BaseStatus.Idle)
             {
                 uc.ChangeStateToIdleProc();
             }
@@ -3664,14 +3664,14 @@ public abstract class BaseController : MonoBehaviour
     {
         // The character is set idle first, then its units, so units do not follow a character that
         // is still moving.
-        ChangeStatus(BaseStatus.WAIT_GAME_END);
+        ChangeStatus(BaseStatus.WaitGameEnd);
         animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
         OrderUnitToIdle();
     }
 
     public void ChangeStateToIdle()
     {
-        ChangeStatus(BaseStatus.IDLE);
+        ChangeStatus(BaseStatus.Idle);
         animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
         OrderUnitToIdle();
     }

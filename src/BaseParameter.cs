@@ -18,6 +18,7 @@ public abstract class BaseParameter
 		CastleDefender = 11,
 		HeartDefender = 12,
 		CharacterDefender = 13,
+		CharacterDefender_L = 14,	// 左側陣営のキャラクター防衛
 		CastleAttacker = 0x15,
 		HeartAttacker = 0x16,
 		CharacterAttacker = 0x17,

@@ -390,7 +390,7 @@ public abstract class BaseSceneBattle : SceneBase
 					closedDownloadCallbackCS = null;
 				}
 			}
-			LoadIndicator.DownloadUI.Hide(onFinish:closedDownloadCallbackCS);
+			LoadIndicator.DownloadUI.Hide(finishCallback:closedDownloadCallbackCS);
 			break;
 		}
 

@@ -64,12 +64,15 @@ public abstract class BaseStatus
 		,{ RotateToAttackPlayerCastle, "RotateToAttackPlayerCastle" }  // 味方攻撃のために城の方向に回転中
 
 		,{ WaitStartSingleBattle, "WaitStartSingleBattle" } // シングルバトル開始待機状態(キャラクターの状態石)
+		,{ MoveToCenterForStayEvent, "MoveToCenterForStayEvent" } // 待機イベントによるセンター地点移動中
+		,{ MoveToAttackEnemy, "MoveToAttackEnemy" } // 敵攻撃のための移動中
+		,{ MoveToCenterForChangedSide, "MoveToCenterForChangedSide" } // 陣営変更時のセンター地点移動中
 	};
 
 	/// <summary>
 	/// Status values are compared as plain ints and are not contiguous. The gaps are used by
-	/// subclasses (EnemyStatus uses 28, 29, 31 and 45), so a new value must not reuse any number
-	/// taken here or in a subclass.
+	/// subclasses (EnemyStatus uses 28, 29, 31, 45 and 64; Status uses 100 to 102), so a new value
+	/// must not reuse any number taken here or in a subclass.
 	/// </summary>
 	public const int Idle						= 1;		// 待機状態(キャラクターの状態石)
 	public const int Move						= 2;		// 移動状態(キャラクターの状態石)
@@ -135,6 +138,49 @@ public abstract class BaseStatus
 	public const int RotateToAttackPlayerCastle	= 59;		// 味方攻撃のために城の方向に回転中
 
 	public const int WaitStartSingleBattle		= 60;		// シングルバトル開始待機状態(キャラクターの状態石)
+	public const int MoveToCenterForStayEvent	= 61;		// 待機イベントによるセンター地点移動中
+	public const int MoveToAttackEnemy			= 62;		// 敵攻撃のための移動中
+	public const int MoveToCenterForChangedSide	= 63;		// 陣営変更時のセンター地点移動中
+
+	/// <summary>
+	/// Unit (soldier) states, in UnitStatus's numbers, in which an attack animation event hits.
+	/// Each target has the swing state and the end state in which the swing still plays.
+	/// </summary>
+	public static class Status
+	{
+		public const int MyChAttackChTopSlim		= UnitStatus.ATTACK_ENEMY_START_WAIT;
+		public const int MyChAttackChBottomSlim		= UnitStatus.ATTACK_ENEMY;
+		public const int EnemyChAttackChTopSlim		= UnitStatus.ATTACK_PLAYER_START_WAIT;
+		public const int EnemyChAttackChBottomSlim	= UnitStatus.ATTACK_PLAYER;
+		public const int MyChAttackCsTopSlim		= UnitStatus.ATTACK_CASTLE_ENEMY;
+		public const int MyChAttackCsBottomSlim		= UnitStatus.MOVE_END;
+		public const int EnemyChAttackCsTopSlim		= UnitStatus.ATTACK_CASTLE_PLAYER;
+		public const int EnemyChAttackCsBottomSlim	= UnitStatus.ATTACK_PLAYER_END;
+		public const int MyChAttackHmTopSlim		= UnitStatus.ATTACK_HEART_MACHINE_ENEMY;
+		public const int MyChAttackHmBottomSlim		= UnitStatus.MOVE_HEART_MACHINE_END_SWORD;
+		public const int EnemyChAttackHmTopSlim		= UnitStatus.ATTACK_HEART_MACHINE_PLAYER;
+		public const int EnemyChAttackHmBottomSlim	= UnitStatus.MOVE_HEART_MACHINE_END;
+	}
+
+	/// <summary>
+	/// The same unit states under the names the single-battle units use; each _MULTI name is the
+	/// end state of its target.
+	/// </summary>
+	public static class PlayerAttackStatus
+	{
+		public const int ENEMY_ATTACK					= Status.MyChAttackChTopSlim;
+		public const int ENEMY_ATTACK_MULTI				= Status.MyChAttackChBottomSlim;
+		public const int AUTO_ATTACK					= Status.EnemyChAttackChTopSlim;
+		public const int AUTO_ATTACK_MULTI				= Status.EnemyChAttackChBottomSlim;
+		public const int ENEMY_CASTLE_ATTACK			= Status.MyChAttackCsTopSlim;
+		public const int ENEMY_CASTLE_ATTACK_MULTI		= Status.MyChAttackCsBottomSlim;
+		public const int PLAYER_CASTLE_ATTACK			= Status.EnemyChAttackCsTopSlim;
+		public const int PLAYER_CASTLE_ATTACK_MULTI		= Status.EnemyChAttackCsBottomSlim;
+		public const int PLAYER_HEART_MACHINE_ATTACK	= Status.MyChAttackHmTopSlim;
+		public const int PLAYER_HEART_MACHINE_ATTACK_MULTI = Status.MyChAttackHmBottomSlim;
+		public const int ENEMY_HEART_MACHINE_ATTACK		= Status.EnemyChAttackHmTopSlim;
+		public const int ENEMY_HEART_MACHINE_ATTACK_MULTI = Status.EnemyChAttackHmBottomSlim;
+	}
 
 	// 対象のキャラクターの状態で技を発動できるかどうか
 	public static bool CanOpenSkill(int status)

@@ -25,6 +25,11 @@ public class BattleDamageIconManager :MonoBehaviour
 	private const string CharacterM002Image = "image_013"; // 過去
 	private const string CharacterM003Image = "image_014"; // 未来
 	private const string CastleImage = "image_017";
+	/// アイコン番号 (index 0 is the castle, players are numbered from 1)
+	public static class Type
+	{
+		public const int Castle = 0;
+	}
 	/// プレイヤー番号
 	private const string FirstImage = "b_b_num01";
 	private const string SecondImage = "b_b_num02";

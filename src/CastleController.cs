@@ -565,7 +565,7 @@ public class CastleController : BaseController
     #region その他の処理
     private void FinishMove()
     {
-        if (StaticGameVarbs.judge == JudgeType.BattleStart)
+        if (StaticGameVarbs.judge == BattleJudge.None)
         {
             if (StaticGameVarbs.IsMultiPlay == true)
             {

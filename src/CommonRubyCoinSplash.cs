@@ -29,7 +29,7 @@ public class CommonRubyCoinSplash : UnityEngine.MonoBehaviour
 		UnityEngine.GameObject animRoot = GarbezaUIUtility.CreateGameObject(objName, parent, "2D/Parts/Common/CommonRubyCoinSplash");
 		if (animRoot == null)
 		{
-			Console.LogError("Miss CommonRubyCoinSplash Create", isSend: true);
+			Console.LogError("Miss CommonRubyCoinSplash Create", useDisplay: true);
 			return null;
 		}
 		CommonRubyCoinSplash splash = Utility.SetComponent<CommonRubyCoinSplash>(animRoot);

@@ -98,7 +98,7 @@ public class CommonUserGoldUI : MonoBehaviour
 
 		if(null == startTarget)
 		{
-			Console.LogError("startTarget null", isSend: true);
+			Console.LogError("startTarget null", useDisplay: true);
 			return;
 		}
 
@@ -106,7 +106,7 @@ public class CommonUserGoldUI : MonoBehaviour
 		// returns to None.
 		if(AnimState.None != m_animState)
 		{
-			Console.LogError("Already PlayAnimation", isSend: true);
+			Console.LogError("Already PlayAnimation", useDisplay: true);
 			return;
 		}
 
@@ -123,7 +123,7 @@ public class CommonUserGoldUI : MonoBehaviour
 		startPos.z = m_goldIcon.transform.localPosition.z;
 
 		// コインアニメを表示させるのに使うオブジェクト
-		GameObject goAnimRoot = GarbezaUIUtility.CreateGameObject("AnimRoot", this.gameObject, null);
+		GameObject goAnimRoot = GarbezaUIUtility.CreateGameObject("AnimRoot", this.gameObject, (GameObject)null);
 
 		// Final amount is clamped to 0..GoldCapacity; the display always ends on this value.
 		int afterRuby = Mathf.Clamp(beforeGold + addGold, 0, StaticGameVarbs.ServiceStatus.GoldCapacity);

@@ -228,7 +228,7 @@ public class CommonUserRubyUI : MonoBehaviour
         startPos.z = m_rubyIcon.transform.localPosition.z;
 
         // 生成してくるCommonRubyCoinSplashのルートオブジェクト
-        GameObject goAnimRoot = GarbezaUIUtility.CreateGameObject("AnimRoot", this.gameObject, null);
+        GameObject goAnimRoot = GarbezaUIUtility.CreateGameObject("AnimRoot", this.gameObject, (GameObject)null);
 
         // 演出後に表示するルビ数
         //※StaticGameVarbs.PlayerUserStatus.Rubyをすぐ更新すると演出が終わる前にルビUIが表示されてしまうため、別で持つ

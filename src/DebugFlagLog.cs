@@ -71,14 +71,14 @@ public class DebugFlagLog : MonoBehaviour
     /// <returns></returns>
     public static DebugFlagLog Create(GameObject parent, Font font)
     {
-        GameObject baseObj = GarbezaUIUtility.CreateGameObject("DebugFlagLog", parent, null);
+        GameObject baseObj = GarbezaUIUtility.CreateGameObject("DebugFlagLog", parent, (GameObject)null);
         
         UIAnchor anchor = baseObj.AddComponent<UIAnchor>();
         // The anchor sits at the bottom of the screen. The bottom-left pivot together with the
         // -BaseCenter.x offset starts the label at the left edge.
         anchor.side = UIAnchor.Side.Bottom;
 
-    	GameObject labelObj = GarbezaUIUtility.CreateGameObject("FlagLabel", baseObj, null);
+    	GameObject labelObj = GarbezaUIUtility.CreateGameObject("FlagLabel", baseObj, (GameObject)null);
         labelObj.AddComponent<GarbezaUIScaler>();
 
     	// The script lives on the base object and the label on its child. m_text is only set here,

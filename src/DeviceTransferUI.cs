@@ -126,7 +126,7 @@ public class DeviceTransferUI : MonoBehaviour
                                         string messageTitle = SystemText.GetText("DeviceTransfer_001");
                                         string messageText = SystemText.GetText("DeviceTransfer_013");
                                         Toolbox.Get<MessageBoxManager>().SetActive(messageTitle, messageText
-                                            , MessageBoxKind.ONE_BUTTON
+                                            , MessageBoxManager.TextSizeMin
                                             , null
                                             , null
                                             , true
@@ -394,7 +394,7 @@ public class DeviceTransferUI : MonoBehaviour
 
         // Pressing OK resets the app, which ends the session after the account move.
         System.Action[] delegated = { delegate { DoneDeviceTransfer(); } };
-        Toolbox.Get<MessageBoxManager>().SetActive(title, text, MessageBoxKind.ONE_BUTTON, null, delegated, true, null, MessageBoxManager.MsBtnActionType.Always);
+        Toolbox.Get<MessageBoxManager>().SetActive(title, text, MessageBoxManager.TextSizeMin, null, delegated, true, null, MessageBoxManager.MsBtnActionType.Always);
 
         Console.Log(string.Format("WoSID:{0} UserID:{1}", PlayerPreference.WoSID, PlayerPreference.UserId));
     }

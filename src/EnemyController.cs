@@ -454,7 +454,7 @@ public abstract class EnemyController : BaseController
                 Vector3 effectPositionOffset     = charaWandEffectPositionOffset + newCharaWandEffOffset;
                 // Self effects are skipped while hidden so enemies outside the sight range give no
                 // visual clue.
-                if (!isHidden) { effectManager.StartEffectToForward(weaponData.SelfEffectId, transform.position, flatForward, effectPositionOffset); }
+                if (!isHidden) { effectManager.StartEffectToForward(weaponData.SelfEffectId, transform.position, flatForward, effectPositionOffset, Vector3.zero, false); }
                 break;
             case WeaponType.Bow:
             case WeaponType.Gun:

@@ -620,7 +620,7 @@ public class EnemyManager : MonoBehaviour
 	{
 		// Checkmate is reported only when enabled and no judgement has yet been made.
 		if( StaticGameVarbs.fEnableCheckmate == false ) return false;
-		if( StaticGameVarbs.judge != JudgeType.None  ) return false;
+		if( StaticGameVarbs.judge != BattleJudge.None  ) return false;
 
 		int characterNum = GetTotalEnemyNum();
 		int num = 0;

@@ -15,6 +15,7 @@ public class EnemyStatus : BaseStatus
 		,{ WaitSummon, "WaitSummon" }
 		,{ WaitStartMove, "WaitStartMove" }
 		,{ SyncWait, "SyncWait" }
+		,{ TrailCastleWalk, "TrailCastleWalk" }
 
 		,{ 999, "Dummy" }
 	};
@@ -25,6 +26,8 @@ public class EnemyStatus : BaseStatus
 	public const int WaitStartMove				= 31;		// 進軍開始待機状態(キャラクターの状態石)
 	
 	public const int SyncWait					= 45;		// 全兵士が準備完了にして待機する状態
+
+	public const int TrailCastleWalk				= 64;		// 城への追跡移動中
 	
 	// 名称取得
 	public static string GetStatusName(int status)

@@ -273,7 +273,7 @@ public static class EventInfo
 				string bundle = questList[i].ItemList[questItemIndex].IconId;
 				// Assigning through the indexer means a repeated icon does not throw.
 				bundleList[bundle] = 1;
-				if (questList[i].ItemList[questItemIndex].Type == ItemType.UNIT)
+				if (questList[i].ItemList[questItemIndex].Type == ItemType.Weapon)
 				{
 					// Unitの場合は顔画像も必要
 					bundle = questList[i].ItemList[questItemIndex].Unit.IconId;

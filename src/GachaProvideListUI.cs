@@ -272,6 +272,45 @@ public partial class GachaProvideListUI : MonoBehaviour
 
 
 	/// <summary>
+	/// レアリティヘッダーの初期化を行います。
+	/// </summary>
+	private void InitializeRarityHeader()
+	{
+		// The header labels are looked up once and cached, like the scroll view.
+		if (m_HeaderRarityRoot == null)
+		{
+			if (!Utility.FindChildNullCheck(m_Window.transform, "BaseAll/ContentAll/HeaderRarity", out m_HeaderRarityRoot))
+				return;
+			for (int i=0; i<rarityPartsSwitchNum; ++i)
+			{
+				Utility.FindChildAndComponentNullCheck<UILabel>(m_HeaderRarityRoot, string.Format("Rarity{0}/Name", i + 1), out m_HeaderRarity[i, 0]);
+				Utility.FindChildAndComponentNullCheck<UILabel>(m_HeaderRarityRoot, string.Format("Rarity{0}/Per", i + 1), out m_HeaderRarity[i, 1]);
+			}
+		}
+
+		// 選択UIを隠し、コンテンツルートのアクティブ化を行う
+		m_SelectRoot.SetActive(false);
+		m_ContentRoot.SetActive(true);
+
+		// レアリティ別確率を設定; rows past the rarities given keep "-".
+		int row = 0;
+		if (StaticGameVarbs.GachaProvideData.RarityPerSet != null)
+		{
+			foreach (var pair in StaticGameVarbs.GachaProvideData.RarityPerSet)
+			{
+				if (row >= rarityPartsSwitchNum)
+					break;
+				if (m_HeaderRarity[row, 0] != null && m_HeaderRarity[row, 1] != null)
+				{
+					m_HeaderRarity[row, 0].text = pair.Key;
+					m_HeaderRarity[row, 1].text = pair.Value;
+				}
+				row++;
+			}
+		}
+	}
+
+	/// <summary>
 	/// スクロールビュー用の初期化を行います。
 	/// </summary>
 	private void InitializeScrollView()

@@ -370,7 +370,7 @@ public class GarbezaAssetBundleDictionary
 
 		// Lines starting with "!" are encoded and are expanded into the six fields. Plain lines
 		// must have at least four columns, yet field 5 is read as the CRC.
-		List<string[]> list = CSVReader.Parser(text, CSVReader.DefaultSeparator, (CSVReader.Options.Sort));
+		IEnumerable<string[]> list = CSVReader.Parser(text, CSVReader.DefaultSeparator, (CSVReader.Options.Sort));
 		foreach (string[] data in list)
 		{
 			if (0 == data[0].IndexOf("!"))
@@ -749,7 +749,7 @@ public class GarbezaAssetBundleDictionary
 	/// リスト登録
 	void RegisterListLegacy( string text )
 	{
-		List<string[]> list = CSVReader.Parser( text, CSVReader.DefaultSeparator, (CSVReader.Options.Sort) );
+		IEnumerable<string[]> list = CSVReader.Parser( text, CSVReader.DefaultSeparator, (CSVReader.Options.Sort) );
 
 		foreach( string [] data in list )
 		{

@@ -190,7 +190,7 @@ public class GarbezaSsSpritePlayer : MonoBehaviour
     {
         string name = Path.GetFileName(filePath);
 
-        GameObject gameObject = GarbezaUIUtility.CreateGameObject(name, parent, null);
+        GameObject gameObject = GarbezaUIUtility.CreateGameObject(name, parent, (GameObject)null);
         gameObject.SetActive(true);
 
         GarbezaSsSpritePlayer player = gameObject.AddComponent<GarbezaSsSpritePlayer>();

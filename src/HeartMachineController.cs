@@ -17,6 +17,7 @@ public class HeartMachineController : BaseController
 		/// </summary>
 		BuildPause,	//動かしていたら作成が中断されるとき
 		Completed,
+		Destroyed,	//破壊された
 	}
 
 	private const string DestructionHeartMachine = "eff_1103_0";	// ハートマシン破壊

@@ -221,10 +221,10 @@ public class ItemCostumeDetailUI : ItemDetailBaseUI
 
             // Work on a copy so that swapping Costume for the preview leaves the real item
             // unchanged.
-            var itemData = new ItemData(m_itemData);
-            itemData.Costume = CostumeMaster.GetCostumeData(m_evolutionGenealogyList[m_evolutionGenealogyIndex]);
-            SetEvoAddRarity(itemData.EvoRank);
-            ChangeModel(itemData);
+            var previewData = new ItemData(m_itemData);
+            previewData.Costume = CostumeMaster.GetCostumeData(m_evolutionGenealogyList[m_evolutionGenealogyIndex]);
+            SetEvoAddRarity(previewData.EvoRank);
+            ChangeModel(previewData);
         };
         Utility.DisableMultipleInput(m_evoButton);
 

@@ -5,8 +5,9 @@ public enum ItemType
 	Ruby,
 	Gold,
 	EvoMaterial,
+	Character,
 	/// <summary>
-	/// Length is 5, the count of item kinds, so it must stay last.
+	/// Length is 6, the count of item kinds, so it must stay last.
 	/// </summary>
 	Length
 }

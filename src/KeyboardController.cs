@@ -89,7 +89,7 @@ public class KeyboardController : MonoBehaviour
             string returnText = m_Keyboard.text;
             if(m_IsRemoveBBCode == true)
             {
-                returnText.RemoveBBCode();
+                returnText = returnText.RemoveBBCode();
             }
 
             // A null result becomes empty, so the done action never receives null.

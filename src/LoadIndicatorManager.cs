@@ -282,7 +282,7 @@ public class LoadIndicatorManager : IToolboxSingleton
     /// <summary>
     /// 起動するかどうかを設定
     /// </summary>
-    public void SetRun(bool enabled,Type type)
+    public void SetRun(bool enabled,Type type = Type.Loading)
     {
         // Only the timers restart. m_counter keeps its value, so the dots continue from their last
         // position.

@@ -14,30 +14,6 @@ public class LoginBonusData
 		GetOrder = 1,
 	}
 
-	/// <summary>
-	/// The reply's inType as the handler casts it, (LoginBonusData.Type)(int)value; it turns into
-	/// the InType (day or night board) that the property holds.
-	/// </summary>
-	public struct Type
-	{
-		readonly int m_value;
-
-		Type(int value)
-		{
-			m_value = value;
-		}
-
-		public static explicit operator Type(int value)
-		{
-			return new Type(value);
-		}
-
-		public static implicit operator InType(Type type)
-		{
-			return (InType)type.m_value;
-		}
-	}
-
 	public Mode OpenMode { get; set; }
 	public InType InType { get; set; }
 	public List<ItemData> DaytimeList { get; set; }

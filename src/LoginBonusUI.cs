@@ -188,7 +188,7 @@ public class LoginBonusUI : MonoBehaviour
 		// If the window is open or still opening, it is closed with its animation; otherwise only
 		// the message box is left, and clearing CloseFinishCallback stops the confirmation's close
 		// handler from calling it again.
-		if ( m_openClose.NowPopupState != CommonOpenClose.POPUP_STATE.CLOSE )
+		if ( m_openClose.NowPopupState != CommonOpenClose.PopupState.Close )
 		{
 			m_cameraShakeController.ResetUICameraPosition ();
 			m_openClose.Close ( finishCallback );

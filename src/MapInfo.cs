@@ -52,7 +52,7 @@ public class MapInfo : BaseGridMap
 
 			if( grid.IsCastle )
 			{
-				if( grid.BattleSide == BattleSide.Friends )
+				if( grid.BattleSide == BattleSide.Player )
 				{
 					PlayerCastleGridList.Add(grid);
 				}
@@ -63,7 +63,7 @@ public class MapInfo : BaseGridMap
 			}
 			if( grid.IsCastleCenter )
 			{
-				if( grid.BattleSide == BattleSide.Friends )
+				if( grid.BattleSide == BattleSide.Player )
 				{
 					// Only one center per side is kept; if several grids are marked, the last one
 					// in the list wins.
@@ -94,7 +94,7 @@ public class MapInfo : BaseGridMap
 			}
 			if( grid.IsHeartMachine )
 			{
-				if( grid.BattleSide == BattleSide.Friends )
+				if( grid.BattleSide == BattleSide.Player )
 				{
 					PlayerHeartMachineGridList.Add( grid );
 				}

@@ -53,7 +53,7 @@ public class MapTextureCacheManager
 			if( finishCallback != null)
 				finishCallback(null);
 		}, 
-		bundleType : ".bndl");
+		bundleExtension : ".bndl");
 	}
 
 	/// <summary>

@@ -1052,7 +1052,7 @@ public class ModelCreator : IToolboxSingleton
 		return modelId;
 	}
 
-	public GameObject CreateUnit(BattleSide side, string unitNo, bool fExUnit, int shadowScale = 100)
+	public GameObject CreateUnit(BattleSide side, string unitNo, bool fExUnit = false, int shadowScale = 100)
 	{
 		UnitData.SIZE size = ModelStaticData.GetUnitSize(unitNo);
 		
@@ -1154,7 +1154,7 @@ public class ModelCreator : IToolboxSingleton
 		return false;
 	}
 	
-	public GameObject CreateCacheUnitAdd2D(Transform parent, int charaId, BattleSide side, string unitNo, bool fExUnit, int shadowScale = 100)
+	public GameObject CreateCacheUnitAdd2D(Transform parent, int charaId, BattleSide side, string unitNo, bool fExUnit = false, int shadowScale = 100)
 	{
 		//キャラクター一覧にないと作らないオブジェはここに通さない。きっと落ちるぞ
 		//後はあくまで BattleSceneUnitView用です。
@@ -1527,13 +1527,13 @@ public class ModelCreator : IToolboxSingleton
 		switch (a_idleType)
 		{
 			case IdleAnimType.Pos1:
-				animType = a_isNormal ? AnimationType.HomeIdle1_1 : AnimationType.WheelHomeIdle1_1;
+				animType = a_isNormal ? AnimationType.HomeIdle1_1 : AnimationType.HomeIdle2_1;
 				break;
 			case IdleAnimType.Pos2:
-				animType = a_isNormal ? AnimationType.HomeIdle1_2 : AnimationType.WheelHomeIdle1_2;
+				animType = a_isNormal ? AnimationType.HomeIdle1_2 : AnimationType.HomeIdle2_2;
 				break;
 			case IdleAnimType.Pos3:
-				animType = a_isNormal ? AnimationType.HomeIdle1_3 : AnimationType.WheelHomeIdle1_3;
+				animType = a_isNormal ? AnimationType.HomeIdle1_3 : AnimationType.HomeIdle2_3;
 				break;
 			case IdleAnimType.Ex:
 				animType = AnimationType.ExIdle;
@@ -2864,7 +2864,7 @@ public class ModelCreator : IToolboxSingleton
 		fixAnimeName = animName;
 	}
 	
-	public Dictionary<string,int> GetUnitBundleNames(BattleSide side, string unitNo, bool IsAnimIdleOnly, bool fExUnit = false)
+	public Dictionary<string,int> GetUnitBundleNames(BattleSide side, string unitNo, bool IsAnimIdleOnly = true, bool fExUnit = false)
 	{
 		Dictionary<string,int> fixList = new Dictionary<string, int>();
 		

@@ -348,7 +348,7 @@ else
     {
         // Once any verdict is set, no further loss is reported, so onEndBattle fires at most once
         // per verdict.
-        if (MultiBattleStaticGameVarbs.judge != MultiBattleStaticGameVarbs.MultiJudgeState.VICTORY_NONE)
+        if (MultiBattleStaticGameVarbs.judge != BattleJudge.None)
         {
             return false;
         }

@@ -35,7 +35,7 @@ public class MultiBattleHeartMachineController : MultiBattleBaseController
     {
         // A BuildWait of zero returns early so progress never divides by zero, and unbuilt or
         // finished machines report full progress.
-        if (myParameter.BuildWait == 0f || myParameter.BuildState == HeartMachineController.State.NoBuild || myParameter.BuildState == HeartMachineController.State.Completed)
+        if (myParameter.BuildWait == 0f || myParameter.BuildState == HeartMachineController.State.None || myParameter.BuildState == HeartMachineController.State.Completed)
         {
             return 1f;
         }
@@ -43,12 +43,12 @@ public class MultiBattleHeartMachineController : MultiBattleBaseController
     }
 
     /// <summary>
-    /// Only a machine that is NoBuild starts; both timers are reset so progress and recovery begin
+    /// Only a machine that is None (not built) starts; both timers are reset so progress and recovery begin
     /// from zero.
     /// </summary>
     public void BuildStart(int a_builderId)
     {
-        if (myParameter.BuildState == HeartMachineController.State.NoBuild)
+        if (myParameter.BuildState == HeartMachineController.State.None)
         {
             this.m_BuildingTimer = 0f;
             this.m_IntervalChecker = 0f;

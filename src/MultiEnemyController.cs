@@ -21,21 +21,21 @@ public class MultiEnemyController : EnemyController
     public void ChangeStateToIdleFromSyncWait()
     {
         // Only a unit in the sync wait state is released. Any other state is left as it is.
-        if (this.currentStatus == STATE_SYNC_WAIT)
+        if (this.currentStatus == EnemyStatus.SyncWait)
         {
-            ChangeStatus(STATE_IDLE);
+            ChangeStatus(BaseStatus.Idle);
         }
     }
 
     public void StartMultiBattle()
     {
-        ChangeStatus(STATE_IDLE);
+        ChangeStatus(BaseStatus.Idle);
     }
 
     public void MultiWaitStartTrail(Point targetGrid)
     {
         Point myGrid = this.gridConverter.ConvertGridPosition(transform.position);
-        this.ChangeStatus(MultiBattleCharacterController.STATE_MULTI_WAIT_START_TRAIL);
+        this.ChangeStatus(BaseStatus.WaitStartTrail);
         myParameter.SetTrailTargetPoint(targetGrid);
         this.UpdateStartAndGoalPosition(myGrid, targetGrid);
         // The route is searched the same way on every client from the grid given by the host,
@@ -48,7 +48,7 @@ public class MultiEnemyController : EnemyController
         // The unit waits for the battle to start, and StartMultiBattle moves it to idle.
         Init();
         photonManager = PhotonManager.Instance;
-        ChangeStatus(STATE_WAIT_MULTI_BATTLE_START);
+        ChangeStatus(BaseStatus.WaitStartMultiBattle);
     }
 
     protected override void CancelTimeTrail()
@@ -140,7 +140,7 @@ public class MultiEnemyController : EnemyController
         {
             // プレイヤーがいなくなったり、やられたらアイドルに戻る
             this.myParameter.ClearTargetPlayerNo();
-            this.ChangeStatus(STATE_IDLE);
+            this.ChangeStatus(BaseStatus.Idle);
         }
         else
         {
@@ -153,7 +153,7 @@ public class MultiEnemyController : EnemyController
                 if (this.m_aiMode == MultiBattleCharacterController.AIMode.Stay)
                 {
                     this.myParameter.ClearTargetPlayerNo();
-                    this.ChangeStatus(STATE_IDLE);
+                    this.ChangeStatus(BaseStatus.Idle);
                     this.photonManager.SendEnemyStayEventToOthers(this.myNo, this.transform.position.x, this.transform.position.z);
                     return;
                 }
@@ -198,7 +198,7 @@ public class MultiEnemyController : EnemyController
                         animationPlayer.CrossFade(AnimationType.Attack,0.3f);
                         this.StartAttackProc();
                     }
-                    this.ChangeStatus(STATE_ATTACKING);
+                    this.ChangeStatus(BaseStatus.WaitAttackPlayer);
                 }
                 else
                 {
@@ -225,7 +225,7 @@ public class MultiEnemyController : EnemyController
                     animationPlayer.CrossFade(AnimationType.Attack,0.3f);
                     this.StartAttackProc();
                 }
-                this.ChangeStatus(STATE_ATTACKING);
+                this.ChangeStatus(BaseStatus.WaitAttackPlayer);
             }
         }
     }
@@ -262,7 +262,7 @@ public class MultiEnemyController : EnemyController
                     {
                         // 攻撃できなくなったので、移動に戻る
                         this.animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
-                        this.ChangeStatus(STATE_IDLE);
+                        this.ChangeStatus(BaseStatus.Idle);
                         this.OrderUnitToIdle();
 
                         // Conditional Event
@@ -271,14 +271,14 @@ public class MultiEnemyController : EnemyController
                     }
                     else
                     {
-                        this.ChangeStatus(STATE_ATTACKED);
+                        this.ChangeStatus(BaseStatus.AttackPlayer);
                         this.OrderIdleUnitToAttackPlayer(this.myParameter.GetTargetPlayerNo());
                     }
 
                 }
                 else
                 {
-                    this.ChangeStatus(STATE_ATTACKED);
+                    this.ChangeStatus(BaseStatus.AttackPlayer);
                     this.OrderIdleUnitToAttackPlayer(this.myParameter.GetTargetPlayerNo());
                 }
 
@@ -306,7 +306,7 @@ public class MultiEnemyController : EnemyController
             animationPlayer.CrossFade(AnimationType.Attack,0.3f);
             this.StartAttackProc();
         }
-        this.ChangeStatus(STATE_ATTACKING_HEART_MACHINE);
+        this.ChangeStatus(BaseStatus.WaitAttackPlayerHeartMachine);
     }
 
     override protected void UpdateWaitAttackPlayerHeartMachine()
@@ -337,7 +337,7 @@ public class MultiEnemyController : EnemyController
                 {
                     // 攻撃できなくなったので、移動に戻る
                     this.animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
-                    this.ChangeStatus(STATE_IDLE);
+                    this.ChangeStatus(BaseStatus.Idle);
                     this.OrderUnitToIdle();
 
                     // Conditional Event
@@ -346,14 +346,14 @@ public class MultiEnemyController : EnemyController
                 }
                 else
                 {
-                    this.ChangeStatus(STATE_ATTACKED_HEART_MACHINE);
+                    this.ChangeStatus(BaseStatus.AttackPlayerHeartMachine);
                     this.OrderIdleUnitToAttackPlayerHeartMachine(this.myParameter.GetTargetHeartNo());
                 }
 
             }
             else
             {
-                this.ChangeStatus(STATE_ATTACKED_HEART_MACHINE);
+                this.ChangeStatus(BaseStatus.AttackPlayerHeartMachine);
                 this.OrderIdleUnitToAttackPlayerHeartMachine(this.myParameter.GetTargetHeartNo());
             }
 
@@ -371,7 +371,7 @@ public class MultiEnemyController : EnemyController
             if (this.m_aiMode == MultiBattleCharacterController.AIMode.Stay)
             {
                 this.myParameter.ClearTargetPlayerNo();
-                this.ChangeStatus(STATE_IDLE);
+                this.ChangeStatus(BaseStatus.Idle);
                 return;
             }
 
@@ -387,20 +387,20 @@ public class MultiEnemyController : EnemyController
             animationPlayer.CrossFade(AnimationType.Attack,0.3f);
             this.StartAttackProc();
         }
-        this.ChangeStatus(STATE_ATTACKING_CASTLE);
+        this.ChangeStatus(BaseStatus.WaitAttackPlayerCastle);
     }
 
     override protected void UpdateWaitAttackPlayerCastle()
     {
         // When the player castle is gone, the state changes. Otherwise the unit turns to it and
         // attacks again.
-        if (!this.IsCastleAlive(BaseController.BattleSide.Player))
+        if (!this.IsCastleAlive(BattleSide.Player))
         {
             this.ChangeStatus(43);
         }
         else
         {
-            Vector3 castlePosition = this.castleManager.GetCastlePosition(BaseController.BattleSide.Player);
+            Vector3 castlePosition = this.castleManager.GetCastlePosition(BattleSide.Player);
             RotateWithSlerp(castlePosition, this.rotateSpeed);
 
             // 攻撃モーションを継続するか？
@@ -418,7 +418,7 @@ public class MultiEnemyController : EnemyController
                     {
                         // 攻撃できなくなったので、移動に戻る
                         this.animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
-                        this.ChangeStatus(STATE_IDLE);
+                        this.ChangeStatus(BaseStatus.Idle);
                         this.OrderUnitToIdle();
 
                         // Conditional Event
@@ -427,14 +427,14 @@ public class MultiEnemyController : EnemyController
                     }
                     else
                     {
-                        this.ChangeStatus(STATE_ATTACKED_CASTLE);
-                        this.OrderIdleUnitToAttackCastle(BaseController.BattleSide.Player);
+                        this.ChangeStatus(BaseStatus.AttackPlayerCastle);
+                        this.OrderIdleUnitToAttackCastle(BattleSide.Player);
                     }
                 }
                 else
                 {
-                    this.ChangeStatus(STATE_ATTACKED_CASTLE);
-                    this.OrderIdleUnitToAttackCastle(BaseController.BattleSide.Player);
+                    this.ChangeStatus(BaseStatus.AttackPlayerCastle);
+                    this.OrderIdleUnitToAttackCastle(BattleSide.Player);
                 }
             }
         }
@@ -457,7 +457,7 @@ public class MultiEnemyController : EnemyController
             if (this.m_aiMode == MultiBattleCharacterController.AIMode.Stay)
             {
                 this.myParameter.ClearTargetPlayerNo();
-                this.ChangeStatus(STATE_IDLE);
+                this.ChangeStatus(BaseStatus.Idle);
                 this.photonManager.SendEnemyStayEventToOthers(this.myNo, this.transform.position.x, this.transform.position.z);
                 return;
             }
@@ -475,7 +475,7 @@ public class MultiEnemyController : EnemyController
             {
                 // プレイヤーがいなくなったり、やられたらアイドルに戻る
                 this.myParameter.ClearTargetPlayerNo();
-                this.ChangeStatus(STATE_IDLE);
+                this.ChangeStatus(BaseStatus.Idle);
             }
             else
             {
@@ -487,7 +487,7 @@ public class MultiEnemyController : EnemyController
                     if (this.IsTargetPlayerInAttackRange(transform.position, this.myParameter.GetGridPosition(), (int)this.GetAttackRange(), this.GetRangeType(), this.myParameter.GetTargetPlayerNo()))
                     {
                         // 攻撃状態に遷移
-                        this.ChangeStatus(STATE_ATTACKED);
+                        this.ChangeStatus(BaseStatus.AttackPlayer);
                         this.animationPlayer.CrossFade(AnimationType.Idle, 0.17f);
                         this.OrderUnitToAttackPlayer(this.myParameter.GetTargetPlayerNo());
                         this.photonManager.SendAttackPlayerEventToOthers(this.photonManager.GetID(), this.myNo, this.myParameter.GetTargetPlayerNo(), transform.position.x, transform.position.z);
@@ -563,18 +563,18 @@ public class MultiEnemyController : EnemyController
                 {
                     if (a_isTrail)
                     {
-                        this.ChangeStatus(STATE_CHASE_SEARCH);
+                        this.ChangeStatus(BaseStatus.TrailSearch);
                     }
                     else
                     {
                         this.playerInput.Clear();
-                        this.ChangeStatus(STATE_IDLE);
+                        this.ChangeStatus(BaseStatus.Idle);
                     }
                 }
                 else
                 {
                     this.playerInput.Clear();
-                    this.ChangeStatus(STATE_IDLE);
+                    this.ChangeStatus(BaseStatus.Idle);
                 }
 
                 this.animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -793,7 +793,7 @@ public class MultiEnemyController : EnemyController
             // The counter is sent through RunAttackTargetPlayerCharacter.
             if (this.photonManager.IsMeMasterClient())
             {
-                if (this.currentStatus == STATE_IDLE || this.currentStatus == STATE_WAIT_SUMMON_UNIT)
+                if (this.currentStatus == BaseStatus.Idle || this.currentStatus == EnemyStatus.WaitSummon)
                 {
                     // 攻撃モードに遷移
                     this.RunAttackTargetPlayerCharacter(bean.FromNo);
@@ -838,7 +838,7 @@ public class MultiEnemyController : EnemyController
     public void MultiRevive(Point respawn)
     {
         // A unit still preparing to die finishes dying before it is revived.
-        if (GetStatus() == BaseController.STATE_PREPARING_DEAD)
+        if (GetStatus() == BaseStatus.WaitDead)
         {
             ProcDead();
         }
@@ -1067,7 +1067,7 @@ public class MultiEnemyController : EnemyController
     */
     public void MultiOpenSkill()
     {
-        this.ChangeStatus(STATE_OPEN_SKILL);
+        this.ChangeStatus(BaseStatus.OpenSkill);
         DoCommonSkillProc(BaseController.GameSide.Enemy);
         animationPlayer.CrossFade(AnimationType.Skill,rotateTime);
     }
@@ -1080,7 +1080,7 @@ public class MultiEnemyController : EnemyController
         // A move during a skill ends the skill state first, so the move is not blocked by it.
         if (BaseStatus.IsOpeningSkill(currentStatus))
         {
-            ChangeStatus(STATE_IDLE);
+            ChangeStatus(BaseStatus.Idle);
             FinishSkillProc();
         }
         MultiMove(type,goal);

@@ -41,7 +41,7 @@ public class MultiPlayerController : PlayerController
 		this.SkillDamageEvent03 += DoSkillDamageEvent03;
 		this.DoSkill009CameraWork += DoSkill009CameraWorkProc;
 		
-		ChangeStatus( BaseStatus.INIT );
+		ChangeStatus( BaseStatus.WaitStartMultiBattle );
 		
 		this.multiBattleCharacterController.ApplyDamage = this.ApplyDamage;
 		this.photonManager = PhotonManager.Instance;
@@ -139,12 +139,12 @@ public class MultiPlayerController : PlayerController
 		// already opening one.
 		if ( this.gridMap.PandoraGrid == null ) return;
 		
-		if ( this.currentStatus != BaseStatus.OPENING_PANDORABOX && !BaseStatus.IsMoving( this.currentStatus ) )
+		if ( this.currentStatus != BaseStatus.OpenPandoraBox && !BaseStatus.IsMoving( this.currentStatus ) )
 		{
 			if( OpenPandoraBox( this.transform.position, this.gridConverter.ConvertGridPosition( this.transform.position ), BaseController.GameSide.Player ) )
 			{
 				this.commonFlagStartOpening = true;
-				// Clearing sendFinishOpenEvent here lets the OPENING_PANDORABOX update send
+				// Clearing sendFinishOpenEvent here lets the OpenPandoraBox update send
 				// exactly one cancel or finish event for this opening.
 				this.sendFinishOpenEvent = false;
 				this.ProcStartOpenPandora();
@@ -347,10 +347,10 @@ public class MultiPlayerController : PlayerController
 
 		switch( this.currentStatus )
 		{
-		case BaseStatus.INIT:
+		case BaseStatus.WaitStartMultiBattle:
 			break;
 
-		case BaseStatus.IDLE:
+		case BaseStatus.Idle:
 			// Only the owning client starts reserved builds and attacks or searches for targets;
 			// other clients just follow the events it sends.
 			if ( !IsMyChara() ) break;
@@ -358,7 +358,7 @@ public class MultiPlayerController : PlayerController
 			Point current = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// Reserved builds are checked before reserved heart-machine attacks, and either one
-			// ends this frame's IDLE handling, so at most one reserved action starts per frame.
+			// ends this frame's Idle handling, so at most one reserved action starts per frame.
 			if(this.StartReservedHeartMachineBuild( this.transform.position,current))
 			{
 				break;
@@ -383,10 +383,10 @@ public class MultiPlayerController : PlayerController
 			
 			break;
 			
-		case BaseStatus.WAIT_START_TRAIL:
+		case BaseStatus.WaitStartTrail:
 			break;
 
-		case BaseStatus.MOVE_TO_TARGET_1:
+		case BaseStatus.Move:
 			RotateWithSlerp( this.arrivalPosition, this.rotateSpeed );
 			Move( this.arrivalPosition, this.GetRunSpeed(), deltaTime );
 			
@@ -411,7 +411,7 @@ public class MultiPlayerController : PlayerController
 			}
 				
 			// Auto-targeting while moving happens only on a grid change and only in
-			// MOVE_TO_TARGET_1. MOVE_TO_TARGET_2, the double-tap move, never stops for enemies on
+			// Move. ForceMove, the double-tap move, never stops for enemies on
 			// the way.
 			if ( IsMyChara() && isChangeGrid1 && this.isEnableAttackFromGridCenter )
 			{
@@ -423,7 +423,7 @@ public class MultiPlayerController : PlayerController
 			
 			break;
 			
-		case BaseStatus.MOVE_TO_TARGET_2:
+		case BaseStatus.ForceMove:
 			
 			RotateWithSlerp( this.arrivalPosition, this.rotateSpeed );
 			Move( this.arrivalPosition, this.GetRunSpeed(), deltaTime );
@@ -451,7 +451,7 @@ public class MultiPlayerController : PlayerController
 			
 			break;
 			
-		case BaseStatus.GO_BACKWARD:
+		case BaseStatus.GoBackward:
 			
 			// Backing off turns twice as fast as normal movement.
 			RotateWithSlerp( this.goBackwardPosition, this.rotateSpeed * 2 );
@@ -478,16 +478,16 @@ public class MultiPlayerController : PlayerController
 					break;
 				}
 					
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 				this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 			}
 			break;
 			
-		case BaseStatus.MOVE_CENTER_FOR_ATTACK_ENEMY:
-		case BaseStatus.MOVE_CENTER_FOR_ATTACK_CASTLE:
-		case BaseStatus.MOVE_CENTER_FOR_STAY:
-		case BaseStatus.MOVE_CENTER_FOR_ATTACK_ENEMY_HEARTMACHINE:
-		case BaseStatus.MOVE_TO_CENTER_FOR_STAY_EVENT:
+		case BaseStatus.MoveToCenterForAttackEnemy:
+		case BaseStatus.MoveToCenterForAttackCastle:
+		case BaseStatus.MoveToCenterForStay:
+		case BaseStatus.MoveToCenterForAttackEnemyHeartMachine:
+		case BaseStatus.MoveToCenterForStayEvent:
 
 			RotateWithSlerp( this.centerGridPosition, this.rotateSpeed * 2 );
 			Move( this.centerGridPosition, this.GetRunSpeed(), deltaTime );
@@ -511,7 +511,7 @@ public class MultiPlayerController : PlayerController
 					break;
 				}
 					
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 				this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 				// On reaching the grid centre, the character's own units are sent to the same
 				// grid, since both start and goal are grid4.
@@ -519,7 +519,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 
-		case BaseStatus.ATTACK_ENEMY_READY:
+		case BaseStatus.AttackEnemy:
 			Point current5 = gridConverter.ConvertGridPosition(this.transform.position);
 			EnemyController ec = enemyManager.GetEnemyController( this.myParameter.GetTargetEnemyNo() );
 			
@@ -528,7 +528,7 @@ public class MultiPlayerController : PlayerController
 			if ( ec == null || ec.isDead() )
 			{
 				this.myParameter.ClearTargetEnemyNo();
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 				this.ClearTargetEffect();
 				break;
 			}
@@ -560,11 +560,11 @@ public class MultiPlayerController : PlayerController
 						this.StartAttackProc();
 					}
 			
-					ChangeStatus( BaseStatus.ATTACK_ENEMY );
+					ChangeStatus( BaseStatus.WaitAttackEnemy );
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.IDLE );
+					ChangeStatus( BaseStatus.Idle );
 					this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 					OrderAttackingEnemyUnitToIdle();
 					SendStayToOthersEvent();
@@ -584,11 +584,11 @@ public class MultiPlayerController : PlayerController
 				    this.StartAttackProc();
 			    }
 		
-				ChangeStatus( BaseStatus.ATTACK_ENEMY );
+				ChangeStatus( BaseStatus.WaitAttackEnemy );
 			}
 			break;
 			
-		case BaseStatus.ATTACK_CASTLE_READY:
+		case BaseStatus.AttackEnemyCastle:
 			Point current1 = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// ゴール地点で移動中の敵がいたら、移動する
@@ -607,10 +607,10 @@ public class MultiPlayerController : PlayerController
 				this.StartAttackProc();
 			}
 			
-			ChangeStatus( BaseStatus.ATTACK_CASTLE );
+			ChangeStatus( BaseStatus.WaitAttackEnemyCastle );
 			break;
 			
-		case BaseStatus.ATTACK_HEARTMACHINE_READY:
+		case BaseStatus.AttackEnemyHeartMachine:
 			Point current2 = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// ゴール地点で移動中の敵がいたら、移動する
@@ -629,11 +629,11 @@ public class MultiPlayerController : PlayerController
 				this.StartAttackProc();
 			}
 			
-			ChangeStatus( BaseStatus.ATTACK_HEARTMACHINE );
+			ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
 			break;
 			
 
-		case BaseStatus.MOVE_TO_TAP_ENEMY:
+		case BaseStatus.Trail:
 			Point grid5 = this.UpdateGridPosition( this.transform.position );
 			bool isChangeGrid5 = IsChangeGrid( grid5 );
 			
@@ -669,11 +669,11 @@ public class MultiPlayerController : PlayerController
 					// for the owner's next event.
 					if ( IsMyChara() )
 					{
-						this.ChangeStatus( BaseStatus.WAIT_TRAIL_ENEMY );
+						this.ChangeStatus( BaseStatus.TrailSearch );
 					}
 					else
 					{
-						this.ChangeStatus( BaseStatus.IDLE );
+						this.ChangeStatus( BaseStatus.Idle );
 					}
 					this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 				}
@@ -707,7 +707,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 			
-		case BaseStatus.WAIT_TRAIL_ENEMY:
+		case BaseStatus.TrailSearch:
 			if ( IsMyChara() )
 			{
 				// This counts in frames rather than seconds, so how often the chase is re-checked
@@ -722,7 +722,7 @@ public class MultiPlayerController : PlayerController
 					if ( eneController == null || eneController.isDead() )
 					{
 						myParameter.ClearTargetEnemyNo();
-						ChangeStatus( BaseStatus.IDLE );
+						ChangeStatus( BaseStatus.Idle );
 						this.ClearTargetEffect();
 						break;
 					}
@@ -730,7 +730,7 @@ public class MultiPlayerController : PlayerController
 					// 攻撃可能な位置にいたら、相手のほうを向き攻撃モーションで待機
 					if ( IsTargetEnemyInAttackRange( this.transform.position, myGrid, (int)GetAttackRange(), GetRangeType(),  myParameter.GetTargetEnemyNo() ) )
 					{
-						ChangeStatus( BaseStatus.ATTACK_ENEMY_READY );
+						ChangeStatus( BaseStatus.AttackEnemy );
 						
 						this.animationPlayer.CrossFade(AnimationType.Idle, 0.17f);
 						SendAttackEnemyEvent( myParameter.GetTargetEnemyNo(), this.transform.position );
@@ -738,9 +738,9 @@ public class MultiPlayerController : PlayerController
 					else
 					{
 						// A new chase starts only when no route search is running. If trailGrid is
-						// null, the status is still left at WAIT_START_TRAIL.
+						// null, the status is still left at WaitStartTrail.
 						if ( !isSearchingRoot ) {
-							ChangeStatus( BaseStatus.WAIT_START_TRAIL );
+							ChangeStatus( BaseStatus.WaitStartTrail );
 							
 							Point? trailGrid = GetTrailTargetPoint( this.transform.position, myGrid, myParameter.GetTargetEnemyNo(), GetRangeType(), (int)GetAttackRange(), BaseController.GameSide.Player );
 							
@@ -762,13 +762,13 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 			
-		case BaseStatus.ATTACK_ENEMY:
+		case BaseStatus.WaitAttackEnemy:
 			EnemyController ec2 = enemyManager.GetEnemyController( myParameter.GetTargetEnemyNo() );
 			
 			if ( ec2 == null || ec2.isDead() )
 			{
 				myParameter.ClearTargetEnemyNo();
-				ChangeStatus( BaseStatus.FINISH_ATTACK );
+				ChangeStatus( BaseStatus.WaitFinishAttackEnemy );
 				this.ClearTargetEffect();
 				break;
 			}
@@ -791,30 +791,30 @@ public class MultiPlayerController : PlayerController
 					if ( !IsTargetEnemyInAttackRange( this.transform.position, current6, (int)GetAttackRange(), GetRangeType(), myParameter.GetTargetEnemyNo() ) )
 					{
 						this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
-						ChangeStatus( BaseStatus.IDLE );
+						ChangeStatus( BaseStatus.Idle );
 						OrderUnitToIdle();
 						SendStayToOthersEvent();
 						this.ClearTargetEffect();
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.ATTACK_ENEMY_READY );
+						ChangeStatus( BaseStatus.AttackEnemy );
 						OrderIdleUnitToAttackEnemy( myParameter.GetTargetEnemyNo() );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.ATTACK_ENEMY_READY );
+					ChangeStatus( BaseStatus.AttackEnemy );
 					OrderIdleUnitToAttackEnemy( myParameter.GetTargetEnemyNo() );
 				}
 			}
 			break;
 			
-		case BaseStatus.ATTACK_CASTLE:
+		case BaseStatus.WaitAttackEnemyCastle:
 			
 			if ( !IsCastleAlive( BattleSide.Enemys ) )
 			{
-				ChangeStatus( BaseStatus.FINISH_ATTACK );
+				ChangeStatus( BaseStatus.WaitFinishAttackEnemy );
 				this.ClearTargetEffect();
 				break;
 			}
@@ -832,29 +832,29 @@ public class MultiPlayerController : PlayerController
 					if ( !this.IsEnemyCastleInAttackRange( this.transform.position, current7, (int)this.GetAttackRange() ) )
 					{
 						this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
-						ChangeStatus( BaseStatus.IDLE );
+						ChangeStatus( BaseStatus.Idle );
 						OrderUnitToIdle();
 						SendStayToOthersEvent();
 						this.ClearTargetEffect();
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.ATTACK_CASTLE_READY );
+						ChangeStatus( BaseStatus.AttackEnemyCastle );
 						OrderIdleUnitToAttackCastle( BattleSide.Enemys );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.ATTACK_CASTLE_READY );
+					ChangeStatus( BaseStatus.AttackEnemyCastle );
 					OrderIdleUnitToAttackCastle( BattleSide.Enemys );
 				}
 			}
 			break;
 			
-		case BaseStatus.ATTACK_HEARTMACHINE:
+		case BaseStatus.WaitAttackEnemyHeartMachine:
 			if(!this.IsEnemyHeartMachineAlive(this.myParameter.GetTargetHeartNo()))
 			{
-				ChangeStatus( BaseStatus.FINISH_ATTACK );
+				ChangeStatus( BaseStatus.WaitFinishAttackEnemy );
 				this.ClearTargetEffect();
 				break;
 			}
@@ -872,27 +872,27 @@ public class MultiPlayerController : PlayerController
 					if ( !this.IsTargetEnemyHeartMachineInAttackRange( this.transform.position, current8, (int)this.GetAttackRange(), this.GetRangeType(), this.myParameter.GetTargetHeartNo()) )
 					{
 						this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
-						ChangeStatus( BaseStatus.IDLE );
+						ChangeStatus( BaseStatus.Idle );
 						OrderUnitToIdle();
 						SendStayToOthersEvent();
 						this.ClearTargetEffect();
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.ATTACK_HEARTMACHINE_READY );
+						ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
 						OrderIdleUnitToAttackHeartMachine( this.myParameter.GetTargetHeartNo() );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.ATTACK_HEARTMACHINE_READY );
+					ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
 					OrderIdleUnitToAttackHeartMachine( this.myParameter.GetTargetHeartNo() );
 				}
 			}
 			break;
 			
 
-		case BaseStatus.FINISH_ATTACK:
+		case BaseStatus.WaitFinishAttackEnemy:
 			if ( !this.animationPlayer.IsBodyPlaying( AnimationType.Attack ) )
 			{
 				//攻撃対象が中央から移動してしまっていたら、戻る
@@ -908,19 +908,19 @@ public class MultiPlayerController : PlayerController
 					}
 				}
 				
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 				this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 			}
 			break;
 			
-		case BaseStatus.FINISH_CASTLE_ATTACK:
+		case BaseStatus.WaitFinishAttackEnemyCastle:
 			if ( !this.animationPlayer.IsBodyPlaying( AnimationType.Attack ) )
 			{
 				// A destroyed enemy castle ends the battle in a win; otherwise the character just
 				// goes idle.
 				if(IsCastleAlive( BattleSide.Enemys ))
 				{
-						ChangeStatus( BaseStatus.IDLE );
+						ChangeStatus( BaseStatus.Idle );
 						this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 				}
 				else
@@ -932,7 +932,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 			
-		case BaseStatus.FINISH_HEARTMACHINE_ATTACK:
+		case BaseStatus.WaitFinishAttackEnemyHeartMachine:
 			if ( !this.animationPlayer.IsBodyPlaying( AnimationType.Attack ) )
 			{
 				if ( !this.IsEnemyHeartMachineAlive(this.myParameter.GetTargetHeartNo()) )
@@ -940,12 +940,12 @@ public class MultiPlayerController : PlayerController
 					this.ClearTargetEffect();
 				}
 				
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 				this.animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 			}
 			break;
 			
-		case BaseStatus.DEAD:
+		case BaseStatus.WaitDead:
 			
 			if ( !this.animationPlayer.IsBodyPlaying( AnimationType.Die ) )
 			{
@@ -960,7 +960,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 
-		case BaseStatus.BUILD_HART_MACHINE:
+		case BaseStatus.Building:
 			
 			//フォーカスを合わせる
 			RotateWithSlerp(myParameter.GetBuildingHeartPosition(), rotateSpeed);
@@ -972,7 +972,7 @@ public class MultiPlayerController : PlayerController
 			// character stuck building.
 			if( param == null || param.BuildState == HeartMachineController.State.Completed )
 			{
-				ChangeStatus(BaseStatus.IDLE);
+				ChangeStatus(BaseStatus.Idle);
 				animationPlayer.CrossFade( AnimationType.Idle, 0.3f );
 				
 				SwitchShowWeapon( true, BaseController.GameSide.Player );
@@ -980,12 +980,12 @@ public class MultiPlayerController : PlayerController
 				// already finished.
 				isCompletedBuildHeartMachine = true;
 				
-				effectManager.StopEffect(this.BuildEffect, myParameter.GetBuildingEffectIndex());
+				effectManager.StopEffect(BuildEffect, myParameter.GetBuildingEffectIndex());
 				this.ClearTargetEffect();
 			}
 			break;
 
-		case BaseStatus.OPENING_SKILL:
+		case BaseStatus.OpenSkill:
 			if ( this.animationPlayer.IsLoopAnimationEnd( AnimationType.Skill ) )
 			{
 				bool isBackToCenterOfGrid = false;
@@ -1025,12 +1025,12 @@ public class MultiPlayerController : PlayerController
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.IDLE );
+					ChangeStatus( BaseStatus.Idle );
 				}
 			}
 			break;
 			
-		case BaseStatus.OPENING_PANDORABOX:
+		case BaseStatus.OpenPandoraBox:
 			// Once the box manager reports the opening as finished, the owner sends a single event
 			// (guarded by sendFinishOpenEvent) and goes idle. Other clients only keep facing the
 			// box.
@@ -1038,7 +1038,7 @@ public class MultiPlayerController : PlayerController
 			{
 				if( !this.sendFinishOpenEvent )
 				{
-					ChangeStatus( BaseStatus.IDLE );
+					ChangeStatus( BaseStatus.Idle );
 					this.SendCancelOpenPandoraBoxEvent( this.myParameter.GetOpeningBoxId(), this.transform.position );
 					this.CancelOpenPandoraBoxEffect();
 					this.sendFinishOpenEvent = true;
@@ -1051,14 +1051,14 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 			
-		case BaseStatus.STOP_JP:
+		case Status.LOSE_READY:
 			if ( !this.animationPlayer.IsPlaying( AnimationType.Lose1 ) && !this.animationPlayer.IsPlaying( AnimationType.Lose2 ) )
 			{
 			    this.animationPlayer.CrossFade( AnimationType.Lose2, 0.3f );
 			}
 			break;
 			
-		case BaseStatus.WAIT_GAME_END:
+		case BaseStatus.WaitGameEnd:
 			break;
 		}
 
@@ -1118,78 +1118,78 @@ public class MultiPlayerController : PlayerController
 
 			switch( this.currentStatus )
 			{
-			case BaseStatus.IDLE:
-			case BaseStatus.GO_BACKWARD:
-			case BaseStatus.BUILD_HART_MACHINE:
-			case BaseStatus.OPENING_PANDORABOX:
+			case BaseStatus.Idle:
+			case BaseStatus.GoBackward:
+			case BaseStatus.Building:
+			case BaseStatus.OpenPandoraBox:
 				if ( touchType == TouchType.Double && this.ExistsRoot )
 				{
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
-					ChangeStatus( BaseStatus.MOVE_TO_TARGET_2 );
+					ChangeStatus( BaseStatus.ForceMove );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run,this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run,rotateTime );
 				}
 				else if ( touchType == TouchType.Single && this.ExistsRoot )
 				{
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
-					ChangeStatus( BaseStatus.MOVE_TO_TARGET_1 );
+					ChangeStatus( BaseStatus.Move );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run, this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run, rotateTime );
 				}
 				break;
 				
-			case BaseStatus.WAIT_START_TRAIL:
+			case BaseStatus.WaitStartTrail:
 				// Any non-None touch starts the chase once the route exists; the cast assumes
 				// TouchType.None is 0.
 				if ( (int)touchType != 0 && this.ExistsRoot )
 				{
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
-					ChangeStatus( BaseStatus.MOVE_TO_TAP_ENEMY );
+					ChangeStatus( BaseStatus.Trail );
 					this.UpdateArraivalPosition();
 					this.animationPlayer.CrossFade( AnimationType.Run, 0.3f );
 				}
 				break;
 				
-			case BaseStatus.MOVE_TO_TARGET_1:
+			case BaseStatus.Move:
 				if ( touchType == TouchType.Double && this.ExistsRoot )
 				{
 					OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
-					this.ChangeStatus( BaseStatus.MOVE_TO_TARGET_2 );
+					this.ChangeStatus( BaseStatus.ForceMove );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run, this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run, rotateTime );
 				}
 				else if ( touchType == TouchType.Single && this.ExistsRoot )
 				{
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run, this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run, rotateTime );
 				}
 				break;
 				
-			case BaseStatus.MOVE_TO_TARGET_2:
+			case BaseStatus.ForceMove:
 				if ( (int)touchType != 0 && this.ExistsRoot )
 				{
 					if ( touchType == TouchType.Single )
 					{
-						this.ChangeStatus( BaseStatus.MOVE_TO_TARGET_1 );
+						this.ChangeStatus( BaseStatus.Move );
 					}
 					
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run, this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run, rotateTime );
 				}
 				break;
 				
-			case BaseStatus.ATTACK_ENEMY_READY:
-			case BaseStatus.ATTACK_ENEMY:
-			case BaseStatus.FINISH_ATTACK:
-			case BaseStatus.ATTACK_CASTLE_READY:
-			case BaseStatus.ATTACK_CASTLE:
-			case BaseStatus.FINISH_CASTLE_ATTACK:
-			case BaseStatus.FINISH_HEARTMACHINE_ATTACK:
-			case BaseStatus.ATTACK_HEARTMACHINE_READY:
-			case BaseStatus.ATTACK_HEARTMACHINE:
-			case BaseStatus.MOVE_TO_ATTACK_ENEMY:
+			case BaseStatus.AttackEnemy:
+			case BaseStatus.WaitAttackEnemy:
+			case BaseStatus.WaitFinishAttackEnemy:
+			case BaseStatus.AttackEnemyCastle:
+			case BaseStatus.WaitAttackEnemyCastle:
+			case BaseStatus.WaitFinishAttackEnemyCastle:
+			case BaseStatus.WaitFinishAttackEnemyHeartMachine:
+			case BaseStatus.AttackEnemyHeartMachine:
+			case BaseStatus.WaitAttackEnemyHeartMachine:
+			case BaseStatus.MoveToAttackEnemy:
 				if ( touchType == TouchType.Double && this.ExistsRoot )
 				{
 					// A double tap during any attack resets all three attack-span counters, so the
@@ -1198,23 +1198,23 @@ public class MultiPlayerController : PlayerController
 					this.attackCastleSpanFrameCount = 1;
 					this.attackHeartMachineSpanFrameCount = 1;
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
-					this.ChangeStatus( BaseStatus.MOVE_TO_TARGET_2 );
+					this.ChangeStatus( BaseStatus.ForceMove );
 					this.UpdateArraivalPosition();
-					this.animationPlayer.CrossFade( AnimationType.Run, this.rotateTime );
+					this.animationPlayer.CrossFade( AnimationType.Run, rotateTime );
 				}
 				break;
 				
-			case BaseStatus.MOVE_TO_TAP_ENEMY:
-			case BaseStatus.WAIT_TRAIL_ENEMY:
+			case BaseStatus.Trail:
+			case BaseStatus.TrailSearch:
 				if ( (int)touchType != 0 && this.ExistsRoot )
 				{
 					if ( touchType == TouchType.Single )
 					{
-						this.ChangeStatus( BaseStatus.MOVE_TO_TARGET_1 );
+						this.ChangeStatus( BaseStatus.Move );
 					}
 					else if ( touchType == TouchType.Double )
 					{
-						this.ChangeStatus( BaseStatus.MOVE_TO_TARGET_2 );
+						this.ChangeStatus( BaseStatus.ForceMove );
 					}
 					
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
@@ -1228,10 +1228,10 @@ public class MultiPlayerController : PlayerController
 		{
 			switch( this.currentStatus )
 			{
-			case BaseStatus.WAIT_START_TRAIL:
+			case BaseStatus.WaitStartTrail:
 				break;
 				
-			case BaseStatus.MOVE_TO_TAP_ENEMY:
+			case BaseStatus.Trail:
 				if ( !this.animationPlayer.IsBodyPlaying( AnimationType.Run ) ) {
 					this.animationPlayer.CrossFade( AnimationType.Run, 0.17f );
 				}
@@ -1243,15 +1243,15 @@ public class MultiPlayerController : PlayerController
 
 	protected void ChangeStateCommonProc()
 	{
-		// Leaving BUILD_HART_MACHINE before the build completes sends a pause so the master stops
+		// Leaving Building before the build completes sends a pause so the master stops
 		// the build.
-		if ( IsMyChara() && currentStatus != BaseStatus.BUILD_HART_MACHINE && this.commonFlagStartBuilding  && !this.isCompletedBuildHeartMachine ) {
+		if ( IsMyChara() && currentStatus != BaseStatus.Building && this.commonFlagStartBuilding  && !this.isCompletedBuildHeartMachine ) {
 			this.commonFlagStartBuilding = false;
 			
 			this.SendPauseBuildHeartEvent();
 			SwitchShowWeapon( true, BaseController.GameSide.Player );
 		}
-		else if ( IsMyChara() && this.tempCurrentStatus == BaseStatus.OPENING_PANDORABOX && this.currentStatus != BaseStatus.OPENING_PANDORABOX && this.commonFlagStartOpening )
+		else if ( IsMyChara() && this.tempCurrentStatus == BaseStatus.OpenPandoraBox && this.currentStatus != BaseStatus.OpenPandoraBox && this.commonFlagStartOpening )
 		{
 			if ( !sendFinishOpenEvent ){
 				this.commonFlagStartOpening = false;
@@ -1266,7 +1266,7 @@ public class MultiPlayerController : PlayerController
 				}
 			}
 		}
-		else if ( BaseStatus.IsOpeningSkill( this.tempCurrentStatus ) && this.currentStatus != BaseStatus.IDLE )
+		else if ( BaseStatus.IsOpeningSkill( this.tempCurrentStatus ) && this.currentStatus != BaseStatus.Idle )
 		{
 			this.FinishSkillProc();
 		}
@@ -1714,7 +1714,7 @@ public class MultiPlayerController : PlayerController
 		if(myParameter.GetForceMoveToStrayHeartGoal() != null)
 		{
 			// The reserved build runs only if the character stopped on the reserved grid. The
-			// reservation is cleared either way and the IDLE frame is used up.
+			// reservation is cleared either way and the Idle frame is used up.
 			if( current == myParameter.GetForceMoveToStrayHeartGoal() )
 			{
 				SendBuildStrayHeartEvent( touchType, (Point)myParameter.GetForceMoveToStrayHeartGrid(), position, current);
@@ -1736,7 +1736,7 @@ public class MultiPlayerController : PlayerController
 		if( myParameter.GetReservedAttackHeartMachineNo() > -1)
 		{
 			myParameter.SetTargetHeartNo( myParameter.GetReservedAttackHeartMachineNo() );
-			ChangeStatus( BaseStatus.ATTACK_HEARTMACHINE_READY );
+			ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
 			OrderUnitToAttackEnemyHeartMachine( myParameter.GetReservedAttackHeartMachineNo() );
 			myParameter.SetReservedAttackHeartMachineNo(-1);
 			SendAttackEnemyHeartMachineEventToOthers( myParameter.GetTargetHeartNo(), position);
@@ -1770,7 +1770,7 @@ public class MultiPlayerController : PlayerController
 		if ( castleParam != null && IsMyChara())
 		{
 			float levelBonus = GetLevelAttackBonus(myParameter.GetGridPosition(), castleParam.GetGridPosition(), GetRangeType());
-			int attack = DamageCalculator.CalculateBaseDamage( GetAttack(), (float)castleParam.Defense, levelBonus, skillPowerRate, 1f,1f,1f,1f,1f,1f, PandoraAttackRate, 1.0f);
+			int attack = DamageCalculator.CalculateBaseDamage( GetAttack(), castleParam.Defense, levelBonus, skillPowerRate, 1f,1f,1f,1f,1f,1f, PandoraAttackRate, 1.0f);
 			
 			SendDamageEnemyCastleEvent( attack );
 		}
@@ -1784,7 +1784,7 @@ public class MultiPlayerController : PlayerController
 		if (heartMachineController != null && param != null && IsMyChara())
 		{
 			float levelBonus = GetLevelAttackBonus(myParameter.GetGridPosition(), param.GetGridPosition(), GetRangeType());
-			int attack = DamageCalculator.CalculateBaseDamage( GetAttack(), (float)param.GetDefense(), levelBonus, skillPowerRate, 1f,1f,1f,1f,1f,1f, PandoraAttackRate, 1.0f);
+			int attack = DamageCalculator.CalculateBaseDamage( GetAttack(), param.GetDefense(), levelBonus, skillPowerRate, 1f,1f,1f,1f,1f,1f, PandoraAttackRate, 1.0f);
 			
 			SendDamageEnemyHeartMachineEvent( myParameter.GetTargetHeartNo(), attack );
 		}
@@ -1815,7 +1815,7 @@ public class MultiPlayerController : PlayerController
 			this.myParameter.ClearTargetEnemyNo();
 			this.myParameter.ClearDamagedEnemyNo();
 			this.ClearTargetEffect();
-			ChangeStatus( BaseStatus.DEAD );
+			ChangeStatus( BaseStatus.WaitDead );
 			this.animationPlayer.CrossFade( AnimationType.Die, 0.3f );
 			
 			this.ProcDamageUI( 0, 0 );
@@ -1828,14 +1828,14 @@ public class MultiPlayerController : PlayerController
 		}
 				
 		// 攻撃を受けた時の反撃を可能にする場合
-		if ( this.isEnableCounter && this.currentStatus == BaseStatus.IDLE )
+		if ( this.isEnableCounter && this.currentStatus == BaseStatus.Idle )
 		{
 			Point current = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// 攻撃可能な敵がいたら攻撃して
 			if( IsTargetEnemyInAttackRange( this.transform.position, current, (int)GetAttackRange(), GetRangeType(), damageBean.FromNo ) )
 			{
-				ChangeStatus( BaseStatus.ATTACK_ENEMY_READY );
+				ChangeStatus( BaseStatus.AttackEnemy );
 				this.myParameter.SetDamagedEnemyNo( damageBean.FromNo );
 				this.myParameter.SetTargetEnemyNo( damageBean.FromNo );	
 				
@@ -1844,7 +1844,7 @@ public class MultiPlayerController : PlayerController
 			// いなかったら追跡して攻撃いけるところまで移動して攻撃して
 			else
 			{
-				ChangeStatus( BaseStatus.WAIT_START_TRAIL );
+				ChangeStatus( BaseStatus.WaitStartTrail );
 				this.myParameter.SetDamagedEnemyNo( damageBean.FromNo );
 				this.myParameter.SetTargetEnemyNo( damageBean.FromNo );
 				
@@ -2003,7 +2003,7 @@ public class MultiPlayerController : PlayerController
 	public void MultiMoveAfterOpenSkill( TouchType type, Point goal )
 	{
 		if ( BaseStatus.IsOpeningSkill( this.currentStatus ) ){
-			ChangeStatus( BaseStatus.IDLE );
+			ChangeStatus( BaseStatus.Idle );
 			this.FinishSkillProc();
 		}
 		this.ClearTargetEnemyInfo();
@@ -2025,7 +2025,7 @@ public class MultiPlayerController : PlayerController
 	
 	public void MultiChangeStateToIdle()
 	{
-		ChangeStatus( BaseStatus.IDLE );
+		ChangeStatus( BaseStatus.Idle );
 		animationPlayer.CrossFade(AnimationType.Idle ,0.3f);
 		OrderUnitToIdle();
 		
@@ -2047,7 +2047,7 @@ public class MultiPlayerController : PlayerController
 			this.animationPlayer.CrossFade( AnimationType.Run, 0.3f );
 		}
 			
-		ChangeStatus( BaseStatus.MOVE_TO_CENTER_FOR_STAY_EVENT );
+		ChangeStatus( BaseStatus.MoveToCenterForStayEvent );
 		
 		Point current = gridConverter.ConvertGridPosition( this.transform.position );
 		centerGridPosition = new Vector3( gridMap.GetGridCenterPositionX( current.x ), 0, gridMap.GetGridCenterPositionY( current.y ) );
@@ -2068,12 +2068,12 @@ public class MultiPlayerController : PlayerController
 			}
 			else
 			{
-				ChangeStatus( BaseStatus.IDLE );
+				ChangeStatus( BaseStatus.Idle );
 			}
 		}
 		else
 		{
-			ChangeStatus( BaseStatus.MOVE_TO_CENTER_FOR_STAY_EVENT );
+			ChangeStatus( BaseStatus.MoveToCenterForStayEvent );
 		
 			Point grid = gridConverter.ConvertGridPosition( position );
 			centerGridPosition = new Vector3( gridMap.GetGridCenterPositionX( grid.x ), 0, gridMap.GetGridCenterPositionY( grid.y ) );
@@ -2101,7 +2101,7 @@ public class MultiPlayerController : PlayerController
 	{
 		Point current = gridConverter.ConvertGridPosition( this.transform.position );
 		
-		ChangeStatus( BaseStatus.WAIT_START_TRAIL );
+		ChangeStatus( BaseStatus.WaitStartTrail );
 		myParameter.SetTrailTargetPoint( targetGrid );
 		UpdateStartAndGoalPosition( current, targetGrid );
 		
@@ -2115,12 +2115,12 @@ public class MultiPlayerController : PlayerController
 	
 	public void StartMultiBattle()
 	{
-		ChangeStatus( BaseStatus.IDLE );
+		ChangeStatus( BaseStatus.Idle );
 	}
 	
 	public void MultiCounterAttackEnemy( int enemyNo )
 	{
-		ChangeStatus( BaseStatus.COUNTER_ATTACK_TO_ENEMY );
+		ChangeStatus( BaseStatus.CounterAttack );
 		myParameter.SetDamagedEnemyNo( enemyNo );
 	}
 	
@@ -2134,7 +2134,7 @@ public class MultiPlayerController : PlayerController
 
 		this.StopSound();
 
-		ChangeStatus( BaseStatus.DEAD );
+		ChangeStatus( BaseStatus.WaitDead );
 		this.animationPlayer.CrossFade( AnimationType.Die, 0.3f );
 
 		this.ProcDamageUI( 0, 0 );
@@ -2172,13 +2172,13 @@ public class MultiPlayerController : PlayerController
 		// otherwise it waits for a synchronous route search.
 		if ( current == goal )
 		{
-			ChangeStatus( BaseStatus.MOVE_CENTER_FOR_ATTACK_ENEMY );
+			ChangeStatus( BaseStatus.MoveToCenterForAttackEnemy );
 			
 			centerGridPosition = new Vector3( this.gridMap.GetGridCenterPositionX( current.x ), 0, this.gridMap.GetGridCenterPositionY( current.y ) );
 		}
 		else
 		{
-			ChangeStatus( BaseStatus.WAIT_START_TRAIL );
+			ChangeStatus( BaseStatus.WaitStartTrail );
 			
 			UpdateStartAndGoalPosition( current, goal );
 			
@@ -2190,14 +2190,14 @@ public class MultiPlayerController : PlayerController
 	public void MultiRunAttackCastle()
 	{
 		myParameter.ClearTargetNo();
-		ChangeStatus(BaseStatus.ATTACK_CASTLE_READY);
+		ChangeStatus(BaseStatus.AttackEnemyCastle);
 		OrderUnitToAttackCastle( BattleSide.Enemys );
 	}
 	
 	public void MultiRunAttackHeartMachine( int heartNo )
 	{
 		myParameter.SetTargetHeartNo( heartNo );
-		ChangeStatus( BaseStatus.ATTACK_HEARTMACHINE_READY );
+		ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
 		OrderUnitToAttackEnemyHeartMachine( heartNo );
 	}
 	
@@ -2248,7 +2248,7 @@ public class MultiPlayerController : PlayerController
 		this.PlaySe( "Play_se_0703" );
 
 		this.deadWaitCount = 1;
-		ChangeStatus( BaseStatus.WAIT_REVIVE );
+		ChangeStatus( BaseStatus.Dead );
 		this.gameObject.SetActive( false );
 		this.SetSightVisible( false );
 		
@@ -2277,7 +2277,7 @@ public class MultiPlayerController : PlayerController
 	public void MultiRevive( Point respawn )
 	{
 		// 1Pの死亡時に掃射すると、表示がバグったので、生きてる別キャラを表示してから掃射する。
-		if( GetStatus() == BaseStatus.DEAD )
+		if( GetStatus() == BaseStatus.WaitDead )
 		{
 			// ProcDead is started in a coroutine only when the death wait has not finished, so the
 			// death steps are never skipped before reviving.
@@ -2318,7 +2318,7 @@ public class MultiPlayerController : PlayerController
 			this.SendPositionToChaser( this.transform.position );
 		}
 
-		ChangeStatus( BaseStatus.IDLE );
+		ChangeStatus( BaseStatus.Idle );
 		this.animationPlayer.Play( AnimationType.Idle );
 
 		this.transform.rotation = Quaternion.Euler( new Vector3( 0.0f, 90.0f, 50.0f ) );
@@ -2415,14 +2415,14 @@ public class MultiPlayerController : PlayerController
 		int effectId = this.effectManager.StartEffect( BuildEffect, this.transform, false );
 		this.baseParam.SetOpeningEffectIndex( effectId );
 		
-		ChangeStatus( BaseStatus.OPENING_PANDORABOX );
+		ChangeStatus( BaseStatus.OpenPandoraBox );
 	}
 	
 	public void MultiCancelOpenPandoraBox( int index )
 	{
-		if ( this.currentStatus == BaseStatus.OPENING_PANDORABOX )
+		if ( this.currentStatus == BaseStatus.OpenPandoraBox )
 		{
-			ChangeStatus( BaseStatus.IDLE );
+			ChangeStatus( BaseStatus.Idle );
 		}
 		
 		if ( this.pandoraBoxManager.IsExists( index ) )
@@ -2701,7 +2701,7 @@ public class MultiPlayerController : PlayerController
 
 			if ( this.myParameter.GetDamagedEnemyNo() > 0 )
 			{
-				ChangeStatus( BaseStatus.WAIT_START_TRAIL );
+				ChangeStatus( BaseStatus.WaitStartTrail );
 				
 				Point? trailGrid = GetTrailTargetPoint( position, current, myParameter.GetDamagedEnemyNo(), GetRangeType(), range, BaseController.GameSide.Player );
 				
@@ -2751,7 +2751,7 @@ public class MultiPlayerController : PlayerController
 	//スキルを開く
 	public void MultiOpenSkill (List<int> targetNoList, SkillTarget skillTarget)
 	{
-		ChangeStatus(BaseStatus.OPENING_SKILL);
+		ChangeStatus(BaseStatus.OpenSkill);
 		
 		this.DoCommonSkillProc( BaseController.GameSide.Player );
 
@@ -2856,7 +2856,7 @@ public class MultiPlayerController : PlayerController
 			//スキルドラッグによるカメラ操作を不許可にする
 			cameraManager.SetActivePinchEvent(false);
 	
-			ChangeStatus( BaseStatus.OPENING_SKILL );
+			ChangeStatus( BaseStatus.OpenSkill );
 	
 			this.DoCommonSkillProc( BaseController.GameSide.Player );
 	
@@ -2874,7 +2874,7 @@ public class MultiPlayerController : PlayerController
 			SetSkillTarget();
 	
 			// 演出開始
-			this.animationPlayer.CrossFade( AnimationType.Skill, this.rotateTime );
+			this.animationPlayer.CrossFade( AnimationType.Skill, rotateTime );
 	
 			// ターゲット送信
 			string targetNoString = string.Empty;

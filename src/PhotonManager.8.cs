@@ -632,6 +632,21 @@ public partial class PhotonManager
         }
     }
 
+    /// <summary>
+    /// Receives the battle events that OnEventHandler unpacks, for the battle side to apply.
+    /// </summary>
+    public static Action<MultiBattleEventCode, Hashtable, int> OnMultiBattleEvent;
+
+    private void ProcMultiBattleEvent(MultiBattleEventCode code, Hashtable param, int senderId, string logContent)
+    {
+        // In PvP the event is first turned to this client's point of view.
+        if (ManagePlayType == PlayType.MultiPvp)
+            PvpMultiBattleSharedLogic.FlipEvent(senderId, ref code, param);
+        PhotonReceiveLog(code, logContent, senderId, string.Empty, "マルチバトルイベントを受信しました。");
+        if (OnMultiBattleEvent != null)
+            OnMultiBattleEvent(code, param, senderId);
+    }
+
     private void OnMasterServerEventHandler(Dictionary<byte, object> contentTable)
     {
         byte eventCode = (byte)contentTable[(byte)0];

@@ -25,7 +25,9 @@ public partial class PhotonManager
     // マルチバトル上位分類コード
     public enum MultiBattleClassificationCode {
         MultiBattle = 1,        // マルチバトル用
-        PlayerMatching = 2      // プレイヤーマッチング用
+        PlayerMatching = 2,     // プレイヤーマッチング用
+        PlayerEventJoin = 255,  // プレイヤー入室 (Photon delivers join as 255)
+        PlayerEventLeave = 254  // プレイヤー退室 (Photon delivers leave as 254)
     }
 
     // マルチバトルイベントコード
@@ -482,7 +484,7 @@ public partial class PhotonManager
     {
         // This is the grid the unit occupies on this device right now; the sender's reported
         // position is converted with the same grid converter so the two can be compared.
-        var senderGrid = BaseController.GameSide.SelfSide == side
+        var senderGrid = BaseController.GameSide.Player == side
             ? Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>().GetGridConverter().ConvertGridPosition(Toolbox.Get<SceneManager>().CurrentScene.Get<PlayerManager>().GetPlayer(charaNo).transform.position)
             : Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>().GetGridConverter().ConvertGridPosition(Toolbox.Get<SceneManager>().CurrentScene.Get<EnemyManager>().GetEnemy(charaNo).transform.position);
 
@@ -491,7 +493,7 @@ public partial class PhotonManager
         // The unit is moved only when the grid cell differs, so small differences inside one cell
         // leave the local position alone.
         if (senderGrid != afterPositionGrid) {
-            if (BaseController.GameSide.SelfSide == side) {
+            if (BaseController.GameSide.Player == side) {
                 // Y is forced to 0, so any height the unit had is dropped when it is snapped to
                 // the sender's X/Z.
                 Toolbox.Get<SceneManager>().CurrentScene.Get<PlayerManager>().GetPlayer(charaNo).transform.position = new Vector3(posX, 0f, posZ);

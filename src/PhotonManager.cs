@@ -156,7 +156,7 @@ public partial class PhotonManager
 		PvPConnectInfo taLocal = new PvPConnectInfo("192.168.111.25", 5055);
 		m_pvpConnectInfoDict.Add(PvPConnectTo.TALocal, taLocal);
 		PvPConnectInfo ixvevikLocal = new PvPConnectInfo("192.168.234.62", 5055);
-		m_pvpConnectInfoDict.Add(PvPConnectTo.IXVEVIKDravitia, ixvevikLocal);
+		m_pvpConnectInfoDict.Add(PvPConnectTo.PDPDravitia, ixvevikLocal);
 		PvPConnectInfo staging = new PvPConnectInfo("203.0.113.10", 20002);
 		m_pvpConnectInfoDict.Add(PvPConnectTo.Staging, staging);
 		PvPConnectInfo production = new PvPConnectInfo("203.0.113.20", 20001);

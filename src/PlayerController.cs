@@ -496,7 +496,7 @@ public abstract class PlayerController : BaseController
                 // Tapping the heart that is already being built does nothing. Any other stray
                 // heart tapped while building switches the build target through
                 // TapStrayHeartEvent03.
-                if ( currentStatus == EnemyStatus.BuildHeart ) 
+                if ( currentStatus == EnemyStatus.Building ) 
                 {
                     //既に攻撃中の野良ハートであるかチェックする
                     int tapHeartMachineId = GetPlayerHeartMachineIdFromTapPoint(p_tapPoint);
@@ -505,7 +505,7 @@ public abstract class PlayerController : BaseController
                         return;
                     }
                 }
-                if ( currentStatus == EnemyStatus.BuildHeart ) 
+                if ( currentStatus == EnemyStatus.Building ) 
                 {
                     BattleConsole.Log(" [TapStrayHeartEvent03] 野良ハートへ施設への建造を開始します。" , true);
                     TapStrayHeartEvent03( transform.position , p_tapPoint , p_myGrid );
@@ -712,12 +712,12 @@ public abstract class PlayerController : BaseController
         // ゴールがプレイヤーの位置であれば、そのままターゲットだけ更新する
         if ( current == goal.GetValueOrDefault() && goal != null)
         {
-            ChangeStatus(EnemyStatus.Stop);
+            ChangeStatus(EnemyStatus.MoveToCenterForAttackCastle);
             centerGridPosition = new Vector3(gridMap.GetGridCenterPositionX(current.x), 0f, gridMap.GetGridCenterPositionY(current.y));
         }
         else
         {
-            ChangeStatus(EnemyStatus.TrailTowerWalk);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position , goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -739,12 +739,12 @@ public abstract class PlayerController : BaseController
         //ゴールがプレイヤーの位置であれば、そのままターゲットだけ更新する
         if ( current == goal.Value )
         {
-            ChangeStatus(EnemyStatus.HeartMachineStop);
+            ChangeStatus(EnemyStatus.MoveToCenterForAttackEnemyHeartMachine);
             centerGridPosition = new Vector3(gridMap.GetGridCenterPositionX(current.x), 0f, gridMap.GetGridCenterPositionY(current.y));
         }
         else
         {
-            ChangeStatus(EnemyStatus.TrailTowerWalk);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position , goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -777,12 +777,12 @@ public abstract class PlayerController : BaseController
         //ゴールがプレイヤーの位置であれば、そのまま建造を開始させる
         if ( current == goal.Value )
         {
-            ChangeStatus(EnemyStatus.BuildTrailHeart);
+            ChangeStatus(EnemyStatus.MoveToCenterForBuildHeartMachine);
             centerGridPosition = new Vector3(gridMap.GetGridCenterPositionX(current.x), 0f, gridMap.GetGridCenterPositionY(current.y));
         }
         else
         {
-            ChangeStatus(EnemyStatus.TrailTowerWalk);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position,goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -800,12 +800,12 @@ public abstract class PlayerController : BaseController
         // search, so callers must make sure a free grid exists.
         if ( current == goal.Value )
         {
-            ChangeStatus(EnemyStatus.OrderedHeart);
+            ChangeStatus(EnemyStatus.MoveToCenterForStay);
             centerGridPosition = new Vector3(gridMap.GetGridCenterPositionX(current.x), 0f, gridMap.GetGridCenterPositionY(current.y));
         }
         else
         {
-            ChangeStatus(EnemyStatus.TrailTowerWalk);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position,goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double); 
         }
@@ -830,12 +830,12 @@ public abstract class PlayerController : BaseController
             //ゴールがプレイヤーの位置であれば、そのままターゲットだけ更新する
             if ( current == goal.Value )
             {
-                ChangeStatus(EnemyStatus.TrailStop);
+                ChangeStatus(EnemyStatus.MoveToCenterForAttackEnemy);
                 centerGridPosition = new Vector3(gridMap.GetGridCenterPositionX(current.x), 0f, gridMap.GetGridCenterPositionY(current.y));
             }
             else
             {
-                ChangeStatus(EnemyStatus.ForceTrailChase);
+                ChangeStatus(EnemyStatus.WaitStartTrail);
                 // This search starts from the current grid, unlike the other forced moves, which
                 // start from the world position.
                 UpdateStartAndGoalPosition(current,goal.Value);
@@ -1011,7 +1011,7 @@ public abstract class PlayerController : BaseController
 
         touchQueue.Enqueue(type);
         var blockList = GetCharacterPointListFromPlayerSide(true);        
-        StartCoroutineAsync(SearchRoot(start, goal, blockList)); // セマフォを通らずに他スレッドからコルーチンを開始
+        this.StartCoroutineAsync(SearchRoot(start, goal, blockList)); // セマフォを通らずに他スレッドからコルーチンを開始
         this.isSearchingRoot = true;
     }
     //キャラクターパラメーターをセットする
@@ -1161,7 +1161,7 @@ public abstract class PlayerController : BaseController
         }
     }
     //敵からx1のささって減ったり回復したりしたときのHP正常化処理
-    public void ProcDamageUI(Boolean isHeal = false)
+    public void ProcDamageUI(Boolean healFlag = false)
     {
         int no = myNo - 1;
         // The HP ratio is computed in float to avoid integer division. For example, 35 of 140 HP
@@ -1172,7 +1172,7 @@ public abstract class PlayerController : BaseController
         screenBattle.SetPlayerFillAmount(no , per );
 
         //バトル時の攻撃を受けたときのダメージを出す
-        if ( isHeal == false ) {
+        if ( healFlag == false ) {
             sceneBattle.Get<BattleDamageIconManager>().ShowIconWithDamage( myNo );
         }
     }
@@ -1259,19 +1259,19 @@ public abstract class PlayerController : BaseController
     {
         switch ( currentStatus )    {
         case EnemyStatus.AttackEnemy:
-        case EnemyStatus.ForceTrailAttackEnemy:
+        case EnemyStatus.WaitAttackEnemy:
             var eController = enemyManager.GetEnemyController(myParameter.GetTargetEnemyNo());
             if ( eController != null && eController.isDead() == false)
                 eController.DamageEffectRandom(GetDamageEffect(current , total) );
             break;
-        case EnemyStatus.AttackCastle:
-        case EnemyStatus.ForceTrailAttackTower:
+        case EnemyStatus.AttackEnemyCastle:
+        case EnemyStatus.WaitAttackEnemyCastle:
             var castle = castleManager.GetCastleController(BattleSide.Enemys);
             AttackCastleEffect( BattleSide.Enemys, GetDamageEffect(current , total) );
             castle.PlaySe( "Play_se_0717" );
             break;
-        case EnemyStatus.AttackHeart:
-        case EnemyStatus.ForceTrailAttackHeart:
+        case EnemyStatus.AttackEnemyHeartMachine:
+        case EnemyStatus.WaitAttackEnemyHeartMachine:
             var heart = enemysHeartMachineManager.GetHeartMachineController(myParameter.GetTargetHeartNo());
             if ( heart != null )
             {
@@ -1420,9 +1420,9 @@ public abstract class PlayerController : BaseController
     //死む
     public void PlayGiveUpAnimation()
     {
-        // The give-up animation also uses the Win status. Because of that,
+        // The give-up animation also uses the GiveUp status of the win animation. Because of that,
         // IsPlayGiveUpAnimationRun also reports true after PlayWinAnimation.
-        ChangeStatus(EnemyStatus.Win);
+        ChangeStatus(EnemyStatus.GiveUp);
         animationPlayer.CrossFade(AnimationType.Lose1, 0.5f, 0.8f);
 
     }
@@ -1431,9 +1431,9 @@ public abstract class PlayerController : BaseController
     {
         // The first call starts Win1 and returns false. Later calls return true only once neither
         // Win1 nor Win2 is playing, and then start the Win2 loop. Callers poll this every frame.
-        if ( currentStatus != EnemyStatus.Win ) //まだ勝利モーション再生していなければ
+        if ( currentStatus != EnemyStatus.GiveUp ) //まだ勝利モーション再生していなければ
         {
-            ChangeStatus(EnemyStatus.Win);
+            ChangeStatus(EnemyStatus.GiveUp);
             animationPlayer.CrossFade(AnimationType.Win1, 0.5f, 0.8f);
             return false; //再生終わったらだけtrueを返す
         }
@@ -1450,7 +1450,7 @@ public abstract class PlayerController : BaseController
     }
     public Boolean IsPlayGiveUpAnimationRun()
     {
-        if ( currentStatus != EnemyStatus.Win ) //まだ死む再生していなければ
+        if ( currentStatus != EnemyStatus.GiveUp ) //まだ死む再生していなければ
         {
             return false;
         }
@@ -1464,15 +1464,15 @@ public abstract class PlayerController : BaseController
         switch ( currentStatus )
         {
         case EnemyStatus.AttackEnemy:
-        case EnemyStatus.ForceTrailAttackEnemy:
+        case EnemyStatus.WaitAttackEnemy:
             AttackEventToEnemy();
             break;
-        case EnemyStatus.AttackCastle:
-        case EnemyStatus.ForceTrailAttackTower:
+        case EnemyStatus.AttackEnemyCastle:
+        case EnemyStatus.WaitAttackEnemyCastle:
             AttackEventToCastle();
             break;
-        case EnemyStatus.AttackHeart:
-        case EnemyStatus.ForceTrailAttackHeart:
+        case EnemyStatus.AttackEnemyHeartMachine:
+        case EnemyStatus.WaitAttackEnemyHeartMachine:
             AttackEventToHeartMachine();
             break;
         }
@@ -1498,7 +1498,7 @@ public abstract class PlayerController : BaseController
     //死体にする
     protected void Die()
     {
-        // HP is set to 0 and targets are cleared before the status changes to Die.
+        // HP is set to 0 and targets are cleared before the status changes to WaitDead.
         // playerManager.Die is called last, after the units are removed and the UI is updated.
         sceneBattle.messageManager.AddAlertMessage(BattleMessageManager.AlertType.CharacterDown , myNo);
         myParameter.SetCurrentHp(0);
@@ -1512,7 +1512,7 @@ public abstract class PlayerController : BaseController
         string evtName = SoundNames.Instance.GetPlayerBattleVoiceEventName( this.myParameter.GetModelId() , SoundNames.BattleVoiceType.Dead , 1 , 1 );
         PlayVoice(evtName);
 
-        ChangeStatus(EnemyStatus.Die);
+        ChangeStatus(EnemyStatus.WaitDead);
         animationPlayer.CrossFade(AnimationType.Die, 0.3f);
         ProcDamageUI( 0 , 0.0f);
         StopEffectSelection();

@@ -536,7 +536,7 @@ public class PlayerManager : MonoBehaviour
         // プレイヤー生存数
         var characterNum = StaticGameVarbs.BattleInObjects.Player.Characters.Count;
         var playerDeathNum = 0;
-        const int HeartCost = GameConst.REVIVE_HEART_NUM;
+        int HeartCost = GameConst.REVIVE_HEART_NUM;
         // プレイヤー生死判定
         for (var no = 1; no <= characterNum; no++ )
         {

@@ -72,7 +72,7 @@ public class PostWindow : ScenePostObject
         {
             this.m_prevButton.ClickCallback = scene.OnClick;
             this.m_prevButton.FinishCallback = this.OnPrevButton;
-            this.m_prevButton.SetEnable( false, isResetTimer: true );
+            this.m_prevButton.SetEnable( false, isChangeColor: true );
         }
 
         if( this.transform.FindChildNullCheck( WarningPath, out obj ) &&
@@ -175,7 +175,7 @@ public class PostWindow : ScenePostObject
 
         if( this.m_mainButton != null )
         {
-            this.m_mainButton.SetEnable( isEnable, isResetTimer: true );
+            this.m_mainButton.SetEnable( isEnable, isChangeColor: true );
         }
 
         this.m_grid.Reposition();
@@ -204,7 +204,7 @@ public class PostWindow : ScenePostObject
 
         if( this.m_prevButton != null )
         {
-            this.m_prevButton.SetEnable( a_isPrev, isResetTimer: true );
+            this.m_prevButton.SetEnable( a_isPrev, isChangeColor: true );
         }
     }
 

@@ -270,7 +270,7 @@ public static class QuestListMaster
 				bundleList[iconId] = 1;
 
 				// アイテムタイプがユニットだったら、キャラクターアイコンのバンドルデータも取得
-				if(questList[questCnt].ItemList[q].Type == ItemType.Unit) {
+				if(questList[questCnt].ItemList[q].Type == ItemType.Weapon) {
 					iconId = questList[questCnt].ItemList[q].Unit.IconId;
 					bundleList[iconId] = 1;
 				}

@@ -360,7 +360,7 @@ public class ReinforceCostumeResultUI : ReinforceResultBaseUI
                                                 IdleAnimType.Ex);
 
                 GameObject cloneModelObj = modelBean.Body;
-                cloneModelObj.SetChild(m_modelParent);
+                GarbezaUIUtility.SetChild(cloneModelObj, m_modelParent);
                 m_modelPlayer = new CharacterAnimationPlayer(modelBean);
                 m_modelPlayer.Play(AnimationType.ExIdle);
 

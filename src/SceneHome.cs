@@ -387,7 +387,7 @@ public class SceneHome : SceneBase
                 m_IsUpdateBadge = true;
             }
         }
-        if(Tutorial.progress < Tutorial.Progress.HomeRbPvP)
+        if(Tutorial.progress < Tutorial.Progress.Gacha)
         {
             UpdateTutorial();
         }
@@ -1215,7 +1215,7 @@ public class SceneHome : SceneBase
             || ServerConnectMgr.IsRequestConnecting() || ScreenMaskFade.IsFading()
             || currentScreen.IsUserDetailAcitve                         // user-detail開いてたら
             || Toolbox.Get<WebViewManager>().IsOpenWebView() || RubPurchaseyMgr.IsWindowActive
-            || MessageBox.CurrentPopupState != MessageBoxManager.PopupState.NONE
+            || MessageBox.CurrentPopupState != MessageBoxManager.PopupState.Close
             ) return;
 
         ShowCheckReturnToTitleMessage();

@@ -53,7 +53,7 @@ public class SceneSelectAge : SceneBase
 	private static string Get2DCharacterId(AgeType a_type, GenderType a_gender)
 	{
 		// Any era other than the three listed gives an empty name.
-		if (a_gender == GenderType.Men)
+		if (a_gender == GenderType.Male)
 		{
 			switch (a_type)
 			{
@@ -77,10 +77,10 @@ public class SceneSelectAge : SceneBase
 	// 2Dキャラクターアセット名を取得
 	private static string Get2DCharacterId(AgeType a_type, string a_modelId)
 	{
-		// A model id containing "_f_" selects the Men image and any other id selects the Female
+		// A model id containing "_f_" selects the Male image and any other id selects the Female
 		// image.
 		return Get2DCharacterId(a_type, a_modelId.Contains("_f_") ?
-								GenderType.Men : GenderType.Female);
+								GenderType.Male : GenderType.Female);
 	}
 
 	// 作成処理

@@ -1319,6 +1319,7 @@ public partial class ScreenBattle : GarbezaScreenBase
             return true;
         }
 
+        GameObject child = null;
         int heartCountMax = currentScene.Get<HeartObjManager>().getHeartCountMax();
         string heartHpAll_Str = GameConst.FILE_DEF_PATH + "/HeartHpAll/HpAll_";
         // Slot 0 comes from the prefab; every further heart gauge is cloned from it and looked up
@@ -1689,6 +1690,11 @@ public partial class ScreenBattle : GarbezaScreenBase
         m_AbilityCutInEffectController.Initialize( m_AbilityDataList );
         return true;
     }
+
+    /// <summary>
+    /// オープンモード中か (read by NicePlayerWindow; nothing sets it)
+    /// </summary>
+    public static bool IsOpenMode = false;
 
     /// <summary>
     /// プレーヤー数により飛ばす箇所指定

@@ -899,10 +899,10 @@ public class ScreenChanceTime: GarbezaScreenBase
     /// </summary>
     private void DisablePlayButton()
     {
-        // isSeeOff is set to true here. This runs both after a purchase or extension and again in
+        // isChangeColor is set to true here. This runs both after a purchase or extension and again in
         // ChangeScene, which guards against a second press during the transition.
         m_playButton.SetEnable(
-            isActive: false, isSeeOff: true);
+            flg: false, isChangeColor: true);
     }
 
     /// <summary>

@@ -335,7 +335,7 @@ public class ScreenEvolutionProduction : GarbezaScreenBase
 
 		for ( int i = 0; i < keyIndex; i++ )
 		{
-			GarbezaSsSpriteTracer	inhaleItemTracer	= m_inhaleItemAnimPlayer.GetGameObject().AddComponent<GarbezaSsSpriteTracer>();
+			GarbezaSsSpriteTracer	inhaleItemTracer	= m_inhaleItemAnimPlayer.gameObject.AddComponent<GarbezaSsSpriteTracer>();
 			// Tracer names are 1-based and zero-padded: index 0 maps to "tracer_01".
 			string				tracerName			= string.Format("tracer_{0:D2}", i + 1);
 
@@ -348,7 +348,7 @@ public class ScreenEvolutionProduction : GarbezaScreenBase
 			itemIconUI.SetFrameVisible(false);
 			itemIconUI.InputUI.IsColliderEnable	= false;
 
-			EvolutionProductionTraceParts	EvolutionProductionTraceParts	= m_inhaleItemAnimPlayer.GetGameObject().AddComponent<EvolutionProductionTraceParts>();
+			EvolutionProductionTraceParts	EvolutionProductionTraceParts	= m_inhaleItemAnimPlayer.gameObject.AddComponent<EvolutionProductionTraceParts>();
 
 			EvolutionProductionTraceParts.Set(itemIconUI, inhaleItemTracer);
 

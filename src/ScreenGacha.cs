@@ -1917,6 +1917,27 @@ public partial class ScreenGacha : GarbezaScreenBase
         m_TapGuideDown.SetActive(true);
     }
 
+    /// <summary>
+    /// Looks up the pick-up status panels that UpdateItemStatus fills: one per StatusPos, each
+    /// with a rarity, a name and ItemPrmMax title/value rows.
+    /// </summary>
+    void InitializePickUpItemStatus()
+    {
+        for (int pos = 0; pos < ItemPrmMax; pos++) {
+            string path = string.Format("{0}/StatusAll/{1}", GameConst.FILE_DEF_PATH, (StatusPos)pos);
+            if (Utility.FindChildNullCheck(m_GoAnchor.transform, path, out m_StatusItemRoot[pos]) == false) {
+                Console.LogError("The path has been changed");
+                return;
+            }
+            Utility.FindChildAndComponentNullCheck(m_StatusItemRoot[pos], "Rarity", out m_StatusItemRarity[pos]);
+            Utility.FindChildAndComponentNullCheck(m_StatusItemRoot[pos], "Name", out m_StatusItemName[pos]);
+            for (int i = 0; i < ItemPrmMax; i++) {
+                Utility.FindChildAndComponentNullCheck(m_StatusItemRoot[pos], string.Format("Param{0}/Title", i + 1), out m_StatusItemPrmTitle[pos, i]);
+                Utility.FindChildAndComponentNullCheck(m_StatusItemRoot[pos], string.Format("Param{0}/Value", i + 1), out m_StatusItemPrmValue[pos, i]);
+            }
+        }
+    }
+
     void InitializeDetailAndProvideItem()
     {
         string path = string.Empty;

@@ -808,7 +808,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 		m_flashAnimPlayer.Play
 		( 
 			isLoop		: false, 
-			callback	: ()=>
+			finishCallback	: ()=>
 			{
 				m_flashAnimPlayer.Stop();
 			}
@@ -1481,15 +1481,15 @@ public class ScreenGachaResult : GarbezaScreenBase
 		// Plays the intro frames 0..29 once, then loops frames 30..105 until the tap.
 		m_startAnimPlayer.Play
 		( 
-			startFrame	: 0	, 
-			endFrame	: StartSsaLoopStartFrame - 1, 
+			start	: 0	, 
+			end	: StartSsaLoopStartFrame - 1, 
 			isLoop		: false, 
-			callback	: ()=>
+			finishCallback	: ()=>
 			{
 				m_startAnimPlayer.Play
 				( 
-					startFrame	: StartSsaLoopStartFrame	, 
-					endFrame	: StartSsaLoopEndFrame		, 
+					start	: StartSsaLoopStartFrame	, 
+					end	: StartSsaLoopEndFrame		, 
 					isLoop		: true
 				);
 			}
@@ -1497,15 +1497,15 @@ public class ScreenGachaResult : GarbezaScreenBase
 
 		m_touchWaitAnimPlayer.Play
 		( 
-			startFrame	: 0, 
-			endFrame	: TouchWaitSsaLoopStartFrame - 1, 
+			start	: 0, 
+			end	: TouchWaitSsaLoopStartFrame - 1, 
 			isLoop		: false,
-			callback	: ()=>
+			finishCallback	: ()=>
 			{
 				m_touchWaitAnimPlayer.Play
 				( 
-					startFrame	: TouchWaitSsaLoopStartFrame	, 
-					endFrame	: TouchWaitSsaLoopEndFrame	, 
+					start	: TouchWaitSsaLoopStartFrame	, 
+					end	: TouchWaitSsaLoopEndFrame	, 
 					isLoop		: true
 				);
 			}
@@ -1566,7 +1566,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 			m_animPlayers[ rarityIndex ].Play
 			(
 				isLoop		: false,
-				callback	: ()=>
+				finishCallback	: ()=>
 				{
 					m_animPlayers[ rarityIndex ].Stop();
 

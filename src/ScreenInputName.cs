@@ -1,5 +1,4 @@
 using UnityEngine;
-using Tapjoy;
 
 /// <summary>
 /// 名前入力スクリーンクラス.

@@ -361,7 +361,7 @@ public class ScreenMission : GarbezaScreenBase
 					var itemType = m_detailWindow.Mission.RewardItemList[i].Type;
 
 					// ロールかコスプレ
-					if(itemType == ItemType.Role || itemType == ItemType.Costume)
+					if(itemType == ItemType.Weapon || itemType == ItemType.Costume)
 					{
 						// One over-limit check is enough when any Role or Costume reward is
 						// present. If the check fails, nothing is claimed and the window stays

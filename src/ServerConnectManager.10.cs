@@ -689,7 +689,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 
         // Both buttons run OutSideLinkURL, and the Always action type keeps the prompt tied to
         // that action.
-        Toolbox.Get<MessageBoxManager>().SetActive(okText, message, 22, btnTexts, onClkActions, isMultiDialogFinished, onPushBack: null, btnActionType: MessageBoxManager.MsBtnActionType.Always);
+        Toolbox.Get<MessageBoxManager>().SetActive(okText, message, 22, btnTexts, onClkActions, isMultiDialogFinished, closedCallback: null, buttonActionType: MessageBoxManager.MsBtnActionType.Always);
         // A fade that is in progress is resumed so that the dialog is not left behind a paused
         // screen mask.
         if (ScreenMaskFade.IsFading())

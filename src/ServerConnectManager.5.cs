@@ -263,7 +263,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 
 			// サーバーが推奨しているログインボーナスの種類（SceneMenuで使っている）
 			// 1:通常ログインボーナス 2:記念ボーナス 3:特別ボーナス
-			StaticGameVarbs.MyLoginBonusData.InType = (LoginBonusData.Type)(int)Params["inType"].Get<long>();
+			StaticGameVarbs.MyLoginBonusData.InType = (InType)(int)Params["inType"].Get<long>();
 
 			// 昼
 			StaticGameVarbs.MyLoginBonusData.DaytimeList = new List<ItemData>();
@@ -391,10 +391,10 @@ public partial class ServerConnectManager : IToolboxSingleton
 		}
 
 		// The type of the sent request decides whether the mail store is rebuilt or appended to;
-		// only FromFirst discards earlier pages.
+		// only Both (a fetch from the first page) discards earlier pages.
 		PostData.Type sendGetType = StaticGameVarbs.SendGetType;
 		// 新規取得時は初期化
-		if (sendGetType == PostData.Type.FromFirst) {
+		if (sendGetType == PostData.Type.Both) {
 			StaticGameVarbs.MyPostData = new PostData();
 		}
 		// 受取上限数
@@ -416,7 +416,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 		// 未受取プレゼント（新）
 		if (Params["unReceive"].Get<object>() != null || Params["unReceive"].Count > 0)
 		{
-			if (sendGetType == PostData.Type.FromFirst) {
+			if (sendGetType == PostData.Type.Both) {
 				StaticGameVarbs.MyPostData.UnreceivedDict = new Dictionary<int, MailData>();
 			}
 			// JSONの配列数を取得
@@ -460,7 +460,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 		// 受取済み（新）
 		if (Params["received"].Get<object>() != null || Params["received"].Count > 0)
 		{
-			if (sendGetType == PostData.Type.FromFirst) {
+			if (sendGetType == PostData.Type.Both) {
 				StaticGameVarbs.MyPostData.ReceivedDict = new Dictionary<int, MailData>();
 			}
 			// JSONの配列数を取得

@@ -368,12 +368,12 @@ public partial class ServerConnectManager : IToolboxSingleton
 		foreach (int id in StaticGameVarbs.LibraryItems[ItemType.Weapon].Keys)
 		{
 			// Both names are read before the state check, so every weapon entry needs a Unit from
-			// the weapon master even when it is Unknown.
+			// the weapon master even when it is NotFound.
 			string weaponName = StaticGameVarbs.LibraryItems[ItemType.Weapon][id].Weapon.IconId;
 			string unitName = StaticGameVarbs.LibraryItems[ItemType.Weapon][id].Unit.IconId;
-			// Icons are only listed for entries whose state is not Unknown. The value 1 is a
+			// Icons are only listed for entries whose state is not NotFound. The value 1 is a
 			// placeholder, so a weapon and its unit that share an icon name leave a single entry.
-			if (StaticGameVarbs.LibraryItems[ItemType.Weapon][id].Weapon.LibraryState != ItemLibraryState.Unknown)
+			if (StaticGameVarbs.LibraryItems[ItemType.Weapon][id].Weapon.LibraryState != ItemLibraryState.NotFound)
 			{
 				StaticGameVarbs.ItemBundleNameList[weaponName] = 1;
 				StaticGameVarbs.ItemBundleNameList[unitName] = 1;
@@ -382,7 +382,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 
 		foreach (int id in StaticGameVarbs.LibraryItems[ItemType.Costume].Keys)
 		{
-			if (StaticGameVarbs.LibraryItems[ItemType.Costume][id].Costume.LibraryState != ItemLibraryState.Unknown)
+			if (StaticGameVarbs.LibraryItems[ItemType.Costume][id].Costume.LibraryState != ItemLibraryState.NotFound)
 			{
 				string costumeName = StaticGameVarbs.LibraryItems[ItemType.Costume][id].Costume.IconId;
 				StaticGameVarbs.ItemBundleNameList[costumeName] = 1;

@@ -385,7 +385,7 @@ public class SinglePlayerController : PlayerController
         switch (currentStatus)
         {
             // 停止状態.
-            case (int)BaseStatus.IDLE:
+            case (int)BaseStatus.Idle:
             {
                 Point currentPoint = gridConverter.ConvertGridPosition(base.transform.position);
 
@@ -413,7 +413,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 通常移動(到着後stop状態に移行する).
-            case (int)BaseStatus.MOVE_TO_STOP:
+            case (int)BaseStatus.Move:
             {
                 RotateWithSlerp(arrivalPosition, rotateSpeed);
 
@@ -448,7 +448,7 @@ public class SinglePlayerController : PlayerController
                 ProcCharacterArrivedRoutePoint();
                 break;
             }
-            case (int)BaseStatus.MOVE_TO_GRID_MOVE:
+            case (int)BaseStatus.ForceMove:
             {
                 // 移動回転.
                 RotateWithSlerp(arrivalPosition, rotateSpeed);
@@ -480,7 +480,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 割り込み移動(二段移動).
-            case (int)BaseStatus.INTERPUTION:
+            case (int)BaseStatus.GoBackward:
             {
                 // 移動回転.
                 RotateWithSlerp(goBackwardPosition, rotateSpeed * 1.5f);
@@ -508,7 +508,7 @@ public class SinglePlayerController : PlayerController
                         break;
                     }
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
 
                     // Play Idle.
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -517,11 +517,11 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 移動からgridMove状態.
-            case (int)BaseStatus.MOVE_TO_STAY:
-            case (int)BaseStatus.INTTERUPPTION_TO_GRID_MOVE:
-            case (int)BaseStatus.MOVE_TO_CENTER_FOR_STAY:
-            case (int)BaseStatus.MOVE_TO_CENTER_FOR_READY_TO_ACTION:
-            case (int)BaseStatus.MOVE_TO_CENTER_FOR_CHAGED_SIDE:
+            case (int)BaseStatus.MoveToCenterForAttackEnemy:
+            case (int)BaseStatus.MoveToCenterForAttackCastle:
+            case (int)BaseStatus.MoveToCenterForStay:
+            case (int)BaseStatus.MoveToCenterForAttackEnemyHeartMachine:
+            case (int)BaseStatus.MoveToCenterForChangedSide:
             {
                 // 移動回転.
                 RotateWithSlerp(centerGridPosition, rotateSpeed * 2.0f);
@@ -550,7 +550,7 @@ public class SinglePlayerController : PlayerController
                     }
 
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     // Play Idle.
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 
@@ -560,7 +560,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 敵に攻撃(開始).
-            case (int)BaseStatus.ATTACK_ENEMY_INIT:
+            case (int)BaseStatus.AttackEnemy:
             {
                 Point current = gridConverter.ConvertGridPosition(base.transform.position);
 
@@ -570,7 +570,7 @@ public class SinglePlayerController : PlayerController
                 if (enemyController == null || enemyController.isDead())
                 {
                     myParameter.ClearTargetEnemyNo();
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     ClearTargetEffect();
                     break;
                 }
@@ -598,11 +598,11 @@ public class SinglePlayerController : PlayerController
                         StartAttackProc();
                     }
 
-                    ChangeStatus((int)BaseStatus.ATTACK_ENEMY_INIT_FINISHED);
+                    ChangeStatus((int)BaseStatus.WaitAttackEnemy);
                 }
                 else
                 {
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 
                     // 攻撃対象に動いて欲しくないので射程外での攻撃待機となる
@@ -613,7 +613,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 城に攻撃(開始).
-            case (int)BaseStatus.ATTACK_CASTLE_INIT:
+            case (int)BaseStatus.AttackEnemyCastle:
             {
                 Point current = gridConverter.ConvertGridPosition(base.transform.position);
 
@@ -632,11 +632,11 @@ public class SinglePlayerController : PlayerController
                     StartAttackProc();
                 }
 
-                ChangeStatus((int)BaseStatus.ATTACK_CASTLE_INIT_FINISHED);
+                ChangeStatus((int)BaseStatus.WaitAttackEnemyCastle);
                 break;
             }
             // ハートマシンに攻撃(開始).
-            case (int)BaseStatus.ATTACK_HEART_MACHINE_INIT:
+            case (int)BaseStatus.AttackEnemyHeartMachine:
             {
                 Point current = gridConverter.ConvertGridPosition(base.transform.position);
 
@@ -655,11 +655,11 @@ public class SinglePlayerController : PlayerController
                     StartAttackProc();
                 }
 
-                ChangeStatus((int)BaseStatus.ATTACK_HEART_MACHINE_INIT_FINISHED);
+                ChangeStatus((int)BaseStatus.WaitAttackEnemyHeartMachine);
                 break;
             }
             // 追跡中.
-            case (int)BaseStatus.TRAIL_TO_STOP:
+            case (int)BaseStatus.Trail:
             {
                 // プレイヤーのグリッド座標更新.
                 Point tempGrid = UpdateGridPosition(base.transform.position);
@@ -711,7 +711,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 追跡中.
-            case (int)BaseStatus.TRAIL_TO_GRID_MOVE:
+            case (int)BaseStatus.TrailSearch:
             {
                 if (trailSearchCount >= trailSearchFrame)
                 {
@@ -725,7 +725,7 @@ public class SinglePlayerController : PlayerController
                     if (enemyController == null || enemyController.isDead())
                     {
                         myParameter.ClearTargetEnemyNo();
-                        ChangeStatus((int)BaseStatus.IDLE);
+                        ChangeStatus((int)BaseStatus.Idle);
                         ClearTargetEffect();
                         break;
                     }
@@ -733,14 +733,14 @@ public class SinglePlayerController : PlayerController
                         GetRangeType(), myParameter.GetTargetEnemyNo()))
                         // ターゲットが攻撃レンジ内
                     {
-                        ChangeStatus((int)BaseStatus.ATTACK_ENEMY_INIT);
+                        ChangeStatus((int)BaseStatus.AttackEnemy);
                         animationPlayer.CrossFade(AnimationType.Idle, 0.17f);
 
                         break;
                     }
                     else if (!isSearchingRoot)
                     {
-                        ChangeStatus((int)BaseStatus.TRAIL_MOVING);
+                        ChangeStatus((int)BaseStatus.WaitStartTrail);
 
                         Point? trailTarget = GetTrailTargetPoint(base.transform.position, trailCurrent,
                             myParameter.GetTargetEnemyNo(), GetRangeType(), (int) GetAttackRange(), GameSide.Player);
@@ -761,14 +761,14 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 敵に攻撃中.
-            case (int)BaseStatus.ATTACK_ENEMY_INIT_FINISHED:
+            case (int)BaseStatus.WaitAttackEnemy:
             {
                 EnemyController enemyController = enemyManager.GetEnemyController(myParameter.GetTargetEnemyNo());
 
                 if (enemyController == null || enemyController.isDead())
                 {
                     myParameter.ClearTargetEnemyNo();
-                    ChangeStatus((int)BaseStatus.ATTACK_ENEMY_FINISHED);
+                    ChangeStatus((int)BaseStatus.WaitFinishAttackEnemy);
                     ClearTargetEffect();
 
                     break;
@@ -790,24 +790,24 @@ public class SinglePlayerController : PlayerController
                 {
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     OrderUnitToIdle();
                     ClearTargetEffect();
                 }
                 else
                 {
-                    ChangeStatus((int)BaseStatus.ATTACK_ENEMY_INIT);
+                    ChangeStatus((int)BaseStatus.AttackEnemy);
                     OrderIdleUnitToAttackEnemy(myParameter.GetTargetEnemyNo());
                 }
 
                 break;
             }
             // 城に攻撃中.
-            case (int)BaseStatus.ATTACK_CASTLE_INIT_FINISHED:
+            case (int)BaseStatus.WaitAttackEnemyCastle:
             {
                 if (!IsCastleAlive(BattleSide.Enemys))
                 {
-                    ChangeStatus((int)BaseStatus.ATTACK_CASTLE_FINISHED);
+                    ChangeStatus((int)BaseStatus.WaitFinishAttackEnemyCastle);
                     ClearTargetEffect();
 
                     break;
@@ -829,24 +829,24 @@ public class SinglePlayerController : PlayerController
                 {
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     OrderUnitToIdle();
                     ClearTargetEffect();
                 }
                 else
                 {
-                    ChangeStatus((int)BaseStatus.ATTACK_CASTLE_INIT);
+                    ChangeStatus((int)BaseStatus.AttackEnemyCastle);
                     OrderIdleUnitToAttackCastle(BattleSide.Enemys);
                 }
 
                 break;
             }
             // ハートマシンに攻撃中
-            case (int)BaseStatus.ATTACK_HEART_MACHINE_INIT_FINISHED:
+            case (int)BaseStatus.WaitAttackEnemyHeartMachine:
             {
                 if (!IsEnemyHeartMachineAlive(myParameter.GetTargetHeartNo()))
                 {
-                    ChangeStatus((int)BaseStatus.ATTACK_HEART_MACHINE_FINISHED);
+                    ChangeStatus((int)BaseStatus.WaitFinishAttackEnemyHeartMachine);
                     ClearTargetEffect();
 
                     break;
@@ -871,20 +871,20 @@ public class SinglePlayerController : PlayerController
                 {
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                     OrderUnitToIdle();
                     ClearTargetEffect();
                 }
                 else
                 {
-                    ChangeStatus((int)BaseStatus.ATTACK_HEART_MACHINE_INIT);
+                    ChangeStatus((int)BaseStatus.AttackEnemyHeartMachine);
                     OrderIdleUnitToAttackHeartMachine(myParameter.GetTargetHeartNo());
                 }
 
                 break;
             }
             // 敵に攻撃終了.
-            case (int)BaseStatus.ATTACK_ENEMY_FINISHED:
+            case (int)BaseStatus.WaitFinishAttackEnemy:
             {
                 if (!animationPlayer.IsBodyPlaying(AnimationType.Attack))
                 {
@@ -897,7 +897,7 @@ public class SinglePlayerController : PlayerController
                         }
                     }
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
 
                     // Play Idle.
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -905,13 +905,13 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 城に攻撃終了.
-            case (int)BaseStatus.ATTACK_CASTLE_FINISHED:
+            case (int)BaseStatus.WaitFinishAttackEnemyCastle:
             {
                 if (!animationPlayer.IsBodyPlaying(AnimationType.Attack))
                 {
                     if (IsCastleAlive(BattleSide.Enemys))
                     {
-                        ChangeStatus((int)BaseStatus.IDLE);
+                        ChangeStatus((int)BaseStatus.Idle);
 
                         // Play Idle.
                         animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -925,7 +925,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // ハートマシンに攻撃終了
-            case (int)BaseStatus.ATTACK_HEART_MACHINE_FINISHED:
+            case (int)BaseStatus.WaitFinishAttackEnemyHeartMachine:
             {
                 if (!animationPlayer.IsBodyPlaying(AnimationType.Attack))
                 {
@@ -934,7 +934,7 @@ public class SinglePlayerController : PlayerController
                         ClearTargetEffect();
                     }
 
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
 
                     // Play Idle.
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -942,7 +942,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // 死亡.
-            case (int)BaseStatus.DIE:
+            case (int)BaseStatus.WaitDead:
             {
                 if (animationPlayer.IsBodyPlaying(AnimationType.Die))
                 {
@@ -956,7 +956,7 @@ public class SinglePlayerController : PlayerController
                     ShowDeadEffect("Play_se_0703", string.Empty);
                     deadWaitCount = 1;
 
-                    ChangeStatus((int)BaseStatus.WAIT_RESPAWN);
+                    ChangeStatus((int)BaseStatus.Dead);
                     base.gameObject.SetActive(false);
 
                     SetSightVisible(false);
@@ -985,7 +985,7 @@ public class SinglePlayerController : PlayerController
                 break;
             }
             // ハートマシンを設置.
-            case (int)BaseStatus.BUILD_HEART_MACHINE:
+            case (int)BaseStatus.Building:
             {
                 RotateWithSlerp(myParameter.GetBuildingHeartPosition(), rotateSpeed);
 
@@ -994,7 +994,7 @@ public class SinglePlayerController : PlayerController
 
                 if (heartMachineParam == null || heartMachineParam.BuildState == HeartMachineController.State.Completed)
                 {
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
 
                     // Play Idle.
                     animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
@@ -1074,7 +1074,7 @@ public class SinglePlayerController : PlayerController
                     }
                     else
                     {
-                        ChangeStatus((int)BaseStatus.IDLE);
+                        ChangeStatus((int)BaseStatus.Idle);
                     }
                 }
 
@@ -1085,7 +1085,7 @@ public class SinglePlayerController : PlayerController
             {
                 if (pandoraBoxManager.IsFinishedOpen(myParameter.GetOpeningBoxId()))
                 {
-                    ChangeStatus((int)BaseStatus.IDLE);
+                    ChangeStatus((int)BaseStatus.Idle);
                 }
                 else
                 {
@@ -1157,33 +1157,33 @@ public class SinglePlayerController : PlayerController
 
             switch (currentStatus)
             {
-                case (int)BaseStatus.IDLE:
-                case (int)BaseStatus.BUILD_HEART_MACHINE:
-                case (int)BaseStatus.INTERPUTION:
+                case (int)BaseStatus.Idle:
+                case (int)BaseStatus.Building:
+                case (int)BaseStatus.GoBackward:
                 case (int)Status.OPENING_PANDORA_BOX_SKILL:
                 {
                     if (queueType == TouchType.Double && ExistsRoot)
                     {
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
-                        ChangeStatus((int)BaseStatus.MOVE_TO_GRID_MOVE);
+                        ChangeStatus((int)BaseStatus.ForceMove);
                         UpdateArraivalPosition();
                         animationPlayer.CrossFade(AnimationType.Run, rotateTime);
                     }
                     else if (queueType == TouchType.Single && ExistsRoot)
                     {
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
-                        ChangeStatus((int)BaseStatus.MOVE_TO_STOP);
+                        ChangeStatus((int)BaseStatus.Move);
                         UpdateArraivalPosition();
                         animationPlayer.CrossFade(AnimationType.Run, rotateTime);
                     }
                     break;
                 }
-                case (int)BaseStatus.TRAIL_MOVING:
+                case (int)BaseStatus.WaitStartTrail:
                 {
                     if (queueType != TouchType.None && ExistsRoot)
                     {
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
-                        ChangeStatus((int)BaseStatus.TRAIL_TO_STOP);
+                        ChangeStatus((int)BaseStatus.Trail);
                         UpdateArraivalPosition();
                         animationPlayer.CrossFade(AnimationType.Run, 0.3f);
                     }
@@ -1191,12 +1191,12 @@ public class SinglePlayerController : PlayerController
                     break;
                 }
                 // 通常移動<Single>.
-                case (int)BaseStatus.MOVE_TO_STOP:
+                case (int)BaseStatus.Move:
                 {
                     if (queueType == TouchType.Double && ExistsRoot)
                     {
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
-                        ChangeStatus((int)BaseStatus.MOVE_TO_GRID_MOVE);
+                        ChangeStatus((int)BaseStatus.ForceMove);
                         UpdateArraivalPosition();
                         animationPlayer.CrossFade(AnimationType.Run, rotateTime);
                     }
@@ -1209,13 +1209,13 @@ public class SinglePlayerController : PlayerController
                     break;
                 }
                 // 通常移動<Double>.
-                case (int)BaseStatus.MOVE_TO_GRID_MOVE:
+                case (int)BaseStatus.ForceMove:
                 {
                     if (queueType != TouchType.None && ExistsRoot)
                     {
                         if (queueType == TouchType.Single)
                         {
-                            ChangeStatus((int)BaseStatus.MOVE_TO_STOP);
+                            ChangeStatus((int)BaseStatus.Move);
                         }
 
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
@@ -1225,16 +1225,16 @@ public class SinglePlayerController : PlayerController
                     break;
                 }
                 // 停止状態or攻撃.
-                case (int)BaseStatus.ATTACK_ENEMY_INIT:
-                case (int)BaseStatus.ATTACK_CASTLE_INIT:
-                case (int)BaseStatus.ATTACK_HEART_MACHINE_INIT:
-                case (int)BaseStatus.ATTACK_ENEMY_INIT_FINISHED:
-                case (int)BaseStatus.ATTACK_ENEMY_FINISHED:
-                case (int)BaseStatus.ATTACK_CASTLE_INIT_FINISHED:
-                case (int)BaseStatus.ATTACK_CASTLE_FINISHED:
-                case (int)BaseStatus.ATTACK_HEART_MACHINE_INIT_FINISHED:
-                case (int)BaseStatus.ATTACK_HEART_MACHINE_FINISHED:
-                case (int)BaseStatus.DEMO_MOVIE_WAITING:
+                case (int)BaseStatus.AttackEnemy:
+                case (int)BaseStatus.AttackEnemyCastle:
+                case (int)BaseStatus.AttackEnemyHeartMachine:
+                case (int)BaseStatus.WaitAttackEnemy:
+                case (int)BaseStatus.WaitFinishAttackEnemy:
+                case (int)BaseStatus.WaitAttackEnemyCastle:
+                case (int)BaseStatus.WaitFinishAttackEnemyCastle:
+                case (int)BaseStatus.WaitAttackEnemyHeartMachine:
+                case (int)BaseStatus.WaitFinishAttackEnemyHeartMachine:
+                case (int)Status.DEMO_MOVIE_WAITING:
                 {
                     if (queueType == TouchType.Double && ExistsRoot)
                     {
@@ -1242,25 +1242,25 @@ public class SinglePlayerController : PlayerController
                         attackCastleSpanFrameCount = 1;
                         attackHeartMachineSpanFrameCount = 1;
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
-                        ChangeStatus((int)BaseStatus.MOVE_TO_GRID_MOVE);
+                        ChangeStatus((int)BaseStatus.ForceMove);
                         UpdateArraivalPosition();
                         animationPlayer.CrossFade(AnimationType.Run, rotateTime);
                     }
                     break;
                 }
                 // 追跡中.
-                case (int)BaseStatus.TRAIL_TO_STOP:
-                case (int)BaseStatus.TRAIL_TO_GRID_MOVE:
+                case (int)BaseStatus.Trail:
+                case (int)BaseStatus.TrailSearch:
                 {
                     if (queueType != TouchType.None && ExistsRoot)
                     {
                         if (queueType == TouchType.Single)
                         {
-                            ChangeStatus((int)BaseStatus.MOVE_TO_STOP);
+                            ChangeStatus((int)BaseStatus.Move);
                         }
                         else if (queueType == TouchType.Double)
                         {
-                            ChangeStatus((int)BaseStatus.MOVE_TO_GRID_MOVE);
+                            ChangeStatus((int)BaseStatus.ForceMove);
                         }
 
                         OrderPlayerUnitToMove(moveCurrent, pGoal, queueType);
@@ -1277,7 +1277,7 @@ public class SinglePlayerController : PlayerController
         {
             switch (currentStatus)
             {
-                case (int)BaseStatus.TRAIL_MOVING:
+                case (int)BaseStatus.WaitStartTrail:
                 {
                     if (!animationPlayer.IsBodyPlaying(AnimationType.Run))
                     {
@@ -1300,7 +1300,7 @@ public class SinglePlayerController : PlayerController
     /// </summary>
     protected void ChangeStateCommonProc()
     {
-        if (currentStatus != (int)BaseStatus.BUILD_HEART_MACHINE
+        if (currentStatus != (int)BaseStatus.Building
             && commonFlagStartBuilding && !isCompletedBuildHeartMachine)
         {
             commonFlagStartBuilding = false;
@@ -1354,7 +1354,7 @@ public class SinglePlayerController : PlayerController
                 base.transform.position = gridConverter.ConvertPosition(myParameter.GetGridPosition());
                 pGoal = gridConverter.ConvertGridPosition(base.transform.position);
                 SendPositionToChaser(base.transform.position);
-                ChangeStatus((int)BaseStatus.IDLE);
+                ChangeStatus((int)BaseStatus.Idle);
                 animationPlayer.Play(AnimationType.Idle);
                 base.transform.rotation = Quaternion.Euler(new Vector3(0, 90, 50));
                 base.gameObject.SetActive(true);
@@ -1443,7 +1443,7 @@ public class SinglePlayerController : PlayerController
         if (myParameter.GetReservedAttackHeartMachineNo() > -1)
         {
             myParameter.SetTargetHeartNo(myParameter.GetReservedAttackHeartMachineNo());
-            ChangeStatus((int)BaseStatus.ATTACK_HEART_MACHINE_INIT);
+            ChangeStatus((int)BaseStatus.AttackEnemyHeartMachine);
             OrderUnitToAttackEnemyHeartMachine(myParameter.GetReservedAttackHeartMachineNo());
             myParameter.SetReservedAttackHeartMachineNo(-1);
             return true;
@@ -1515,7 +1515,7 @@ public class SinglePlayerController : PlayerController
         }
 
         // 反撃.
-        if (isEnableCounter && currentStatus == (int)BaseStatus.IDLE)
+        if (isEnableCounter && currentStatus == (int)BaseStatus.Idle)
         {
             myParameter.SetDamagedEnemyNo(damageBean.FromNo);
 
@@ -1525,13 +1525,13 @@ public class SinglePlayerController : PlayerController
             if (IsTargetEnemyInAttackRange(base.transform.position, current, (int) GetAttackRange(),
                 GetRangeType(), myParameter.GetDamagedEnemyNo()))
             {
-                ChangeStatus((int)BaseStatus.ATTACK_ENEMY_INIT);
+                ChangeStatus((int)BaseStatus.AttackEnemy);
                 myParameter.SetTargetEnemyNo(myParameter.GetDamagedEnemyNo());
             }
             //遠い
             else
             {
-                ChangeStatus((int)BaseStatus.TRAIL_MOVING);
+                ChangeStatus((int)BaseStatus.WaitStartTrail);
                 myParameter.SetTargetEnemyNo(myParameter.GetDamagedEnemyNo());
 
                 Point? trailTarget = GetTrailTargetPoint(base.transform.position, gridConverter.ConvertGridPosition(base.transform.position),
@@ -1739,7 +1739,7 @@ public class SinglePlayerController : PlayerController
             //　攻撃範囲内か.
             if (IsEnemyCastleInAttackRange(position, current, range))
             {
-                ChangeStatus((int)BaseStatus.ATTACK_CASTLE_INIT);
+                ChangeStatus((int)BaseStatus.AttackEnemyCastle);
                 OrderUnitToAttackCastle(BattleSide.Enemys);
 
                 return true;
@@ -1780,7 +1780,7 @@ public class SinglePlayerController : PlayerController
             // ハートマシンは生存しているか.
             if (IsEnemyHeartMachineAlive(enemyHeartMachineId))
             {
-                ChangeStatus((int)BaseStatus.ATTACK_HEART_MACHINE_INIT);
+                ChangeStatus((int)BaseStatus.AttackEnemyHeartMachine);
                 myParameter.SetTargetHeartNo(enemyHeartMachineId);
                 OrderUnitToAttackEnemyHeartMachine(enemyHeartMachineId);
 
@@ -1801,7 +1801,7 @@ public class SinglePlayerController : PlayerController
         int enemyId = GetNearestEnemyId(position, current, range, rangeType);
         if (enemyId > 0)
         {
-            ChangeStatus((int)BaseStatus.ATTACK_ENEMY_INIT);
+            ChangeStatus((int)BaseStatus.AttackEnemy);
             myParameter.SetTargetEnemyNo(enemyId);
             OrderUnitToAttackEnemy(enemyId);
 
@@ -1823,7 +1823,7 @@ public class SinglePlayerController : PlayerController
                     myParameter.GetDamagedEnemyNo(), GetRangeType(), range, GameSide.Player);
                 if (trailTarget != null)
                 {
-                    ChangeStatus((int)BaseStatus.TRAIL_MOVING);
+                    ChangeStatus((int)BaseStatus.WaitStartTrail);
                     myParameter.SetTargetEnemyNo(myParameter.GetDamagedEnemyNo());
                     myParameter.SetTrailTargetPoint((Point) trailTarget);
                     UpdateStartAndGoalPosition(current, (Point) trailTarget);
@@ -1970,13 +1970,13 @@ public class SinglePlayerController : PlayerController
             }
             else
             {
-                ChangeStatus((int)BaseStatus.IDLE);
+                ChangeStatus((int)BaseStatus.Idle);
             }
 
             return;
         }
 
-        ChangeStatus((int)BaseStatus.MOVE_TO_CENTER_FOR_STAY);
+        ChangeStatus((int)BaseStatus.MoveToCenterForStay);
 
         if (!animationPlayer.IsPlaying(AnimationType.Run))
         {

@@ -185,7 +185,7 @@ public class SoundManager : IToolboxSingleton
 	}
 	
 	//	ダウンロード完了後にlistenerを呼ぶ
-	public void DownloadBank( string bankName, Action finishCallback )
+	public void DownloadBank( string bankName, Action finishCallback = null )
 	{
 		// If the bundle is still held, no bank load happens and the caller is only notified.
 		if( m_loader.IsExistBundle( bankName ) == true )
@@ -356,7 +356,7 @@ public class SoundManager : IToolboxSingleton
 	}
 	
 	// ダウンロードしたBGMを再生する
-	public void SimplePlayBgm(string bgmId, GameObject go, Action finishCallback = null)
+	public void SimplePlayBgm(string bgmId, GameObject go = null, Action finishCallback = null)
 	{
 		if (m_nowPlayingBgm == bgmId)
 		{

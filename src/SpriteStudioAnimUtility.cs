@@ -47,7 +47,7 @@ public class SpriteStudioAnimUtility {
 		GameObject newObj = null;
 		SsSprite sprite = null;
 		
-		newObj = GarbezaUIUtility.CreateGameObject(name,  parent, null);
+		newObj = GarbezaUIUtility.CreateGameObject(name,  parent, (GameObject)null);
 		
 		if(newObj != null)
 		{

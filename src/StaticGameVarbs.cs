@@ -649,7 +649,7 @@ public static class StaticGameVarbs
         Toolbox.Get<DescriptionViewManager>().ResetShowedView();
         
         // 音楽停止(必要なバンドルを削除する前に)
-        Toolbox.Get<SoundManager>().StopBgm(null);
+        Toolbox.Get<SoundManager>().StopBgm((Action)null);
 
         // アプリ再起動
         SoftwareResetter.SoftwareReset();

@@ -72,6 +72,7 @@ public class ThinkingEnemyCharacter : ThinkingBase<MultiBattleBaseController>
 			InitCharacterAttacker();
 			break;
 		case BaseParameter.AIType.CharacterDefender:
+		case BaseParameter.AIType.CharacterDefender_L:
 			InitCharacterDefender();
 			break;
 		// The heart attacker adds its attack entries (heart, character, castle) before its move

@@ -9,6 +9,14 @@ using nsRouteSearch;
 /// </summary>
 public abstract class UnitController : BaseController {
 	/// <summary>
+	/// 攻撃準備中・攻撃中の状態 (UnitStatus's numbers, compared with GetStatus())
+	/// </summary>
+	public enum State {
+		Preparing = UnitStatus.ATTACK_ENEMY_START,
+		Attacking = UnitStatus.ATTACK_ENEMY_START_WAIT,
+	}
+
+	/// <summary>
 	/// 攻撃エフェクトのロケーター
 	/// </summary>
 	private Transform m_attackEffectLocator;
@@ -103,12 +111,12 @@ public abstract class UnitController : BaseController {
 		// Die animation callback registered on the multi-battle controller, so it can start the
 		// fade itself.
 		multiBattleUnitController.dieAnimation = () => {
-			animationPlayer.CrossFade(AnimationType.Die);
+			animationPlayer.CrossFade(AnimationType.Die, 0.3f);
 		};
 
 		// Side decides which manager owns the parent; the run-speed calculation reads the parent's
 		// skill rate.
-		if(unitManager.battleSide == BattleSide.Players) {
+		if(unitManager.battleSide == BattleSide.Player) {
 			parentController = playerManager.GetPlayerController(unitManager.parentId);
 		} else {
 			parentController = enemyManager.GetEnemyController(unitManager.parentId);
@@ -179,7 +187,7 @@ public abstract class UnitController : BaseController {
 			// An attack animation left over from the previous swing is faded to idle so the turn
 			// starts from a neutral pose.
 			if (animationPlayer.IsPlaying (AnimationType.Attack) == true) {
-				animationPlayer.CrossFade (AnimationType.Idle);
+				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
 			}
 			ChangeStatus (UnitStatus.ATTACK_ENEMY_TURN);
 			break;
@@ -195,7 +203,7 @@ public abstract class UnitController : BaseController {
 			}
 
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle);
+				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 			}
 			ChangeStatus(UnitStatus.ATTACK_PLAYER_TURN);
 			break;
@@ -287,7 +295,7 @@ public abstract class UnitController : BaseController {
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false)
 			{
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle);
+				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
 			}
 			break;
 
@@ -298,7 +306,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_CASTLE_ENEMY_START:
 		case UnitStatus.ATTACK_CASTLE_PLAYER_START:
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle);
+				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 			}
 			ChangeStatus(currentStatus == UnitStatus.ATTACK_CASTLE_ENEMY_START ? UnitStatus.ATTACK_CASTLE_ENEMY_TURN : UnitStatus.ATTACK_CASTLE_PLAYER_TURN);
 			break;
@@ -347,7 +355,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_PLAYER_END:
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false) {
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle);
+				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
 			}
 			break;
 
@@ -359,7 +367,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_HEART_MACHINE_ENEMY_START:
 		case UnitStatus.ATTACK_HEART_MACHINE_PLAYER_START:
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle);
+				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 			}
 
 			ChangeStatus(currentStatus == UnitStatus.ATTACK_HEART_MACHINE_ENEMY_START ? UnitStatus.ATTACK_HEART_MACHINE_ENEMY_TURN : UnitStatus.ATTACK_HEART_MACHINE_PLAYER_TURN);
@@ -421,7 +429,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.MOVE_HEART_MACHINE_END:
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false) {
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle);
+				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
 			}
 			break;
 		case UnitStatus.DEAD:
@@ -912,7 +920,7 @@ public abstract class UnitController : BaseController {
 		List<int> posList;
 		// Cells held by this side's units under the same parent and by all units of the other side
 		// are gathered, so MakeUnitPosition can place the unit on a cell none of them use.
-		if(unitManager.battleSide == BattleSide.Players) {
+		if(unitManager.battleSide == BattleSide.Player) {
 			posList = playerUnitManager.GetPositions(unitManager.parentId);
 			posList.AddRange(enemyUnitManager.GetPositions());
 			var parentPlayerController = playerManager.GetPlayerController(unitManager.parentId);
@@ -1131,7 +1139,7 @@ public abstract class UnitController : BaseController {
 	/// </summary>
 	/// <param name="unitStatus">遷移するステータス</param>
 	private void RandomAttackPlay(int unitStatus) {
-		animationPlayer.CrossFade(AnimationType.Idle);
+		animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
 		ChangeStatus(unitStatus);
 	}
 

@@ -87,7 +87,7 @@ namespace PvP
             var scene = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
             scene.AnnouncePvPGiveupUser(StaticStatus.OpponentSendData.UserName);
             PhotonManager.Instance.SendBattleResult(PhotonManager.Instance.GetID(), PvpRematchType.NoRematch);
-            PvP.PvCountSetter.SetPvPRematchLog(BattleJudge.Win, PvpRematchType.NoRematch);
+            PvCountSetter.SetPvPRematchLog(BattleJudge.Win, PvpRematchType.NoRematch);
           }
         }
         else

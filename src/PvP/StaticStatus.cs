@@ -208,7 +208,7 @@ namespace PvP
           Console.LogWarning(string.Format("PvP LeaveEvent: SenderID={0} GameStatus={1} IsRematchInterval={2}",
             senderId, battleScene.GetGameState(), IsRematchInterval));
           //Pvpバトル終了後、ステージ退出処理を含む
-          if (battleScene.GetGameState() <= GameStatus.Win || battleScene.GetGameState() == GameStatus.WaitPvPRematch || IsRematchInterval)
+          if (battleScene.GetGameState() <= GameStatus.BattleWin || battleScene.GetGameState() == GameStatus.WaitPvPRematch || IsRematchInterval)
           {
             Console.LogWarning("PvP IsLoadingDisconnect = true");
             IsLoadingDisconnect = true;

@@ -1,0 +1,119 @@
+// Stand-in for the game's asset server: the bundle index (plain text lines) and the bundles, each a zip of its text assets.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.IO.Compression;
+using System.Text;
+using System.Threading.Tasks;
+using Microsoft.AspNetCore.Http;
+
+namespace GameServer
+{
+	public class AssetServer
+	{
+		// name -> zip bytes; the index lists each as "name.bndl,All,size,1,-,crc" (name, category, size, timestamp, hash, crc).
+		readonly SortedDictionary<string, byte[]> bundles = new SortedDictionary<string, byte[]>(StringComparer.Ordinal);
+		readonly byte[] index;
+
+		public AssetServer(MasterData masters)
+		{
+			string folder = Path.Combine(masters.Folder, "bundles");
+			List<string> names = new List<string>();
+			string list = Path.Combine(masters.Folder, "bundles.txt");
+			if (File.Exists(list))
+			{
+				foreach (string raw in File.ReadAllLines(list))
+				{
+					string line = raw.Split('#')[0].Trim();
+					if (line.Length > 0) names.Add(line);
+				}
+			}
+			if (Directory.Exists(folder))
+			{
+				foreach (string dir in Directory.GetDirectories(folder)) names.Add(Path.GetFileName(dir));
+			}
+			// Each character's icon bundle (the game asks for "<modelId>_icn").
+			foreach (KeyValuePair<string, object> c in masters.Get("characters"))
+			{
+				names.Add(MasterData.Dict(c.Value)["modelId"] + "_icn");
+			}
+			foreach (string name in names)
+			{
+				if (!bundles.ContainsKey(name)) bundles[name] = Zip(Path.Combine(folder, name));
+			}
+
+			StringBuilder sb = new StringBuilder();
+			foreach (KeyValuePair<string, byte[]> b in bundles)
+			{
+				sb.Append(b.Key).Append(".bndl,All,").Append(b.Value.Length).Append(",1,-,").Append(Crc(b.Value)).Append('\n');
+			}
+			index = Encoding.UTF8.GetBytes(sb.ToString());
+		}
+
+		// A zip of the folder's files by name (an empty zip when there is no folder: an art bundle).
+		static byte[] Zip(string dir)
+		{
+			using (MemoryStream m = new MemoryStream())
+			{
+				using (ZipArchive zip = new ZipArchive(m, ZipArchiveMode.Create, true))
+				{
+					if (Directory.Exists(dir))
+					{
+						List<string> files = new List<string>(Directory.GetFiles(dir, "*", SearchOption.AllDirectories));
+						files.Sort(StringComparer.Ordinal);
+						foreach (string f in files)
+						{
+							ZipArchiveEntry e = zip.CreateEntry(Path.GetRelativePath(dir, f).Replace('\\', '/'));
+							e.LastWriteTime = new DateTimeOffset(2017, 1, 1, 0, 0, 0, TimeSpan.Zero);
+							using (Stream s = e.Open())
+							{
+								byte[] bytes = File.ReadAllBytes(f);
+								s.Write(bytes, 0, bytes.Length);
+							}
+						}
+					}
+				}
+				return m.ToArray();
+			}
+		}
+
+		// The bundle's version number for the game's cache: changes when the content does.
+		static uint Crc(byte[] bytes)
+		{
+			uint h = 2166136261;
+			foreach (byte b in bytes) h = (h ^ b) * 16777619;
+			return h & 0x7fffffff;
+		}
+
+		public async Task Handle(HttpContext ctx)
+		{
+			string path = ctx.Request.Path.Value ?? "";
+			string file = path.Substring(path.LastIndexOf('/') + 1);
+			byte[] body = null;
+			if (file.EndsWith(".pbdl") || file == "BundleFileList.txt")
+			{
+				body = index;
+				ctx.Response.ContentType = "text/plain";
+			}
+			else if (file.EndsWith(".bndl"))
+			{
+				// "<name>_<crc>.bndl": the game puts the index's crc into the file name.
+				string name = file.Substring(0, file.Length - 5);
+				int us = name.LastIndexOf('_');
+				if (us > 0 && ulong.TryParse(name.Substring(us + 1), out ulong crc) && bundles.ContainsKey(name.Substring(0, us)))
+				{
+					name = name.Substring(0, us);
+				}
+				bundles.TryGetValue(name, out body);
+				ctx.Response.ContentType = "application/octet-stream";
+			}
+			if (body == null)
+			{
+				ctx.Response.StatusCode = 404;
+				return;
+			}
+			ctx.Response.StatusCode = 200;
+			await ctx.Response.Body.WriteAsync(body, 0, body.Length);
+		}
+	}
+}

@@ -1,0 +1,113 @@
+// Stand-in for the game server's user records: kept in memory and in one small JSON file (users.json) in the data folder.
+using System;
+using System.Collections.Generic;
+using System.IO;
+using System.Text.Json;
+
+namespace GameServer
+{
+	public class CarryItem
+	{
+		public int TypeId { get; set; }		// 0 weapon, 1 costume
+		public int CarryId { get; set; }
+		public int Id { get; set; }
+		public int Lv { get; set; } = 1;
+		public int Exp { get; set; }
+		public int Lock { get; set; }
+		public int Equip { get; set; }
+		public string ReceivedDate { get; set; } = "";
+	}
+
+	public class User
+	{
+		public string WoSID { get; set; }
+		public string UserId { get; set; }
+		public string Token { get; set; }
+		public string PrevToken { get; set; } = "";
+		public string LastAid { get; set; } = "";
+		public string Name { get; set; } = "";
+		public int Level { get; set; } = 1;
+		public int Exp { get; set; }
+		public int Gold { get; set; }
+		public int FreeRuby { get; set; }
+		public int ChargeRuby { get; set; }
+		public int Stamina { get; set; }
+		public long StaminaAt { get; set; }
+		public int MyAge { get; set; }
+		public int LoginDays { get; set; }
+		public string LastLoginDate { get; set; } = "";
+		public int DoneGachaTutorial { get; set; }
+		public int PlaySec { get; set; }
+		public int NextCarryId { get; set; } = 1;
+		public List<int> Characters { get; set; } = new List<int>();
+		public List<CarryItem> Items { get; set; } = new List<CarryItem>();
+		public List<string> ReadStories { get; set; } = new List<string>();
+		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
+		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
+		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }
+	}
+
+	public class UserStore
+	{
+		readonly string file;
+		readonly object gate = new object();
+		readonly Dictionary<string, User> byWoSID = new Dictionary<string, User>();
+		readonly Random random = new Random();
+
+		public UserStore(string folder)
+		{
+			Directory.CreateDirectory(folder);
+			file = Path.Combine(folder, "users.json");
+			if (File.Exists(file))
+			{
+				foreach (User u in JsonSerializer.Deserialize<List<User>>(File.ReadAllText(file)))
+				{
+					byWoSID[u.WoSID] = u;
+				}
+			}
+		}
+
+		public object Gate { get { return gate; } }
+
+		public User Find(string wosid)
+		{
+			if (string.IsNullOrEmpty(wosid)) return null;
+			User u;
+			return byWoSID.TryGetValue(wosid, out u) ? u : null;
+		}
+
+		public User Create()
+		{
+			User u = new User();
+			do
+			{
+				u.WoSID = RandomText("0123456789abcdef", 32);
+			}
+			while (byWoSID.ContainsKey(u.WoSID));
+			u.UserId = (100000000 + byWoSID.Count * 7919 + random.Next(1000)).ToString();
+			u.Token = NewToken();
+			byWoSID[u.WoSID] = u;
+			return u;
+		}
+
+		public string NewToken()
+		{
+			return RandomText("ABCDEFGHIJKLMNOPQRSTUVWXYZabcdefghijklmnopqrstuvwxyz0123456789", 32);
+		}
+
+		string RandomText(string chars, int length)
+		{
+			char[] c = new char[length];
+			for (int i = 0; i < length; i++) c[i] = chars[random.Next(chars.Length)];
+			return new string(c);
+		}
+
+		public void Save()
+		{
+			List<User> all = new List<User>(byWoSID.Values);
+			string tmp = file + ".tmp";
+			File.WriteAllText(tmp, JsonSerializer.Serialize(all, new JsonSerializerOptions { WriteIndented = true }));
+			File.Move(tmp, file, true);
+		}
+	}
+}

@@ -1,0 +1,373 @@
+// Stand-in for the engine's player: starts the game at Boot with its servers on loopback, runs the frame loop and reads typed commands.
+using System;
+using System.Collections.Generic;
+using System.Diagnostics;
+using System.IO;
+using System.Net;
+using System.Net.Sockets;
+using System.Reflection;
+using System.Text;
+using System.Threading;
+using UnityEngine;
+using UnityEngine.StandIn;
+
+public static class Player
+{
+	public class Options
+	{
+		// Start the game server and Photon server stand-ins (on free loopback ports) and point the game's host names at them.
+		public bool Servers = true;
+		// Folder for saved data (GAME_DATA_DIR); null keeps the environment's, else ./gamedata.
+		public string DataDir;
+	}
+
+	// The start's table: scenes whose root behaviour has another name than the scene.
+	static readonly string[][] SceneRoots =
+	{
+		new[] { "_System", "SystemInitializer" },
+		new[] { "SceneSingleSelectCharacter", "SceneSelectCharacter" },
+		new[] { "SceneMultiSelectCharacter", "SceneSelectCharacter" },
+		new[] { "ScenePvPSelectCharacter", "SceneSelectCharacter" },
+		new[] { "SceneTutorialBattle", "SceneTutorialBattleBase" },
+	};
+
+	static readonly string[] GameHosts =
+	{
+		"api.app.example", "webview.app.example", "dev.app.example",
+		"staging-api.app.example", "staging-webview.app.example", "obt-api.app.example", "obt-webview.app.example",
+		"cdn.gameresource.example", "origin.gameresource.example", "dev.gameresource.example",
+		"staging.gameresource.example", "obt.gameresource.example", "192.168.233.209",
+	};
+
+	static readonly string[] PhotonHosts = { "app-jp.exitgamescloud.com", "pvp-live.example" };
+
+	static readonly string[] Panels = { "PanelGUI", "PanelFrontGUI", "PanelTopGUI", "PanelSystemGUI" };
+
+	static readonly List<Process> servers = new List<Process>();
+
+	public static int Main(string[] args)
+	{
+		Options options = new Options();
+		foreach (string a in args)
+		{
+			if (a == "--no-servers")
+			{
+				options.Servers = false;
+			}
+			else
+			{
+				System.Console.Error.WriteLine("usage: Player [--no-servers]");
+				return 2;
+			}
+		}
+		AppDomain.CurrentDomain.ProcessExit += (s, e) => Stop();
+		System.Console.CancelKeyPress += (s, e) => Stop();
+		Start(options);
+		string line;
+		while (!Engine.QuitRequested && (line = System.Console.ReadLine()) != null)
+		{
+			string[] parts = line.Trim().Split(new[] { ' ' }, 3, StringSplitOptions.RemoveEmptyEntries);
+			if (parts.Length == 0)
+			{
+				continue;
+			}
+			if (parts[0] == "quit")
+			{
+				break;
+			}
+			System.Console.Write(Run(parts));
+		}
+		Stop();
+		return 0;
+	}
+
+	static string Run(string[] parts)
+	{
+		int n;
+		switch (parts[0])
+		{
+			case "step":
+				Step(parts.Length > 1 && int.TryParse(parts[1], out n) ? n : 1);
+				return "frame " + Time.frameCount + "\n";
+			case "screen":
+				return Screen();
+			case "tap":
+				return parts.Length < 2 ? "usage: tap NAME\n" : Tap(parts[1]) + "\n";
+			case "type":
+				return parts.Length < 2 ? "usage: type NAME TEXT\n" : TypeText(parts[1], parts.Length > 2 ? parts[2] : "") + "\n";
+			default:
+				return "commands: step N | tap NAME | type NAME TEXT | screen | quit\n";
+		}
+	}
+
+	// Sets the data, resources and host settings, starts the servers, and loads the first scene (its root holds Boot).
+	public static void Start(Options options)
+	{
+		string root = RepoRoot();
+		if (options.DataDir != null)
+		{
+			Environment.SetEnvironmentVariable("GAME_DATA_DIR", options.DataDir);
+		}
+		if (string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_RESOURCES_DIR")))
+		{
+			Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(root, "src", "Resources"));
+		}
+		Directory.CreateDirectory(Engine.DataDir);
+		if (options.Servers && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOSTS")))
+		{
+			int gamePort = FreePort();
+			int photonPort = FreePort();
+			StringBuilder map = new StringBuilder("# Written by the start: the game's server names on this machine.\n");
+			foreach (string h in GameHosts)
+			{
+				map.Append(h + " 127.0.0.1:" + gamePort + "\n");
+			}
+			foreach (string h in PhotonHosts)
+			{
+				map.Append(h + " 127.0.0.1:" + photonPort + "\n");
+			}
+			string file = Path.Combine(Engine.DataDir, "hosts");
+			File.WriteAllText(file, map.ToString());
+			Environment.SetEnvironmentVariable("GAME_HOSTS", file);
+			foreach (string h in GameHosts)
+			{
+				Hosts.Set(h, "127.0.0.1:" + gamePort);
+			}
+			foreach (string h in PhotonHosts)
+			{
+				Hosts.Set(h, "127.0.0.1:" + photonPort);
+			}
+			Launch(Path.Combine(root, "stubs", "GameServer", "bin", Configuration(), "net10.0", "GameServer.dll"), "--urls http://127.0.0.1:" + gamePort, gamePort);
+			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), photonPort.ToString(), photonPort);
+		}
+		Engine.Reset();
+		Assembly.Load(new AssemblyName("Game"));
+		foreach (string[] pair in SceneRoots)
+		{
+			Engine.SceneRoots[pair[0]] = pair[1];
+		}
+		UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+	}
+
+	// Advances n frames (each gives the servers a millisecond of wall time); stops early when the game quits.
+	public static void Step(int n)
+	{
+		for (int i = 0; i < n && !Engine.QuitRequested; i++)
+		{
+			Engine.Step();
+			Thread.Sleep(1);
+		}
+	}
+
+	// Ends the servers this start launched.
+	public static void Stop()
+	{
+		lock (servers)
+		{
+			foreach (Process p in servers)
+			{
+				try
+				{
+					if (!p.HasExited)
+					{
+						p.Kill(true);
+					}
+				}
+				catch (Exception)
+				{
+				}
+			}
+			servers.Clear();
+		}
+	}
+
+	public static string Tap(string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			return "no active object " + name;
+		}
+		return UICamera.Tap(go) ? "tapped " + PathOf(go) : "tap did not reach " + PathOf(go);
+	}
+
+	public static string TypeText(string name, string text)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			return "no active object " + name;
+		}
+		return UICamera.TypeText(go, text) ? "typed into " + PathOf(go) : "no input at " + PathOf(go);
+	}
+
+	// The current scene and screen, then the active objects under the screen manager's panels, indented, with labels and buttons.
+	public static string Screen()
+	{
+		Component scenes = FindComponent("SceneManager");
+		Component screens = FindComponent("GarbezaScreenManager");
+		GameObject scene = Member(scenes, "CurrentSceneObject") as GameObject;
+		string screen = Member(screens, "CurrentScreenName") as string;
+		StringBuilder sb = new StringBuilder();
+		sb.Append("scene " + (scene != null ? scene.name : "-") + "  screen " + (string.IsNullOrEmpty(screen) ? "-" : screen) + "  frame " + Time.frameCount + "\n");
+		if (screens != null)
+		{
+			foreach (Transform panel in screens.transform)
+			{
+				if (Array.IndexOf(Panels, panel.name) >= 0 && panel.gameObject.activeInHierarchy)
+				{
+					Write(sb, panel.gameObject, 0);
+				}
+			}
+		}
+		return sb.ToString();
+	}
+
+	static void Write(StringBuilder sb, GameObject go, int depth)
+	{
+		sb.Append(new string(' ', depth * 2)).Append(go.name);
+		foreach (UILabel label in go.GetComponents<UILabel>())
+		{
+			sb.Append(" \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
+		}
+		if (IsButton(go))
+		{
+			sb.Append(" [button]");
+		}
+		sb.Append('\n');
+		foreach (Transform child in go.transform)
+		{
+			if (child.gameObject.activeInHierarchy)
+			{
+				Write(sb, child.gameObject, depth + 1);
+			}
+		}
+	}
+
+	static bool IsButton(GameObject go)
+	{
+		foreach (string name in new[] { "GarbezaUIButton", "InputPartsUI" })
+		{
+			System.Type t = Engine.FindType(name);
+			if (t != null && go.GetComponents(t).Length > 0)
+			{
+				return true;
+			}
+		}
+		foreach (Collider c in go.GetComponents<Collider>())
+		{
+			if (c.enabled)
+			{
+				return true;
+			}
+		}
+		return false;
+	}
+
+	static string PathOf(GameObject go)
+	{
+		string path = go.name;
+		for (Transform t = go.transform.parent; t != null; t = t.parent)
+		{
+			path = t.name + "/" + path;
+		}
+		return path;
+	}
+
+	// The live component of that game class, found without making anything.
+	static Component FindComponent(string typeName)
+	{
+		System.Type t = Engine.FindType(typeName);
+		if (t == null || !typeof(Component).IsAssignableFrom(t))
+		{
+			return null;
+		}
+		return UnityEngine.Object.FindObjectOfType(t) as Component;
+	}
+
+	static object Member(object o, string name)
+	{
+		if (o == null)
+		{
+			return null;
+		}
+		const BindingFlags flags = BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic;
+		PropertyInfo p = o.GetType().GetProperty(name, flags);
+		if (p != null)
+		{
+			return p.GetValue(o);
+		}
+		FieldInfo f = o.GetType().GetField(name, flags);
+		return f != null ? f.GetValue(o) : null;
+	}
+
+	// Starts `dotnet dll args` and waits until it listens on port; it is ended by Stop.
+	static void Launch(string dll, string args, int port)
+	{
+		if (!File.Exists(dll))
+		{
+			System.Console.Error.WriteLine("Player: server not built, not started: " + dll);
+			return;
+		}
+		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args);
+		info.UseShellExecute = false;
+		info.RedirectStandardOutput = true;
+		info.WorkingDirectory = Engine.DataDir;
+		Process p = Process.Start(info);
+		p.OutputDataReceived += (s, e) => { if (e.Data != null) System.Console.Error.WriteLine(e.Data); };
+		p.BeginOutputReadLine();
+		lock (servers)
+		{
+			servers.Add(p);
+		}
+		Stopwatch watch = Stopwatch.StartNew();
+		while (watch.Elapsed.TotalSeconds < 30 && !p.HasExited)
+		{
+			try
+			{
+				using (TcpClient c = new TcpClient())
+				{
+					c.Connect(IPAddress.Loopback, port);
+					return;
+				}
+			}
+			catch (SocketException)
+			{
+				Thread.Sleep(100);
+			}
+		}
+		System.Console.Error.WriteLine("Player: " + Path.GetFileName(dll) + " is not listening on port " + port);
+	}
+
+	static int FreePort()
+	{
+		TcpListener l = new TcpListener(IPAddress.Loopback, 0);
+		l.Start();
+		int port = ((IPEndPoint)l.LocalEndpoint).Port;
+		l.Stop();
+		return port;
+	}
+
+	// The build configuration of this output (bin/<Configuration>/<framework>/), so servers are taken from the same one.
+	static string Configuration()
+	{
+		DirectoryInfo framework = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+		return framework.Parent != null && framework.Parent.Parent != null && framework.Parent.Parent.Name == "bin" ? framework.Parent.Name : "Debug";
+	}
+
+	// The checkout: the first folder above this output (or the current folder) holding src/Game.csproj.
+	static string RepoRoot()
+	{
+		foreach (string start in new[] { AppContext.BaseDirectory, Directory.GetCurrentDirectory() })
+		{
+			for (DirectoryInfo d = new DirectoryInfo(start); d != null; d = d.Parent)
+			{
+				if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj")))
+				{
+					return d.FullName;
+				}
+			}
+		}
+		return Directory.GetCurrentDirectory();
+	}
+}
