@@ -6,15 +6,11 @@ using UnityEngine;
 /// A pop-up of fixed chat phrases, one button each. Tapping a phrase calls ChatButtonFinishCallback
 /// with its button and closes the box.
 /// </summary>
-public class GvGChatBox : MonoBehaviour
+public class GvGChatBox : OpenCloseWindowUI
 {
-	private const string WindowPath = "WindowAll";
-	private const string ShieldPath = "Shield";
 	private const string GridPath = "WindowAll/ButtonGrid";
 	private const string ButtonNameFormat = "ChatButton_{0:00}";
 
-	private CommonOpenClose m_openClose = null;
-	private InputShieldUI m_inputShield = null;
 	private UIGrid m_grid = null;
 	private List<GarbezaUIButton> m_buttons = new List<GarbezaUIButton>();
 	private List<string> m_texts = new List<string>();
@@ -27,15 +23,7 @@ public class GvGChatBox : MonoBehaviour
 	void Awake()
 	{
 		Utility.FindChildAndComponentNullCheck(gameObject, GridPath, out m_grid);
-		Utility.FindChildAndComponentNullCheck(gameObject, ShieldPath, out m_inputShield);
-		if (Utility.FindChildAndComponentNullCheck(gameObject, WindowPath, out m_openClose))
-		{
-			m_openClose.gameObject.SetActive(false);
-		}
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(false);
-		}
+		InitWindow();
 	}
 
 	/// <summary>
@@ -52,69 +40,19 @@ public class GvGChatBox : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 開く
-	/// </summary>
-	public void Open(Action finishCallback)
-	{
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(true);
-		}
-		if (m_openClose == null)
-		{
-			if (finishCallback != null) finishCallback();
-			return;
-		}
-		m_openClose.gameObject.SetActive(true);
-		ApplyButtons();
-		m_openClose.Open(finishCallback);
-	}
-
-	/// <summary>
-	/// 閉じる
-	/// </summary>
-	public void Close(Action finishCallback)
-	{
-		Action closed = () =>
-		{
-			if (m_openClose != null)
-			{
-				m_openClose.gameObject.SetActive(false);
-			}
-			if (m_inputShield != null)
-			{
-				m_inputShield.SetEnable(false);
-			}
-			if (finishCallback != null)
-			{
-				finishCallback();
-			}
-		};
-
-		if (m_openClose == null)
-		{
-			closed();
-			return;
-		}
-		m_openClose.Close(closed);
-	}
-
-	/// <summary>
 	/// UI生成: プレハブから parentObj の下に作る
 	/// </summary>
 	public static GvGChatBox Create(GameObject parentObj, string name = null)
 	{
-		if (string.IsNullOrEmpty(name))
-		{
-			name = "GvGChatBox";
-		}
-		GameObject obj = GarbezaUIUtility.CreateGameObject(name, parentObj, GameConst.COMMON_RESOURCE_PATH + "GvGChatBox");
-		if (obj == null)
-		{
-			Console.LogError("Miss GvGChatBox Create");
-			return null;
-		}
-		return Utility.SetComponent<GvGChatBox>(obj);
+		return CreateWindow<GvGChatBox>(parentObj, name, GameConst.COMMON_RESOURCE_PATH);
+	}
+
+	/// <summary>
+	/// ウィンドウを表示にしたら、開く前にボタンを並べる
+	/// </summary>
+	protected override void OnWindowShown()
+	{
+		ApplyButtons();
 	}
 
 	private void ApplyButtons()

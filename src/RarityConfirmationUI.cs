@@ -1,132 +1,26 @@
-using System;
 using UnityEngine;
 
 /// <summary>
 /// Yes/no window of the item box shown before items of high rarity are sold. The caller sets the
 /// buttons' callbacks (BtnYes, BtnNo) and opens and closes the window.
 /// </summary>
-public class RarityConfirmationUI : MonoBehaviour
+public class RarityConfirmationUI : YesNoWindowUI
 {
-	private const string WindowPath = "WindowAll";
-	private const string ShieldPath = "Shield";
-	private const string ButtonPath = "WindowAll/ButtonAll/";
-
-	// OpenClose
-	private CommonOpenClose m_openClose = null;
-
-	// 入力シールド
-	private InputShieldUI m_inputShield = null;
-
-	#region -------- プロパティ
-	/// <summary>はいボタン</summary>
-	public GarbezaUIButton BtnYes { get; private set; }
-
-	/// <summary>いいえボタン</summary>
-	public GarbezaUIButton BtnNo { get; private set; }
-	#endregion
-
 	#region -------- Unity からのコールバック
 	void Awake()
 	{
-		GarbezaUIButton button;
-		if (Utility.FindChildAndComponentNullCheck(gameObject, ButtonPath + "YesButton", out button))
-		{
-			BtnYes = button;
-			Utility.DisableMultipleInput(BtnYes);
-		}
-		if (Utility.FindChildAndComponentNullCheck(gameObject, ButtonPath + "NoButton", out button))
-		{
-			BtnNo = button;
-			Utility.DisableMultipleInput(BtnNo);
-		}
-
-		Utility.FindChildAndComponentNullCheck(gameObject, ShieldPath, out m_inputShield);
-		if (Utility.FindChildAndComponentNullCheck(gameObject, WindowPath, out m_openClose))
-		{
-			// 閉じた状態で始める
-			m_openClose.gameObject.SetActive(false);
-		}
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(false);
-		}
+		FindYesNoButtons();
+		InitWindow();
 	}
 	#endregion
 
 	#region -------- パブリックメソッド
 	/// <summary>
-	/// 開く
-	/// </summary>
-	/// <param name="finishCallback">開き終わったら</param>
-	public void Open(Action finishCallback = null)
-	{
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(true);
-		}
-		if (m_openClose == null)
-		{
-			if (finishCallback != null) finishCallback();
-			return;
-		}
-		m_openClose.gameObject.SetActive(true);
-		m_openClose.Open(finishCallback);
-	}
-
-	/// <summary>
-	/// 閉じる
-	/// </summary>
-	/// <param name="finishCallback">閉じ終わったら</param>
-	public void Close(Action finishCallback = null)
-	{
-		if (m_openClose == null)
-		{
-			Closed(finishCallback);
-			return;
-		}
-		m_openClose.Close(() => Closed(finishCallback));
-	}
-
-	/// <summary>
-	/// このオブジェクトと子のdepthをオフセット分だけ加算する
-	/// </summary>
-	public void ZtoDepth(int Offset = 0)
-	{
-		GarbezaUIUtility.ZtoDepth(gameObject, Offset);
-	}
-
-	/// <summary>
 	/// UI生成: プレハブから parentObj の下に作る
 	/// </summary>
 	public static RarityConfirmationUI CreateUI(GameObject parentObj, string name = null)
 	{
-		if (string.IsNullOrEmpty(name))
-		{
-			name = "RarityConfirmationUI";
-		}
-		GameObject obj = GarbezaUIUtility.CreateGameObject(name, parentObj, GameConst.VIEW_RESOURCE_PATH + "RarityConfirmationUI");
-		if (obj == null)
-		{
-			Console.LogError("Miss RarityConfirmationUI Create");
-			return null;
-		}
-		return Utility.SetComponent<RarityConfirmationUI>(obj);
+		return CreateWindow<RarityConfirmationUI>(parentObj, name, GameConst.VIEW_RESOURCE_PATH);
 	}
 	#endregion
-
-	private void Closed(Action finishCallback)
-	{
-		if (m_openClose != null)
-		{
-			m_openClose.gameObject.SetActive(false);
-		}
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(false);
-		}
-		if (finishCallback != null)
-		{
-			finishCallback();
-		}
-	}
 }

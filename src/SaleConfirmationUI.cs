@@ -1,4 +1,3 @@
-using System;
 using UnityEngine;
 
 /// <summary>
@@ -6,58 +5,21 @@ using UnityEngine;
 /// the gold they fetch. The caller sets the buttons' callbacks (BtnYes, BtnNo) and opens and closes
 /// the window.
 /// </summary>
-public class SaleConfirmationUI : MonoBehaviour
+public class SaleConfirmationUI : YesNoWindowUI
 {
-	private const string WindowPath = "WindowAll";
-	private const string ShieldPath = "Shield";
-	private const string ButtonPath = "WindowAll/ButtonAll/";
-
-	// OpenClose
-	private CommonOpenClose m_openClose = null;
-
-	// 入力シールド
-	private InputShieldUI m_inputShield = null;
-
 	// 売却数・売却額
 	private UILabel m_saleNum = null;
 	private UILabel m_saleGold = null;
 
-	#region -------- プロパティ
-	/// <summary>はいボタン</summary>
-	public GarbezaUIButton BtnYes { get; private set; }
-
-	/// <summary>いいえボタン</summary>
-	public GarbezaUIButton BtnNo { get; private set; }
-	#endregion
-
 	#region -------- Unity からのコールバック
 	void Awake()
 	{
-		GarbezaUIButton button;
-		if (Utility.FindChildAndComponentNullCheck(gameObject, ButtonPath + "YesButton", out button))
-		{
-			BtnYes = button;
-			Utility.DisableMultipleInput(BtnYes);
-		}
-		if (Utility.FindChildAndComponentNullCheck(gameObject, ButtonPath + "NoButton", out button))
-		{
-			BtnNo = button;
-			Utility.DisableMultipleInput(BtnNo);
-		}
+		FindYesNoButtons();
 
 		Utility.FindChildAndComponentNullCheck(gameObject, WindowPath + "/SellNumAll/Num", out m_saleNum);
 		Utility.FindChildAndComponentNullCheck(gameObject, WindowPath + "/SellGoldAll/Gold", out m_saleGold);
 
-		Utility.FindChildAndComponentNullCheck(gameObject, ShieldPath, out m_inputShield);
-		if (Utility.FindChildAndComponentNullCheck(gameObject, WindowPath, out m_openClose))
-		{
-			// 閉じた状態で始める
-			m_openClose.gameObject.SetActive(false);
-		}
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(false);
-		}
+		InitWindow();
 	}
 	#endregion
 
@@ -79,78 +41,11 @@ public class SaleConfirmationUI : MonoBehaviour
 	}
 
 	/// <summary>
-	/// 開く
-	/// </summary>
-	/// <param name="finishCallback">開き終わったら</param>
-	public void Open(Action finishCallback = null)
-	{
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(true);
-		}
-		if (m_openClose == null)
-		{
-			if (finishCallback != null) finishCallback();
-			return;
-		}
-		m_openClose.gameObject.SetActive(true);
-		m_openClose.Open(finishCallback);
-	}
-
-	/// <summary>
-	/// 閉じる
-	/// </summary>
-	/// <param name="finishCallback">閉じ終わったら</param>
-	public void Close(Action finishCallback = null)
-	{
-		if (m_openClose == null)
-		{
-			Closed(finishCallback);
-			return;
-		}
-		m_openClose.Close(() => Closed(finishCallback));
-	}
-
-	/// <summary>
-	/// このオブジェクトと子のdepthをオフセット分だけ加算する
-	/// </summary>
-	public void ZtoDepth(int Offset = 0)
-	{
-		GarbezaUIUtility.ZtoDepth(gameObject, Offset);
-	}
-
-	/// <summary>
 	/// UI生成: プレハブから parentObj の下に作る
 	/// </summary>
 	public static SaleConfirmationUI CreateUI(GameObject parentObj, string name = null)
 	{
-		if (string.IsNullOrEmpty(name))
-		{
-			name = "SaleConfirmationUI";
-		}
-		GameObject obj = GarbezaUIUtility.CreateGameObject(name, parentObj, GameConst.VIEW_RESOURCE_PATH + "SaleConfirmationUI");
-		if (obj == null)
-		{
-			Console.LogError("Miss SaleConfirmationUI Create");
-			return null;
-		}
-		return Utility.SetComponent<SaleConfirmationUI>(obj);
+		return CreateWindow<SaleConfirmationUI>(parentObj, name, GameConst.VIEW_RESOURCE_PATH);
 	}
 	#endregion
-
-	private void Closed(Action finishCallback)
-	{
-		if (m_openClose != null)
-		{
-			m_openClose.gameObject.SetActive(false);
-		}
-		if (m_inputShield != null)
-		{
-			m_inputShield.SetEnable(false);
-		}
-		if (finishCallback != null)
-		{
-			finishCallback();
-		}
-	}
 }
