@@ -277,7 +277,8 @@ public class SceneManager : IToolboxSingleton
 	private void FindLoaded()
 	{
 		GameObject root = GameObject.Find(m_loadingName);
-		if (root == null || root == m_oldObject)
+		// The new scene starts once the last screen of the old one has ended.
+		if (root == null || root == m_oldObject || (Toolbox.IsExist<GarbezaScreenManager>() && !Toolbox.Get<GarbezaScreenManager>().IsStable))
 		{
 			return;
 		}

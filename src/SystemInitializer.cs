@@ -42,6 +42,9 @@ public class SystemInitializer : MonoBehaviour
 		Create<WarehouseExtensionManager>();
 		Create<WebViewManager>();
 		Create<PartytrackManager>();
+
+		// The tap effect lives in the system scene; Boot makes it only where a scene lacks it.
+		Create<TapEffectManager>();
 	}
 
 	private IEnumerator Start()
@@ -57,6 +60,7 @@ public class SystemInitializer : MonoBehaviour
 	private bool IsAllRegistered()
 	{
 		return Toolbox.IsExist<SceneManager>()
+			&& Toolbox.IsExist<TapEffectManager>()
 			&& Toolbox.IsExist<DebugManager>()
 			&& Toolbox.IsExist<GarbezaSystemText>()
 			&& Toolbox.IsExist<TimeManager>()

@@ -137,8 +137,8 @@ public static class Player
 			{
 				Hosts.Set(h, "127.0.0.1:" + photonPort);
 			}
-			Launch(Path.Combine(root, "stubs", "GameServer", "bin", Configuration(), "net10.0", "GameServer.dll"), "--urls http://127.0.0.1:" + gamePort, gamePort);
-			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), photonPort.ToString(), photonPort);
+			Launch(Path.Combine(root, "stubs", "GameServer", "bin", Configuration(), "net10.0", "GameServer.dll"), new[] { "--urls", "http://127.0.0.1:" + gamePort }, gamePort);
+			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), new[] { photonPort.ToString() }, photonPort);
 		}
 		Engine.Reset();
 		Assembly.Load(new AssemblyName("Game"));
@@ -201,7 +201,7 @@ public static class Player
 		return UICamera.TypeText(go, text) ? "typed into " + PathOf(go) : "no input at " + PathOf(go);
 	}
 
-	// The current scene and screen, then the active objects under the screen manager's panels, indented, with labels and buttons.
+	// The current scene and screen, then the active UI objects under the screen manager's panels, indented, with labels and buttons.
 	public static string Screen()
 	{
 		Component scenes = FindComponent("SceneManager");
@@ -223,25 +223,34 @@ public static class Player
 		return sb.ToString();
 	}
 
-	static void Write(StringBuilder sb, GameObject go, int depth)
+	// Writes the object if it is a panel, shows a widget or a button, or has such an object below it.
+	static bool Write(StringBuilder sb, GameObject go, int depth)
 	{
+		StringBuilder below = new StringBuilder();
+		bool shown = false;
+		foreach (Transform child in go.transform)
+		{
+			if (child.gameObject.activeInHierarchy)
+			{
+				shown |= Write(below, child.gameObject, depth + 1);
+			}
+		}
+		bool button = IsButton(go);
+		if (depth > 0 && !shown && !button && go.GetComponents<UIWidget>().Length == 0)
+		{
+			return false;
+		}
 		sb.Append(new string(' ', depth * 2)).Append(go.name);
 		foreach (UILabel label in go.GetComponents<UILabel>())
 		{
 			sb.Append(" \"").Append((label.text ?? "").Replace("\n", "\\n")).Append('"');
 		}
-		if (IsButton(go))
+		if (button)
 		{
 			sb.Append(" [button]");
 		}
-		sb.Append('\n');
-		foreach (Transform child in go.transform)
-		{
-			if (child.gameObject.activeInHierarchy)
-			{
-				Write(sb, child.gameObject, depth + 1);
-			}
-		}
+		sb.Append('\n').Append(below);
+		return true;
 	}
 
 	static bool IsButton(GameObject go)
@@ -302,15 +311,28 @@ public static class Player
 	}
 
 	// Starts `dotnet dll args` and waits until it listens on port; it is ended by Stop.
-	static void Launch(string dll, string args, int port)
+	static void Launch(string dll, string[] args, int port)
 	{
 		if (!File.Exists(dll))
 		{
 			System.Console.Error.WriteLine("Player: server not built, not started: " + dll);
 			return;
 		}
-		ProcessStartInfo info = new ProcessStartInfo("dotnet", "\"" + dll + "\" " + args);
+		ProcessStartInfo info = new ProcessStartInfo(OperatingSystem.IsWindows() ? "dotnet" : "sh");
+		if (!OperatingSystem.IsWindows())
+		{
+			// The shell ends the server once this process's end closes its input, even when this process dies abruptly.
+			info.ArgumentList.Add("-c");
+			info.ArgumentList.Add("dotnet \"$@\" & read _; kill $!");
+			info.ArgumentList.Add("sh");
+		}
+		info.ArgumentList.Add(dll);
+		foreach (string a in args)
+		{
+			info.ArgumentList.Add(a);
+		}
 		info.UseShellExecute = false;
+		info.RedirectStandardInput = true;
 		info.RedirectStandardOutput = true;
 		info.WorkingDirectory = Engine.DataDir;
 		Process p = Process.Start(info);

@@ -1,4 +1,4 @@
-// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass (no Java here: every call gives the default).
+// Stand-in for the Unity engine: AndroidJavaObject and AndroidJavaClass (no Java here: a call gives a blank object, the string "1.0.0" (the device's app version) or the default).
 namespace UnityEngine
 {
 	public class AndroidJavaObject : System.IDisposable
@@ -7,9 +7,10 @@ namespace UnityEngine
 		{
 		}
 
-		public T Get<T>(string fieldName) { return default(T); }
-		public T GetStatic<T>(string fieldName) { return default(T); }
-		public T Call<T>(string methodName, params object[] args) { return default(T); }
+		static T Blank<T>() { object o = typeof(T) == typeof(AndroidJavaObject) ? new AndroidJavaObject("") : typeof(T) == typeof(string) ? (object)"1.0.0" : default(T); return (T)o; }
+		public T Get<T>(string fieldName) { return Blank<T>(); }
+		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
+		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
 		public void Call(string methodName, params object[] args) { }
 		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
 		public void CallStatic(string methodName, params object[] args) { }

@@ -50,6 +50,7 @@ namespace UnityEngine.StandIn
 		internal static Component AddMissing(GameObject go, Type type)
 		{
 			if (!CanAdd(type)) return null;
+			if (go.transform.parent != null && HeldAbove(go.transform.parent.gameObject, type) != null) return null;
 			return Engine.AddComponent(go, type, true);
 		}
 
