@@ -10,7 +10,7 @@ using MiniJSON;
 
 namespace GameServer
 {
-	public class GameApi
+	public partial class GameApi
 	{
 		delegate void Handler(Request req, string operate, Dictionary<string, object> param, List<object> reply);
 
@@ -50,7 +50,13 @@ namespace GameServer
 			// A master without a data file gets the plain empty answer.
 			foreach (string m in AddListMasters) if (masters.Has(m)) handlers[m] = AddListMaster;
 			foreach (string m in WholeMasters) if (masters.Has(m)) handlers[m] = WholeMaster;
+			// The requests of the tutorial and the home, in their own files.
+			RegisterTutorial();
+			RegisterHome();
 		}
+
+		partial void RegisterTutorial();
+		partial void RegisterHome();
 
 		public async Task Handle(HttpContext ctx)
 		{
