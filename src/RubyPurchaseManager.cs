@@ -1,5 +1,4 @@
 using System;
-using System.Collections;
 using System.Collections.Generic;
 using UnityEngine;
 
@@ -10,7 +9,7 @@ using UnityEngine;
 /// The app store side is a billing stand-in (BillingStandIn below): it answers unpaid, so no
 /// product is ever purchased and every purchase attempt is cancelled, unless a test sets its hook.
 /// </summary>
-public class RubyPurchaseManager : IToolboxSingleton
+public class RubyPurchaseManager : FrontTopWindowManager
 {
 	/// <summary>
 	/// Stand-in for the app store billing plug-in: no product is owned and purchases are cancelled.
@@ -32,24 +31,17 @@ public class RubyPurchaseManager : IToolboxSingleton
 	const string FrontWindowPath = "2D/Parts/Common/AnchorRubyFrontWindow";
 	const string TopWindowPath = "2D/Parts/Common/AnchorRubyTopWindow";
 
-	Action m_hideFinishCallback;
 	Action m_purchaseFinishCallback;
 	Action m_pushCloseButtonCallback;
-	readonly List<GameObject> m_productObjects = new List<GameObject>();
 	List<RubyData> m_products = new List<RubyData>();
 	RubyData m_selected;
 
+	public RubyPurchaseManager()
+		: base(FrontWindowName, FrontWindowPath, TopWindowName, TopWindowPath)
+	{
+	}
+
 	public bool IsWindowActive { get; private set; }
-
-	GarbezaScreenManager ScreenManager
-	{
-		get { return Toolbox.Get<GarbezaScreenManager>(); }
-	}
-
-	ServerConnectManager ServerConnect
-	{
-		get { return Toolbox.Get<ServerConnectManager>(); }
-	}
 
 	protected override void Awake()
 	{
@@ -59,26 +51,22 @@ public class RubyPurchaseManager : IToolboxSingleton
 
 	public bool ExistsRubyFrontWindow()
 	{
-		return ScreenManager.GetGameObject(GarbezaScreenManager.Layer.FrontGUI, FrontWindowName) != null;
+		return FrontWindow != null;
 	}
 
 	public bool ExistsRubyTopWindow()
 	{
-		return ScreenManager.GetGameObject(GarbezaScreenManager.Layer.TopGUI, TopWindowName) != null;
+		return TopWindow != null;
 	}
 
 	public void MakeRubyFrontWindow()
 	{
-		GameObject window = MakeWindow(GarbezaScreenManager.Layer.FrontGUI, FrontWindowName, FrontWindowPath);
-		SetButton(window, "UIButton_Close", OnPushClose);
-		m_productObjects.Clear();
+		MakeFrontWindow(OnPushClose);
 	}
 
 	public void MakeRubyTopWindow()
 	{
-		GameObject window = MakeWindow(GarbezaScreenManager.Layer.TopGUI, TopWindowName, TopWindowPath);
-		SetButton(window, "UIButton_Yes", OnConfirmPurchase);
-		SetButton(window, "UIButton_No", () => SetWindowActive(GarbezaScreenManager.Layer.TopGUI, TopWindowName, false));
+		MakeTopWindow(OnConfirmPurchase, () => SetTopWindowActive(false));
 	}
 
 	/// <summary>
@@ -88,36 +76,13 @@ public class RubyPurchaseManager : IToolboxSingleton
 	public void Show(bool flag)
 	{
 		IsWindowActive = true;
-		SetWindowActive(GarbezaScreenManager.Layer.FrontGUI, FrontWindowName, true);
+		SetFrontWindowActive(true);
 		ServerConnect.PostRequest(ReqID.RubyAndroidProduct, ShowProductList, null);
 	}
 
-	/// <summary>
-	/// Closes both windows; a frame later (when the window is gone, so a callback set right after
-	/// this call is the one that runs) runs once the callback set by SetHideFinishCallback.
-	/// </summary>
-	public void Hide()
+	protected override void OnHideFinish()
 	{
-		SetWindowActive(GarbezaScreenManager.Layer.TopGUI, TopWindowName, false);
-		SetWindowActive(GarbezaScreenManager.Layer.FrontGUI, FrontWindowName, false);
-		StartCoroutine(HideFinish());
-	}
-
-	IEnumerator HideFinish()
-	{
-		yield return null;
 		IsWindowActive = false;
-		Action callback = m_hideFinishCallback;
-		m_hideFinishCallback = null;
-		if (callback != null)
-		{
-			callback();
-		}
-	}
-
-	public void SetHideFinishCallback(Action callback)
-	{
-		m_hideFinishCallback = callback;
 	}
 
 	public void SetPurchaseFinishCallback(Action callback)
@@ -130,61 +95,18 @@ public class RubyPurchaseManager : IToolboxSingleton
 		m_pushCloseButtonCallback = callback;
 	}
 
-	GameObject MakeWindow(GarbezaScreenManager.Layer layer, string name, string path)
-	{
-		GameObject window = GarbezaUIUtility.CreateGameObject(name, ScreenManager.GetPanel(layer), path);
-		ScreenManager.AddObject(layer, window, false);
-		window.SetActive(false);
-		return window;
-	}
-
-	void SetWindowActive(GarbezaScreenManager.Layer layer, string name, bool active)
-	{
-		GameObject window = ScreenManager.GetGameObject(layer, name);
-		if (window != null)
-		{
-			window.SetActive(active);
-		}
-	}
-
-	static GarbezaUIButton SetButton(GameObject window, string path, Action action)
-	{
-		GarbezaUIButton button = window.transform.Find(path).gameObject.GetComponent<GarbezaUIButton>();
-		button.FinishCallback = (GarbezaUIButton b) => action();
-		return button;
-	}
-
-	static void SetLabel(GameObject parent, string path, string text)
-	{
-		parent.transform.Find(path).gameObject.GetComponent<UILabel>().text = text;
-	}
-
 	void ShowProductList()
 	{
-		GameObject window = ScreenManager.GetGameObject(GarbezaScreenManager.Layer.FrontGUI, FrontWindowName);
-		if (window == null || StaticGameVarbs.RubyDataList == null)
+		if (StaticGameVarbs.RubyDataList == null)
 		{
 			return;
 		}
 		List<RubyData> products = new List<RubyData>(StaticGameVarbs.RubyDataList);
 		products.Sort((a, b) => a.Order.CompareTo(b.Order));
-		for (int i = 0; i < products.Count; i++)
+		if (ShowList("ProductList/Product", products, OnSelectProduct, p => string.Format("{0} {1}", p.RubyText, p.Price)))
 		{
-			if (i == m_productObjects.Count)
-			{
-				int index = i;
-				GarbezaUIButton button = SetButton(window, "ProductList/Product" + (i + 1), () => OnSelectProduct(index));
-				m_productObjects.Add(button.gameObject);
-			}
-			RubyData product = products[i];
-			SetLabel(m_productObjects[i], "Label", string.Format("{0} {1}", product.RubyText, product.Price));
-			m_productObjects[i].SetActive(true);
+			m_products = products;
 		}
-		for (int i = products.Count; i < m_productObjects.Count; i++)
-		{
-			m_productObjects[i].SetActive(false);
-		}
-		m_products = products;
 	}
 
 	void OnSelectProduct(int index)
@@ -194,7 +116,7 @@ public class RubyPurchaseManager : IToolboxSingleton
 			return;
 		}
 		m_selected = m_products[index];
-		GameObject top = ScreenManager.GetGameObject(GarbezaScreenManager.Layer.TopGUI, TopWindowName);
+		GameObject top = TopWindow;
 		if (top == null)
 		{
 			return;
@@ -209,7 +131,7 @@ public class RubyPurchaseManager : IToolboxSingleton
 	/// </summary>
 	void OnConfirmPurchase()
 	{
-		SetWindowActive(GarbezaScreenManager.Layer.TopGUI, TopWindowName, false);
+		SetTopWindowActive(false);
 		if (m_selected == null)
 		{
 			return;
