@@ -1,5 +1,7 @@
 // The game's own base of every screen: the lifecycle that GarbezaScreenManager starts and ends.
 using System;
+using System.Collections.Generic;
+using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -35,9 +37,41 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 	public UIAtlas[] Atlases { get { return m_atlases ?? new UIAtlas[0]; } }
 
 	/// <summary>
-	/// Part prefabs the screen manager builds on the panels before Initialize.
+	/// Part prefabs the screen manager builds on the panels before Initialize. No screen prefab exists here:
+	/// a screen without parts gets, as its prefab held them, a blank part for each anchor its string constants
+	/// name ("Anchor..."; "...Front" on the front panel).
 	/// </summary>
-	public GameObject[] Parts { get { return m_parts; } }
+	public GameObject[] Parts
+	{
+		get
+		{
+			if (m_parts.Length == 0)
+			{
+				m_parts = PlaceholderParts();
+			}
+			return m_parts;
+		}
+	}
+
+	private GameObject[] PlaceholderParts()
+	{
+		List<GameObject> parts = new List<GameObject>();
+		for (Type t = GetType(); t != typeof(GarbezaScreenBase); t = t.BaseType)
+		{
+			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				string name = f.IsLiteral ? f.GetRawConstantValue() as string : null;
+				if (name == null || !name.StartsWith("Anchor") || name.Contains("/") || parts.Exists(p => p.name == name))
+				{
+					continue;
+				}
+				GameObject part = Resources.Load(name) as GameObject;
+				part.layer = LayerMask.NameToLayer(name.EndsWith("Front") ? "FrontGUI" : "GUI");
+				parts.Add(part);
+			}
+		}
+		return parts.ToArray();
+	}
 
 	/// <summary>
 	/// True once the screen has started and until it is asked to end.

@@ -13,6 +13,8 @@ namespace GameServer
 	{
 		// name -> zip bytes; the index lists each as "name.bndl,All,size,1,-,crc" (name, category, size, timestamp, hash, crc).
 		readonly SortedDictionary<string, byte[]> bundles = new SortedDictionary<string, byte[]>(StringComparer.Ordinal);
+		// name -> the game's bundle category when bundles.txt gives one (art the game counts as a download: DesignWork3D/2D, SoundWork).
+		readonly Dictionary<string, string> categories = new Dictionary<string, string>();
 		readonly byte[] index;
 
 		public AssetServer(MasterData masters)
@@ -24,8 +26,9 @@ namespace GameServer
 			{
 				foreach (string raw in File.ReadAllLines(list))
 				{
-					string line = raw.Split('#')[0].Trim();
-					if (line.Length > 0) names.Add(line);
+					string[] words = raw.Split('#')[0].Split((char[])null, StringSplitOptions.RemoveEmptyEntries);
+					if (words.Length > 0) names.Add(words[0]);
+					if (words.Length > 1) categories[words[0]] = words[1];
 				}
 			}
 			if (Directory.Exists(folder))
@@ -36,6 +39,7 @@ namespace GameServer
 			foreach (KeyValuePair<string, object> c in masters.Get("characters"))
 			{
 				names.Add(MasterData.Dict(c.Value)["modelId"] + "_icn");
+				categories.TryAdd(MasterData.Dict(c.Value)["modelId"] + "_icn", "DesignWork2D");
 			}
 			foreach (string name in names)
 			{
@@ -45,7 +49,7 @@ namespace GameServer
 			StringBuilder sb = new StringBuilder();
 			foreach (KeyValuePair<string, byte[]> b in bundles)
 			{
-				sb.Append(b.Key).Append(".bndl,All,").Append(b.Value.Length).Append(",1,-,").Append(Crc(b.Value)).Append('\n');
+				sb.Append(b.Key).Append(".bndl,").Append(categories.GetValueOrDefault(b.Key, "All")).Append(',').Append(b.Value.Length).Append(",1,-,").Append(Crc(b.Value)).Append('\n');
 			}
 			index = Encoding.UTF8.GetBytes(sb.ToString());
 		}

@@ -134,9 +134,18 @@ namespace GameServer
 
 			List<object> reply = new List<object>();
 			reply.Add(new Dictionary<string, object> { { "bundle", (string)config["bundleStamp"] } });
-			for (int i = 1; i < sections.Count; i++)
+			// firstRun is answered first: the common sections (pvCounter, …) come before it and need its new user.
+			List<object> order = sections.GetRange(1, sections.Count - 1);
+			int first = order.FindIndex(o => o is Dictionary<string, object> d && d.GetValueOrDefault("operate") as string == "firstRun");
+			if (first > 0)
 			{
-				Dictionary<string, object> section = sections[i] as Dictionary<string, object>;
+				object firstRun = order[first];
+				order.RemoveAt(first);
+				order.Insert(0, firstRun);
+			}
+			foreach (object o in order)
+			{
+				Dictionary<string, object> section = o as Dictionary<string, object>;
 				if (section == null || !(section.GetValueOrDefault("operate") is string)) continue;
 				string operate = (string)section["operate"];
 				Dictionary<string, object> param = MasterData.Dict(section.GetValueOrDefault("params"));

@@ -42,6 +42,14 @@ namespace GameServer
 		public List<int> Characters { get; set; } = new List<int>();
 		public List<CarryItem> Items { get; set; } = new List<CarryItem>();
 		public List<string> ReadStories { get; set; } = new List<string>();
+		public string LoginBonusDate { get; set; } = "";
+		public int LoginBonusCount { get; set; }
+		public int SoloWins { get; set; }
+		public int SoloBattles { get; set; }
+		public int MultiWins { get; set; }
+		public int MultiBattles { get; set; }
+		public int PvpWins { get; set; }
+		public int PvpBattles { get; set; }
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }

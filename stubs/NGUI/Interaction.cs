@@ -79,7 +79,8 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>
 	/// Types text into the UIInput on target (or below it): its value becomes the text, raising
-	/// onChange, then it is submitted, raising onSubmit, as pressing return does.
+	/// onChange, then it is submitted, raising onSubmit, as pressing return does. With no UIInput there,
+	/// the text goes to the on-screen keyboard the game opened, if one is open.
 	/// </summary>
 	public static bool TypeText(GameObject target, string text)
 	{
@@ -87,12 +88,13 @@ public class UICamera : MonoBehaviour
 		{
 			return false;
 		}
-		UIInput[] inputs = target.GetComponents<UIInput>();
-		UIInput input = inputs.Length > 0 ? inputs[0] : target.GetComponentInChildren<UIInput>();
-		if (input == null)
+		// Only an input that is there (GetComponentInChildren would make one on a placeholder).
+		UIInput[] inputs = target.GetComponentsInChildren<UIInput>();
+		if (inputs.Length == 0)
 		{
-			return false;
+			return UnityEngine.StandIn.Keyboard.Type(text);
 		}
+		UIInput input = inputs[0];
 		input.value = text;
 		input.Submit();
 		return true;

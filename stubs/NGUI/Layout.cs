@@ -206,6 +206,12 @@ public class UICenterOnChild : MonoBehaviour
 
 	public GameObject centeredObject { get { return mCentered; } }
 
+	// The grid starts centred on its nearest child (screens read their first choice from onCenter).
+	void Start()
+	{
+		Recenter();
+	}
+
 	/// <summary>Centres the active child nearest to the centre of the view.</summary>
 	public void Recenter()
 	{

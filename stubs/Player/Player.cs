@@ -45,6 +45,9 @@ public static class Player
 
 	static readonly List<Process> servers = new List<Process>();
 
+	// Set when Start wrote the host map for servers it launched; Stop then drops it, so a later Start launches them again.
+	static bool ownHosts;
+
 	public static int Main(string[] args)
 	{
 		Options options = new Options();
@@ -113,6 +116,11 @@ public static class Player
 			Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(root, "src", "Resources"));
 		}
 		Directory.CreateDirectory(Engine.DataDir);
+		// A new data folder starts with no saved settings, even when an earlier start in this process kept some in memory.
+		if (!File.Exists(Path.Combine(Application.persistentDataPath, "playerprefs.json")))
+		{
+			PlayerPrefs.DeleteAll();
+		}
 		if (options.Servers && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOSTS")))
 		{
 			int gamePort = FreePort();
@@ -129,6 +137,7 @@ public static class Player
 			string file = Path.Combine(Engine.DataDir, "hosts");
 			File.WriteAllText(file, map.ToString());
 			Environment.SetEnvironmentVariable("GAME_HOSTS", file);
+			ownHosts = true;
 			foreach (string h in GameHosts)
 			{
 				Hosts.Set(h, "127.0.0.1:" + gamePort);
@@ -142,6 +151,12 @@ public static class Player
 		}
 		Engine.Reset();
 		Assembly.Load(new AssemblyName("Game"));
+		// The game reads its saved settings once a process: a later start in this process reads them again, as a new process would.
+		FieldInfo loaded = Engine.FindType("PlayerPreference")?.GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic);
+		if (loaded != null)
+		{
+			loaded.SetValue(null, false);
+		}
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
@@ -171,6 +186,7 @@ public static class Player
 					if (!p.HasExited)
 					{
 						p.Kill(true);
+						p.WaitForExit(5000);
 					}
 				}
 				catch (Exception)
@@ -178,6 +194,11 @@ public static class Player
 				}
 			}
 			servers.Clear();
+		}
+		if (ownHosts)
+		{
+			Environment.SetEnvironmentVariable("GAME_HOSTS", null);
+			ownHosts = false;
 		}
 	}
 

@@ -7,7 +7,7 @@ namespace UnityEngine
 
 		public string text { get; set; }
 		public bool active { get; set; }
-		public bool done { get; private set; }
+		public bool done { get; internal set; }
 
 		public static TouchScreenKeyboard Open(string text, TouchScreenKeyboardType keyboardType)
 		{
@@ -19,6 +19,7 @@ namespace UnityEngine
 			TouchScreenKeyboard k = new TouchScreenKeyboard();
 			k.text = text ?? "";
 			k.active = true;
+			StandIn.Keyboard.Current = k;
 			return k;
 		}
 	}
