@@ -38,8 +38,8 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 
 	/// <summary>
 	/// Part prefabs the screen manager builds on the panels before Initialize. No screen prefab exists here:
-	/// a screen without parts gets, as its prefab held them, a blank part for each anchor its string constants
-	/// name ("Anchor..."; "...Front" on the front panel).
+	/// a screen without parts gets, as its prefab held them, a blank part for each anchor named after the screen
+	/// or by its string constants ("Anchor..."; "...Front" on the front panel).
 	/// </summary>
 	public GameObject[] Parts
 	{
@@ -58,9 +58,15 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 		List<GameObject> parts = new List<GameObject>();
 		for (Type t = GetType(); t != typeof(GarbezaScreenBase); t = t.BaseType)
 		{
+			// The screen's own anchors, named after it (ScreenTitle: AnchorTitle, AnchorTitleFront), which some screens
+			// name only inside a path; then the anchors its string constants name.
+			List<string> names = new List<string> { t.Name.Replace("Screen", "Anchor"), t.Name.Replace("Screen", "Anchor") + "Front" };
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
-				string name = f.IsLiteral ? f.GetRawConstantValue() as string : null;
+				names.Add(f.IsLiteral ? f.GetRawConstantValue() as string : null);
+			}
+			foreach (string name in names)
+			{
 				if (name == null || !name.StartsWith("Anchor") || name.Contains("/") || parts.Exists(p => p.name == name))
 				{
 					continue;

@@ -2,7 +2,8 @@ using System;
 using System.IO;
 using Xunit;
 
-// Title start to home for a player who has finished the tutorial: FirstUpdateHome → SceneLoadResource → SceneHome / ScreenHome.
+// Title start to home for a player who has finished the tutorial: FirstUpdateHome → SceneLoadResource → SceneHome / ScreenHome,
+// its menus, and its daily pop-ups (news, login bonus board).
 public class HomeTests
 {
 	static string StepUntil(Func<string, bool> done, int tries)
@@ -41,6 +42,30 @@ public class HomeTests
 			Assert.Contains("Num \"50\"", home);
 			Assert.NotNull(StaticGameVarbs.CastleResource);
 			Assert.Equal(6, StaticGameVarbs.CharacterList.Count);
+			// The title's parts ended with the title.
+			Assert.DoesNotContain("AnchorTitle", home);
+			Assert.StartsWith("no active object", Player.Tap("TapToStartButton"));
+			// The main and sub menus.
+			foreach (string name in new[] { "SelectStage", "MultiSelectCharacter", "PvPSelectCharacter", "Equipment", "GachaShop", "Ruby", "Guild", "Post", "Mission", "Option", "News" })
+			{
+				Assert.Contains(name + " [button]", home);
+			}
+
+			// The daily pop-ups: the news web view, closed with its back button, then the login bonus board, closed with OK;
+			// then the home takes input.
+			SceneHome sceneHome = Toolbox.Get<SceneManager>().CurrentScene as SceneHome;
+			Assert.Equal(SceneHome.ShowProcess.News, sceneHome.HomeShowProcess);
+			Assert.Contains("WebViewControlUI", home);
+			Assert.StartsWith("tapped", Player.Tap("UIButton_Back"));
+			string board = StepUntil(s => s.Contains("LoginBonusPoint\n          LoginBonus\n"), 20);
+			Assert.DoesNotContain("WebViewControlUI", board);
+			Assert.Contains("ExpirationDate", board);
+			Assert.Equal(SceneHome.ShowProcess.LoginBonus, sceneHome.HomeShowProcess);
+			Assert.StartsWith("tapped", Player.Tap("OKButton"));
+			string after = StepUntil(s => sceneHome.HomeShowProcess == SceneHome.ShowProcess.Completed, 20);
+			Assert.Equal(SceneHome.ShowProcess.Completed, sceneHome.HomeShowProcess);
+			Assert.DoesNotContain("ExpirationDate", after);
+			Assert.True(Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver);
 		}
 		finally
 		{

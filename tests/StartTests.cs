@@ -65,6 +65,8 @@ public class StartTests
 			Assert.Equal(second.GetProperty("Token").GetString(), PlayerPreference.BfToken);
 			Assert.Equal("", PlayerPreference.AidSerial);
 
+			// The title takes taps once its intro has played.
+			Player.Step(60);
 			Assert.StartsWith("tapped", Player.Tap("TapToStartButton"));
 			Assert.StartsWith("scene SceneAgreement", StepUntil("scene SceneAgreement", 3000));
 		}
