@@ -53,10 +53,18 @@ namespace GameServer
 			// The requests of the tutorial and the home, in their own files.
 			RegisterTutorial();
 			RegisterHome();
+			RegisterStages();
+			RegisterGachaShop();
+			RegisterPost();
+			RegisterMission();
 		}
 
 		partial void RegisterTutorial();
 		partial void RegisterHome();
+		partial void RegisterStages();
+		partial void RegisterGachaShop();
+		partial void RegisterPost();
+		partial void RegisterMission();
 
 		public async Task Handle(HttpContext ctx)
 		{
