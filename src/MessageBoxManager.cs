@@ -184,10 +184,6 @@ public class MessageBoxManager : IToolboxSingleton {
 
         DoubleUIButtons = new List<GarbezaUIButton>();
         m_tweenScale = twScl;
-        // Stand-in: a blank prefab makes children only when asked, so the parts read below are asked for first.
-        foreach (string part in new[] { "Text", "TitleAll", "SingleBtnAll", "DoubleBtnAll", "FrameAll" }) {
-            m_tweenScale.transform.Find(part);
-        }
 
         for (int i = 0; i < m_tweenScale.transform.childCount; i++) {
             Transform child = m_tweenScale.transform.GetChild(i);

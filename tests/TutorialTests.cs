@@ -3,17 +3,21 @@ using System.IO;
 using Xunit;
 
 // The new-player tutorial, in-process: the terms are accepted, a name is typed and sent (UserNameSign), the battles
-// are skipped, an era is chosen (UserAgeDone); each server answer moves Tutorial.progress on, up to the prologue.
+// are skipped, an era is chosen (UserAgeDone); each server answer moves Tutorial.progress on; the prologue's story
+// plays in its window (the layout shipped in src/Resources) and ends (FirstUpdateHome), and the home's story ends
+// with the tutorial gacha next.
 public class TutorialTests
 {
 	[Fact]
-	public void AgreementNameSkipAndEraReachThePrologue()
+	public void AgreementNameSkipEraAndStoriesReachTheTutorialGacha()
 	{
 		string dir = Path.Combine(Path.GetTempPath(), "tutorial-" + Guid.NewGuid().ToString("N"));
 		Player.Start(new Player.Options { DataDir = dir });
 		try
 		{
 			Reach("scene SceneTitle  screen ScreenTitle");
+			// The title takes taps once its intro has played.
+			Player.Step(60);
 			Assert.StartsWith("tapped", Player.Tap("TapToStartButton"));
 			Reach("scene SceneAgreement  screen ScreenTermsOfService");
 			Assert.StartsWith("tapped", Player.Tap("AgreeButton"));
@@ -38,7 +42,13 @@ public class TutorialTests
 			Assert.StartsWith("tapped", Player.Tap("BaseAll/YesButton"));
 			Reach("scene ScenePrologue");
 			Assert.Equal(AgeType.Past, PlayerPreference.SelectedAge);
-			Assert.Equal(Tutorial.Progress.Prologue, Tutorial.progress);
+			// The prologue's story ends, FirstUpdateHome is answered, and the home plays its story.
+			Reach("scene SceneHome  screen ScreenHome");
+			for (int i = 0; i < 60 && Tutorial.progress != Tutorial.Progress.Gacha; i++)
+			{
+				Player.Step(10);
+			}
+			Assert.Equal(Tutorial.Progress.Gacha, Tutorial.progress);
 		}
 		finally
 		{

@@ -116,10 +116,12 @@ public static class Player
 			Environment.SetEnvironmentVariable("GAME_RESOURCES_DIR", Path.Combine(root, "src", "Resources"));
 		}
 		Directory.CreateDirectory(Engine.DataDir);
-		// A new data folder starts with no saved settings, even when an earlier start in this process kept some in memory.
+		// A new data folder starts with no saved settings and no master data, even when an earlier start in this process kept
+		// some in memory.
 		if (!File.Exists(Path.Combine(Application.persistentDataPath, "playerprefs.json")))
 		{
 			PlayerPrefs.DeleteAll();
+			Assembly.Load(new AssemblyName("Game")).GetType("StaticGameVarbs").GetMethod("MasterCacheClear").Invoke(null, new object[] { null });
 		}
 		if (options.Servers && string.IsNullOrEmpty(Environment.GetEnvironmentVariable("GAME_HOSTS")))
 		{

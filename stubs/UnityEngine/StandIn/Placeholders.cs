@@ -1,7 +1,13 @@
 // Stand-in for the Unity engine: blank placeholders for prefabs, scenes and assets that do not exist.
+// A prefab's layout file, <Engine.ResourcesDir>/<path>.layout.txt (path as given to Resources.Load or a bundle's
+// LoadAsset), names the children the prefab holds, made in file order: each line that is not empty or a `#` comment
+// is a child path under the prefab root, `/`-separated, optionally followed by ` : Type1, Type2` (component types
+// by simple name, found with Engine.FindType) to add on that child. Each line makes its last part as a new child;
+// the parts before it are the first child of that name, made when missing.
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.IO;
 using System.Reflection;
 
 namespace UnityEngine.StandIn
@@ -17,11 +23,47 @@ namespace UnityEngine.StandIn
 			string name = LastPart(path);
 			GameObject go = new GameObject(name, true);
 			go.placeholder = true;
+			ApplyLayout(go, path);
 			Type named = Engine.FindBehaviour(name);
 			Type t = component;
 			if (t == null || (named != null && t.IsAssignableFrom(named))) t = named;
 			if (t != null && CanAdd(t)) Engine.AddComponent(go, t, true);
 			return go;
+		}
+
+		static void ApplyLayout(GameObject root, string path)
+		{
+			string file = Path.Combine(Engine.ResourcesDir, path + ".layout.txt");
+			if (string.IsNullOrEmpty(path) || !File.Exists(file)) return;
+			foreach (string raw in File.ReadAllLines(file))
+			{
+				string line = raw.Trim();
+				if (line.Length == 0 || line.StartsWith("#")) continue;
+				int colon = line.IndexOf(':');
+				string[] parts = (colon < 0 ? line : line.Substring(0, colon)).Trim().Split('/');
+				GameObject go = root;
+				for (int i = 0; i < parts.Length; i++)
+				{
+					Transform found = i < parts.Length - 1 ? ChildNamed(go.transform, parts[i]) : null;
+					go = found != null ? found.gameObject : MakeChild(go, parts[i]);
+				}
+				if (colon < 0) continue;
+				foreach (string typeName in line.Substring(colon + 1).Split(','))
+				{
+					Type t = Engine.FindType(typeName.Trim());
+					if (t == null) Debug.LogError(file + ": no type " + typeName.Trim());
+					else if (!Engine.Holds(go, t)) Engine.AddComponent(go, t, true);
+				}
+			}
+		}
+
+		static Transform ChildNamed(Transform parent, string name)
+		{
+			foreach (Transform c in parent.children)
+			{
+				if (c.name == name && !c.destroyed) return c;
+			}
+			return null;
 		}
 
 		internal static string LastPart(string path)
