@@ -226,6 +226,8 @@ namespace GameServer
 			u.ChargeRuby = 0;
 			u.Stamina = MaxStamina(u);
 			u.StaminaAt = Now();
+			u.LastLoginDate = DateTime.UtcNow.ToString("yyyy-MM-dd");		// the first day counts as a login day
+			u.LoginDays = 1;
 			foreach (object id in MasterData.List(fresh["characters"])) u.Characters.Add((int)MasterData.Long(id));
 			foreach (object o in MasterData.List(fresh["items"]))
 			{

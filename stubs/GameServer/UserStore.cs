@@ -42,6 +42,7 @@ namespace GameServer
 		public List<int> Characters { get; set; } = new List<int>();
 		public List<CarryItem> Items { get; set; } = new List<CarryItem>();
 		public List<string> ReadStories { get; set; } = new List<string>();
+		public List<int> ClearedQuests { get; set; } = new List<int>();		// quest ids cleared (StageApi.cs: stage and quest states)
 		public string LoginBonusDate { get; set; } = "";
 		public int LoginBonusCount { get; set; }
 		public int SoloWins { get; set; }
@@ -50,6 +51,10 @@ namespace GameServer
 		public int MultiBattles { get; set; }
 		public int PvpWins { get; set; }
 		public int PvpBattles { get; set; }
+		public Dictionary<string, int> MissionStates { get; set; } = new Dictionary<string, int>();		// mission Id -> the game's mission state
+		public List<Mail> Mails { get; set; } = new List<Mail>();		// the mailbox: gifts and their history (PostApi.cs)
+		public int NextMailId { get; set; } = 1;
+		public int MailSent { get; set; }		// 1 once the welcome gifts are in the mailbox
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }
