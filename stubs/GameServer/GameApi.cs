@@ -57,6 +57,9 @@ namespace GameServer
 			RegisterGachaShop();
 			RegisterPost();
 			RegisterMission();
+			RegisterParty();
+			RegisterMenu();
+			RegisterCharacter();
 		}
 
 		partial void RegisterTutorial();
@@ -65,6 +68,9 @@ namespace GameServer
 		partial void RegisterGachaShop();
 		partial void RegisterPost();
 		partial void RegisterMission();
+		partial void RegisterParty();
+		partial void RegisterMenu();
+		partial void RegisterCharacter();
 
 		public async Task Handle(HttpContext ctx)
 		{
