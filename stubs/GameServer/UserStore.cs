@@ -55,6 +55,10 @@ namespace GameServer
 		public List<Mail> Mails { get; set; } = new List<Mail>();		// the mailbox: gifts and their history (PostApi.cs)
 		public int NextMailId { get; set; } = 1;
 		public int MailSent { get; set; }		// 1 once the welcome gifts are in the mailbox
+		public Dictionary<string, int> CharaSkills { get; set; } = new Dictionary<string, int>();		// character Id -> its chosen skill (CharacterApi.cs)
+		public List<string> CampaignCodes { get; set; } = new List<string>();		// campaign codes used (MenuApi.cs)
+		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
+		public string DeviceMoveDate { get; set; } = "";
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }
@@ -87,6 +91,12 @@ namespace GameServer
 			if (string.IsNullOrEmpty(wosid)) return null;
 			User u;
 			return byWoSID.TryGetValue(wosid, out u) ? u : null;
+		}
+
+		public User FindByDeviceMoveCode(string code)
+		{
+			foreach (User u in byWoSID.Values) if (u.DeviceMoveCode == code) return u;
+			return null;
 		}
 
 		public User Create()

@@ -3,7 +3,7 @@
 // LoadAsset), names the children the prefab holds, made in file order: each line that is not empty or a `#` comment
 // is a child path under the prefab root, `/`-separated, optionally followed by ` : Type1, Type2` (component types
 // by simple name, found with Engine.FindType) to add on that child. Each line makes its last part as a new child;
-// the parts before it are the first child of that name, made when missing.
+// the parts before it are the first child of that name, made when missing. The path `.` is the prefab root itself.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -42,7 +42,7 @@ namespace UnityEngine.StandIn
 				int colon = line.IndexOf(':');
 				string[] parts = (colon < 0 ? line : line.Substring(0, colon)).Trim().Split('/');
 				GameObject go = root;
-				for (int i = 0; i < parts.Length; i++)
+				for (int i = 0; i < parts.Length && parts[0] != "."; i++)
 				{
 					Transform found = i < parts.Length - 1 ? ChildNamed(go.transform, parts[i]) : null;
 					go = found != null ? found.gameObject : MakeChild(go, parts[i]);
