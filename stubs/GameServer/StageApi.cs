@@ -1,5 +1,5 @@
 // Stand-in for the game server's stage answers: stageList, questList and eventList, from stages.json, quests.json and events.json
-// with the user's progress (the quests cleared).
+// with the user's progress (the quests cleared), and storyAlreadyRead (a story quest read: it counts as cleared).
 using System;
 using System.Collections.Generic;
 using System.Globalization;
@@ -13,6 +13,7 @@ namespace GameServer
 			handlers["stageList"] = StageList;
 			handlers["questList"] = QuestList;
 			handlers["eventList"] = EventList;
+			handlers["storyAlreadyRead"] = StoryAlreadyRead;
 		}
 
 		// Every era's stages ("1".."4") with their state for this user (0 locked, 1 unlocked) and the campaign (none).
@@ -96,6 +97,21 @@ namespace GameServer
 				q["state"] = state;
 				q["IsGestClear"] = 0L;
 			}
+		}
+
+		// {fSkip, fEvent, questId}: a story quest read (or skipped) is cleared, so the quest after it opens.
+		void StoryAlreadyRead(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			int questId = (int)MasterData.Long(param.GetValueOrDefault("questId"));
+			long fEvent = MasterData.Long(param.GetValueOrDefault("fEvent"));
+			if (!u.ClearedQuests.Contains(questId)) u.ClearedQuests.Add(questId);
+			Dictionary<string, object> stages = masters.Get("stages");
+			Section(reply, operate, new Dictionary<string, object> {
+				{ "fEvent", fEvent }, { "questId", (long)questId }, { "eventId", 0L }, { "carryItemNow", (long)u.Items.Count },
+				{ "coopUnLock", 0L }, { "pvpUnLock", 0L }, { "gvgUnLock", 0L },
+				{ "fTimeTravel", MasterData.Long(stages.GetValueOrDefault("fTimeTravel")) },
+				{ "fLastAgeUnveil", MasterData.Long(stages.GetValueOrDefault("fLastAgeUnveil")) } });
 		}
 
 		// The events running now (events.json, between startDate and endDate) with the seconds left.
