@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Reflection;
 using System.Text.Json;
@@ -8,30 +7,23 @@ using Xunit;
 // url-safe base64 of Blowfish over the MiniJSON sections out, Blowfish over JSON back, and a server error in params.
 public class GameServerTests
 {
-	const string Title = "scene SceneTitle  screen ScreenTitle";
-
 	[Fact]
 	public void ARequestAndItsReplyGoThroughRequestClientUnderTheUsersToken()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-		try
+		Play.InTempDir("server", dir =>
 		{
-			Player.Start(new Player.Options { DataDir = dir });
-			Assert.StartsWith(Title, StartTests.StepUntil(Title, 6000));
+			Play.AtTitle(dir);
 			ServerConnectManager server = Toolbox.Get<ServerConnectManager>();
 			Assert.False(server.IsRequestConnecting());
 
 			// The user's token, not the first key, opens this request and its reply (ktype 1).
 			StaticGameVarbs.PlayerUserStatus = null;
 			server.PostRequest(ReqID.MyUserStatus, string.Empty);
-			for (int i = 0; i < 600 && (StaticGameVarbs.PlayerUserStatus == null || server.IsRequestConnecting()); i += 10)
-			{
-				Player.Step(10);
-			}
+			Play.StepUntil(s => StaticGameVarbs.PlayerUserStatus != null && !server.IsRequestConnecting(), 600, 10);
 
 			UserStatusData status = StaticGameVarbs.PlayerUserStatus;
 			Assert.NotNull(status);
-			JsonElement user = StartTests.ServerUser(dir, PlayerPreference.WoSID);
+			JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
 			Assert.Equal(user.GetProperty("Token").GetString(), PlayerPreference.BfToken);
 			Assert.Equal(user.GetProperty("UserId").GetString(), status.UserID);
 			Assert.Equal(user.GetProperty("Gold").GetInt32(), status.Gold);
@@ -39,12 +31,7 @@ public class GameServerTests
 			Assert.Equal(user.GetProperty("FreeRuby").GetInt32() + user.GetProperty("ChargeRuby").GetInt32(), status.Ruby);
 			Assert.True(status.Gold > 0 && status.FreeRuby > 0);
 			Assert.False(Toolbox.Get<MessageBoxManager>().IsOpen);
-		}
-		finally
-		{
-			Player.Stop();
-			Directory.Delete(dir, true);
-		}
+		});
 	}
 
 	// The server lost its users (its data folder is new) while the game keeps its ids: the server cannot open the
@@ -53,15 +40,13 @@ public class GameServerTests
 	[Fact]
 	public void AnUnknownUserGetsTheServersErrorInTheGamesDialog()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "server-" + Guid.NewGuid().ToString("N"));
-		try
+		Play.InTempDir("server", dir =>
 		{
-			Player.Start(new Player.Options { DataDir = dir });
-			Assert.StartsWith(Title, StartTests.StepUntil(Title, 6000));
+			Play.AtTitle(dir);
 			Player.Stop();
 			Directory.Delete(Path.Combine(dir, "serverdata"), true);
 
-			Player.Start(new Player.Options { DataDir = dir });
+			Play.Start(dir);
 			FieldInfo shown = typeof(MessageBoxManager).GetField("m_msgData", BindingFlags.Instance | BindingFlags.NonPublic);
 			MessageBoxManager.MsgData dialog = null;
 			for (int i = 0; i < 3000 && dialog == null; i += 10)
@@ -86,11 +71,6 @@ public class GameServerTests
 			Assert.StartsWith("scene -", screen);
 			Assert.Contains("AnchorMessageBox", screen);
 			Assert.Contains("\"" + dialog.Text.Replace("\n", "\\n") + "\"", screen);
-		}
-		finally
-		{
-			Player.Stop();
-			Directory.Delete(dir, true);
-		}
+		});
 	}
 }

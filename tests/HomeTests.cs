@@ -1,41 +1,24 @@
-using System;
-using System.IO;
 using Xunit;
 
 // Title start to home for a player who has finished the tutorial: FirstUpdateHome → SceneLoadResource → SceneHome / ScreenHome,
 // its menus, and its daily pop-ups (news, login bonus board).
 public class HomeTests
 {
-	static string StepUntil(Func<string, bool> done, int tries)
-	{
-		string screen = Player.Screen();
-		for (int i = 0; i < tries && !done(screen); i++)
-		{
-			Player.Step(30);
-			screen = Player.Screen();
-		}
-		return screen;
-	}
-
 	[Fact]
 	public void TitleStartReachesTheHome()
 	{
-		string dir = Path.Combine(Path.GetTempPath(), "home-" + Guid.NewGuid().ToString("N"));
-		Player.Start(new Player.Options { DataDir = dir });
-		try
+		Play.InTempDir("home", dir =>
 		{
-			string title = "scene SceneTitle  screen ScreenTitle";
-			Assert.StartsWith(title, StepUntil(s => s.StartsWith(title), 200));
+			Play.AtTitle(dir);
 			// A returning player: the state the game itself saves once its tutorial is over.
-			PlayerPreference.FirstUser = false;
-			Tutorial.progress = Tutorial.Progress.End;
+			Play.ReturningPlayer();
 			Player.Step(60);
-			Assert.StartsWith("tapped", Player.Tap("TapToStartButton"));
+			Play.Tap("TapToStartButton");
 
 			// The home loads its bundles behind the download bar, then starts: the bar is gone and the home BGM plays.
-			string home = StepUntil(s => s.StartsWith("scene SceneHome  screen ScreenHome") && !s.Contains("ProgressBarAll")
-				&& Toolbox.Get<SoundManager>().CurrentBgm == "bgm_004", 100);
-			Assert.StartsWith("scene SceneHome  screen ScreenHome", home);
+			string home = Play.StepUntil(s => s.StartsWith(Play.Home) && !s.Contains("ProgressBarAll")
+				&& Toolbox.Get<SoundManager>().CurrentBgm == "bgm_004", 3000);
+			Assert.StartsWith(Play.Home, home);
 			Assert.DoesNotContain("ProgressBarAll", home);
 			Assert.Equal("bgm_004", Toolbox.Get<SoundManager>().CurrentBgm);
 			// The user's data (the server's new user: 50 rubies, full stamina) and the castle.
@@ -56,21 +39,14 @@ public class HomeTests
 			SceneHome sceneHome = Toolbox.Get<SceneManager>().CurrentScene as SceneHome;
 			Assert.Equal(SceneHome.ShowProcess.News, sceneHome.HomeShowProcess);
 			Assert.Contains("WebViewControlUI", home);
-			Assert.StartsWith("tapped", Player.Tap("UIButton_Back"));
-			string board = StepUntil(s => s.Contains("LoginBonusPoint\n          LoginBonus\n"), 20);
+			string board = Play.TapUntil("UIButton_Back", s => s.Contains("LoginBonusPoint\n          LoginBonus\n"), 600);
 			Assert.DoesNotContain("WebViewControlUI", board);
 			Assert.Contains("ExpirationDate", board);
 			Assert.Equal(SceneHome.ShowProcess.LoginBonus, sceneHome.HomeShowProcess);
-			Assert.StartsWith("tapped", Player.Tap("OKButton"));
-			string after = StepUntil(s => sceneHome.HomeShowProcess == SceneHome.ShowProcess.Completed, 20);
+			string after = Play.TapUntil("OKButton", s => sceneHome.HomeShowProcess == SceneHome.ShowProcess.Completed, 600);
 			Assert.Equal(SceneHome.ShowProcess.Completed, sceneHome.HomeShowProcess);
 			Assert.DoesNotContain("ExpirationDate", after);
 			Assert.True(Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver);
-		}
-		finally
-		{
-			Player.Stop();
-			Directory.Delete(dir, true);
-		}
+		});
 	}
 }
