@@ -39,7 +39,7 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 	/// <summary>
 	/// Part prefabs the screen manager builds on the panels before Initialize. No screen prefab exists here:
 	/// a screen without parts gets, as its prefab held them, a blank part for each anchor named after the screen
-	/// or by its string constants ("Anchor..."; "...Front" on the front panel).
+	/// or by its string constants and virtual non-public string properties ("Anchor..."; "...Front" on the front panel).
 	/// </summary>
 	public GameObject[] Parts
 	{
@@ -64,6 +64,10 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
 			{
 				names.Add(f.IsLiteral ? f.GetRawConstantValue() as string : null);
+			}
+			foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+			{
+				names.Add(p.PropertyType == typeof(string) && p.GetGetMethod(true) != null && p.GetGetMethod(true).IsVirtual ? p.GetValue(this) as string : null);
 			}
 			foreach (string name in names)
 			{

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.Text.Json;
 using Xunit;
 
@@ -10,7 +12,28 @@ public class GachaShopTests
 	{
 		Play.InTempDir("gacha", dir =>
 		{
-			Play.AtHome(dir);
+			// The server reads a copy of its masters where the costume line has rate 0: the draw is a weapon (its unit idles).
+			string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "data");
+			string master = dir + "-master";
+			foreach (string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
+			{
+				string to = Path.Combine(master, Path.GetRelativePath(data, f));
+				Directory.CreateDirectory(Path.GetDirectoryName(to));
+				File.Copy(f, to);
+			}
+			System.Text.Json.Nodes.JsonNode gachaJson = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(master, "gacha.json")));
+			gachaJson["list"][0]["lines"][2]["rate"] = 0;
+			File.WriteAllText(Path.Combine(master, "gacha.json"), gachaJson.ToJsonString());
+			Environment.SetEnvironmentVariable("GAME_SERVER_MASTER", master);
+			try
+			{
+				Play.AtHome(dir);
+			}
+			finally
+			{
+				Environment.SetEnvironmentVariable("GAME_SERVER_MASTER", null);
+				Directory.Delete(master, true);
+			}
 			int itemsBefore = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();
 
 			// The gacha list from gacha.json: its name, its two buttons (5 rubies, 300 gold) and the user's 50 rubies.
@@ -23,8 +46,25 @@ public class GachaShopTests
 			// The one-ruby-draw button opens the final confirm with the price and the rubies held; buying sends the draw.
 			string confirm = Play.TapUntil("Button_0_1", s => s.Contains("Before \"50\""), 300);
 			Assert.Contains("Number \"5\"", confirm);
-			string result = Play.TapUntil("PurchaseButton", s => s.StartsWith("scene SceneGachaResult  screen ScreenGachaResult"), 1200);
+			// The result and its animation (the weapon's unit plays its idle clip) log no exception.
+			TextWriter stderr = System.Console.Error;
+			StringWriter log = new StringWriter();
+			System.Console.SetError(TextWriter.Synchronized(log));
+			string result;
+			try
+			{
+				result = Play.TapUntil("PurchaseButton", s => s.StartsWith("scene SceneGachaResult  screen ScreenGachaResult"), 1200);
+				// A tap on the waiting draw plays the opening, then the drawn item's model and animation.
+				Play.StepUntil(s => s.Contains(" Input [button]"), 600);
+				Play.Tap("Input", 600);
+			}
+			finally
+			{
+				System.Console.SetError(stderr);
+			}
 			Assert.StartsWith("scene SceneGachaResult  screen ScreenGachaResult", result);
+			Assert.DoesNotContain("[Exception]", log.ToString());
+			Assert.Equal(ItemType.Weapon, StaticGameVarbs.GachaResultList[0].Type);
 
 			// The server took the price and carried the drawn item; the game holds the new balance and the item.
 			Assert.Equal(45, StaticGameVarbs.PlayerUserStatus.Ruby);

@@ -32,4 +32,35 @@ public class StoryPartyTests
 			Assert.Contains(20101, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
 		});
 	}
+
+	// Market Street (the battle quest after the prologue): Single opens the party screen with the user's characters;
+	// picking the first puts it in the first slot.
+	[Fact]
+	public void SingleOnABattleQuestListsTheUsersCharacters()
+	{
+		Play.InTempDir("party", dir =>
+		{
+			Play.AtTitle(dir);
+			Play.ReturningPlayer();
+			StaticGameVarbs.SelectAgeData = AgeType.Present;
+			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
+			Player.Step(60);
+			Play.HomeFromTitle();
+			Play.Tap("SelectStage");
+			Play.StepUntil(s => s.Contains("Title \"Arrival\"") && UnityEngine.Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 1200);
+			Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 1200);
+
+			Assert.Contains("Mode\n", Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 300));
+			string party = Play.TapUntil("Mode/Single", s => s.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter")
+				&& s.Contains("Chara_01"), 600);
+			Assert.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter", party);
+			SceneSelectCharacter scene = Toolbox.Get<SceneManager>().CurrentScene as SceneSelectCharacter;
+			Assert.Equal(Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Characters").EnumerateArray().Select(e => e.GetInt32()),
+				scene.CharaDataList.Select(c => c.Status.Chara.Id));
+
+			string picked = Play.TapUntil("Chara_01/Chara", s => s.Contains("Name \"Swordsman\""), 300);
+			Assert.Contains("Name \"Swordsman\"", picked);
+			Assert.Equal(scene.CharaDataList[0].Status.Chara.Id, scene.SelectCharaIds[0]);
+		});
+	}
 }

@@ -54,7 +54,8 @@ namespace GameServer
 			index = Encoding.UTF8.GetBytes(sb.ToString());
 		}
 
-		// A zip of the folder's files by name (an empty zip when there is no folder: an art bundle).
+		// A zip of the folder's files by name; with no folder (an art bundle) it is empty, but for an animation bundle
+		// ("*_idle", "com_*"): one empty entry "<name>.anim", which the engine reads as a blank clip of that name.
 		static byte[] Zip(string dir)
 		{
 			using (MemoryStream m = new MemoryStream())
@@ -75,6 +76,10 @@ namespace GameServer
 								s.Write(bytes, 0, bytes.Length);
 							}
 						}
+					}
+					else if (Path.GetFileName(dir).EndsWith("_idle") || Path.GetFileName(dir).StartsWith("com_"))
+					{
+						zip.CreateEntry(Path.GetFileName(dir) + ".anim").LastWriteTime = new DateTimeOffset(2017, 1, 1, 0, 0, 0, TimeSpan.Zero);
 					}
 				}
 				return m.ToArray();

@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: an asset bundle, a zip of its text assets by name (made by StandIn.Engine.LoadAssetBundle).
+// Stand-in for the Unity engine: an asset bundle, a zip of its text assets by name (made by StandIn.Engine.LoadAssetBundle);
+// an entry whose extension names a kind (name.anim, .png, .mat, .ttf) is a blank asset of that kind for untyped loads.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -11,6 +12,7 @@ namespace UnityEngine
 	{
 		readonly List<KeyValuePair<string, byte[]>> entries = new List<KeyValuePair<string, byte[]>>();
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
+		static readonly Dictionary<string, Type> kinds = new Dictionary<string, Type> { { ".anim", typeof(AnimationClip) }, { ".png", typeof(Texture2D) }, { ".mat", typeof(Material) }, { ".ttf", typeof(Font) } };
 
 		AssetBundle()
 		{
@@ -45,16 +47,27 @@ namespace UnityEngine
 
 		byte[] Entry(string name)
 		{
-			if (name == null) return null;
+			return Find(name).Value;
+		}
+
+		static Type Kind(string key)
+		{
+			Type t;
+			return key != null && kinds.TryGetValue(Path.GetExtension(key).ToLowerInvariant(), out t) ? t : null;
+		}
+
+		KeyValuePair<string, byte[]> Find(string name)
+		{
+			if (name == null) return default(KeyValuePair<string, byte[]>);
 			string n = name.ToLowerInvariant();
 			foreach (KeyValuePair<string, byte[]> e in entries)
 			{
 				string full = e.Key.ToLowerInvariant();
-				if (full == n || Placeholders.LastPart(full) == n || Path.GetFileName(full) == n) return e.Value;
+				if (full == n || Placeholders.LastPart(full) == n || Path.GetFileName(full) == n) return e;
 				int dot = full.LastIndexOf('.');
-				if (dot > 0 && full.Substring(0, dot) == n) return e.Value;
+				if (dot > 0 && full.Substring(0, dot) == n) return e;
 			}
-			return null;
+			return default(KeyValuePair<string, byte[]>);
 		}
 
 		public Object mainAsset
@@ -79,6 +92,7 @@ namespace UnityEngine
 
 		public Object LoadAsset(string name, Type type)
 		{
+			if (type == typeof(Object)) type = Kind(Find(name).Key) ?? type;
 			string key = name + "|" + type.FullName;
 			Object o;
 			if (loaded.TryGetValue(key, out o) && o) return o;
@@ -95,9 +109,10 @@ namespace UnityEngine
 		public Object[] LoadAllAssets(Type type)
 		{
 			List<Object> all = new List<Object>();
-			if (type.IsAssignableFrom(typeof(TextAsset)))
+			foreach (KeyValuePair<string, byte[]> e in entries)
 			{
-				foreach (KeyValuePair<string, byte[]> e in entries) all.Add(LoadAsset(e.Key, typeof(TextAsset)));
+				Type k = Kind(e.Key);
+				if (type.IsAssignableFrom(k ?? typeof(TextAsset))) all.Add(k == null ? LoadAsset(e.Key, typeof(TextAsset)) : LoadAsset(e.Key.Substring(0, e.Key.LastIndexOf('.')), k));
 			}
 			Array arr = Array.CreateInstance(typeof(Object).IsAssignableFrom(type) ? type : typeof(Object), all.Count);
 			for (int i = 0; i < all.Count; i++) arr.SetValue(all[i], i);
