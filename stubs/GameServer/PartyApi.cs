@@ -1,5 +1,5 @@
 // Stand-in for the game server's party answers: questCharaList (the user's characters to form a party from) and
-// sendCharaHelper (the party chosen; the helpers offered, from helpers.json).
+// sendCharaHelper (the party chosen; the helpers offered, from helpers.json, with their PvP rank and battle points).
 using System.Collections.Generic;
 
 namespace GameServer
@@ -40,6 +40,8 @@ namespace GameServer
 				helper["uLv"] = MasterData.Long(h["uLv"]);
 				helper["uName"] = h["uName"];
 				helper["nice"] = MasterData.Long(h["nice"]);
+				helper["pvpRankId"] = MasterData.Long(h.GetValueOrDefault("pvpRankId"), 1);
+				helper["nowBp"] = MasterData.Long(h.GetValueOrDefault("nowBp"));
 				helpers.Add(helper);
 			}
 			Section(reply, operate, new Dictionary<string, object> { { "helpers", helpers } });
