@@ -33,8 +33,7 @@ public static class Encryptor
 	}
 
 	/// <summary>
-	/// Decodes (URL-safe) base64 text to UTF-8 text. Text that is not base64 (an asset shipped
-	/// in plain form) is returned as it is.
+	/// Decodes (URL-safe) base64 text to UTF-8 text.
 	/// </summary>
 	public static string DecryptStringToBase64(string text, bool isSafeUrl)
 	{
@@ -43,13 +42,6 @@ public static class Encryptor
 		{
 			base64 = SafeUrlBase64Decoding(base64, true);
 		}
-		try
-		{
-			return Encoding.UTF8.GetString(Convert.FromBase64String(base64));
-		}
-		catch (FormatException)
-		{
-			return text;
-		}
+		return Encoding.UTF8.GetString(Convert.FromBase64String(base64));
 	}
 }
