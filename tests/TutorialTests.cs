@@ -3,11 +3,12 @@ using Xunit;
 // The new-player tutorial, in-process: the terms are accepted, a name is typed and sent (UserNameSign), the battles
 // are skipped, an era is chosen (UserAgeDone); each server answer moves Tutorial.progress on; the prologue's story
 // plays in its window (the layout shipped in src/Resources) and ends (FirstUpdateHome), and the home's story ends
-// with the tutorial gacha next.
+// with the tutorial gacha next: a free draw (the server's tutorial flag) and its result, the download offer, and the
+// home with the tutorial over (End); a relaunch goes from the title to the home.
 public class TutorialTests
 {
 	[Fact]
-	public void AgreementNameSkipEraAndStoriesReachTheTutorialGacha()
+	public void FirstLaunchPlaysTheTutorialToTheHomeAndARelaunchGoesHome()
 	{
 		Play.InTempDir("tutorial", dir =>
 		{
@@ -40,6 +41,33 @@ public class TutorialTests
 			Reach(Play.Home);
 			Play.StepUntil(s => Tutorial.progress == Tutorial.Progress.Gacha, 600, 10);
 			Assert.Equal(Tutorial.Progress.Gacha, Tutorial.progress);
+			// The tutorial draw: its story, then the draw button; the result, then back to the gacha's second story.
+			int ruby = StaticGameVarbs.PlayerUserStatus.Ruby;
+			Play.Tap("MainMenuAll/GachaShop");
+			Reach("scene SceneGacha  screen ScreenGacha");
+			Player.Step(500);
+			Play.Tap("ButtonAll/Button_0_1");
+			Reach("scene SceneGachaResult  screen ScreenGachaResult");
+			Assert.Equal(Tutorial.Progress.GachaResult, Tutorial.progress);
+			Assert.Equal(ruby, StaticGameVarbs.PlayerUserStatus.Ruby);
+			for (int i = 0; i < 3 && Player.Tap("Input").StartsWith("tapped"); i++) Player.Step(300);
+			Play.Tap("CloseButtom");
+			// The download offer: download, its end, and the home.
+			Assert.Contains("TutorialDownLoad001", Play.StepUntil(s => s.Contains("TutorialDownLoad001"), 1500));
+			Play.Tap("DoubleBtnAll/Btn_2");
+			Assert.Contains("txt_download_0006", Play.StepUntil(s => s.Contains("txt_download_0006"), 1500));
+			Play.Tap("SingleBtnAll/Btn_1");
+			Reach(Play.Home);
+			Assert.Equal(Tutorial.Progress.End, Tutorial.progress);
+			string wosid = PlayerPreference.WoSID;
+			Assert.Equal(1, Play.ServerUser(dir, wosid).GetProperty("DoneGachaTutorial").GetInt32());
+			Assert.Equal(ruby, Play.ServerUser(dir, wosid).GetProperty("FreeRuby").GetInt32());
+			// A relaunch on the same data: the title goes to the home.
+			Player.Stop();
+			Play.AtTitle(dir);
+			Player.Step(60);
+			Assert.StartsWith(Play.Home, Play.TapUntil("TapToStartButton", s => s.StartsWith(Play.Home), 3000));
+			Assert.Equal(Tutorial.Progress.End, Tutorial.progress);
 		});
 	}
 

@@ -66,10 +66,12 @@ namespace GameServer
 			return MasterData.Dict(MasterData.Dict(masters.Get(name).GetValueOrDefault("list")).GetValueOrDefault(id.ToString()));
 		}
 
-		// {tutorial}: the gachas without their lines; a button is enabled when the user can pay for it.
+		// {tutorial}: the gachas without their lines; a button is enabled when the user can pay for it. Asked in the tutorial
+		// by a user who has not had the tutorial draw yet, every button is enabled and the next draw is that free one.
 		void GachaUpdate(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
+			u.GachaTutorial = MasterData.Long(param.GetValueOrDefault("tutorial")) == 1 && u.DoneGachaTutorial == 0;
 			List<object> list = MasterData.List(masters.Get("gacha").GetValueOrDefault("list"));
 			foreach (object g in list)
 			{
@@ -80,7 +82,7 @@ namespace GameServer
 					Dictionary<string, object> button = MasterData.Dict(b);
 					long price = MasterData.Long(button["price"]);
 					long hold = MasterData.Long(button["type"]) == 0 ? u.FreeRuby + u.ChargeRuby : u.Gold;
-					button["enabled"] = hold >= price ? 1L : 0L;
+					button["enabled"] = hold >= price || u.GachaTutorial ? 1L : 0L;
 				}
 			}
 			Dictionary<string, object> p = new Dictionary<string, object> { { "list", list } };
@@ -125,7 +127,8 @@ namespace GameServer
 				{ "perRarity", perRarity }, { "weapon", weapon }, { "costume", costume } } } });
 		}
 
-		// {buttonId}: the price is paid, then each of the button's count is picked from the gacha's lines by rate and carried.
+		// {buttonId}: the price is paid (the tutorial draw is free and marks the gacha tutorial done), then each of the
+		// button's count is picked from the gacha's lines by rate and carried.
 		void GachaSend(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
@@ -140,7 +143,12 @@ namespace GameServer
 				return;
 			}
 			bool ruby = MasterData.Long(button["type"]) == 0;
-			if (!Pay(u, ruby, (int)MasterData.Long(button["price"])))
+			if (u.GachaTutorial)
+			{
+				u.GachaTutorial = false;
+				u.DoneGachaTutorial = 1;
+			}
+			else if (!Pay(u, ruby, (int)MasterData.Long(button["price"])))
 			{
 				Section(reply, operate, Error("a005-0002", ruby ? "Not enough rubies." : "Not enough gold."));
 				return;

@@ -36,7 +36,8 @@ namespace GameServer
 		public int MyAge { get; set; }
 		public int LoginDays { get; set; }
 		public string LastLoginDate { get; set; } = "";
-		public int DoneGachaTutorial { get; set; }
+		public int DoneGachaTutorial { get; set; }		// 1 once the tutorial draw is done (GachaShopApi.cs)
+		public bool GachaTutorial { get; set; }		// the gacha was last asked for in the tutorial: the next draw is the free one
 		public int PlaySec { get; set; }
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
