@@ -60,6 +60,8 @@ namespace GameServer
 		public List<string> CampaignCodes { get; set; } = new List<string>();		// campaign codes used (MenuApi.cs)
 		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
 		public string DeviceMoveDate { get; set; } = "";
+		public SavedBattle Battle { get; set; }		// the battle begun and not yet ended (BattleApi.cs)
+		public Dictionary<string, int> CharaExp { get; set; } = new Dictionary<string, int>();		// character Id -> its experience from battles
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }
