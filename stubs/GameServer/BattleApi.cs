@@ -66,16 +66,17 @@ namespace GameServer
 			Dictionary<string, object> b = BattleSettings(questId);
 			long stageId, age, difficulty;
 			Dictionary<string, object> quest = FindQuest(questId, out stageId, out age, out difficulty);
-			if (quest == null && !b.ContainsKey("tutorial"))
+			bool tutorial = questId >= 100000 && questId <= 100003;
+			if (quest == null && !tutorial)
 			{
 				Section(reply, operate, Error("a003-0001", "This quest is not known."));
 				return;
 			}
 			SavedBattle battle = new SavedBattle { QuestId = questId, PlayType = (int)MasterData.Long(param.GetValueOrDefault("playType")),
 				HelperId = param.GetValueOrDefault("helperId") as string ?? "" };
-			foreach (object id in b.ContainsKey("tutorial") ? MasterData.List(b["party"]) : MasterData.List(param.GetValueOrDefault("list")))
+			foreach (object id in tutorial ? MasterData.List(b["party"]) : MasterData.List(param.GetValueOrDefault("list")))
 			{
-				if (!b.ContainsKey("tutorial") && !u.Characters.Contains((int)MasterData.Long(id)))
+				if (!tutorial && !u.Characters.Contains((int)MasterData.Long(id)))
 				{
 					Section(reply, operate, Error("a003-0001", "This character is not yours."));
 					return;
@@ -155,7 +156,7 @@ namespace GameServer
 					{ "lv", (long)u.Level }, { "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
 					{ "heart", b["heart"] }, { "characters", players } } },
 				{ "enemy", new Dictionary<string, object> { { "castle", enemy["castle"] }, { "heart", b["heart"] }, { "characters", enemies } } } };
-			if (b.ContainsKey("tutorial")) p["tutorial"] = b["tutorial"];
+			p["tutorial"] = b["tutorial"];		// read for every battle: its states are 0 outside the tutorial battles
 			return p;
 		}
 

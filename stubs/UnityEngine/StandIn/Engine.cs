@@ -59,13 +59,13 @@ namespace UnityEngine.StandIn
 			Time.frames++;
 			Time.gameTime += Time.deltaTime;
 			Time.unscaledTimeTotal += FrameStep;
-			foreach (MonoBehaviour b in behaviours.ToArray())
-			{
-				if (Runnable(b) && !b.started) StartBehaviour(b);
-			}
+			StartPending();
 			CallAll("FixedUpdate");
+			// Behaviours added during FixedUpdate (a download's callback) get their Start before any Update of this frame.
+			StartPending();
 			CallAll("Update");
 			Coroutines.Run(Coroutines.Phase.Update);
+			StartPending();
 			CallAll("LateUpdate");
 			Coroutines.Run(Coroutines.Phase.EndOfFrame);
 			ProcessDestroys();
@@ -159,6 +159,14 @@ namespace UnityEngine.StandIn
 		static bool Runnable(MonoBehaviour b)
 		{
 			return !b.destroyed && b.enableCalled && b.go != null && b.go.activeInHierarchy;
+		}
+
+		static void StartPending()
+		{
+			foreach (MonoBehaviour b in behaviours.ToArray())
+			{
+				if (Runnable(b) && !b.started) StartBehaviour(b);
+			}
 		}
 
 		static void StartBehaviour(MonoBehaviour b)
