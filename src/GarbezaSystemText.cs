@@ -1,21 +1,19 @@
 // The game's own text table: GetText(key) gives the text the game shows for a key.
 using System;
 using System.Collections.Generic;
-using System.IO;
+using UnityEngine;
 
 /// <summary>
-/// Texts by key. Reads the plain table Resources/SystemText.tsv (key, a tab, the text; "\n" for a
+/// Texts by key. Loads the plain table Resources/SystemText (key, a tab, the text; "\n" for a
 /// line break; # starts a comment). Once SystemTextUtility sets its look-up, that comes first. A
 /// key with no text reads as the key itself.
 /// </summary>
 public class GarbezaSystemText : IToolboxSingleton
 {
-	private const string TableName = "SystemText.tsv";
+	private const string TableName = "SystemText";
 
 	private Dictionary<string, string> m_texts;
 	private Func<string, string> m_getText;
-	private Func<int> m_getCount;
-	private Func<string[]> m_getKeys;
 
 	protected override void Awake()
 	{
@@ -55,21 +53,19 @@ public class GarbezaSystemText : IToolboxSingleton
 	public void SetMethod(Func<string, string> getText, Func<int> getCount, Func<string[]> getKeys)
 	{
 		m_getText = getText;
-		m_getCount = getCount;
-		m_getKeys = getKeys;
 	}
 
 	private static Dictionary<string, string> LoadTable()
 	{
 		Dictionary<string, string> texts = new Dictionary<string, string>();
-		string path = FindTable();
-		if (path == null)
+		TextAsset table = Resources.Load<TextAsset>(TableName);
+		if (table == null)
 		{
 			Console.LogWarning("GarbezaSystemText: " + TableName + " not found", true);
 			return texts;
 		}
 
-		foreach (string line in File.ReadAllLines(path))
+		foreach (string line in table.text.Split('\n'))
 		{
 			if (line.Length == 0 || line[0] == '#')
 			{
@@ -82,35 +78,9 @@ public class GarbezaSystemText : IToolboxSingleton
 				continue;
 			}
 
-			texts[line.Substring(0, tab)] = line.Substring(tab + 1).Replace("\\n", "\n");
+			texts[line.Substring(0, tab)] = line.Substring(tab + 1).TrimEnd('\r').Replace("\\n", "\n");
 		}
 
 		return texts;
-	}
-
-	/// <summary>
-	/// Resources/SystemText.tsv beside the assembly, or src/Resources/SystemText.tsv in a folder above it.
-	/// </summary>
-	private static string FindTable()
-	{
-		string beside = Path.Combine(AppContext.BaseDirectory, "Resources", TableName);
-		if (File.Exists(beside))
-		{
-			return beside;
-		}
-
-		DirectoryInfo dir = new DirectoryInfo(AppContext.BaseDirectory);
-		while (dir != null)
-		{
-			string inSource = Path.Combine(dir.FullName, "src", "Resources", TableName);
-			if (File.Exists(inSource))
-			{
-				return inSource;
-			}
-
-			dir = dir.Parent;
-		}
-
-		return null;
 	}
 }
