@@ -1,4 +1,3 @@
-// The game's own debug switches, read in normal paths: every flag is off unless set.
 using System.Collections.Generic;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's own check of typed text against what the game's font can show.
 using System.Text;
 
 /// <summary>

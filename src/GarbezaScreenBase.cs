@@ -1,4 +1,3 @@
-// The game's own base of every screen: the lifecycle that GarbezaScreenManager starts and ends.
 using System;
 using System.Collections.Generic;
 using System.Reflection;

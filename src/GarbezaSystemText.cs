@@ -1,4 +1,3 @@
-// The game's own text table: GetText(key) gives the text the game shows for a key.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

@@ -1,4 +1,3 @@
-// The game's own home character pairs: each of the three home positions holds a pair that now and then plays its second idle together.
 using System.Collections.Generic;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's own base behaviour of the scroll strategies that GarbezaUIScrollController drives.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's own base behaviour of the managers that register themselves in the Toolbox.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's own device quality settings: which texture format its asset bundles are built for.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's own base of every scene: the lifecycle that SceneManager drives, and shortcuts to the managers.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

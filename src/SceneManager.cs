@@ -1,4 +1,3 @@
-// The game's own scene stack (not the engine's): it loads, runs and ends one scene at a time.
 using System;
 using System.Collections.Generic;
 using UnityEngine;

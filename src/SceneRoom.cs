@@ -1,4 +1,3 @@
-// The game's own marker for scenes that hold a multiplayer room.
 /// <summary>
 /// Marks a scene that works inside a room.
 /// </summary>

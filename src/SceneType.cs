@@ -1,4 +1,3 @@
-// The game's own list of scene names; a member's name is the scene it stands for.
 /// <summary>
 /// Scene names, used as SetScene(SceneType.X.ToString()).
 /// </summary>

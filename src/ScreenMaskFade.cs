@@ -1,4 +1,3 @@
-// The game's own full-screen fade: it covers the screen over game time, runs the callback while covered, and uncovers.
 using System;
 using UnityEngine;
 

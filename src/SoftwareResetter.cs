@@ -1,4 +1,3 @@
-// The game's own restart: ends every screen and scene and runs Boot again over the system objects that stay.
 using UnityEngine;
 
 /// <summary>

@@ -1,4 +1,3 @@
-// The game's own stamina clock: it counts the player's stamina back up between server replies.
 using UnityEngine;
 
 /// <summary>

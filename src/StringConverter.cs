@@ -1,4 +1,3 @@
-// The game's own clean-up of a typed name before it is shown or sent.
 /// <summary>
 /// Cleans a typed name: what the font cannot show goes, line breaks go, and the ends are trimmed.
 /// An empty result means no name.

@@ -1,4 +1,3 @@
-// The game's own suspend/resume hooks of the current scene: run when the app goes to the background and comes back.
 using System;
 
 /// <summary>

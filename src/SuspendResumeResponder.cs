@@ -1,4 +1,3 @@
-// The game's own per-object suspend/resume hook: a behaviour that runs its actions on the app's pause, resume and quit.
 using System;
 using UnityEngine;
 

@@ -1,4 +1,3 @@
-// The game's own root behaviour of the _System scene: it makes the system managers and reports when all have registered.
 using System.Collections;
 using UnityEngine;
 

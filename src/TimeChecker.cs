@@ -1,4 +1,3 @@
-// The game's own stopwatch for logging how long a step took.
 using System.Diagnostics;
 
 /// <summary>

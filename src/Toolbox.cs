@@ -1,4 +1,3 @@
-// The game's own service locator: each manager registers itself here and every file fetches it by type.
 using System;
 using System.Collections.Generic;
 

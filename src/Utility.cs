@@ -1,4 +1,3 @@
-// The game's own static helpers: child and component look-ups, curves and small conversions.
 using System;
 using UnityEngine;
 
