@@ -60,6 +60,7 @@ namespace GameServer
 			RegisterParty();
 			RegisterMenu();
 			RegisterCharacter();
+			RegisterRuby();
 		}
 
 		partial void RegisterTutorial();
@@ -71,6 +72,7 @@ namespace GameServer
 		partial void RegisterParty();
 		partial void RegisterMenu();
 		partial void RegisterCharacter();
+		partial void RegisterRuby();
 
 		public async Task Handle(HttpContext ctx)
 		{
@@ -329,7 +331,7 @@ namespace GameServer
 				{ "nowStamina", (long)u.Stamina }, { "maxStamina", (long)MaxStamina(u) }, { "recoverStaminaSec", (long)recoverSec },
 				{ "recoverPerSec", MasterData.Long(config["recoverPerSec"], 180) }, { "recoverPerStamina", 1L },
 				{ "ruby", (long)(u.FreeRuby + u.ChargeRuby) }, { "freeRuby", (long)u.FreeRuby }, { "chargeRuby", (long)u.ChargeRuby },
-				{ "gold", (long)u.Gold }, { "carryItemNow", (long)u.Items.Count }, { "carryItemMax", MasterData.Long(config["carryItemMax"], 100) },
+				{ "gold", (long)u.Gold }, { "carryItemNow", (long)u.Items.Count }, { "carryItemMax", (long)CarryMax(u) },
 				{ "coopUnLock", 0L }, { "pvpUnLock", 0L }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
 				{ "pvpRankId", MasterData.Long(config["pvpRankId"], 1) }, { "nowBp", 0L },
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },

@@ -105,7 +105,7 @@ namespace GameServer
 		void PostChangeMailState(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
-			int carryMax = (int)MasterData.Long(config["carryItemMax"], 100);
+			int carryMax = CarryMax(u);
 			Dictionary<string, object> answer = new Dictionary<string, object>();
 			for (int order = 0; order <= 3; order++)
 			{

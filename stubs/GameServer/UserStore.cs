@@ -60,6 +60,9 @@ namespace GameServer
 		public List<string> CampaignCodes { get; set; } = new List<string>();		// campaign codes used (MenuApi.cs)
 		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
 		public string DeviceMoveDate { get; set; } = "";
+		public int WarehouseAdded { get; set; }		// warehouse extensions bought (RubyApi.cs)
+		public int BirthYear { get; set; }		// the birth month the ruby store asks for (RubyApi.cs)
+		public int BirthMonth { get; set; }
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }

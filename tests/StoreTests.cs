@@ -1,0 +1,58 @@
+using System.Text.Json;
+using Xunit;
+
+// The ruby store, in-process from the home: the product list (its purchase ends unpaid at the billing stand-in), the
+// warehouse extensions and the stamina recovery, charged from the rubies the server keeps and kept after a relaunch;
+// an extension the user cannot pay for gets the game's error dialog.
+public class StoreTests
+{
+	const string Ruby = "scene SceneRuby  screen ScreenRuby";
+
+	[Fact]
+	public void RubyStoreSellsWarehouseAndStaminaAndAPurchaseEndsUnpaid()
+	{
+		Play.InTempDir("store", dir =>
+		{
+			Play.AtHome(dir);
+			string wosid = PlayerPreference.WoSID;
+			UserStatusData status = StaticGameVarbs.PlayerUserStatus;
+			int ruby = status.Ruby;
+			int carryMax = status.CarryItemMax;
+			Assert.StartsWith(Ruby, Play.TapUntil("MainMenuAll/Ruby", s => s.StartsWith(Ruby), 600));
+			Player.Step(60);
+
+			// A product, confirmed: the app store answers unpaid and nothing is added.
+			Assert.Contains("\"130 rubies 1200\"", Play.TapUntil("RubyPurchaseButton", s => s.Contains("Product3"), 300));
+			Play.Tap("ProductList/Product1", 30);
+			Play.Tap("AnchorRubyTopWindow/UIButton_Yes", 100);
+			Assert.Equal(ruby, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(0, Play.ServerUser(dir, wosid).GetProperty("ChargeRuby").GetInt32());
+			Play.Tap("AnchorRubyFrontWindow/UIButton_Close", 60);
+
+			// The warehouse's first extension (+10 for 10 rubies), then the stamina recovery (5 rubies).
+			Assert.Contains("\"Warehouse +10 10\"", Play.TapUntil("StockAddButton", s => s.Contains("Warehouse +10 10"), 300));
+			Play.Tap("WarehouseList/Warehouse1", 100);
+			Assert.Equal(ruby - 10, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(carryMax + 10, StaticGameVarbs.PlayerUserStatus.CarryItemMax);
+			Play.Tap("StaminaHealButton", 30);
+			Play.Tap("AnchorWarehouseTopWindow/UIButton_Yes", 100);
+			Assert.Equal(ruby - 15, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, StaticGameVarbs.PlayerUserStatus.NowStamina);
+
+			// The large extension costs more than is left: the game's error dialog, nothing charged.
+			Play.Tap("StockAddButton", 100);
+			Assert.Contains("txt_error_02", Play.TapUntil("WarehouseList/Warehouse2", s => s.Contains("txt_error_02"), 300));
+			Assert.Equal("a007-0002", Toolbox.Get<ServerConnectManager>().CatchErrorCode);
+			JsonElement user = Play.ServerUser(dir, wosid);
+			Assert.Equal(ruby - 15, user.GetProperty("FreeRuby").GetInt32());
+
+			// A relaunch keeps the rubies spent and the bigger warehouse.
+			Player.Stop();
+			Play.AtTitle(dir);
+			Player.Step(60);
+			Assert.StartsWith(Play.Home, Play.TapUntil("TapToStartButton", s => s.StartsWith(Play.Home), 3000));
+			Assert.Equal(ruby - 15, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(carryMax + 10, StaticGameVarbs.PlayerUserStatus.CarryItemMax);
+		});
+	}
+}
