@@ -42,10 +42,12 @@ namespace GameServer
 			return true;
 		}
 
-		// The gacha whose button has this id, and the button.
+		// The gacha whose button has this id (the chance gacha too), and the button.
 		Dictionary<string, object> FindGachaButton(long buttonId, out Dictionary<string, object> button)
 		{
-			foreach (object g in MasterData.List(masters.Get("gacha").GetValueOrDefault("list")))
+			List<object> gachas = MasterData.List(masters.Get("gacha").GetValueOrDefault("list"));
+			gachas.Add(ChanceGacha());
+			foreach (object g in gachas)
 			{
 				foreach (object b in MasterData.List(MasterData.Dict(g).GetValueOrDefault("buttons")))
 				{
@@ -143,6 +145,12 @@ namespace GameServer
 				return;
 			}
 			bool ruby = MasterData.Long(button["type"]) == 0;
+			bool chance = MasterData.Long(gacha.GetValueOrDefault("id")) == MasterData.Long(ChanceGacha().GetValueOrDefault("id"));
+			if (chance && u.ChanceTimeRight == 0)
+			{
+				Section(reply, operate, Error("a301-0032", "The chance time is over."));
+				return;
+			}
 			if (u.GachaTutorial)
 			{
 				u.GachaTutorial = false;
@@ -153,6 +161,7 @@ namespace GameServer
 				Section(reply, operate, Error("a005-0002", ruby ? "Not enough rubies." : "Not enough gold."));
 				return;
 			}
+			if (chance) u.ChanceTimeRight = 0;		// the chance draw uses the right up
 			List<object> items = new List<object>();
 			for (long n = 0; n < MasterData.Long(button.GetValueOrDefault("count"), 1); n++)
 			{

@@ -61,6 +61,7 @@ namespace GameServer
 			RegisterMenu();
 			RegisterCharacter();
 			RegisterRuby();
+			RegisterChanceTime();
 		}
 
 		partial void RegisterTutorial();
@@ -73,6 +74,7 @@ namespace GameServer
 		partial void RegisterMenu();
 		partial void RegisterCharacter();
 		partial void RegisterRuby();
+		partial void RegisterChanceTime();
 
 		public async Task Handle(HttpContext ctx)
 		{

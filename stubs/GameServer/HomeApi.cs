@@ -33,7 +33,7 @@ namespace GameServer
 			Section(reply, "updateSceneHome", new Dictionary<string, object> {
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },
 					{ "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
-				{ "characters", characters }, { "postUnreadCount", 0L }, { "chanceTimeRight", 0L },
+				{ "characters", characters }, { "postUnreadCount", 0L }, { "chanceTimeRight", (long)u.ChanceTimeRight },
 				{ "infoUpdateDate", home.GetValueOrDefault("infoUpdateDate") as string ?? "" },
 				{ "voices", MasterData.List(home.GetValueOrDefault("voices")) } });
 		}

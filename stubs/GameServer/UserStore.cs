@@ -60,6 +60,7 @@ namespace GameServer
 		public List<string> CampaignCodes { get; set; } = new List<string>();		// campaign codes used (MenuApi.cs)
 		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
 		public string DeviceMoveDate { get; set; } = "";
+		public int ChanceTimeRight { get; set; }		// 1 while the user holds a chance time (ChanceTimeApi.cs)
 		public int WarehouseAdded { get; set; }		// warehouse extensions bought (RubyApi.cs)
 		public int BirthYear { get; set; }		// the birth month the ruby store asks for (RubyApi.cs)
 		public int BirthMonth { get; set; }
