@@ -62,6 +62,10 @@ namespace GameServer
 		public string DeviceMoveDate { get; set; } = "";
 		public SavedBattle Battle { get; set; }		// the battle begun and not yet ended (BattleApi.cs)
 		public Dictionary<string, int> CharaExp { get; set; } = new Dictionary<string, int>();		// character Id -> its experience from battles
+		public int ChanceTimeRight { get; set; }		// 1 while the user holds a chance time (ChanceTimeApi.cs)
+		public int WarehouseAdded { get; set; }		// warehouse extensions bought (RubyApi.cs)
+		public int BirthYear { get; set; }		// the birth month the ruby store asks for (RubyApi.cs)
+		public int BirthMonth { get; set; }
 		// The last request's serial and encrypted reply: a resend under the same serial gets the same reply.
 		[System.Text.Json.Serialization.JsonIgnore] public string ReplyAid { get; set; }
 		[System.Text.Json.Serialization.JsonIgnore] public byte[] Reply { get; set; }
