@@ -1,5 +1,5 @@
 // Stand-in for the game server's battle answers: beginBattlePlay (a quest's battle: the party with its helper against the
-// quest's enemies from battles.json; stamina charged, the battle kept), resumeBattlePlay (the kept battle again),
+// quest's enemies from battles.json on the quest's map (maps.json); stamina charged, the battle kept), resumeBattlePlay (the kept battle again),
 // battleWinResult (experience, gold and drops stored, the quest cleared), battleLose and battleContinueRuby (rubies charged).
 using System;
 using System.Collections.Generic;
@@ -119,9 +119,10 @@ namespace GameServer
 			Dictionary<string, object> b = BattleSettings(battle.QuestId);
 			long stageId, age, difficulty;
 			Dictionary<string, object> quest = FindQuest(battle.QuestId, out stageId, out age, out difficulty) ?? new Dictionary<string, object>();
-			Dictionary<string, object> map = MasterData.Dict(b["map"]);
-			map["modelId"] = quest.GetValueOrDefault("mapId") as string ?? b.GetValueOrDefault("mapId") as string ?? "";
-			List<object> grids = MasterData.List(b["playerGrids"]);
+			string mapId = quest.GetValueOrDefault("mapId") as string;
+			Dictionary<string, object> field = MasterData.Dict(masters.Get("maps").GetValueOrDefault(string.IsNullOrEmpty(mapId) ? (string)b["mapId"] : mapId));
+			List<object> grids = MasterData.List(field["playerStart"]);
+			List<object> enemyGrids = MasterData.List(field["enemyStart"]);
 			List<object> players = new List<object>();
 			foreach (int id in battle.Party)
 			{
@@ -139,7 +140,7 @@ namespace GameServer
 			foreach (object o in MasterData.List(enemy["characters"]))
 			{
 				Dictionary<string, object> e = MasterData.Dict(o);
-				Dictionary<string, object> c = BattleCharacter(null, (int)MasterData.Long(e["charaId"]), MasterData.Dict(e["startGrid"]), b, "", 1, "");
+				Dictionary<string, object> c = BattleCharacter(null, (int)MasterData.Long(e["charaId"]), MasterData.Dict(enemyGrids[enemies.Count % enemyGrids.Count]), b, "", 1, "");
 				MasterData.Dict(c["chara"])["ai"] = MasterData.Long(e.GetValueOrDefault("ai"));
 				enemies.Add(c);
 			}
@@ -149,8 +150,8 @@ namespace GameServer
 				{ "quest", new Dictionary<string, object> { { "age", age == 0 ? (long)Math.Max(1, u.MyAge) : age }, { "bgmId", b["bgmId"] },
 					{ "sight", MasterData.Long(b["sight"]) }, { "fEvent", 0L }, { "id", (long)battle.QuestId }, { "fEnemyRevive", MasterData.Long(b["fEnemyRevive"]) },
 					{ "aiTimer", MasterData.Long(b["aiTimer"]) }, { "normaTime", MasterData.Long(b["normaTime"]) }, { "summonOrderList", b["summonOrderList"] } } },
-				{ "map", map },
-				{ "pandorasBox", new Dictionary<string, object> { { "grid", b["pandoraGrid"] }, { "list", new Dictionary<string, object>() } } },
+				{ "map", field["map"] },
+				{ "pandorasBox", new Dictionary<string, object> { { "grid", field["pandoraGrid"] }, { "list", new Dictionary<string, object>() } } },
 				{ "effectList", new List<object>() },
 				{ "player", new Dictionary<string, object> { { "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] },
 					{ "lv", (long)u.Level }, { "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
