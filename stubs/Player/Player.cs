@@ -96,10 +96,15 @@ public static class Player
 				return Screen();
 			case "tap":
 				return parts.Length < 2 ? "usage: tap NAME\n" : Tap(parts[1]) + "\n";
+			case "touch":
+				string[] xy = parts.Length > 2 ? (parts[1] + " " + parts[2]).Split(' ') : new string[0];
+				float x, y;
+				return xy.Length < 2 || !float.TryParse(xy[0], out x) || !float.TryParse(xy[1], out y) ? "usage: touch X Y [NAME]\n"
+					: Touch(x, y, xy.Length > 2 ? xy[2] : null) + "\n";
 			case "type":
 				return parts.Length < 2 ? "usage: type NAME TEXT\n" : TypeText(parts[1], parts.Length > 2 ? parts[2] : "") + "\n";
 			default:
-				return "commands: step N | tap NAME | type NAME TEXT | screen | quit\n";
+				return "commands: step N | tap NAME | touch X Y [NAME] | type NAME TEXT | screen | quit\n";
 		}
 	}
 
@@ -212,6 +217,28 @@ public static class Player
 			return "no active object " + name;
 		}
 		return UICamera.Tap(go) ? "tapped " + PathOf(go) : "tap did not reach " + PathOf(go);
+	}
+
+	// A finger down at screen position (x, y) (pixels from the bottom left) for one frame, the mouse there too; with a name,
+	// that object gets the touch's press, release and click while the finger is down (the object under the finger).
+	public static string Touch(float x, float y, string name)
+	{
+		GameObject go = name == null ? null : GameObject.Find(name);
+		if (name != null && go == null)
+		{
+			return "no active object " + name;
+		}
+		Input.Press(new Vector2(x, y));
+		try
+		{
+			string tapped = go == null ? "touched " + x + " " + y : (UICamera.Tap(go) ? "touched " + PathOf(go) + " at " + x + " " + y : "touch did not reach " + PathOf(go));
+			Step(1);
+			return tapped;
+		}
+		finally
+		{
+			Input.Release();
+		}
 	}
 
 	public static string TypeText(string name, string text)
