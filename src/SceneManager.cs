@@ -295,6 +295,11 @@ public class SceneManager : IToolboxSingleton
 		}
 
 		m_state = State.Initializing;
+		// A new scene takes input; what the old one turned off (a menu tap, a request) ends with it.
+		if (Toolbox.IsExist<GarbezaScreenManager>())
+		{
+			Toolbox.Get<GarbezaScreenManager>().SetEventReceiver(true);
+		}
 		m_currentScene.CallCreate();
 	}
 

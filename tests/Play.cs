@@ -78,10 +78,17 @@ public static class Play
 		Tutorial.progress = Tutorial.Progress.End;
 	}
 
-	// Taps the named object (it must be there and active), then steps settleFrames frames.
+	// Taps the named object (it must be there and active) once it takes taps, as a user waits while input is off for an
+	// animation (at most 300 frames), then steps settleFrames frames.
 	public static void Tap(string name, int settleFrames = 0)
 	{
-		Assert.StartsWith("tapped", Player.Tap(name));
+		string tapped = Player.Tap(name);
+		for (int i = 0; i < 300 && tapped.StartsWith("tap did not reach"); i++)
+		{
+			Player.Step(1);
+			tapped = Player.Tap(name);
+		}
+		Assert.StartsWith("tapped", tapped);
 		Player.Step(settleFrames);
 	}
 

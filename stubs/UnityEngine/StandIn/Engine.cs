@@ -437,6 +437,7 @@ namespace UnityEngine.StandIn
 				if (!SceneRoots.TryGetValue(load.Key, out cls)) cls = load.Key;
 				GameObject sceneRoot = new GameObject(load.Key);
 				sceneRoot.placeholder = true;
+				Placeholders.ApplyLayout(sceneRoot, "Scenes/" + load.Key);
 				Type t = FindBehaviour(cls);
 				if (t != null) AddComponent(sceneRoot, t, true);
 				Debug.Log("Scene loaded: " + load.Key + (t == null ? " (no behaviour " + cls + ")" : ""));
