@@ -50,7 +50,7 @@ public interface AnimationPlayer
 	/**
 	 * 通常アニメーション再生
 	 */
-	void CrossFade(AnimationType type, float fade);
+	void CrossFade(AnimationType type, float fade = 0.3f);
 	void CrossFade(AnimationType type, float fade, float speed);
 	
 	/**

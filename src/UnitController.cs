@@ -111,7 +111,7 @@ public abstract class UnitController : BaseController {
 		// Die animation callback registered on the multi-battle controller, so it can start the
 		// fade itself.
 		multiBattleUnitController.dieAnimation = () => {
-			animationPlayer.CrossFade(AnimationType.Die, 0.3f);
+			animationPlayer.CrossFade(AnimationType.Die);
 		};
 
 		// Side decides which manager owns the parent; the run-speed calculation reads the parent's
@@ -187,7 +187,7 @@ public abstract class UnitController : BaseController {
 			// An attack animation left over from the previous swing is faded to idle so the turn
 			// starts from a neutral pose.
 			if (animationPlayer.IsPlaying (AnimationType.Attack) == true) {
-				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade (AnimationType.Idle);
 			}
 			ChangeStatus (UnitStatus.ATTACK_ENEMY_TURN);
 			break;
@@ -203,7 +203,7 @@ public abstract class UnitController : BaseController {
 			}
 
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade(AnimationType.Idle);
 			}
 			ChangeStatus(UnitStatus.ATTACK_PLAYER_TURN);
 			break;
@@ -295,7 +295,7 @@ public abstract class UnitController : BaseController {
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false)
 			{
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade (AnimationType.Idle);
 			}
 			break;
 
@@ -306,7 +306,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_CASTLE_ENEMY_START:
 		case UnitStatus.ATTACK_CASTLE_PLAYER_START:
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade(AnimationType.Idle);
 			}
 			ChangeStatus(currentStatus == UnitStatus.ATTACK_CASTLE_ENEMY_START ? UnitStatus.ATTACK_CASTLE_ENEMY_TURN : UnitStatus.ATTACK_CASTLE_PLAYER_TURN);
 			break;
@@ -355,7 +355,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_PLAYER_END:
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false) {
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade (AnimationType.Idle);
 			}
 			break;
 
@@ -367,7 +367,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.ATTACK_HEART_MACHINE_ENEMY_START:
 		case UnitStatus.ATTACK_HEART_MACHINE_PLAYER_START:
 			if (animationPlayer.IsPlaying(AnimationType.Attack) == true) {
-				animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade(AnimationType.Idle);
 			}
 
 			ChangeStatus(currentStatus == UnitStatus.ATTACK_HEART_MACHINE_ENEMY_START ? UnitStatus.ATTACK_HEART_MACHINE_ENEMY_TURN : UnitStatus.ATTACK_HEART_MACHINE_PLAYER_TURN);
@@ -429,7 +429,7 @@ public abstract class UnitController : BaseController {
 		case UnitStatus.MOVE_HEART_MACHINE_END:
 			if (animationPlayer.IsBodyPlaying (AnimationType.Attack) == false) {
 				ChangeStatus (UnitStatus.IDLE);
-				animationPlayer.CrossFade (AnimationType.Idle, 0.3f);
+				animationPlayer.CrossFade (AnimationType.Idle);
 			}
 			break;
 		case UnitStatus.DEAD:
@@ -1139,7 +1139,7 @@ public abstract class UnitController : BaseController {
 	/// </summary>
 	/// <param name="unitStatus">遷移するステータス</param>
 	private void RandomAttackPlay(int unitStatus) {
-		animationPlayer.CrossFade(AnimationType.Idle, 0.3f);
+		animationPlayer.CrossFade(AnimationType.Idle);
 		ChangeStatus(unitStatus);
 	}
 

@@ -83,12 +83,7 @@ namespace UnityEngine
 			return true;
 		}
 
-		public void CrossFade(string animation)
-		{
-			Play(animation);
-		}
-
-		public void CrossFade(string animation, float fadeLength)
+		public void CrossFade(string animation, float fadeLength = 0.3f)
 		{
 			Play(animation);
 		}
