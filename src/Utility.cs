@@ -173,11 +173,16 @@ public static class Utility
 	}
 
 	/// <summary>
-	/// Guards a button against taps from several touches at once. Touches come one at a time here,
-	/// so there is nothing more to block.
+	/// Guards a button against taps from several touches at once: the UI camera that takes its
+	/// touches takes no second touch while one is down.
 	/// </summary>
 	public static void DisableMultipleInput(this GarbezaUIButton button)
 	{
+		UICamera camera = UICamera.FindCameraForLayer(button.gameObject.layer);
+		if (camera != null)
+		{
+			camera.allowMultiTouch = false;
+		}
 	}
 
 	/// <summary>

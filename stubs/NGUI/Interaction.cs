@@ -16,6 +16,8 @@ public class UICamera : MonoBehaviour
 
 	/// <summary>Layers whose objects take touches.</summary>
 	public LayerMask eventReceiverMask = -1;
+	/// <summary>Whether a touch is taken while another touch is down.</summary>
+	public bool allowMultiTouch = true;
 
 	/// <summary>The touch being handled, null between touches.</summary>
 	public static MouseOrTouch currentTouch;
@@ -35,6 +37,20 @@ public class UICamera : MonoBehaviour
 		mList.Remove(this);
 	}
 
+	/// <summary>The first enabled UI camera whose camera draws that layer, or null.</summary>
+	public static UICamera FindCameraForLayer(int layer)
+	{
+		for (int i = 0; i < mList.Count; i++)
+		{
+			Camera cam = mList[i] != null && mList[i].isActiveAndEnabled ? mList[i].GetComponent<Camera>() : null;
+			if (cam != null && (cam.cullingMask & (1 << layer)) != 0)
+			{
+				return mList[i];
+			}
+		}
+		return null;
+	}
+
 	public static bool IsPressed(GameObject go)
 	{
 		return go != null && mPressed == go;
@@ -44,7 +60,8 @@ public class UICamera : MonoBehaviour
 	/// A tap on target, as a touch does it: OnPress(true), OnPress(false), then OnClick, each sent with
 	/// SendMessage (no receiver required). Nothing happens, and false is returned, when the object is
 	/// missing or inactive, when it has colliders and all are off, or when no enabled UICamera takes
-	/// touches on its layer (while any UICamera is enabled).
+	/// touches on its layer (while any UICamera is enabled; one that does not allow multi-touch takes
+	/// none while another touch is down).
 	/// </summary>
 	public static bool Tap(GameObject target)
 	{
@@ -124,7 +141,7 @@ public class UICamera : MonoBehaviour
 				continue;
 			}
 			anyCamera = true;
-			if ((cam.eventReceiverMask.value & (1 << target.layer)) != 0)
+			if ((cam.eventReceiverMask.value & (1 << target.layer)) != 0 && (mPressed == null || cam.allowMultiTouch))
 			{
 				return true;
 			}
