@@ -4,6 +4,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 using System.Text;
+using System.Text.RegularExpressions;
 using System.Threading.Tasks;
 using Microsoft.AspNetCore.Http;
 
@@ -54,8 +55,13 @@ namespace GameServer
 			index = Encoding.UTF8.GetBytes(sb.ToString());
 		}
 
+		// The animation clips as the game names them (ModelCreator, ModelStaticData): a character's "<weapon>_<gender>_<anim>"
+		// and the common "com_*" (each with its head's "_h"), a unit's "<unit>_<idle|run|attack|die>", a castle's
+		// "<state>_<move_loop|hit|changeN>", the pandora box's.
+		static readonly Regex Clip = new Regex(@"^((s|l|h|b|g|w)_[mf]_.+|com_.+|.+_(idle|run|attack|die)|\d\d_(move_loop|hit|change\d)|gatagata_loop|open_(good|bad)|tap_reaction)$");
+
 		// A zip of the folder's files by name; with no folder (an art bundle) it is empty, but for an animation bundle
-		// ("*_idle", "com_*"): one empty entry "<name>.anim", which the engine reads as a blank clip of that name.
+		// (Clip): one empty entry "<name>.anim", which the engine reads as a blank clip of that name.
 		static byte[] Zip(string dir)
 		{
 			using (MemoryStream m = new MemoryStream())
@@ -77,7 +83,7 @@ namespace GameServer
 							}
 						}
 					}
-					else if (Path.GetFileName(dir).EndsWith("_idle") || Path.GetFileName(dir).StartsWith("com_"))
+					else if (Clip.IsMatch(Path.GetFileName(dir)))
 					{
 						zip.CreateEntry(Path.GetFileName(dir) + ".anim").LastWriteTime = new DateTimeOffset(2017, 1, 1, 0, 0, 0, TimeSpan.Zero);
 					}
