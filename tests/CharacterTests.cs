@@ -46,4 +46,35 @@ public class CharacterTests
 			Assert.False(Toolbox.Get<MessageBoxManager>().IsOpen);
 		});
 	}
+
+	// J22: a long press on a home character opens its detail; ChangeAll opens the skill picker, another unlocked skill and
+	// Decision send setSkill: the server keeps it and input is back on.
+	[Fact]
+	public void HomeCharacterDetailChangesTheSkill()
+	{
+		Play.InTempDir("skill", dir =>
+		{
+			Play.AtHome(dir);
+			Hold("PS_All_01/HitRect");
+			Play.StepUntil("scene SceneCharacterStatus  screen ScreenCharacterStatus", 900);
+			Player.Step(60);
+			SceneCharacterStatus scene = Toolbox.Get<SceneManager>().CurrentScene as SceneCharacterStatus;
+			CharaStatusData chara = scene.CharaDataList[scene.SelectId].Status;
+			int before = chara.Skill.Id;
+
+			string picker = Play.TapUntil("ChangeAll", s => s.Contains("Grid\n") && s.Contains("Skill_01 [button]"), 300);
+			Assert.Contains("Skill_00 [button]", picker);
+			Play.Tap("Skill_00", 10);
+			if (scene.SelectSkillId == before)
+			{
+				Play.Tap("Skill_01", 10);
+			}
+			int chosen = scene.SelectSkillId;
+			Assert.NotEqual(before, chosen);
+			Play.Tap("Decision");
+			Play.StepUntil(s => Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver, 300);
+			Assert.True(Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver);
+			Assert.Equal(chosen, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("CharaSkills").GetProperty(chara.Chara.Id.ToString()).GetInt32());
+		});
+	}
 }
