@@ -12,16 +12,14 @@ namespace GameServer
 			handlers["setSkill"] = SetSkill;
 		}
 
-		// Each of the user's characters from characters.json, its base status and skills from characterStatus.json, its unit
-		// and its equipment from the master lists (a carried item of the same Id gives its level and experience).
+		// Each of the user's characters from characters.json, its base status and skills from characterStatus.json, the
+		// weapon and costume it wears (EquipApi.cs) and its weapon's unit.
 		void CharacterDetails(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
 			Dictionary<string, object> status = masters.Get("characterStatus");
 			Dictionary<string, object> charas = masters.Get("characters");
 			Dictionary<string, object> units = MasterData.Dict(masters.Get("unitMasterList").GetValueOrDefault("list"));
-			Dictionary<string, object> weapons = MasterData.Dict(masters.Get("weaponMasterList").GetValueOrDefault("list"));
-			Dictionary<string, object> costumes = MasterData.Dict(masters.Get("costumeMasterList").GetValueOrDefault("list"));
 			List<object> characters = new List<object>();
 			foreach (int id in u.Characters)
 			{
@@ -34,27 +32,15 @@ namespace GameServer
 				List<object> unlock = MasterData.List(MasterData.Dict(status["skills"]).GetValueOrDefault(id.ToString()));
 				int skillId;
 				if (!u.CharaSkills.TryGetValue(id.ToString(), out skillId)) skillId = unlock.Count > 0 ? (int)MasterData.Long(unlock[0]) : 0;
+				Dictionary<string, object> weapon = ItemDetail(Worn(u, id, 0));
 				characters.Add(new Dictionary<string, object> {
 					{ "chara", chara },
-					{ "unit", MasterData.Dict(units.GetValueOrDefault(MasterData.Long(c["unitId"]).ToString())) },
-					{ "weapon", Carried(u, 0, MasterData.Dict(weapons.GetValueOrDefault(MasterData.Long(c["weaponId"]).ToString()))) },
-					{ "costume", Carried(u, 1, MasterData.Dict(costumes.GetValueOrDefault(MasterData.Long(c["costumeId"]).ToString()))) },
+					{ "unit", MasterData.Dict(units.GetValueOrDefault(MasterData.Long(weapon.GetValueOrDefault("unitId", c["unitId"])).ToString())) },
+					{ "weapon", weapon },
+					{ "costume", ItemDetail(Worn(u, id, 1)) },
 					{ "skill", new Dictionary<string, object> { { "id", (long)skillId }, { "unlockSkillIds", unlock } } } });
 			}
 			Section(reply, operate, new Dictionary<string, object> { { "bgId", status["bgId"] }, { "characters", characters } });
-		}
-
-		// The master entry, with the level and experience of the user's first carried item of that Id.
-		static Dictionary<string, object> Carried(User u, int typeId, Dictionary<string, object> master)
-		{
-			Dictionary<string, object> d = new Dictionary<string, object>(master);
-			CarryItem it = u.Items.Find(i => i.TypeId == typeId && i.Id == MasterData.Long(master.GetValueOrDefault("Id")));
-			if (it != null)
-			{
-				d["lv"] = (long)it.Lv;
-				d["nowExp"] = (long)it.Exp;
-			}
-			return d;
 		}
 
 		// {charaId, skillId}: kept when the skill is one the character has unlocked.

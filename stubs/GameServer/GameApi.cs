@@ -60,6 +60,7 @@ namespace GameServer
 			RegisterParty();
 			RegisterMenu();
 			RegisterCharacter();
+			RegisterEquip();
 		}
 
 		partial void RegisterTutorial();
@@ -71,6 +72,7 @@ namespace GameServer
 		partial void RegisterParty();
 		partial void RegisterMenu();
 		partial void RegisterCharacter();
+		partial void RegisterEquip();
 
 		public async Task Handle(HttpContext ctx)
 		{

@@ -13,19 +13,18 @@ namespace GameServer
 			handlers["userLog"] = UserLog;
 		}
 
-		// The home castle, the user's characters (with their costume's model) and the voice table.
+		// The home castle, the user's characters (with the model of the costume each wears) and the voice table.
 		void UpdateSceneHome(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
 			Dictionary<string, object> castle = MasterData.Dict(config["castle"]);
 			Dictionary<string, object> charas = masters.Get("characters");
-			Dictionary<string, object> costumes = MasterData.Dict(masters.Get("costumeMasterList").GetValueOrDefault("list"));
 			List<object> characters = new List<object>();
 			foreach (int id in u.Characters)
 			{
 				Dictionary<string, object> c = MasterData.Dict(charas.GetValueOrDefault(id.ToString()));
 				if (c.Count == 0) continue;
-				Dictionary<string, object> cos = MasterData.Dict(costumes.GetValueOrDefault(MasterData.Long(c["costumeId"]).ToString()));
+				Dictionary<string, object> cos = ItemMaster(1, Worn(u, id, 1).Id);
 				characters.Add(new Dictionary<string, object> { { "Id", (long)id }, { "name", c["name"] }, { "modelId", c["modelId"] },
 					{ "cosModelId", cos.GetValueOrDefault("modelId") as string ?? "" } });
 			}

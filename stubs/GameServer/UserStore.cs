@@ -13,8 +13,10 @@ namespace GameServer
 		public int Id { get; set; }
 		public int Lv { get; set; } = 1;
 		public int Exp { get; set; }
+		public int Luck { get; set; }
 		public int Lock { get; set; }
-		public int Equip { get; set; }
+		public int Equip { get; set; }		// the id of the character wearing it, 0 for none
+		public int NewFlag { get; set; }
 		public string ReceivedDate { get; set; } = "";
 	}
 

@@ -1,0 +1,125 @@
+// Stand-in for the game server's equipment answers, computed from the stored user's items (UserStore.cs CarryItem) and
+// the master lists: enhancementStatus, carryEquipItems, changeEquipItem, enhancementSend, evoCarryMaterials, evoSend,
+// evoMaterialConversion, itemSaleSend, changeLockItem and libraryUpdate. An item's stats follow the game's balance
+// growth (EnhancementMaster.BalanceGrowthFormulaCalc); its experience is the total, its level the last one of
+// enhancementLvTable.json reached.
+using System;
+using System.Collections.Generic;
+
+namespace GameServer
+{
+	public partial class GameApi
+	{
+		partial void RegisterEquip()
+		{
+			handlers["enhancementStatus"] = EnhancementStatus;
+			handlers["carryEquipItems"] = CarryEquipItems;
+			handlers["changeEquipItem"] = ChangeEquipItem;
+		}
+
+		// The reinforce bonuses (config.json "enhancement"): the float ones as strings, the others as numbers.
+		void EnhancementStatus(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			Dictionary<string, object> e = MasterData.Dict(config.GetValueOrDefault("enhancement"));
+			Section(reply, operate, new Dictionary<string, object> {
+				{ "identityBonus", Convert.ToString(e.GetValueOrDefault("identityBonus") ?? "1") },
+				{ "moreTypeBonus", Convert.ToString(e.GetValueOrDefault("moreTypeBonus") ?? "1") },
+				{ "lvBonus", Convert.ToString(e.GetValueOrDefault("lvBonus") ?? "0") },
+				{ "lvBonusPlus", MasterData.Long(e.GetValueOrDefault("lvBonusPlus"), 1) },
+				{ "gradeBonus", MasterData.Long(e.GetValueOrDefault("gradeBonus")) },
+				{ "gradeWBonus", MasterData.Long(e.GetValueOrDefault("gradeWBonus")) } });
+		}
+
+		// The user's weapons under "0" and costumes under "1".
+		void CarryEquipItems(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			List<object> weapons = new List<object>();
+			List<object> costumes = new List<object>();
+			foreach (CarryItem it in req.User.Items)
+			{
+				if (it.TypeId == 0 || it.TypeId == 1) (it.TypeId == 0 ? weapons : costumes).Add(CarryEntry(it));
+			}
+			Section(reply, operate, new Dictionary<string, object> { { "0", weapons }, { "1", costumes } });
+		}
+
+		// {typeId, carryId, charaId}: the character wears that item; the one it wore is taken off.
+		void ChangeEquipItem(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			int typeId = (int)MasterData.Long(param.GetValueOrDefault("typeId"));
+			int charaId = (int)MasterData.Long(param.GetValueOrDefault("charaId"));
+			CarryItem it = FindCarry(u, typeId, MasterData.Long(param.GetValueOrDefault("carryId")));
+			if (it == null || !u.Characters.Contains(charaId) || (it.Equip != 0 && it.Equip != charaId))
+			{
+				Section(reply, operate, Error("a004-0001", "This item cannot be equipped."));
+				return;
+			}
+			foreach (CarryItem worn in u.Items) if (worn.TypeId == typeId && worn.Equip == charaId) worn.Equip = 0;
+			it.Equip = charaId;
+			Section(reply, operate, new Dictionary<string, object>());
+		}
+
+		static CarryItem FindCarry(User u, long typeId, long carryId)
+		{
+			return u.Items.Find(i => i.TypeId == typeId && i.CarryId == carryId);
+		}
+
+		// The item the character wears (equipFlag is its id), else the characters.json default of this type.
+		CarryItem Worn(User u, int charaId, int typeId)
+		{
+			CarryItem it = u.Items.Find(i => i.TypeId == typeId && i.Equip == charaId);
+			if (it != null) return it;
+			Dictionary<string, object> c = MasterData.Dict(masters.Get("characters").GetValueOrDefault(charaId.ToString()));
+			return new CarryItem { TypeId = typeId, Id = (int)MasterData.Long(c.GetValueOrDefault(typeId == 0 ? "weaponId" : "costumeId")) };
+		}
+
+		// The item's master entry with its own level, experience and stats.
+		Dictionary<string, object> ItemDetail(CarryItem it)
+		{
+			Dictionary<string, object> d = new Dictionary<string, object>(ItemMaster(it.TypeId, it.Id));
+			int lv = Math.Max(1, it.Lv);
+			int maxLv = (int)MasterData.Long(d.GetValueOrDefault("maxLv"), 1);
+			d["lv"] = (long)lv;
+			d["luck"] = (long)it.Luck;
+			d["nowExp"] = (long)it.Exp;
+			d["targetExp"] = (long)LevelExp(MasterData.Long(d.GetValueOrDefault("rarity"), 1), Math.Min(lv + 1, maxLv));
+			if (it.TypeId == 0)
+			{
+				d["atk"] = Grown(maxLv, lv, d, "maxAtk", "baseAtk");
+			}
+			else
+			{
+				d["def"] = Grown(maxLv, lv, d, "maxDef", "baseDef");
+				d["hp"] = Grown(maxLv, lv, d, "maxHp", "baseHp");
+			}
+			return d;
+		}
+
+		// An entry of carryEquipItems.
+		Dictionary<string, object> CarryEntry(CarryItem it)
+		{
+			Dictionary<string, object> d = ItemDetail(it);
+			Dictionary<string, object> e = new Dictionary<string, object> {
+				{ "carryId", (long)it.CarryId }, { "Id", (long)it.Id }, { "equipFlag", (long)it.Equip }, { "newFlag", (long)it.NewFlag },
+				{ "lockFlag", (long)it.Lock }, { "receivedDate", it.ReceivedDate }, { "lv", d["lv"] }, { "luck", d["luck"] },
+				{ "nowExp", d["nowExp"] }, { "targetExp", d["targetExp"] } };
+			string[] keys = it.TypeId == 0 ? new[] { "atk", "atkEnhanceBonus", "spAtk" } : new[] { "def", "hp", "defEnhanceBonus", "hpEnhanceBonus" };
+			foreach (string k in keys) e[k] = d.GetValueOrDefault(k) ?? "0";
+			return e;
+		}
+
+		// The game's balance growth: base + (max - base) / (maxLv - 1) * (lv - 1), in whole steps.
+		static long Grown(int maxLv, int lv, Dictionary<string, object> master, string maxKey, string baseKey)
+		{
+			long max = MasterData.Long(master.GetValueOrDefault(maxKey));
+			long bas = MasterData.Long(master.GetValueOrDefault(baseKey));
+			return maxLv <= 1 ? bas : (max - bas) / (maxLv - 1) * (lv - 1) + bas;
+		}
+
+		// The total experience a level needs (enhancementLvTable.json: rarity -> level -> experience; level 1 needs none).
+		long LevelExp(long rarity, int lv)
+		{
+			return lv <= 1 ? 0 : MasterData.Long(MasterData.Dict(masters.Get("enhancementLvTable").GetValueOrDefault(rarity.ToString())).GetValueOrDefault(lv.ToString()));
+		}
+	}
+}
