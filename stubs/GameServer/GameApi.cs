@@ -63,6 +63,7 @@ namespace GameServer
 			RegisterBattle();
 			RegisterRuby();
 			RegisterChanceTime();
+			RegisterEquip();
 		}
 
 		partial void RegisterTutorial();
@@ -77,6 +78,7 @@ namespace GameServer
 		partial void RegisterBattle();
 		partial void RegisterRuby();
 		partial void RegisterChanceTime();
+		partial void RegisterEquip();
 
 		public async Task Handle(HttpContext ctx)
 		{
