@@ -620,7 +620,7 @@ public partial class PhotonManager {
 		// position.
 		this.SendEvent(PhotonManager.MultiBattleEventCode.EnemyTap02ToMaster,
 			PhotonManager.SendEventReceiver.Master, logMsg,
-			fromNo, enemyNo, posX, posZ, battleSide);
+			fromNo, enemyNo, posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -639,7 +639,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.All, logInfo, "敵タップ02イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.EnemyTap02ToAll,
 			PhotonManager.SendEventReceiver.All, logMsg,
-			fromNo, enemyNo, posX, posZ, battleSide);
+			fromNo, enemyNo, posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -659,7 +659,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.Master, logInfo, "敵拠点タップ02イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.EnemyCastleTap02ToMaster,
 			PhotonManager.SendEventReceiver.Master, logMsg,
-			fromNo, posX, posZ, battleSide);
+			fromNo, posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -678,7 +678,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.All, logInfo, "敵拠点タップ02イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.EnemyCastleTap02ToAll,
 			PhotonManager.SendEventReceiver.All, logMsg,
-			fromNo, posX, posZ, battleSide);
+			fromNo, posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -702,7 +702,7 @@ public partial class PhotonManager {
 		// Payload is fromNo, posX, posZ, heartNo, battleSide.
 		this.SendEvent(PhotonManager.MultiBattleEventCode.TapHeartMachine02ToMaster,
 			PhotonManager.SendEventReceiver.Master, logMsg,
-			fromNo, posX, posZ, heartNo, battleSide);
+			fromNo, posX, posZ, heartNo, (int)battleSide);
 	}
 
 	/// <summary>
@@ -723,7 +723,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.All, logInfo, "敵タップ02イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.TapHeartMachine02ToAll,
 			PhotonManager.SendEventReceiver.All, logMsg,
-			fromNo, posX, posZ, heartNo, battleSide);
+			fromNo, posX, posZ, heartNo, (int)battleSide);
 	}
 
 	/// <summary>
@@ -769,7 +769,7 @@ public partial class PhotonManager {
 		// build-heart layout with the side added at the end.
 		this.SendEvent(PhotonManager.MultiBattleEventCode.StrayHeartTap01ToMaster,
 			PhotonManager.SendEventReceiver.Master, logMsg, fromNo, (int)type, tapX, tapY,
-			posX, posZ, battleSide);
+			posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -792,7 +792,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.Others, logInfo, "野良ハートタップ01イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.StrayHeartTap01ToOthers,
 			PhotonManager.SendEventReceiver.Others, logMsg, fromNo, (int)type, tapX, tapY,
-			posX, posZ, battleSide);
+			posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>
@@ -816,7 +816,7 @@ public partial class PhotonManager {
 			PhotonManager.SendEventReceiver.All, logInfo, "野良ハートタップ01イベントを送信しました。");
 		this.SendEvent(PhotonManager.MultiBattleEventCode.StrayHeartTap01ToAll,
 			PhotonManager.SendEventReceiver.All, logMsg, fromNo, (int)type, tapX, tapY,
-			posX, posZ, battleSide);
+			posX, posZ, (int)battleSide);
 	}
 
 	/// <summary>

@@ -632,19 +632,364 @@ public partial class PhotonManager
         }
     }
 
-    /// <summary>
-    /// Receives the battle events that OnEventHandler unpacks, for the battle side to apply.
-    /// </summary>
-    public static Action<MultiBattleEventCode, Hashtable, int> OnMultiBattleEvent;
-
     private void ProcMultiBattleEvent(MultiBattleEventCode code, Hashtable param, int senderId, string logContent)
     {
-        // In PvP the event is first turned to this client's point of view.
-        if (ManagePlayType == PlayType.MultiPvp)
+        // In PvP another player's event is first turned to this client's point of view.
+        if (ManagePlayType == PlayType.MultiPvp && senderId != GetID())
             PvpMultiBattleSharedLogic.FlipEvent(senderId, ref code, param);
         PhotonReceiveLog(code, logContent, senderId, string.Empty, "マルチバトルイベントを受信しました。");
-        if (OnMultiBattleEvent != null)
-            OnMultiBattleEvent(code, param, senderId);
+
+        Func<int, int> I = k => Convert.ToInt32(param[(byte)k]);
+        Func<int, float> F = k => Convert.ToSingle(param[(byte)k]);
+        Func<int, string> S = k => (string)param[(byte)k];
+        Func<int, int, Point> P = (x, y) => new Point(I(x), I(y));
+        SceneBase scene = Toolbox.Get<SceneManager>().CurrentScene;
+        SceneMultiBattle battle = scene as SceneMultiBattle;
+        MultiPlayerController player = null;
+        MultiEnemyController enemy = null;
+        // Most battle events name a character first; they are applied only once the battle scene holds it.
+        Func<int, MultiPlayerController> Player = no => battle == null ? null : (player = GetMultiPlayerController(no));
+        Func<int, MultiEnemyController> Enemy = no => battle == null ? null : (enemy = GetMultiEnemyController(no));
+
+        switch (code)
+        {
+            // The room: the master hands the joined players (senderId-slot pairs) on to the others, and each shows them.
+            case MultiBattleEventCode.ProvideJoinUserToMaster:
+                SendJoinUserInfoToOthers(S(1));
+                ProcJoinUserInfo(S(1), scene);
+                break;
+            case MultiBattleEventCode.ProvideJoinUserToOthers:
+                ProcJoinUserInfo(S(1), scene);
+                break;
+            case MultiBattleEventCode.PushBattleStart:
+            case MultiBattleEventCode.PushBattleStartToTarget:
+            {
+                StaticGameVarbs.AttackPatternNo = I(1);
+                List<int> ids = SplitIds(S(2)).Select(int.Parse).ToList();
+                joinedPlayers = ids;
+                if (scene is SceneMultiRoomLastConfirmation)
+                    ((SceneMultiRoomLastConfirmation)scene).ShowEmptyPlayers(ids);
+                else if (scene is ScenePvPOpponentConfirm)
+                    ((ScenePvPOpponentConfirm)scene).GuestBattleStartEvent(ids);
+                break;
+            }
+            // The battle's start: each player reports its screen ready; the master starts the game once all are.
+            case MultiBattleEventCode.FinishInitializeToMaster:
+                readyPlayers[senderId] = true;
+                break;
+            case MultiBattleEventCode.FinishInitializeToAll:
+                readyPlayers[I(1)] = true;
+                break;
+            case MultiBattleEventCode.GameStart:
+            case MultiBattleEventCode.PlayPvPBattleStart:
+                if (battle != null)
+                    battle.StartGame();
+                break;
+
+            // Players' moves.
+            case MultiBattleEventCode.TapForMove:
+                if (Player(I(1)) != null)
+                {
+                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Player);
+                    player.MultiMove((TouchType)I(2), P(3, 4));
+                }
+                break;
+            case MultiBattleEventCode.MoveAfterOepnSkill:
+                if (Player(I(1)) != null)
+                {
+                    SyncSenderPosition(I(1), F(5), F(6), BattleSide.Player);
+                    player.MultiMoveAfterOpenSkill((TouchType)I(2), P(3, 4));
+                }
+                break;
+            case MultiBattleEventCode.EnemyTapForMove:
+                if (Enemy(I(1)) != null)
+                {
+                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Enemy);
+                    enemy.MultiMove((TouchType)I(2), P(3, 4));
+                }
+                break;
+            case MultiBattleEventCode.GoBackWard:
+                if (Player(I(1)) != null)
+                    player.MultiGoBackWord(P(2, 3));
+                break;
+            case MultiBattleEventCode.EnemyGoBackWard:
+                if (Enemy(I(1)) != null)
+                    enemy.MultiGoBackWord(P(2, 3));
+                break;
+            case MultiBattleEventCode.TrailEnemy:
+                if (Player(I(1)) != null)
+                    player.MultiTrailEnemy(P(3, 4), I(2));
+                break;
+            case MultiBattleEventCode.UpdateTrailTarget:
+                if (Player(I(1)) != null)
+                    player.MultiUpdateTrailTarget(P(2, 3));
+                break;
+            case MultiBattleEventCode.WaitStartTrail:
+                if (Player(I(1)) != null)
+                    player.MultiWaitStartTrail(P(2, 3));
+                break;
+            case MultiBattleEventCode.StayToAll:
+                if (Player(I(1)) != null)
+                    player.MultiChangeStateToIdle();
+                break;
+            case MultiBattleEventCode.MoveToCenterForStayToAll:
+                if (Player(I(1)) != null)
+                    player.MultiChangeStateToMoveToCenterForStay();
+                break;
+            case MultiBattleEventCode.Dead:
+                if (Player(I(1)) != null)
+                    player.MultiDead();
+                break;
+
+            // Summons: the master hands a player's summon on to all.
+            case MultiBattleEventCode.SummonToMaster:
+                SendSummonEventToAll(I(1));
+                break;
+            case MultiBattleEventCode.SummonToAll:
+                if (Player(I(1)) != null)
+                    player.MultiSummonUnit();
+                break;
+            case MultiBattleEventCode.SummonToOthers:
+                if (Player(I(2)) != null)
+                    player.MultiSummonUnit();
+                break;
+            case MultiBattleEventCode.EnemySummonToAll:
+            case MultiBattleEventCode.EnemySummonToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.MultiRunSummon(I(3));
+                break;
+            case MultiBattleEventCode.PlayerSummonCompleteToOthers:
+                if (Player(I(1)) != null)
+                    player.GetIndividualUnitManager().MultiSummonComplete(I(2));
+                break;
+            case MultiBattleEventCode.EnemySummonCompleteToOthers:
+                if (Enemy(I(1)) != null)
+                    enemy.GetIndividualUnitManager().MultiSummonComplete(I(2));
+                break;
+            case MultiBattleEventCode.PlayerUnitDeadToMaster:
+                SendPlayerUnitDeadEventToOthers(I(1), S(2));
+                if (Player(I(1)) != null)
+                    player.GetIndividualUnitManager().MultiDieUnit(S(2));
+                break;
+            case MultiBattleEventCode.PlayerUnitDeadToOthers:
+                if (Player(I(1)) != null)
+                    player.GetIndividualUnitManager().MultiDieUnit(S(2));
+                break;
+            case MultiBattleEventCode.EnemyUnitDeadToMaster:
+                SendEnemyUnitDeadEventToOthers(I(1), S(2));
+                if (Enemy(I(1)) != null)
+                    enemy.GetIndividualUnitManager().MultiDieUnit(S(2));
+                break;
+            case MultiBattleEventCode.EnemyUnitDeadToOthers:
+                if (Enemy(I(1)) != null)
+                    enemy.GetIndividualUnitManager().MultiDieUnit(S(2));
+                break;
+
+            // Players' attacks: a guest asks the master, which hands the attack on to all.
+            case MultiBattleEventCode.AttackEnemyCastleToMaster:
+                SendAttackEnemyCastleEventToAll(I(1), F(2), F(3));
+                break;
+            case MultiBattleEventCode.AttackEnemyCastleToAll:
+            case MultiBattleEventCode.AttackEnemyCastleToOthers:
+                if (Player(I(1)) != null)
+                    player.MultiRunAttackCastle();
+                break;
+            case MultiBattleEventCode.SwapStatusToAttackEnemyCastleToAll:
+                if (Player(I(1)) != null)
+                    player.MultiSwapStatusToAttackEnemyCastle();
+                break;
+            case MultiBattleEventCode.AttackEnemyHeartMachineToMaster:
+                SendAttackEnemyHeartMachineEventToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.AttackEnemyHeartMachineToAll:
+            case MultiBattleEventCode.AttackEnemyHeartMachineToOthers:
+                if (Player(I(1)) != null)
+                    player.MultiRunAttackHeartMachine(I(2));
+                break;
+            case MultiBattleEventCode.SwapStatusToAttackEnemyHeartMachineToMaster:
+                SendSwapStatusToAttackEnemyHeartMachineToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.SwapStatusToAttackEnemyHeartMachineToAll:
+                if (Player(I(1)) != null)
+                    player.MultiSwapStatusToAttackEnemyHeartMachine(I(2));
+                break;
+            case MultiBattleEventCode.AttackEnemyToMaster:
+                SendAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.AttackEnemyToAll:
+            case MultiBattleEventCode.AttackEnemyToOthers:
+                if (Player(I(1)) != null)
+                    player.MultiRunAttackEnemy(I(2));
+                break;
+            case MultiBattleEventCode.SwapStatusToAttackEnemyToMaster:
+                SendSwapStatusToAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.SwapStatusToAttackEnemyToAll:
+                if (Player(I(1)) != null)
+                    player.MultiSwapStatusToAttackEnemy(I(2));
+                break;
+            case MultiBattleEventCode.CounterAttackEnemyToMaster:
+                SendCounterAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.CounterAttackEnemyToAll:
+                if (Player(I(1)) != null)
+                    player.MultiCounterAttackEnemy(I(2));
+                break;
+            case MultiBattleEventCode.EnemyTap02ToMaster:
+                SendEnemyTap02EventToAll(I(1), I(2), F(3), F(4), (BattleSide)I(5));
+                break;
+            case MultiBattleEventCode.EnemyTap02ToAll:
+                if (Player(I(1)) != null)
+                    player.MultiChangeStateToAttackEnemy(I(2));
+                break;
+            case MultiBattleEventCode.EnemyCastleTap02ToMaster:
+                SendEnemyCastleTap02EventToAll(I(1), F(2), F(3), (BattleSide)I(4));
+                break;
+            case MultiBattleEventCode.EnemyCastleTap02ToAll:
+                if (Player(I(1)) != null)
+                    player.MultiTapEnemyCastle();
+                break;
+            case MultiBattleEventCode.TapHeartMachine02ToMaster:
+                SendTapHeartMachineEvent02EventToAll(I(1), F(2), F(3), I(4), (BattleSide)I(5));
+                break;
+            case MultiBattleEventCode.TapHeartMachine02ToAll:
+                if (Player(I(1)) != null)
+                    player.MultiTapHeartMachine(I(4));
+                break;
+            case MultiBattleEventCode.StrayHeartTap01ToMaster:
+                SendStrayHeartTap01EventToAll(I(1), (TouchType)I(2), I(3), I(4), F(5), F(6), (BattleSide)I(7));
+                break;
+            case MultiBattleEventCode.StrayHeartTap01ToAll:
+            case MultiBattleEventCode.StrayHeartTap01ToOthers:
+                if (Player(I(1)) != null)
+                    player.MultiTapStrayHeart(P(3, 4), Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>().GetGridConverter().ConvertGridPosition(new Vector3(F(5), 0f, F(6))), (TouchType)I(2));
+                break;
+            case MultiBattleEventCode.BuildStrayHeartToMaster:
+                SendBuildStrayHeartEventToOthers(I(1), (TouchType)I(2), I(3), I(4), F(5), F(6));
+                break;
+            case MultiBattleEventCode.PauseBuildHeartToMaster:
+                SendPauseBuildHeartEventToOthers(I(1), I(2));
+                if (Player(I(1)) != null)
+                    player.MultiPauseBuildHeartMachine();
+                break;
+            case MultiBattleEventCode.PauseBuildHeartToOthers:
+                if ((BattleSide)I(2) == BattleSide.Enemys ? Enemy(I(1)) != null : Player(I(1)) != null)
+                {
+                    if (enemy != null)
+                        enemy.MultiPauseBuildHeartMachine();
+                    else
+                        player.MultiPauseBuildHeartMachine();
+                }
+                break;
+            case MultiBattleEventCode.PlayerReviveToMaster:
+                SendPlayerReviveEventToAll(senderId, I(1), I(2), I(3));
+                break;
+            case MultiBattleEventCode.PlayerReviveToAll:
+                if (battle != null && GetDeadMultiPlayerController(I(2)) != null)
+                    GetDeadMultiPlayerController(I(2)).MultiRevive(P(3, 4));
+                break;
+
+            // Enemies, which the master moves.
+            case MultiBattleEventCode.DeadEnemyToAll:
+            case MultiBattleEventCode.DeadEnemyToOthers:
+                if (Enemy(I(1)) != null)
+                    enemy.MultiDie();
+                break;
+            case MultiBattleEventCode.EnemyReviveToAll:
+            case MultiBattleEventCode.EnemyReviveToOthers:
+                if (battle != null && GetDeadMultiEnemyController(I(2)) != null)
+                    GetDeadMultiEnemyController(I(2)).MultiRevive(P(3, 4));
+                break;
+            case MultiBattleEventCode.HeartMachineBuildCompleteToMaster:
+                SendHeartMachineBuildCompleteEventToOthers(I(1), I(2), I(3));
+                goto case MultiBattleEventCode.HeartMachineBuildCompleteToOthers;
+            case MultiBattleEventCode.HeartMachineBuildCompleteToOthers:
+                if (battle != null)
+                    HeartMachines((BattleSide)I(3)).GetHeartMachineController(I(2)).MultiBuildComplete();
+                break;
+            case MultiBattleEventCode.HeartMachineDestroyToMaster:
+                SendHeartMachineDestroyEventToOthers(I(1), I(2), I(3));
+                goto case MultiBattleEventCode.HeartMachineDestroyToOthers;
+            case MultiBattleEventCode.HeartMachineDestroyToOthers:
+                if (battle != null)
+                    HeartMachines((BattleSide)I(3)).GetHeartMachineController(I(2)).MultiDestroy();
+                break;
+
+            // Hearts and messages.
+            case MultiBattleEventCode.SyncHeartNumToAll:
+            case MultiBattleEventCode.SyncHeartNumToOthers:
+                if (battle != null)
+                    UpdatePlayerHeartNum(senderId, I(1));
+                break;
+            case MultiBattleEventCode.StrategyMessage:
+                if (battle != null)
+                    battle.Get<MultiBattleMessageManager>().AddStrategyMessage(I(1), I(2), false);
+                break;
+
+            // The end: the master decides it and tells the others.
+            case MultiBattleEventCode.FinishCastleToOthers:
+                if (battle != null)
+                    battle.Get<CastleManager>().GetCastleController((BattleSide)I(1)).ProcFinish((BattleSide)I(1), F(2));
+                break;
+            case MultiBattleEventCode.CheckmateWinToAll:
+                if (battle != null)
+                {
+                    StaticGameVarbs.SetClearTime(F(1));
+                    battle.Get<EnemyManager>().MultiLoseProc();
+                }
+                break;
+            case MultiBattleEventCode.CheckmateLoseToAll:
+                if (battle != null)
+                    battle.Get<PlayerManager>().MultiLoseProc();
+                break;
+            case MultiBattleEventCode.SendGuestLoseToMaster:
+                loseGuestPhotonIdList.Add(senderId);
+                break;
+            case MultiBattleEventCode.SendCompleteContinueProcToMaster:
+                completeContinuePhotonIdList.Add(senderId);
+                break;
+            case MultiBattleEventCode.SendGameRestartToAll:
+                if (battle != null)
+                    battle.Get<MultiContinueManager>().BattleRestart(GetMyMinPlayerNo());
+                break;
+            case MultiBattleEventCode.SendGiveUpToOthers:
+                if (battle != null)
+                    battle.MultiLoseSelectGiveUp();
+                break;
+            default:
+                break;
+        }
+    }
+
+    // The senderId-slot pairs the master sends ("1-0,2-1"): each player's data as its room properties hold it, shown
+    // at its slot.
+    private void ProcJoinUserInfo(string senderIds, SceneBase scene)
+    {
+        joinUserDataList.Clear();
+        foreach (string pair in SplitIds(senderIds))
+        {
+            string[] idSlot = pair.Split('-');
+            int senderId = int.Parse(idSlot[0]);
+            int slot = int.Parse(idSlot[1]);
+            SetSenderIdToSlot(slot, senderId);
+            MultiSendData data = GetPlayerData(senderId);
+            for (int i = 0; i < data.Characters.Count; i++)
+            {
+                data.Characters[i].ShowIndex = slot;
+            }
+            joinUserDataList.Add(data);
+        }
+        if (scene is SceneMultiRoomLastConfirmation)
+            ((SceneMultiRoomLastConfirmation)scene).SyncJoinUserInfo(joinUserDataList);
+        else if (scene is ScenePvPOpponentConfirm)
+            ((ScenePvPOpponentConfirm)scene).SyncJoinUserInfo(joinUserDataList);
+    }
+
+    private HeartMachineManager HeartMachines(BattleSide side)
+    {
+        if (side == BattleSide.Player)
+            return Toolbox.Get<SceneManager>().CurrentScene.Get<PlayerHeartMachineManager>();
+        return Toolbox.Get<SceneManager>().CurrentScene.Get<EnemysHeartMachineManager>();
     }
 
     private void OnMasterServerEventHandler(Dictionary<byte, object> contentTable)

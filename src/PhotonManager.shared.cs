@@ -689,7 +689,7 @@ public partial class PhotonManager
 			PhotonManager.MultiBattleEventCode.MoveAfterOepnSkill,
 			PhotonManager.SendEventReceiver.Others,
 			debugLog ,
-			myNo , (int)type , goalX , goalY , posX , posZ , battleSide );
+			myNo , (int)type , goalX , goalY , posX , posZ , (int)battleSide );
 	}
 
 	//敵追跡イベント送信

@@ -40,8 +40,6 @@ public class PhotonTests
 			host.Init(StaticGameVarbs.NowPlayType);
 			PhotonManager.OnJoinEvent = host.JoinEventInJoinRoom;
 			PhotonManager.OnLeaveEvent = host.LeaveEventInJoinRoom;
-			List<KeyValuePair<PhotonManager.MultiBattleEventCode, object>> received = new List<KeyValuePair<PhotonManager.MultiBattleEventCode, object>>();
-			PhotonManager.OnMultiBattleEvent = (code, param, sender) => received.Add(new KeyValuePair<PhotonManager.MultiBattleEventCode, object>(code, sender + ":" + param[(byte)1]));
 
 			host.Connect();
 			Until(host.IsReadyLobby, "connected to master");
@@ -65,18 +63,18 @@ public class PhotonTests
 				Until(() => host.ContainsSenderIdSlot(guestId), "guest join handled");
 				Assert.Equal(2, host.GetPlayerNum());
 
-				// Guest -> host: a co-op battle event (code 1: {0: event code, 1: trace, 2..: parameters}) to the master client.
+				// Guest -> master: the players it sees (code 1: {0: event code, 1: trace, 2..: parameters}); the game's handler
+				// hands them on to the others as ProvideJoinUserToOthers.
 				guest.Send(new JsonObject
 				{
 					["op"] = "raise", ["code"] = 1, ["receivers"] = 2,
-					["content"] = Table((byte)0, (int)PhotonManager.MultiBattleEventCode.ProvideJoinUserToMaster, (byte)1, "trace", (byte)2, guestId + "-1")
+					["content"] = Table((byte)0, (int)PhotonManager.MultiBattleEventCode.ProvideJoinUserToMaster, (byte)1, "trace", (byte)2, "1-0," + guestId + "-1")
 				});
-				Until(() => received.Count > 0, "guest event handled");
-				Assert.Equal(PhotonManager.MultiBattleEventCode.ProvideJoinUserToMaster, received[0].Key);
-				Assert.Equal(guestId + ":" + guestId + "-1", received[0].Value);
-
-				// Host -> guest: the game's own sender.
-				host.SendJoinUserInfoToOthers("1-0," + guestId + "-1");
+				for (int i = 0; i < 100; i++)
+				{
+					Engine.Step();
+					System.Threading.Thread.Sleep(10);
+				}
 				JsonObject ev = guest.Next(m => (string)m["op"] == "event" && m["well"] == null);
 				Assert.Equal(1, (int)ev["code"]);
 				Assert.Equal(host.GetID(), (int)ev["sender"]);
@@ -87,7 +85,6 @@ public class PhotonTests
 		}
 		finally
 		{
-			PhotonManager.OnMultiBattleEvent = null;
 			PhotonManager.OnJoinEvent = null;
 			PhotonManager.OnLeaveEvent = null;
 			Engine.Reset();

@@ -60,7 +60,10 @@ namespace GameServer
 			RegisterParty();
 			RegisterMenu();
 			RegisterCharacter();
+			RegisterMulti();
 		}
+
+		partial void RegisterMulti();
 
 		partial void RegisterTutorial();
 		partial void RegisterHome();
@@ -330,7 +333,7 @@ namespace GameServer
 				{ "recoverPerSec", MasterData.Long(config["recoverPerSec"], 180) }, { "recoverPerStamina", 1L },
 				{ "ruby", (long)(u.FreeRuby + u.ChargeRuby) }, { "freeRuby", (long)u.FreeRuby }, { "chargeRuby", (long)u.ChargeRuby },
 				{ "gold", (long)u.Gold }, { "carryItemNow", (long)u.Items.Count }, { "carryItemMax", MasterData.Long(config["carryItemMax"], 100) },
-				{ "coopUnLock", 0L }, { "pvpUnLock", 0L }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
+				{ "coopUnLock", (long)u.CoopUnLock }, { "pvpUnLock", (long)u.PvpUnLock }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
 				{ "pvpRankId", MasterData.Long(config["pvpRankId"], 1) }, { "nowBp", 0L },
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },
 					{ "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } } });

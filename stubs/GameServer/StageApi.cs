@@ -109,7 +109,7 @@ namespace GameServer
 			Dictionary<string, object> stages = masters.Get("stages");
 			Section(reply, operate, new Dictionary<string, object> {
 				{ "fEvent", fEvent }, { "questId", (long)questId }, { "eventId", 0L }, { "carryItemNow", (long)u.Items.Count },
-				{ "coopUnLock", 0L }, { "pvpUnLock", 0L }, { "gvgUnLock", 0L },
+				{ "coopUnLock", (long)u.CoopUnLock }, { "pvpUnLock", (long)u.PvpUnLock }, { "gvgUnLock", 0L },
 				{ "fTimeTravel", MasterData.Long(stages.GetValueOrDefault("fTimeTravel")) },
 				{ "fLastAgeUnveil", MasterData.Long(stages.GetValueOrDefault("fLastAgeUnveil")) } });
 		}

@@ -49,7 +49,7 @@ namespace GameServer
 			Section(reply, operate, p);
 		}
 
-		// {age: 1..4}: the chosen era is kept and echoed as myAge.
+		// {age: 1..4}: the chosen era is kept and echoed as myAge; the tutorial's choices are over, so co-op and PvP open.
 		void UserAgeDone(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			long age = MasterData.Long(param.GetValueOrDefault("age"));
@@ -59,6 +59,8 @@ namespace GameServer
 				return;
 			}
 			req.User.MyAge = (int)age;
+			req.User.CoopUnLock = 1;
+			req.User.PvpUnLock = 1;
 			Section(reply, operate, new Dictionary<string, object> { { "myAge", age } });
 		}
 

@@ -37,6 +37,8 @@ namespace GameServer
 		public int LoginDays { get; set; }
 		public string LastLoginDate { get; set; } = "";
 		public int DoneGachaTutorial { get; set; }
+		public int CoopUnLock { get; set; }		// co-op and PvP on the home menu: 0 locked, 1 open (once the tutorial's era is chosen)
+		public int PvpUnLock { get; set; }
 		public int PlaySec { get; set; }
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
