@@ -40,6 +40,8 @@ namespace GameServer
 		public string LastLoginDate { get; set; } = "";
 		public int DoneGachaTutorial { get; set; }		// 1 once the tutorial draw is done (GachaShopApi.cs)
 		public bool GachaTutorial { get; set; }		// the gacha was last asked for in the tutorial: the next draw is the free one
+		public int CoopUnLock { get; set; }		// co-op and PvP on the home menu: 0 locked, 1 open (once the tutorial's era is chosen)
+		public int PvpUnLock { get; set; }
 		public int PlaySec { get; set; }
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
