@@ -63,6 +63,8 @@ namespace GameServer
 			RegisterBattle();
 			RegisterRuby();
 			RegisterChanceTime();
+			RegisterEquip();
+			RegisterMulti();
 		}
 
 		partial void RegisterTutorial();
@@ -77,6 +79,8 @@ namespace GameServer
 		partial void RegisterBattle();
 		partial void RegisterRuby();
 		partial void RegisterChanceTime();
+		partial void RegisterEquip();
+		partial void RegisterMulti();
 
 		public async Task Handle(HttpContext ctx)
 		{
@@ -336,7 +340,7 @@ namespace GameServer
 				{ "recoverPerSec", MasterData.Long(config["recoverPerSec"], 180) }, { "recoverPerStamina", 1L },
 				{ "ruby", (long)(u.FreeRuby + u.ChargeRuby) }, { "freeRuby", (long)u.FreeRuby }, { "chargeRuby", (long)u.ChargeRuby },
 				{ "gold", (long)u.Gold }, { "carryItemNow", (long)u.Items.Count }, { "carryItemMax", (long)CarryMax(u) },
-				{ "coopUnLock", 0L }, { "pvpUnLock", 0L }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
+				{ "coopUnLock", (long)u.CoopUnLock }, { "pvpUnLock", (long)u.PvpUnLock }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
 				{ "pvpRankId", MasterData.Long(config["pvpRankId"], 1) }, { "nowBp", 0L },
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },
 					{ "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } } });
