@@ -519,7 +519,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 
-		case BaseStatus.AttackEnemy:
+		case BaseStatus.WaitAttackEnemy:
 			Point current5 = gridConverter.ConvertGridPosition(this.transform.position);
 			EnemyController ec = enemyManager.GetEnemyController( this.myParameter.GetTargetEnemyNo() );
 			
@@ -560,7 +560,7 @@ public class MultiPlayerController : PlayerController
 						this.StartAttackProc();
 					}
 			
-					ChangeStatus( BaseStatus.WaitAttackEnemy );
+					ChangeStatus( BaseStatus.AttackEnemy );
 				}
 				else
 				{
@@ -584,11 +584,11 @@ public class MultiPlayerController : PlayerController
 				    this.StartAttackProc();
 			    }
 		
-				ChangeStatus( BaseStatus.WaitAttackEnemy );
+				ChangeStatus( BaseStatus.AttackEnemy );
 			}
 			break;
 			
-		case BaseStatus.AttackEnemyCastle:
+		case BaseStatus.WaitAttackEnemyCastle:
 			Point current1 = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// ゴール地点で移動中の敵がいたら、移動する
@@ -607,10 +607,10 @@ public class MultiPlayerController : PlayerController
 				this.StartAttackProc();
 			}
 			
-			ChangeStatus( BaseStatus.WaitAttackEnemyCastle );
+			ChangeStatus( BaseStatus.AttackEnemyCastle );
 			break;
 			
-		case BaseStatus.AttackEnemyHeartMachine:
+		case BaseStatus.WaitAttackEnemyHeartMachine:
 			Point current2 = gridConverter.ConvertGridPosition(this.transform.position);
 			
 			// ゴール地点で移動中の敵がいたら、移動する
@@ -629,7 +629,7 @@ public class MultiPlayerController : PlayerController
 				this.StartAttackProc();
 			}
 			
-			ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
+			ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
 			break;
 			
 
@@ -730,7 +730,7 @@ public class MultiPlayerController : PlayerController
 					// 攻撃可能な位置にいたら、相手のほうを向き攻撃モーションで待機
 					if ( IsTargetEnemyInAttackRange( this.transform.position, myGrid, (int)GetAttackRange(), GetRangeType(),  myParameter.GetTargetEnemyNo() ) )
 					{
-						ChangeStatus( BaseStatus.AttackEnemy );
+						ChangeStatus( BaseStatus.WaitAttackEnemy );
 						
 						this.animationPlayer.CrossFade(AnimationType.Idle, 0.17f);
 						SendAttackEnemyEvent( myParameter.GetTargetEnemyNo(), this.transform.position );
@@ -762,7 +762,7 @@ public class MultiPlayerController : PlayerController
 			}
 			break;
 			
-		case BaseStatus.WaitAttackEnemy:
+		case BaseStatus.AttackEnemy:
 			EnemyController ec2 = enemyManager.GetEnemyController( myParameter.GetTargetEnemyNo() );
 			
 			if ( ec2 == null || ec2.isDead() )
@@ -798,19 +798,19 @@ public class MultiPlayerController : PlayerController
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.AttackEnemy );
+						ChangeStatus( BaseStatus.WaitAttackEnemy );
 						OrderIdleUnitToAttackEnemy( myParameter.GetTargetEnemyNo() );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.AttackEnemy );
+					ChangeStatus( BaseStatus.WaitAttackEnemy );
 					OrderIdleUnitToAttackEnemy( myParameter.GetTargetEnemyNo() );
 				}
 			}
 			break;
 			
-		case BaseStatus.WaitAttackEnemyCastle:
+		case BaseStatus.AttackEnemyCastle:
 			
 			if ( !IsCastleAlive( BattleSide.Enemys ) )
 			{
@@ -839,19 +839,19 @@ public class MultiPlayerController : PlayerController
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.AttackEnemyCastle );
+						ChangeStatus( BaseStatus.WaitAttackEnemyCastle );
 						OrderIdleUnitToAttackCastle( BattleSide.Enemys );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.AttackEnemyCastle );
+					ChangeStatus( BaseStatus.WaitAttackEnemyCastle );
 					OrderIdleUnitToAttackCastle( BattleSide.Enemys );
 				}
 			}
 			break;
 			
-		case BaseStatus.WaitAttackEnemyHeartMachine:
+		case BaseStatus.AttackEnemyHeartMachine:
 			if(!this.IsEnemyHeartMachineAlive(this.myParameter.GetTargetHeartNo()))
 			{
 				ChangeStatus( BaseStatus.WaitFinishAttackEnemy );
@@ -879,13 +879,13 @@ public class MultiPlayerController : PlayerController
 					}
 					else
 					{
-						ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
+						ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
 						OrderIdleUnitToAttackHeartMachine( this.myParameter.GetTargetHeartNo() );
 					}
 				}
 				else
 				{
-					ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
+					ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
 					OrderIdleUnitToAttackHeartMachine( this.myParameter.GetTargetHeartNo() );
 				}
 			}
@@ -1180,15 +1180,15 @@ public class MultiPlayerController : PlayerController
 				}
 				break;
 				
-			case BaseStatus.AttackEnemy:
 			case BaseStatus.WaitAttackEnemy:
+			case BaseStatus.AttackEnemy:
 			case BaseStatus.WaitFinishAttackEnemy:
-			case BaseStatus.AttackEnemyCastle:
 			case BaseStatus.WaitAttackEnemyCastle:
+			case BaseStatus.AttackEnemyCastle:
 			case BaseStatus.WaitFinishAttackEnemyCastle:
 			case BaseStatus.WaitFinishAttackEnemyHeartMachine:
-			case BaseStatus.AttackEnemyHeartMachine:
 			case BaseStatus.WaitAttackEnemyHeartMachine:
+			case BaseStatus.AttackEnemyHeartMachine:
 			case BaseStatus.MoveToAttackEnemy:
 				if ( touchType == TouchType.Double && this.ExistsRoot )
 				{
@@ -1736,7 +1736,7 @@ public class MultiPlayerController : PlayerController
 		if( myParameter.GetReservedAttackHeartMachineNo() > -1)
 		{
 			myParameter.SetTargetHeartNo( myParameter.GetReservedAttackHeartMachineNo() );
-			ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
+			ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
 			OrderUnitToAttackEnemyHeartMachine( myParameter.GetReservedAttackHeartMachineNo() );
 			myParameter.SetReservedAttackHeartMachineNo(-1);
 			SendAttackEnemyHeartMachineEventToOthers( myParameter.GetTargetHeartNo(), position);
@@ -1835,7 +1835,7 @@ public class MultiPlayerController : PlayerController
 			// 攻撃可能な敵がいたら攻撃して
 			if( IsTargetEnemyInAttackRange( this.transform.position, current, (int)GetAttackRange(), GetRangeType(), damageBean.FromNo ) )
 			{
-				ChangeStatus( BaseStatus.AttackEnemy );
+				ChangeStatus( BaseStatus.WaitAttackEnemy );
 				this.myParameter.SetDamagedEnemyNo( damageBean.FromNo );
 				this.myParameter.SetTargetEnemyNo( damageBean.FromNo );	
 				
@@ -2190,14 +2190,14 @@ public class MultiPlayerController : PlayerController
 	public void MultiRunAttackCastle()
 	{
 		myParameter.ClearTargetNo();
-		ChangeStatus(BaseStatus.AttackEnemyCastle);
+		ChangeStatus(BaseStatus.WaitAttackEnemyCastle);
 		OrderUnitToAttackCastle( BattleSide.Enemys );
 	}
 	
 	public void MultiRunAttackHeartMachine( int heartNo )
 	{
 		myParameter.SetTargetHeartNo( heartNo );
-		ChangeStatus( BaseStatus.AttackEnemyHeartMachine );
+		ChangeStatus( BaseStatus.WaitAttackEnemyHeartMachine );
 		OrderUnitToAttackEnemyHeartMachine( heartNo );
 	}
 	

@@ -147,12 +147,12 @@ namespace GameServer
 			Dictionary<string, object> castle = MasterData.Dict(config["castle"]);
 			Dictionary<string, object> p = new Dictionary<string, object> {
 				{ "battleToken", battle.Token },
-				{ "quest", new Dictionary<string, object> { { "age", age == 0 ? (long)Math.Max(1, u.MyAge) : age }, { "bgmId", b["bgmId"] },
+				{ "quest", new Dictionary<string, object> { { "age", age == 0 ? (long)Math.Max(1, u.MyAge) : age }, { "bgmId", field.GetValueOrDefault("bgmId") ?? b["bgmId"] },
 					{ "sight", MasterData.Long(b["sight"]) }, { "fEvent", 0L }, { "id", (long)battle.QuestId }, { "fEnemyRevive", MasterData.Long(b["fEnemyRevive"]) },
 					{ "aiTimer", MasterData.Long(b["aiTimer"]) }, { "normaTime", MasterData.Long(b["normaTime"]) }, { "summonOrderList", b["summonOrderList"] } } },
 				{ "map", field["map"] },
 				{ "pandorasBox", new Dictionary<string, object> { { "grid", field["pandoraGrid"] }, { "list", new Dictionary<string, object>() } } },
-				{ "effectList", new List<object>() },
+				{ "effectList", masters.Get("battleEffects").GetValueOrDefault("effectList") ?? new List<object>() },
 				{ "player", new Dictionary<string, object> { { "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] },
 					{ "lv", (long)u.Level }, { "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
 					{ "heart", b["heart"] }, { "characters", players } } },
