@@ -6,7 +6,8 @@
 //                              child of that name (made when missing); the path `.` is the root itself
 //   path : Type1, Type2        that child, holding those components (simple names, found with Engine.FindType)
 //   path : Type.field = value  a serialized value the prefab sets on that object's component of that Type (added
-//                              when missing); the object is the first of that path, made when missing.
+//                              when missing; or an engine type's public property where it has no such field);
+//                              the object is the first of that path, made when missing.
 //                              `GameObject.layer = NAME` sets the object's layer by name.
 // A value is read as the field's type: a number, true/false, an enum member's name, text, a vector as `x y z`, a
 // GameObject or component as the resource path of a prefab (loaded as Resources.Load does); an array or a list is its
@@ -87,6 +88,13 @@ namespace UnityEngine.StandIn
 			if (c == null && t != null) c = Engine.AddComponent(go, t, true);
 			FieldInfo f = null;
 			for (Type bt = t; f == null && bt != null; bt = bt.BaseType) f = bt.GetField(name, Fields);
+			// An engine component's serialized value stands behind a property here (Camera.orthographic, Transform.localPosition).
+			PropertyInfo p = f == null && t != null ? t.GetProperty(name, BindingFlags.Instance | BindingFlags.Public) : null;
+			if (c != null && p != null && p.CanWrite)
+			{
+				p.SetValue(c, Parse(p.PropertyType, value));
+				return;
+			}
 			if (c == null || f == null)
 			{
 				Debug.LogError(file + ": no field " + member);
