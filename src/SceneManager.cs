@@ -250,7 +250,8 @@ public class SceneManager : IToolboxSingleton
 			Destroy(m_currentObject);
 		}
 
-		m_currentScene = null;
+		// The old scene stays CurrentScene (destroyed) until the new one is found: the new scene's objects start before
+		// that and ask it for managers it does not have yet (Chaser waits for the PlayerManager).
 		m_currentObject = null;
 
 		Action finishCallback = m_finishCallback;
