@@ -105,7 +105,7 @@ namespace UnityEngine
 			return false;
 		}
 
-		// A path of names split by '/'. Under a placeholder a missing child is made.
+		// A path of names split by '/'. Under a placeholder a missing child is made where the game's code spells its name.
 		public Transform Find(string path)
 		{
 			Transform t = this;
@@ -119,7 +119,7 @@ namespace UnityEngine
 				}
 				if (next == null)
 				{
-					if (!t.go.placeholder) return null;
+					if (!t.go.placeholder || !Placeholders.MayMake(part)) return null;
 					next = Placeholders.MakeChild(t.go, part).transform;
 				}
 				t = next;

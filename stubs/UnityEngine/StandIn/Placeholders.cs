@@ -152,11 +152,143 @@ namespace UnityEngine.StandIn
 			return typeof(Component).IsAssignableFrom(t) && !t.IsAbstract && !t.IsInterface && !t.IsGenericTypeDefinition;
 		}
 
+		// Existence: a placeholder holds what the asset's maker put there, not what the game puts there at run time. A
+		// missing component is added, except a type the asking game method adds itself (it asks to learn whether one is
+		// there yet), and a game behaviour that an ancestor holds (nothing nests without end).
 		internal static Component AddMissing(GameObject go, Type type)
 		{
-			if (!CanAdd(type)) return null;
-			if (go.transform.parent != null && HeldAbove(go.transform.parent.gameObject, type) != null) return null;
+			if (!CanAdd(type) || CallerAdds(type)) return null;
+			bool gameType = type.Assembly == GameAssembly();
+			if (gameType && go.transform.parent != null && HeldAbove(go.transform.parent.gameObject, type) != null) return null;
 			return Engine.AddComponent(go, type, true);
+		}
+
+		// A missing child is made where the game's code spells its name: a string literal, literals joined (of two letters
+		// or more, "LimitedTab" + "ONAll"), then a number ("Product" + 1), or a format it fills ("PS_All_{0:D2}"); a name
+		// from data (a model id) is what the game puts there itself.
+		internal static bool MayMake(string name)
+		{
+			if (spelled == null) ReadSpelled();
+			if (Joined(name, 0)) return true;
+			foreach (System.Text.RegularExpressions.Regex r in formats) if (r.IsMatch(name)) return true;
+			return false;
+		}
+
+		static bool Joined(string name, int from)
+		{
+			if (from > 0 && (from == name.Length || name.Substring(from).TrimStart('0', '1', '2', '3', '4', '5', '6', '7', '8', '9').Length == 0)) return true;
+			for (int end = name.Length; end >= from + 2; end--)
+			{
+				if (spelled.Contains(name.Substring(from, end - from)) && Joined(name, end)) return true;
+			}
+			return false;
+		}
+
+		static HashSet<string> spelled;
+		static readonly List<System.Text.RegularExpressions.Regex> formats = new List<System.Text.RegularExpressions.Regex>();
+
+		static Assembly GameAssembly()
+		{
+			foreach (Assembly a in AppDomain.CurrentDomain.GetAssemblies()) if (a.GetName().Name == "Game") return a;
+			return null;
+		}
+
+		static void ReadSpelled()
+		{
+			spelled = new HashSet<string>();
+			Assembly game = GameAssembly();
+			if (game == null) return;
+			HashSet<string> patterns = new HashSet<string>();
+			foreach (Type t in game.GetTypes())
+			{
+				if (t.IsEnum) foreach (string n in Enum.GetNames(t)) spelled.Add(n);
+				foreach (MethodBase m in Methods(t))
+				{
+					foreach (int token in Tokens(m, 0x72))
+					{
+						if ((token >> 24) != 0x70) continue;
+						string literal;
+						try { literal = m.Module.ResolveString(token); }
+						catch (ArgumentException) { continue; }
+						foreach (string part in literal.Split('/'))
+						{
+							if (part.IndexOf('{') < 0) spelled.Add(part);
+							else if (System.Text.RegularExpressions.Regex.Replace(part, @"\{[^}]*\}", "").Length > 0) patterns.Add(part);
+						}
+					}
+				}
+			}
+			foreach (string p in patterns)
+			{
+				string re = "^" + System.Text.RegularExpressions.Regex.Replace(System.Text.RegularExpressions.Regex.Escape(p), @"\\\{[^}]*}", ".+") + "$";
+				formats.Add(new System.Text.RegularExpressions.Regex(re));
+			}
+		}
+
+		static IEnumerable<MethodBase> Methods(Type t)
+		{
+			const BindingFlags all = BindingFlags.Instance | BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly;
+			foreach (MethodInfo m in t.GetMethods(all)) yield return m;
+			foreach (ConstructorInfo c in t.GetConstructors(all)) yield return c;
+		}
+
+		// The 4-byte tokens that follow an opcode byte in a method's IL (a plain scan: a token that does not resolve is skipped).
+		static IEnumerable<int> Tokens(MethodBase m, byte opcode)
+		{
+			byte[] il = null;
+			try { il = m.GetMethodBody()?.GetILAsByteArray(); }
+			catch (Exception) { }
+			if (il == null) yield break;
+			for (int i = 0; i + 4 < il.Length; i++)
+			{
+				if (il[i] == opcode) yield return BitConverter.ToInt32(il, i + 1);
+			}
+		}
+
+		static readonly Dictionary<MethodBase, HashSet<Type>> adds = new Dictionary<MethodBase, HashSet<Type>>();
+
+		// True when the game method that asks (the first caller outside the stand-ins) itself adds a component of that type.
+		static bool CallerAdds(Type type)
+		{
+			Assembly game = GameAssembly();
+			foreach (System.Diagnostics.StackFrame f in new System.Diagnostics.StackTrace(2, false).GetFrames())
+			{
+				MethodBase m = f.GetMethod();
+				if (m == null || m.DeclaringType == null || m.DeclaringType.Assembly != game) continue;
+				HashSet<Type> types;
+				if (!adds.TryGetValue(m, out types)) adds[m] = types = AddedTypes(m);
+				return types.Contains(type);
+			}
+			return false;
+		}
+
+		static HashSet<Type> AddedTypes(MethodBase m)
+		{
+			HashSet<Type> types = new HashSet<Type>();
+			bool addsByType = false;
+			foreach (byte op in new byte[] { 0x28, 0x6F })
+			{
+				foreach (int token in Tokens(m, op))
+				{
+					if ((token >> 24) != 0x0A && (token >> 24) != 0x2B) continue;
+					MethodBase called;
+					try { called = m.Module.ResolveMethod(token, m.DeclaringType.IsGenericType ? m.DeclaringType.GetGenericArguments() : null, m.IsGenericMethod ? m.GetGenericArguments() : null); }
+					catch (Exception) { continue; }
+					if (called == null || called.Name != "AddComponent") continue;
+					if (called.IsGenericMethod) types.Add(((MethodInfo)called).GetGenericArguments()[0]);
+					else addsByType = true;
+				}
+			}
+			if (addsByType)
+			{
+				foreach (int token in Tokens(m, 0xD0))
+				{
+					if ((token >> 24) != 0x01 && (token >> 24) != 0x02) continue;
+					try { types.Add(m.Module.ResolveType(token)); }
+					catch (Exception) { }
+				}
+			}
+			return types;
 		}
 
 		internal static bool IsSerialized(FieldInfo f)
