@@ -5,7 +5,7 @@ using Xunit;
 public class CharacterTests
 {
 	// A press held for a second, as a finger on the castle does (its button answers a long press).
-	static void Hold(string name)
+	internal static void Hold(string name)
 	{
 		GameObject go = GameObject.Find(name);
 		Assert.NotNull(go);

@@ -26,6 +26,8 @@ public class PostTests
 		Play.InTempDir("post", dir =>
 		{
 			Play.AtHome(dir);
+			// The home's Post badge counts the welcome gifts, unread.
+			Assert.Contains("NewAll\n              Text \"3\"", Part(Player.Screen(), "Post [button]", "Mission [button]"));
 
 			// The mailbox holds the three welcome gifts; the user has 50 rubies.
 			string post = Play.TapUntil("Post", s => s.StartsWith("scene ScenePost  screen ScreenPost") && s.Contains("TitleText"), 1800);

@@ -2,7 +2,7 @@ using System.Linq;
 using Xunit;
 
 // A story quest on the stage select: its story plays and ends, storyAlreadyRead goes to the server, and the quest after
-// it opens.
+// it opens; the user detail counts it in the story progress.
 public class StoryPartyTests
 {
 	[Fact]
@@ -30,6 +30,13 @@ public class StoryPartyTests
 
 			// The server kept it: the quest is among the user's cleared quests.
 			Assert.Contains(20101, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
+
+			// Home again, the user detail shows the story progress: one of the present era's eight quests, one of all 28.
+			Play.TapUntil("BackButtonAll/Home", s => s.StartsWith(Play.Home) && Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver, 1200);
+			CharacterTests.Hold("CastleAll/HitRect");
+			string detail = Play.StepUntil(s => s.Contains("Num \"12%\""), 600);
+			Assert.Contains("CurrentAll\n                Num \"12%\"", detail);
+			Assert.Contains("TotalAll\n                Num \"3%\"", detail);
 		});
 	}
 

@@ -1,5 +1,6 @@
 // Stand-in for the game's API server: decodes a request as the game's RequestClient sends it and answers each section
-// with the section the game's handler reads, from the user it keeps and the master data files.
+// with the section the game's handler reads, from the user it keeps and the master data files. A request it has no
+// handler for is answered with the game's error section ("unknown", errorCode a001-0001), which the game shows.
 using System;
 using System.Collections.Generic;
 using System.Text;
@@ -45,6 +46,8 @@ namespace GameServer
 			handlers["checkSerial"] = SigningRun;		// the game has no checkSerial handler: a signingRun section finishes start-up
 			handlers["cacheClear"] = CacheClear;
 			handlers["playTimeCounter"] = PlayTimeCounter;
+			handlers["pvCounter"] = PvCounter;
+			handlers["skipTutorialStoryIds"] = SkipTutorialStoryIds;
 			handlers["serviceStatus"] = ServiceStatus;
 			handlers["userStatus"] = UserStatus;
 			// A master without a data file gets the plain empty answer.
@@ -175,7 +178,8 @@ namespace GameServer
 				}
 				else
 				{
-					Section(reply, operate, new Dictionary<string, object>());
+					Section(reply, "unknown", Error("a001-0001", "The server does not handle " + operate + "."));
+					break;
 				}
 			}
 			if (req.User != null) users.Save();
@@ -274,6 +278,26 @@ namespace GameServer
 		{
 			req.User.PlaySec += (int)MasterData.Long(param.GetValueOrDefault("SecCount"));
 			Section(reply, "playTimeCounter", new Dictionary<string, object>());
+		}
+
+		// The screens' view counts (screen id -> views since the last report), added to the user's.
+		void PvCounter(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			foreach (KeyValuePair<string, object> v in param)
+			{
+				req.User.PageViews[v.Key] = req.User.PageViews.GetValueOrDefault(v.Key) + (int)MasterData.Long(v.Value);
+			}
+			Section(reply, operate, new Dictionary<string, object>());
+		}
+
+		// The tutorial's stories the user skipped (a skipped story counts as read).
+		void SkipTutorialStoryIds(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			foreach (object id in MasterData.List(param.GetValueOrDefault("skipStoryIds")))
+			{
+				if (id is string story && !req.User.ReadStories.Contains(story)) req.User.ReadStories.Add(story);
+			}
+			Section(reply, operate, new Dictionary<string, object>());
 		}
 
 		void ServiceStatus(Request req, string operate, Dictionary<string, object> param, List<object> reply)

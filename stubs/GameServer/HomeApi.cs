@@ -1,4 +1,5 @@
-// Stand-in for the game server's home answers: updateSceneHome (castle, characters, voices), loginBonus and userLog.
+// Stand-in for the game server's home answers: updateSceneHome (castle, characters, unread mails, voices), loginBonus and
+// userLog (the user's record, with the story progress from the quests cleared).
 using System;
 using System.Collections.Generic;
 
@@ -13,10 +14,12 @@ namespace GameServer
 			handlers["userLog"] = UserLog;
 		}
 
-		// The home castle, the user's characters (with their costume's model) and the voice table.
+		// The home castle, the user's characters (with their costume's model), the unread mails (a new user's welcome gifts
+		// arrive) and the voice table.
 		void UpdateSceneHome(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
+			SendWelcomeMail(u);
 			Dictionary<string, object> castle = MasterData.Dict(config["castle"]);
 			Dictionary<string, object> charas = masters.Get("characters");
 			Dictionary<string, object> costumes = MasterData.Dict(masters.Get("costumeMasterList").GetValueOrDefault("list"));
@@ -33,7 +36,7 @@ namespace GameServer
 			Section(reply, "updateSceneHome", new Dictionary<string, object> {
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },
 					{ "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
-				{ "characters", characters }, { "postUnreadCount", 0L }, { "chanceTimeRight", 0L },
+				{ "characters", characters }, { "postUnreadCount", (long)u.Mails.FindAll(m => m.State == 0).Count }, { "chanceTimeRight", 0L },
 				{ "infoUpdateDate", home.GetValueOrDefault("infoUpdateDate") as string ?? "" },
 				{ "voices", MasterData.List(home.GetValueOrDefault("voices")) } });
 		}
@@ -100,10 +103,28 @@ namespace GameServer
 			HashSet<int> weapons = new HashSet<int>();
 			HashSet<int> costumes = new HashSet<int>();
 			foreach (CarryItem it in u.Items) (it.TypeId == 0 ? weapons : costumes).Add(it.Id);
+			// Story progress: the percent of each era's normal quests cleared (eras 1 to 3), and of every era's.
+			long[] story = new long[4], total = new long[4];
+			foreach (KeyValuePair<string, object> stage in masters.Get("quests"))
+			{
+				long age = MasterData.Long(MasterData.Dict(stage.Value).GetValueOrDefault("age"));
+				foreach (object q in MasterData.List(MasterData.Dict(stage.Value).GetValueOrDefault("list0")))
+				{
+					long cleared = u.ClearedQuests.Contains((int)MasterData.Long(MasterData.Dict(q)["id"])) ? 1 : 0;
+					if (age >= 1 && age <= 3)
+					{
+						story[age - 1] += cleared;
+						total[age - 1]++;
+					}
+					story[3] += cleared;
+					total[3]++;
+				}
+			}
+			for (int i = 0; i < 4; i++) story[i] = total[i] == 0 ? 0 : story[i] * 100 / total[i];
 			Section(reply, "userLog", new Dictionary<string, object> {
 				{ "soloWinCnt", (long)u.SoloWins }, { "multiWinCnt", (long)u.MultiWins }, { "pvpWinCnt", (long)u.PvpWins },
 				{ "soloTotalCnt", (long)u.SoloBattles }, { "multiTotalCnt", (long)u.MultiBattles }, { "pvpTotalCnt", (long)u.PvpBattles },
-				{ "storyProgress1", 0L }, { "storyProgress2", 0L }, { "storyProgress3", 0L }, { "storyProgress4", 0L },
+				{ "storyProgress1", story[0] }, { "storyProgress2", story[1] }, { "storyProgress3", story[2] }, { "storyProgress4", story[3] },
 				{ "weaponCollection", (long)weapons.Count }, { "weaponTotal", (long)Math.Max(1, MasterData.Dict(masters.Get("weaponMasterList").GetValueOrDefault("list")).Count) },
 				{ "costumeCollection", (long)costumes.Count }, { "costumeTotal", (long)Math.Max(1, MasterData.Dict(masters.Get("costumeMasterList").GetValueOrDefault("list")).Count) } });
 		}

@@ -38,10 +38,11 @@ namespace GameServer
 		public string LastLoginDate { get; set; } = "";
 		public int DoneGachaTutorial { get; set; }
 		public int PlaySec { get; set; }
+		public Dictionary<string, int> PageViews { get; set; } = new Dictionary<string, int>();		// screen id -> views (pvCounter)
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
 		public List<CarryItem> Items { get; set; } = new List<CarryItem>();
-		public List<string> ReadStories { get; set; } = new List<string>();
+		public List<string> ReadStories { get; set; } = new List<string>();		// tutorial stories skipped (GameApi.cs: skipTutorialStoryIds)
 		public List<int> ClearedQuests { get; set; } = new List<int>();		// quest ids cleared (StageApi.cs: stage and quest states)
 		public string LoginBonusDate { get; set; } = "";
 		public int LoginBonusCount { get; set; }
