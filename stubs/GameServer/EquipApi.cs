@@ -15,6 +15,7 @@ namespace GameServer
 			handlers["enhancementStatus"] = EnhancementStatus;
 			handlers["carryEquipItems"] = CarryEquipItems;
 			handlers["changeEquipItem"] = ChangeEquipItem;
+			handlers["enhancementSend"] = EnhancementSend;
 		}
 
 		// The reinforce bonuses (config.json "enhancement"): the float ones as strings, the others as numbers.
@@ -57,6 +58,70 @@ namespace GameServer
 			foreach (CarryItem worn in u.Items) if (worn.TypeId == typeId && worn.Equip == charaId) worn.Equip = 0;
 			it.Equip = charaId;
 			Section(reply, operate, new Dictionary<string, object>());
+		}
+
+		// {typeId, base{carryId,Id,originId}, materials[{typeId,carryId,Id,originId}]}: the materials are used up, their
+		// experience (its bonuses as the game's reinforce preview counts them) and grade go to the base, their cost in gold
+		// (enhancementCostTable.json by rarity) is paid; the base's new level, experience and stats are answered.
+		void EnhancementSend(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			int typeId = (int)MasterData.Long(param.GetValueOrDefault("typeId"));
+			CarryItem it = FindCarry(u, typeId, MasterData.Long(MasterData.Dict(param.GetValueOrDefault("base")).GetValueOrDefault("carryId")));
+			List<CarryItem> materials = new List<CarryItem>();
+			foreach (object o in MasterData.List(param.GetValueOrDefault("materials")))
+			{
+				Dictionary<string, object> m = MasterData.Dict(o);
+				CarryItem mat = FindCarry(u, MasterData.Long(m.GetValueOrDefault("typeId")), MasterData.Long(m.GetValueOrDefault("carryId")));
+				if (mat == null || mat == it || mat.Lock != 0 || mat.Equip != 0 || materials.Contains(mat)) mat = null;
+				if (mat == null) { materials = null; break; }
+				materials.Add(mat);
+			}
+			Dictionary<string, object> e = MasterData.Dict(config.GetValueOrDefault("enhancement"));
+			Dictionary<string, object> costs = masters.Get("enhancementCostTable");
+			int gold = 0;
+			if (materials != null) foreach (CarryItem mat in materials) gold += (int)MasterData.Long(costs.GetValueOrDefault(MasterData.Long(ItemMaster(mat.TypeId, mat.Id).GetValueOrDefault("rarity"), 1).ToString()));
+			if (it == null || materials == null || materials.Count == 0 || gold > u.Gold)
+			{
+				Section(reply, operate, Error("a004-0002", it == null || materials == null || materials.Count == 0 ? "These items cannot be used." : "Not enough gold."));
+				return;
+			}
+			Dictionary<string, object> bm = ItemMaster(it.TypeId, it.Id);
+			double lvBonus = double.Parse(Convert.ToString(e.GetValueOrDefault("lvBonus") ?? "0"), System.Globalization.CultureInfo.InvariantCulture);
+			double identity = double.Parse(Convert.ToString(e.GetValueOrDefault("identityBonus") ?? "1"), System.Globalization.CultureInfo.InvariantCulture);
+			double moreType = double.Parse(Convert.ToString(e.GetValueOrDefault("moreTypeBonus") ?? "1"), System.Globalization.CultureInfo.InvariantCulture);
+			long gained = 0;
+			int luck = it.Luck;
+			foreach (CarryItem mat in materials)
+			{
+				Dictionary<string, object> mm = ItemMaster(mat.TypeId, mat.Id);
+				double exp = Math.Round(MasterData.Long(mm.GetValueOrDefault("addExp")) * ((mat.Lv - 1) * lvBonus + MasterData.Long(e.GetValueOrDefault("lvBonusPlus"), 1)));
+				bool sameOrigin = mat.TypeId == it.TypeId && MasterData.Long(mm.GetValueOrDefault("originId")) == MasterData.Long(bm.GetValueOrDefault("originId"));
+				if (sameOrigin) exp = Math.Round(exp * identity);
+				else if (mat.TypeId == it.TypeId && (it.TypeId == 0 ? MasterData.Long(mm.GetValueOrDefault("atkRangeType")) == MasterData.Long(bm.GetValueOrDefault("atkRangeType"))
+					: Gender(mm) == Gender(bm))) exp = Math.Round(exp * moreType);
+				if (sameOrigin) luck += mat.Luck;
+				gained += (long)exp;
+				u.Items.Remove(mat);
+			}
+			int maxLv = (int)MasterData.Long(bm.GetValueOrDefault("maxLv"), 1);
+			long rarity = MasterData.Long(bm.GetValueOrDefault("rarity"), 1);
+			it.Exp = (int)Math.Min(it.Exp + gained, LevelExp(rarity, maxLv));
+			while (it.Lv < maxLv && it.Exp >= LevelExp(rarity, it.Lv + 1)) it.Lv++;
+			it.Luck = (int)Math.Min(luck, MasterData.Long(bm.GetValueOrDefault("maxLuck")));
+			u.Gold -= gold;
+			Dictionary<string, object> d = ItemDetail(it);
+			Dictionary<string, object> item = new Dictionary<string, object> { { "lv", d["lv"] }, { "nowExp", d["nowExp"] }, { "targetExp", d["targetExp"] }, { "luck", d["luck"] } };
+			foreach (string k in it.TypeId == 0 ? new[] { "atk", "atkEnhanceBonus" } : new[] { "def", "hp", "defEnhanceBonus", "hpEnhanceBonus" }) item[k] = d.GetValueOrDefault(k) ?? "0";
+			Section(reply, operate, new Dictionary<string, object> { { "successLv", 0L }, { "successValue", "1" }, { "totalExp", gained },
+				{ "gold", (long)u.Gold }, { it.TypeId.ToString(), item } });
+		}
+
+		// A costume model's gender letter, its second "_" part ("f" female, anything else male).
+		static bool Gender(Dictionary<string, object> master)
+		{
+			string[] parts = (master.GetValueOrDefault("modelId") as string ?? "").Split('_');
+			return parts.Length > 1 && parts[1] == "f";
 		}
 
 		static CarryItem FindCarry(User u, long typeId, long carryId)
