@@ -50,12 +50,24 @@ namespace GameServer
 			return false;
 		}
 
-		// {age, stageId, version, afterOrder}: one stage's quests by difficulty (list0..2). Stage 0 asks for the era's last open stage.
+		// {age, stageId, version, afterOrder, checkQuestId}: one stage's quests by difficulty (list0..2). A quest link's
+		// checkQuestId asks for the stage holding that quest; stage 0 asks for the era's last open stage.
 		void QuestList(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
 			int age = (int)MasterData.Long(param.GetValueOrDefault("age"));
 			long stageId = MasterData.Long(param.GetValueOrDefault("stageId"));
+			long checkQuestId = MasterData.Long(param.GetValueOrDefault("checkQuestId"));
+			foreach (KeyValuePair<string, object> s in checkQuestId > 0 ? masters.Get("quests") : new Dictionary<string, object>())
+			{
+				for (int d = 0; d < 3; d++)
+				{
+					if (MasterData.List(MasterData.Dict(s.Value).GetValueOrDefault("list" + d)).Exists(q => MasterData.Long(MasterData.Dict(q)["id"]) == checkQuestId))
+					{
+						stageId = long.Parse(s.Key);
+					}
+				}
+			}
 			if (stageId == 0)
 			{
 				foreach (object o in MasterData.List(masters.Get("stages").GetValueOrDefault(age.ToString())))

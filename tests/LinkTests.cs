@@ -1,0 +1,44 @@
+using System;
+using Xunit;
+
+// The home's banners (serviceStatus homeBanners), one a link code: each tap goes through LinkCommander to its screen
+// (the gacha, the shop, the ruby store, a quest's stage, the running event), then back home; the News and Support
+// commands open the news view and the support dialog over the home.
+public class LinkTests
+{
+	[Fact]
+	public void EachHomeBannerOpensItsScreen()
+	{
+		Play.InTempDir("links", dir =>
+		{
+			Play.AtTitle(dir);
+			Play.ReturningPlayer();
+			// The era the player chose in the tutorial, with the game's own request: the past, whose first stage holds quest 10101.
+			StaticGameVarbs.SelectAgeData = AgeType.Past;
+			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
+			Player.Step(60);
+			Play.HomeFromTitle();
+
+			Follow("bannerBtn_0", "scene SceneGacha  screen ScreenGacha", "\"Standard Draw\"", "BackAll/UIButton_Back");
+			Follow("bannerBtn_1", "scene SceneShop  screen ScreenShop", "", "BackAll/UIButton_Back");
+			Follow("bannerBtn_2", "scene SceneRuby  screen ScreenRuby", "StaminaHealButton", "BackAll/UIButton_Back");
+			Follow("bannerBtn_3", "scene SceneSelectStage  screen ScreenSelectStage", "Title \"Setting Out\"", "BackButtonAll/Home");
+			Assert.Equal(101, StaticGameVarbs.SelectStageData.StageId);
+			Follow("bannerBtn_4", "scene SceneSelectStage  screen ScreenSelectStage", "TitleText \"Harvest Festival\"", "BackButtonAll/Home");
+
+			Assert.Contains("WebViewControlUI", Play.TapUntil("bannerBtn_7", s => s.Contains("WebViewControlUI"), 300));
+			Play.Tap("WebViewControlUI/BackButtonAll/UIButton_Back", 100);
+			Assert.Contains("\"txt_inquiry_0001\"", Play.TapUntil("bannerBtn_8", s => s.Contains("txt_inquiry_0001"), 300));
+		});
+	}
+
+	// Taps a home banner, steps until its screen shows what it should, then goes back home.
+	static void Follow(string banner, string screen, string shows, string back)
+	{
+		Func<string, bool> there = s => s.StartsWith(screen) && s.Contains(shows);
+		Assert.True(there(Play.TapUntil(banner, there, 900)), banner + " did not open " + screen);
+		Player.Step(100);
+		Assert.StartsWith(Play.Home, Play.TapUntil(back, s => s.StartsWith(Play.Home), 900));
+		Player.Step(100);
+	}
+}
