@@ -13,8 +13,10 @@ namespace GameServer
 		public int Id { get; set; }
 		public int Lv { get; set; } = 1;
 		public int Exp { get; set; }
+		public int Luck { get; set; }
 		public int Lock { get; set; }
-		public int Equip { get; set; }
+		public int Equip { get; set; }		// the id of the character wearing it, 0 for none
+		public int NewFlag { get; set; }
 		public string ReceivedDate { get; set; } = "";
 	}
 
@@ -38,6 +40,8 @@ namespace GameServer
 		public string LastLoginDate { get; set; } = "";
 		public int DoneGachaTutorial { get; set; }		// 1 once the tutorial draw is done (GachaShopApi.cs)
 		public bool GachaTutorial { get; set; }		// the gacha was last asked for in the tutorial: the next draw is the free one
+		public int CoopUnLock { get; set; }		// co-op and PvP on the home menu: 0 locked, 1 open (once the tutorial's era is chosen)
+		public int PvpUnLock { get; set; }
 		public int PlaySec { get; set; }
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
@@ -60,6 +64,8 @@ namespace GameServer
 		public List<string> CampaignCodes { get; set; } = new List<string>();		// campaign codes used (MenuApi.cs)
 		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
 		public string DeviceMoveDate { get; set; } = "";
+		public SavedBattle Battle { get; set; }		// the battle begun and not yet ended (BattleApi.cs)
+		public Dictionary<string, int> CharaExp { get; set; } = new Dictionary<string, int>();		// character Id -> its experience from battles
 		public int ChanceTimeRight { get; set; }		// 1 while the user holds a chance time (ChanceTimeApi.cs)
 		public int WarehouseAdded { get; set; }		// warehouse extensions bought (RubyApi.cs)
 		public int BirthYear { get; set; }		// the birth month the ruby store asks for (RubyApi.cs)
