@@ -32,13 +32,13 @@ public class LinkTests
 		});
 	}
 
-	// Taps a home banner, steps until its screen shows what it should, then goes back home.
+	// Taps a home banner, steps until its screen shows what it should, then goes back home until it takes input.
 	static void Follow(string banner, string screen, string shows, string back)
 	{
 		Func<string, bool> there = s => s.StartsWith(screen) && s.Contains(shows);
 		Assert.True(there(Play.TapUntil(banner, there, 900)), banner + " did not open " + screen);
 		Player.Step(100);
-		Assert.StartsWith(Play.Home, Play.TapUntil(back, s => s.StartsWith(Play.Home), 900));
-		Player.Step(100);
+		Assert.StartsWith(Play.Home, Play.TapUntil(back, s => s.StartsWith(Play.Home) && Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver
+			&& (Toolbox.Get<SceneManager>().CurrentScene as SceneHome).HomeShowProcess == SceneHome.ShowProcess.Completed, 900));
 	}
 }

@@ -55,4 +55,20 @@ public class StoreTests
 			Assert.Equal(carryMax + 10, StaticGameVarbs.PlayerUserStatus.CarryItemMax);
 		});
 	}
+
+	// The home's push step: the device's registration id (the GCM stand-in's, once GcmEvents registered) differs from the
+	// saved token, so it is saved and sent (userPushNotifyToken); the server keeps it.
+	[Fact]
+	public void TheHomeSendsThePushTokenAndTheServerKeepsIt()
+	{
+		Play.InTempDir("push", dir =>
+		{
+			Play.AtHome(dir);
+			string id = GCM.GetRegistrationId();
+			Assert.NotEqual("", id);
+			Assert.Equal(id, PlayerPreference.PushNotifyToken);
+			Player.Step(30);
+			Assert.Equal(id, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("PushToken").GetString());
+		});
+	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the GCM push-notification plug-in: Initialize and Register/Unregister are recorded; no registration id and no message ever arrive.
+// Stand-in for the GCM push-notification plug-in: Register gives this device a registration id (made once a run, handed to
+// the registered callback), Unregister drops it; no message ever arrives.
 using System;
 using System.Collections.Generic;
 
@@ -8,6 +9,7 @@ public static class GCM
 	private static bool s_registered;
 	private static bool s_registeredOnServer;
 	private static string[] s_senderIds = new string[0];
+	private static string s_registrationId = string.Empty;
 	private static Action<string> s_onError;
 	private static Action<Dictionary<string, object>> s_onMessage;
 	private static Action<string> s_onRegistered;
@@ -51,11 +53,25 @@ public static class GCM
 			s_senderIds = senderIds;
 		}
 		s_registered = true;
+		if (s_registrationId.Length == 0)
+		{
+			s_registrationId = "gcm-" + Guid.NewGuid().ToString("N");
+		}
+		if (s_onRegistered != null)
+		{
+			s_onRegistered(s_registrationId);
+		}
 	}
 
 	public static void Unregister()
 	{
 		s_registered = false;
+		string id = s_registrationId;
+		s_registrationId = string.Empty;
+		if (s_onUnregistered != null)
+		{
+			s_onUnregistered(id);
+		}
 	}
 
 	public static bool IsRegistered()
@@ -68,9 +84,9 @@ public static class GCM
 		s_registeredOnServer = registered;
 	}
 
-	// No token ever arrives.
+	// The id Register gave, "" while not registered.
 	public static string GetRegistrationId()
 	{
-		return string.Empty;
+		return s_registrationId;
 	}
 }

@@ -1,4 +1,5 @@
-// Stand-in for the game server's menu answers: campaign codes (sendCampaignCode) and device transfer (codeIssue, deviceMove).
+// Stand-in for the game server's menu answers: campaign codes (sendCampaignCode), device transfer (codeIssue, deviceMove)
+// and the device's push token (userPushNotifyToken).
 using System;
 using System.Collections.Generic;
 
@@ -11,6 +12,14 @@ namespace GameServer
 			handlers["sendCampaignCode"] = SendCampaignCode;
 			handlers["codeIssue"] = CodeIssue;
 			handlers["deviceMove"] = DeviceMove;
+			handlers["userPushNotifyToken"] = UserPushNotifyToken;
+		}
+
+		// {notifyToken}: the device's push registration id is kept ("" once the device stops push).
+		void UserPushNotifyToken(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			req.User.PushToken = param.GetValueOrDefault("notifyToken") as string ?? "";
+			Section(reply, operate, new Dictionary<string, object>());
 		}
 
 		// A code of campaignCodes.json gives its reward once a user; the game shows the message either way (a001-0011 on a refusal).
