@@ -65,9 +65,16 @@ public abstract class FrontTopWindowManager : IToolboxSingleton
 		SetButton(window, "UIButton_No", onNo);
 	}
 
+	/// <summary>
+	/// Shows or hides the front window; a shown window takes taps (the button that opened it may have turned input off).
+	/// </summary>
 	protected void SetFrontWindowActive(bool active)
 	{
 		SetWindowActive(FrontWindow, active);
+		if (active)
+		{
+			ScreenManager.SetEventReceiver(true);
+		}
 	}
 
 	protected void SetTopWindowActive(bool active)

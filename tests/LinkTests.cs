@@ -2,7 +2,7 @@ using System;
 using Xunit;
 
 // The home's banners (serviceStatus homeBanners), one a link code: each tap goes through LinkCommander to its screen
-// (the gacha, the shop, the ruby store, a quest's stage, the running event), then back home; the News and Support
+// (the gacha, the shop, the ruby store and its own banner, a quest's stage, the running event), then back home; the News and Support
 // commands open the news view and the support dialog over the home.
 public class LinkTests
 {
@@ -21,7 +21,12 @@ public class LinkTests
 
 			Follow("bannerBtn_0", "scene SceneGacha  screen ScreenGacha", "\"Standard Draw\"", "BackAll/UIButton_Back");
 			Follow("bannerBtn_1", "scene SceneShop  screen ScreenShop", "", "BackAll/UIButton_Back");
-			Follow("bannerBtn_2", "scene SceneRuby  screen ScreenRuby", "StaminaHealButton", "BackAll/UIButton_Back");
+			// The ruby store's own banner (rubyShopBanner) links to the gacha; back to the store, then home.
+			Assert.StartsWith("scene SceneRuby", Play.TapUntil("bannerBtn_2", s => s.StartsWith("scene SceneRuby  screen ScreenRuby"), 900));
+			Player.Step(100);
+			Assert.StartsWith("scene SceneGacha", Play.TapUntil("WindowAll/BannerTexture", s => s.StartsWith("scene SceneGacha  screen ScreenGacha"), 900));
+			Player.Step(100);
+			Follow("BackAll/UIButton_Back", "scene SceneRuby  screen ScreenRuby", "StaminaHealButton", "BackAll/UIButton_Back");
 			Follow("bannerBtn_3", "scene SceneSelectStage  screen ScreenSelectStage", "Title \"Setting Out\"", "BackButtonAll/Home");
 			Assert.Equal(101, StaticGameVarbs.SelectStageData.StageId);
 			Follow("bannerBtn_4", "scene SceneSelectStage  screen ScreenSelectStage", "TitleText \"Harvest Festival\"", "BackButtonAll/Home");

@@ -1,8 +1,9 @@
 using System.Text.Json;
 using Xunit;
 
-// The ruby store, in-process from the home: the product list (its purchase ends unpaid at the billing stand-in), the
-// warehouse extensions and the stamina recovery, charged from the rubies the server keeps and kept after a relaunch;
+// The ruby store, in-process from the home: the product list, from the header's "+" and the store (its purchase ends
+// unpaid at the billing stand-in), the warehouse extensions and the stamina recovery, charged from the rubies the server
+// keeps and kept after a relaunch;
 // an extension the user cannot pay for gets the game's error dialog.
 public class StoreTests
 {
@@ -18,6 +19,9 @@ public class StoreTests
 			UserStatusData status = StaticGameVarbs.PlayerUserStatus;
 			int ruby = status.Ruby;
 			int carryMax = status.CarryItemMax;
+			// The header's ruby "+" opens the product list over the home.
+			Assert.Contains("\"130 rubies 1200\"", Play.TapUntil("UserRubyAll/btn", s => s.Contains("Product3"), 300));
+			Play.Tap("AnchorRubyFrontWindow/UIButton_Close", 60);
 			Assert.StartsWith(Ruby, Play.TapUntil("MainMenuAll/Ruby", s => s.StartsWith(Ruby), 600));
 			Player.Step(60);
 
