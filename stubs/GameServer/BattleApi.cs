@@ -57,7 +57,7 @@ namespace GameServer
 			return b;
 		}
 
-		// {playType, fEvent, questId, helperId, list}: the party (the user's own characters) and the helper against the
+		// {playType, fEvent, questId, helperId, list}: the party (the user's own characters, then the helper's) against the
 		// quest's enemies; the quest's stamina is charged and the battle kept under a new token.
 		void BeginBattlePlay(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
@@ -74,7 +74,10 @@ namespace GameServer
 			}
 			SavedBattle battle = new SavedBattle { QuestId = questId, PlayType = (int)MasterData.Long(param.GetValueOrDefault("playType")),
 				HelperId = param.GetValueOrDefault("helperId") as string ?? "" };
-			foreach (object id in tutorial ? MasterData.List(b["party"]) : MasterData.List(param.GetValueOrDefault("list")))
+			List<object> list = tutorial ? MasterData.List(b["party"]) : MasterData.List(param.GetValueOrDefault("list"));
+			// The list ends with the helper's character when a helper was chosen (its user's id is helperId).
+			if (battle.HelperId.Length > 0 && list.Count > 0) list.RemoveAt(list.Count - 1);
+			foreach (object id in list)
 			{
 				if (!tutorial && !u.Characters.Contains((int)MasterData.Long(id)))
 				{
