@@ -8,7 +8,7 @@ public class BattleTests
 {
 	// From the home to Market Street's party screen, the first character picked and confirmed, the first helper, and the
 	// last confirmation's Decision; returns the battle once it has started (its opening camera move done).
-	static SceneSingleBattle ToBattle(string dir)
+	internal static SceneSingleBattle ToBattle(string dir)
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
@@ -27,6 +27,9 @@ public class BattleTests
 		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
 		Assert.True(confirm.IsEnableBtn);
 		Play.TapUntil("Confirm", s => s.Contains("UserName \"Helper A\""), 900);
+		// The helper list takes a tap once every helper's models have loaded (its Reload button turns on).
+		GarbezaUIButton reload = GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
+		Play.StepUntil(s => reload.IsEnableBtn, 1200, 10);
 		Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene SceneSelectFriendLastConf  screen ScreenLastConfirmation") && s.Contains("UserName \"Helper A\""), 900);
 		Player.Step(90);
 		Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1200);
@@ -64,6 +67,25 @@ public class BattleTests
 			IndividualUnitManager units = first.GetIndividualUnitManager();
 			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
 			Assert.Equal(1, units.unitNum);
+		});
+	}
+}
+// A battle given up from its exit menu: battleLose ends the kept battle, and the stage select comes back.
+public class BattleGiveUpTests
+{
+	[Fact]
+	public void GivingUpEndsTheBattleOnTheServerAndGoesBackToTheStage()
+	{
+		Play.InTempDir("giveup", dir =>
+		{
+			BattleTests.ToBattle(dir);
+			Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_continue_010\""), 120);
+			string stage = Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 1800);
+			Assert.StartsWith("scene SceneSelectStage  screen ScreenSelectStage", stage);
+			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
+			Assert.Equal(System.Text.Json.JsonValueKind.Null, user.GetProperty("Battle").ValueKind);
+			Assert.Equal(1, user.GetProperty("SoloBattles").GetInt32());
+			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
 		});
 	}
 }
