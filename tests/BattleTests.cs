@@ -89,3 +89,29 @@ public class BattleGiveUpTests
 		});
 	}
 }
+
+// A battle left mid-way (the start quit) resumes from the title: the server answers resumeBattlePlay with the kept battle.
+public class BattleResumeTests
+{
+	[Fact]
+	public void ABattleLeftMidWayResumesFromTheTitle()
+	{
+		Play.InTempDir("resume", dir =>
+		{
+			BattleTests.ToBattle(dir);
+			string token = StaticGameVarbs.InBattleToken;
+			Assert.Equal(token, PlayerPreference.BattleToken);
+			Player.Stop();
+
+			Play.AtTitle(dir);
+			string offer = Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 600);
+			Assert.Contains("Text \"ResumeBattle_001\"", offer);
+			Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1800);
+			SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
+			Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 2400);
+			Assert.Equal(GameStatus.Battle, battle.GetGameState());
+			Assert.Equal(token, StaticGameVarbs.InBattleToken);
+			Assert.Equal(20102, StaticGameVarbs.BattleInObjects.Quest.Id);
+		});
+	}
+}
