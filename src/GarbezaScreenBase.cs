@@ -1,6 +1,4 @@
 using System;
-using System.Collections.Generic;
-using System.Reflection;
 using UnityEngine;
 
 /// <summary>
@@ -36,51 +34,9 @@ public abstract class GarbezaScreenBase : MonoBehaviour
 	public UIAtlas[] Atlases { get { return m_atlases ?? new UIAtlas[0]; } }
 
 	/// <summary>
-	/// Part prefabs the screen manager builds on the panels before Initialize. No screen prefab exists here:
-	/// a screen without parts gets, as its prefab held them, a blank part for each anchor named after the screen
-	/// or by its string constants and virtual non-public string properties ("Anchor..."; "...Front" on the front panel).
+	/// Part prefabs the screen manager builds on the panels before Initialize; each part's layer picks its panel.
 	/// </summary>
-	public GameObject[] Parts
-	{
-		get
-		{
-			if (m_parts.Length == 0)
-			{
-				m_parts = PlaceholderParts();
-			}
-			return m_parts;
-		}
-	}
-
-	private GameObject[] PlaceholderParts()
-	{
-		List<GameObject> parts = new List<GameObject>();
-		for (Type t = GetType(); t != typeof(GarbezaScreenBase); t = t.BaseType)
-		{
-			// The screen's own anchors, named after it (ScreenTitle: AnchorTitle, AnchorTitleFront), which some screens
-			// name only inside a path; then the anchors its string constants name.
-			List<string> names = new List<string> { t.Name.Replace("Screen", "Anchor"), t.Name.Replace("Screen", "Anchor") + "Front" };
-			foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				names.Add(f.IsLiteral ? f.GetRawConstantValue() as string : null);
-			}
-			foreach (PropertyInfo p in t.GetProperties(BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
-			{
-				names.Add(p.PropertyType == typeof(string) && p.GetGetMethod(true) != null && p.GetGetMethod(true).IsVirtual ? p.GetValue(this) as string : null);
-			}
-			foreach (string name in names)
-			{
-				if (name == null || !name.StartsWith("Anchor") || name.Contains("/") || parts.Exists(p => p.name == name))
-				{
-					continue;
-				}
-				GameObject part = Resources.Load(name) as GameObject;
-				part.layer = LayerMask.NameToLayer(name.EndsWith("Front") ? "FrontGUI" : "GUI");
-				parts.Add(part);
-			}
-		}
-		return parts.ToArray();
-	}
+	public GameObject[] Parts { get { return m_parts; } }
 
 	/// <summary>
 	/// True once the screen has started and until it is asked to end.
