@@ -4,7 +4,7 @@ using Xunit;
 // The ruby store, in-process from the home: the product list, from the header's "+" and the store (its purchase ends
 // unpaid at the billing stand-in), the warehouse extensions and the stamina recovery, charged from the rubies the server
 // keeps and kept after a relaunch;
-// an extension the user cannot pay for gets the game's error dialog.
+// purchase data the server cannot verify, and an extension the user cannot pay for, get the game's error dialog.
 public class StoreTests
 {
 	const string Ruby = "scene SceneRuby  screen ScreenRuby";
@@ -31,6 +31,22 @@ public class StoreTests
 			Play.Tap("AnchorRubyTopWindow/UIButton_Yes", 100);
 			Assert.Equal(ruby, StaticGameVarbs.PlayerUserStatus.Ruby);
 			Assert.Equal(0, Play.ServerUser(dir, wosid).GetProperty("ChargeRuby").GetInt32());
+			// Purchase data the server cannot verify (a test's own store answer) is refused with the game's "not verified" error.
+			RubyPurchaseManager.BillingStandIn.TestPurchase = (product, payload) => "{\"productId\":\"" + product + "\"}";
+			try
+			{
+				Play.Tap("ProductList/Product1", 30);
+				Play.Tap("AnchorRubyTopWindow/UIButton_Yes");
+				Play.StepUntil(s => Toolbox.Get<ServerConnectManager>().CatchErrorCode == "a001-0014", 300);
+			}
+			finally
+			{
+				RubyPurchaseManager.BillingStandIn.TestPurchase = null;
+			}
+			Assert.Equal("a001-0014", Toolbox.Get<ServerConnectManager>().CatchErrorCode);
+			Play.Tap("SingleBtnAll/Btn_1", 100);
+			Assert.Equal(ruby, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(0, Play.ServerUser(dir, wosid).GetProperty("ChargeRuby").GetInt32());
 			Play.Tap("AnchorRubyFrontWindow/UIButton_Close", 60);
 
 			// The warehouse's first extension (+10 for 10 rubies), then the stamina recovery (5 rubies).
@@ -45,7 +61,7 @@ public class StoreTests
 
 			// The large extension costs more than is left: the game's error dialog, nothing charged.
 			Play.Tap("StockAddButton", 100);
-			Assert.Contains("txt_error_02", Play.TapUntil("WarehouseList/Warehouse2", s => s.Contains("txt_error_02"), 300));
+			Assert.Contains("txt_error_02", Play.TapUntil("WarehouseList/Warehouse2", s => Toolbox.Get<ServerConnectManager>().CatchErrorCode == "a007-0002", 300));
 			Assert.Equal("a007-0002", Toolbox.Get<ServerConnectManager>().CatchErrorCode);
 			JsonElement user = Play.ServerUser(dir, wosid);
 			Assert.Equal(ruby - 15, user.GetProperty("FreeRuby").GetInt32());
