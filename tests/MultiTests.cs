@@ -1,0 +1,191 @@
+using System;
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using Xunit;
+
+// Co-op and PvP with two players: the host is the game in the test process, the guest a second start of the game
+// (stubs/Player --no-servers) on the host's servers and its own data folder, driven by typed commands.
+public class MultiTests
+{
+	// Co-op (J12): the host opens a room for a quest (SelectStage → Multi → party → room), the guest finds it from the
+	// home (MultiSelectCharacter → party → SceneMultiParticipation) and joins; both see both in the room's slots; the
+	// host starts and both enter SceneMultiBattle.
+	[Fact]
+	public void CoopHostOpensARoomAGuestJoinsAndBothEnterTheBattle()
+	{
+		string guestDir = Play.TempDir("coop-guest");
+		Play.InTempDir("coop-host", dir =>
+		{
+			// The guest's account first (its first launch), on the servers this start launches; then the host's.
+			PastTutorial(guestDir, "Guest");
+			PastTutorial(dir, "Host");
+			using (Guest guest = new Guest(guestDir))
+			{
+				guest.Until(Play.Title, 6000);
+				guest.Run("tap TapToStartButton");
+				guest.Until(s => s.StartsWith(Play.Home) && s.Contains("UIButton_Back"), 3000);
+				guest.Run("tap UIButton_Back");
+				guest.Until(s => s.Contains("OKButton"), 300);
+				guest.Run("tap OKButton");
+				guest.Until(s => !s.Contains("OKButton"), 300);
+
+				Play.HomeFromTitle();
+				Play.Tap("SelectStage");
+				Play.StepUntil(s => s.Contains("Title \"Arrival\"") && UnityEngine.Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 1200);
+				Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 1200);
+				Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 300);
+				Play.TapUntil("Mode/Multi", s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01"), 600);
+				Play.TapUntil("Chara_01/Chara", s => s.Contains("Name \"Swordsman\""), 300);
+				Play.Tap("PU_All_02/HitRect", 30);
+				Play.TapUntil("Chara_02/Chara", s => s.Contains("Name \"Swordswoman\""), 300);
+				Player.Step(30);
+				string room = Play.TapUntil("Confirm", s => s.StartsWith("scene SceneMultiRoomLastConfirmation") && s.Contains("UserName \"Host\""), 900);
+				Assert.Contains("UserName \"Host\"", room);
+
+				guest.Run("tap MultiSelectCharacter");
+				guest.Until(s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01"), 600);
+				guest.Run("tap Chara_01/Chara");
+				guest.Until(s => s.Contains("Name \"Swordsman\""), 300);
+				guest.Run("tap PU_All_02/HitRect");
+				guest.Run("step 30");
+				guest.Run("tap Chara_02/Chara");
+				guest.Until(s => s.Contains("Name \"Swordswoman\""), 300);
+				guest.Run("step 30");
+				guest.Run("tap Confirm");
+				string rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 900);
+				Assert.Contains("QuestName \"Market Street\"", rooms);
+
+				// The guest joins: both rooms show both players.
+				guest.Run("tap MultiRoom_001/UserData");
+				string guestRoom = guest.Until(s => s.StartsWith("scene SceneMultiRoomLastConfirmation") && s.Contains("UserName \"Host\"") && s.Contains("UserName \"Guest\""), 900);
+				Assert.Contains("UserName \"Guest\"", guestRoom);
+				Assert.Contains("UserName \"Host\"", guestRoom);
+				room = Play.StepUntil(s => s.Contains("UserName \"Guest\""), 300);
+				Assert.Contains("UserName \"Guest\"", room);
+
+				// The host starts: both go to the battle.
+				Play.Tap("Decision");
+				string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
+				Assert.StartsWith("scene SceneMultiBattle", guestBattle);
+				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
+			}
+		});
+		if (Directory.Exists(guestDir))
+		{
+			Directory.Delete(guestDir, true);
+		}
+	}
+
+	// Starts the game on dir (keeping the servers already running) to the title, past the tutorial: named, its era
+	// chosen, with the game's own requests.
+	static void PastTutorial(string dir, string name)
+	{
+		Play.AtTitle(dir);
+		Play.ReturningPlayer();
+		StaticGameVarbs.EditedUserName = name;
+		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserNameSign, string.Empty);
+		Player.Step(60);
+		StaticGameVarbs.SelectAgeData = AgeType.Present;
+		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
+		Player.Step(60);
+	}
+
+	// The second player: the start as its own process, one typed command a line; each answer ends with its frame line.
+	class Guest : IDisposable
+	{
+		readonly Process process;
+		readonly StringBuilder errors = new StringBuilder();
+
+		public Guest(string dir)
+		{
+			string root = AppContext.BaseDirectory;
+			for (DirectoryInfo d = new DirectoryInfo(root); d != null; d = d.Parent)
+			{
+				if (File.Exists(Path.Combine(d.FullName, "src", "Game.csproj")))
+				{
+					root = d.FullName;
+					break;
+				}
+			}
+			DirectoryInfo framework = new DirectoryInfo(AppContext.BaseDirectory.TrimEnd(Path.DirectorySeparatorChar));
+			ProcessStartInfo info = new ProcessStartInfo("dotnet");
+			info.ArgumentList.Add(Path.Combine(root, "stubs", "Player", "bin", framework.Parent.Name, "net10.0", "Player.dll"));
+			info.ArgumentList.Add("--no-servers");
+			info.Environment["GAME_DATA_DIR"] = dir;
+			info.Environment["GAME_HOSTS"] = Environment.GetEnvironmentVariable("GAME_HOSTS");
+			info.RedirectStandardInput = true;
+			info.RedirectStandardOutput = true;
+			info.RedirectStandardError = true;
+			info.UseShellExecute = false;
+			process = Process.Start(info);
+			process.ErrorDataReceived += (s, e) =>
+			{
+				if (e.Data != null && !e.Data.StartsWith("[Log]"))
+				{
+					lock (errors)
+					{
+						errors.Append(e.Data).Append('\n');
+					}
+				}
+			};
+			process.BeginErrorReadLine();
+		}
+
+		// Sends one command and returns its answer.
+		public string Run(string command)
+		{
+			process.StandardInput.WriteLine(command);
+			if (!command.StartsWith("step"))
+			{
+				process.StandardInput.WriteLine("step 0");
+			}
+			StringBuilder answer = new StringBuilder();
+			string line;
+			while ((line = process.StandardOutput.ReadLine()) != null && !line.StartsWith("frame "))
+			{
+				answer.Append(line).Append('\n');
+			}
+			if (line == null)
+			{
+				process.WaitForExit();
+				throw new Exception("the guest stopped: " + errors);
+			}
+			return answer.ToString();
+		}
+
+		// Steps the guest and the host (so both sides' messages move) until the guest's screen satisfies done.
+		public string Until(Func<string, bool> done, int maxFrames)
+		{
+			string screen = Run("screen");
+			for (int i = 0; i < maxFrames && !done(screen); i += 30)
+			{
+				Run("step 30");
+				Player.Step(30);
+				screen = Run("screen");
+			}
+			return screen;
+		}
+
+		public string Until(string want, int maxFrames)
+		{
+			return Until(s => s.StartsWith(want), maxFrames);
+		}
+
+		public void Dispose()
+		{
+			try
+			{
+				process.StandardInput.WriteLine("quit");
+				if (!process.WaitForExit(10000))
+				{
+					process.Kill(true);
+				}
+			}
+			catch (Exception)
+			{
+			}
+			process.Dispose();
+		}
+	}
+}
