@@ -956,6 +956,24 @@ public partial class PhotonManager
                 if (battle != null)
                     battle.MultiLoseSelectGiveUp();
                 break;
+
+            // The PvP server's messages (it is the master, actor 0): the battle's data, the result, the rematch choices, errors.
+            case MultiBattleEventCode.BeginBattleParameter:
+                PvP.StaticStatus.ResponderFromPhotonServer(S(1));
+                break;
+            case MultiBattleEventCode.PvpGameResult:
+                PvP.StaticStatus.ResultDataParser(S(1));
+                break;
+            case MultiBattleEventCode.PvpRematchSelected:
+                PvP.StaticStatus.ResponderRematchInfo(param);
+                break;
+            case MultiBattleEventCode.ServerError:
+            case MultiBattleEventCode.ServerApiError:
+                if (battle != null)
+                    battle.AnnouncePvPServerError(S(1));
+                else
+                    PvP.StaticStatus.ResponderFromPhotonServer(null);
+                break;
             default:
                 break;
         }

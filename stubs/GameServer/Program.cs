@@ -6,6 +6,8 @@
 // Game server: POST (any path, the game uses /api) with form field JsonData = url-safe base64 of Blowfish-ECB of the
 //   MiniJSON list of sections; the reply is raw Blowfish-ECB of the JSON list [{"bundle":…},{"response":…,"params":{…}},…]
 //   with header ENCRYPTED: 1 (see GameApi.cs).
+// PvP server's requests (the Photon server stand-in): POST /pvp/<operate> with the plain JSON params, answered with the
+//   plain JSON list of sections (MultiApi.cs).
 // Asset server: GET /<platform>/<name>.pbdl gives the bundle index (plain text lines), GET /<platform>/<name>_<crc>.bndl
 //   gives a bundle: a zip of the text files in bundles/<name>/ (an empty zip when there is no such folder).
 using System;
@@ -45,6 +47,7 @@ namespace GameServer
 			builder.Logging.ClearProviders();
 			builder.WebHost.UseUrls("http://127.0.0.1:" + port);
 			WebApplication app = builder.Build();
+			app.MapPost("/pvp/{operate}", (HttpContext ctx) => api.HandlePvp(ctx));
 			app.MapPost("/{**path}", (HttpContext ctx) => api.Handle(ctx));
 			app.MapGet("/{**path}", (HttpContext ctx) => assets.Handle(ctx));
 			Console.Error.WriteLine("GameServer on http://127.0.0.1:" + port + " data=" + data + " master=" + master);

@@ -42,6 +42,7 @@ namespace GameServer
 		public bool GachaTutorial { get; set; }		// the gacha was last asked for in the tutorial: the next draw is the free one
 		public int CoopUnLock { get; set; }		// co-op and PvP on the home menu: 0 locked, 1 open (once the tutorial's era is chosen)
 		public int PvpUnLock { get; set; }
+		public int Bp { get; set; }		// PvP battle points (MultiApi.cs)
 		public int PlaySec { get; set; }
 		public Dictionary<string, int> PageViews { get; set; } = new Dictionary<string, int>();		// screen id -> views (pvCounter)
 		public int NextCarryId { get; set; } = 1;
@@ -104,6 +105,12 @@ namespace GameServer
 			if (string.IsNullOrEmpty(wosid)) return null;
 			User u;
 			return byWoSID.TryGetValue(wosid, out u) ? u : null;
+		}
+
+		public User FindByUserId(string userId)
+		{
+			foreach (User u in byWoSID.Values) if (u.UserId == userId) return u;
+			return null;
 		}
 
 		public User FindByDeviceMoveCode(string code)

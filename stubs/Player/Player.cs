@@ -39,7 +39,10 @@ public static class Player
 		"staging.gameresource.example", "obt.gameresource.example", "192.168.233.209",
 	};
 
-	static readonly string[] PhotonHosts = { "app-jp.exitgamescloud.com", "pvp-live.example" };
+	static readonly string[] PhotonHosts = { "app-jp.exitgamescloud.com" };
+
+	// The PvP server (the Photon server's PvP port, where the server is the rooms' master).
+	static readonly string[] PvpHosts = { "pvp-live.example" };
 
 	static readonly string[] Panels = { "PanelGUI", "PanelFrontGUI", "PanelTopGUI", "PanelSystemGUI" };
 
@@ -132,6 +135,7 @@ public static class Player
 		{
 			int gamePort = FreePort();
 			int photonPort = FreePort();
+			int pvpPort = FreePort();
 			StringBuilder map = new StringBuilder("# Written by the start: the game's server names on this machine.\n");
 			foreach (string h in GameHosts)
 			{
@@ -140,6 +144,10 @@ public static class Player
 			foreach (string h in PhotonHosts)
 			{
 				map.Append(h + " 127.0.0.1:" + photonPort + "\n");
+			}
+			foreach (string h in PvpHosts)
+			{
+				map.Append(h + " 127.0.0.1:" + pvpPort + "\n");
 			}
 			string file = Path.Combine(Engine.DataDir, "hosts");
 			File.WriteAllText(file, map.ToString());
@@ -153,8 +161,12 @@ public static class Player
 			{
 				Hosts.Set(h, "127.0.0.1:" + photonPort);
 			}
+			foreach (string h in PvpHosts)
+			{
+				Hosts.Set(h, "127.0.0.1:" + pvpPort);
+			}
 			Launch(Path.Combine(root, "stubs", "GameServer", "bin", Configuration(), "net10.0", "GameServer.dll"), new[] { "--urls", "http://127.0.0.1:" + gamePort }, gamePort);
-			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), new[] { photonPort.ToString() }, photonPort);
+			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), new[] { photonPort.ToString(), pvpPort.ToString(), "http://127.0.0.1:" + gamePort }, photonPort);
 		}
 		Engine.Reset();
 		Assembly.Load(new AssemblyName("Game"));

@@ -1,4 +1,5 @@
-// Stand-in for the Photon server (master and game server in one): lobbies, rooms, properties and events on 127.0.0.1.
+// Stand-in for the Photon server (master and game server in one): lobbies, rooms, properties and events on 127.0.0.1;
+// on a second port the PvP server, where the server itself is each room's master client (PvpMaster below).
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -30,6 +31,7 @@ public static class PhotonServer
 		public string Lobby;	// "type:name" while in a lobby, else null
 		public Room Room;
 		public int Actor;
+		public bool Pvp;		// came in on the PvP port
 	}
 
 	class Room
@@ -44,6 +46,12 @@ public static class PhotonServer
 		public List<Peer> Players = new List<Peer>();
 		public int NextActor = 1;
 		public int Master;
+		// PvP: the server is the master (actor 0); the battle's players and state.
+		public bool Pvp;
+		public HashSet<int> Ready = new HashSet<int>();
+		public Dictionary<int, int> Rematch = new Dictionary<int, int>();
+		public JsonObject Battle;	// the begin parameters of the battle under way (host/guest user and Photon ids, match type)
+		public bool Ended;
 	}
 
 	static readonly object sync = new object();
@@ -51,25 +59,48 @@ public static class PhotonServer
 	static readonly List<Peer> peers = new List<Peer>();
 	static readonly Stopwatch clock = Stopwatch.StartNew();
 
+	// The game server stand-in (its /pvp/<operate> requests), for the PvP server's battles.
+	static string gameServer;
+
+	// Start: PhotonServer [port (5055)] [PvP port] [game server URL]
 	public static int Main(string[] args)
 	{
 		int port = args.Length > 0 ? int.Parse(args[0]) : 5055;
+		gameServer = args.Length > 2 ? args[2].TrimEnd('/') : null;
 		TcpListener listener = new TcpListener(IPAddress.Loopback, port);
 		listener.Start();
+		if (args.Length > 1)
+		{
+			TcpListener pvp = new TcpListener(IPAddress.Loopback, int.Parse(args[1]));
+			pvp.Start();
+			Thread accept = new Thread(() =>
+			{
+				while (true)
+				{
+					TcpClient tcp = pvp.AcceptTcpClient();
+					Thread thread = new Thread(() => Serve(tcp, true));
+					thread.IsBackground = true;
+					thread.Start();
+				}
+			});
+			accept.IsBackground = true;
+			accept.Start();
+		}
 		Console.WriteLine("PhotonServer listening on 127.0.0.1:" + ((IPEndPoint)listener.LocalEndpoint).Port);
 		while (true)
 		{
 			TcpClient tcp = listener.AcceptTcpClient();
-			Thread thread = new Thread(() => Serve(tcp));
+			Thread thread = new Thread(() => Serve(tcp, false));
 			thread.IsBackground = true;
 			thread.Start();
 		}
 	}
 
-	static void Serve(TcpClient tcp)
+	static void Serve(TcpClient tcp, bool pvp)
 	{
 		tcp.NoDelay = true;
 		Peer peer = new Peer();
+		peer.Pvp = pvp;
 		peer.Tcp = tcp;
 		NetworkStream stream = tcp.GetStream();
 		peer.Writer = new StreamWriter(stream, new UTF8Encoding(false));
@@ -218,6 +249,7 @@ public static class PhotonServer
 			room = new Room();
 			room.Name = name ?? Guid.NewGuid().ToString();
 			room.Lobby = lobby;
+			room.Pvp = peer.Pvp;
 			JsonObject options = msg["options"].AsObject();
 			room.MaxPlayers = (int)options["maxPlayers"];
 			room.Visible = (bool)options["isVisible"];
@@ -245,7 +277,7 @@ public static class PhotonServer
 		peer.Lobby = null;
 		peer.Room = room;
 		peer.Actor = room.NextActor++;
-		if (room.Players.Count == 0)
+		if (room.Players.Count == 0 && !room.Pvp)
 		{
 			room.Master = peer.Actor;
 		}
@@ -278,11 +310,16 @@ public static class PhotonServer
 		}
 		else
 		{
-			if (room.Master == peer.Actor)
+			if (room.Master == peer.Actor && !room.Pvp)
 			{
 				room.Master = room.Players.Min(p => p.Actor);
 			}
 			PlayerEvent(room, EventLeave, peer.Actor);
+			if (room.Pvp && room.Battle != null && !room.Ended)
+			{
+				// A player who leaves the battle loses it.
+				PvpResult(room, room.Players[0].Actor, peer.Actor, 2);
+			}
 		}
 		LobbyChanged(room.Lobby);
 	}
@@ -312,6 +349,11 @@ public static class PhotonServer
 		JsonObject ev = new JsonObject { ["op"] = "event", ["code"] = (int)msg["code"], ["content"] = msg["content"]?.DeepClone(), ["sender"] = peer.Actor };
 		JsonArray targets = msg["targets"] as JsonArray;
 		int receivers = (int)msg["receivers"];
+		if (room.Pvp && targets == null && receivers == 2)
+		{
+			PvpMaster(room, peer, msg["content"] as JsonObject);
+			return;
+		}
 		foreach (Peer p in room.Players)
 		{
 			bool send;
@@ -335,6 +377,121 @@ public static class PhotonServer
 			{
 				Send(p, ev);
 			}
+		}
+	}
+
+	// The PvP server as the master client. A battle event (code 1) is a table {0: event code, 1: trace, 2..: parameters}.
+	// It answers with battle events of its own (sender 0): GameStart (34) once every player's battle screen is ready
+	// (FinishInitializeToMaster, 32); for BeginBattleParameter (10001, {fromNo, the game's begin parameters as JSON}) the
+	// game server's beginPvpBattlePlay reply as JSON, under the same code; the result (PvpGameResult, 10008) as JSON once
+	// a player has left the battle; each player's rematch choice (PvpGameResult from a player) to the others as
+	// PvpRematchSelected (10012, {fromNo, choice}), and a new battle once both chose a rematch; ServerError (10009, the
+	// message) when the game server does not answer.
+	const int GameStart = 34, FinishInitializeToMaster = 32, BeginBattleParameter = 10001, PvpGameResult = 10008,
+		PvpRematchSelected = 10012, ServerError = 10009;
+	const int RematchChosen = 2;
+
+	static void PvpMaster(Room room, Peer peer, JsonObject content)
+	{
+		Dictionary<int, JsonNode> table = new Dictionary<int, JsonNode>();
+		foreach (JsonNode pair in content["v"].AsArray())
+		{
+			table[(int)pair[0]["v"]] = pair[1];
+		}
+		switch ((int)table[0]["v"])
+		{
+			case FinishInitializeToMaster:
+				room.Ready.Add(peer.Actor);
+				if (room.Players.All(p => room.Ready.Contains(p.Actor)))
+				{
+					room.Ready.Clear();
+					PvpSend(room, GameStart, Typed("i", 0));
+				}
+				break;
+			case BeginBattleParameter:
+				room.Battle = JsonNode.Parse((string)table[3]["v"]).AsObject();
+				PvpBegin(room);
+				break;
+			case PvpGameResult:
+				room.Rematch[peer.Actor] = (int)table[3]["v"];
+				PvpSend(room, PvpRematchSelected, Typed("i", (int)table[2]["v"]), Typed("i", (int)table[3]["v"]));
+				if (room.Players.Count > 1 && room.Players.All(p => room.Rematch.GetValueOrDefault(p.Actor) == RematchChosen))
+				{
+					room.Rematch.Clear();
+					PvpBegin(room);
+				}
+				break;
+		}
+	}
+
+	static void PvpBegin(Room room)
+	{
+		room.Ended = false;
+		string reply = GameServer("beginPvpBattlePlay", room.Battle.ToJsonString());
+		if (reply == null)
+		{
+			PvpSend(room, ServerError, Typed("s", "b001-0300"));
+			return;
+		}
+		PvpSend(room, BeginBattleParameter, Typed("s", reply));
+	}
+
+	// The winner and loser by Photon id; the game server keeps their battle points and answers the result.
+	static void PvpResult(Room room, int winner, int loser, int loseType)
+	{
+		room.Ended = true;
+		Func<int, string> user = actor => (int)room.Battle["hostPhotonId"] == actor ? (string)room.Battle["hostUserId"] : (string)room.Battle["guestUserId"];
+		JsonObject param = new JsonObject { ["winnerUserId"] = user(winner), ["loserUserId"] = user(loser), ["loseType"] = loseType,
+			["matchType"] = room.Battle["matchType"]?.DeepClone(), ["fPrivateRoom"] = room.Battle["fPrivateRoom"]?.DeepClone() };
+		string reply = GameServer("battleResult", param.ToJsonString());
+		if (reply == null)
+		{
+			PvpSend(room, ServerError, Typed("s", "b001-0300"));
+			return;
+		}
+		// The game reads the result's section itself.
+		JsonNode section = JsonNode.Parse(reply).AsArray().FirstOrDefault(n => (string)n["response"] == "battleResult");
+		PvpSend(room, PvpGameResult, Typed("s", section?["params"]?.ToJsonString() ?? "{}"));
+	}
+
+	static string GameServer(string operate, string json)
+	{
+		if (gameServer == null)
+		{
+			return null;
+		}
+		try
+		{
+			using (System.Net.Http.HttpClient http = new System.Net.Http.HttpClient())
+			{
+				System.Net.Http.HttpResponseMessage answer = http.PostAsync(gameServer + "/pvp/" + operate,
+					new System.Net.Http.StringContent(json, Encoding.UTF8, "application/json")).Result;
+				return answer.IsSuccessStatusCode ? answer.Content.ReadAsStringAsync().Result : null;
+			}
+		}
+		catch (Exception)
+		{
+			return null;
+		}
+	}
+
+	static JsonObject Typed(string type, JsonNode value)
+	{
+		return new JsonObject { ["t"] = type, ["v"] = value };
+	}
+
+	// A battle event from the server (actor 0) to everyone in the room.
+	static void PvpSend(Room room, int code, params JsonObject[] parameters)
+	{
+		JsonArray pairs = new JsonArray(new JsonArray(Typed("y", 0), Typed("i", code)), new JsonArray(Typed("y", 1), Typed("s", "pvp-server")));
+		for (int i = 0; i < parameters.Length; i++)
+		{
+			pairs.Add(new JsonArray(Typed("y", i + 2), parameters[i]));
+		}
+		JsonObject ev = new JsonObject { ["op"] = "event", ["code"] = 1, ["content"] = new JsonObject { ["t"] = "H", ["v"] = pairs }, ["sender"] = 0 };
+		foreach (Peer p in room.Players)
+		{
+			Send(p, ev);
 		}
 	}
 
