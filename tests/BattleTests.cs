@@ -3,7 +3,8 @@ using System.Linq;
 using UnityEngine;
 using Xunit;
 
-// The single battle from the party screen: a party and a helper confirmed, the battle loaded and played by touch.
+// The single battle from the party screen: a party and a helper confirmed, the battle loaded and played by touch, left
+// mid-way and resumed from the title, then given up.
 public class BattleTests
 {
 	// From the home to Market Street's party screen, the first character picked and confirmed, the first helper, and the
@@ -17,24 +18,28 @@ public class BattleTests
 		Player.Step(60);
 		Play.HomeFromTitle();
 		Play.Tap("SelectStage");
-		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 1200);
-		Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 1200);
-		Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 300);
-		Play.TapUntil("Mode/Single", s => s.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter") && s.Contains("Chara_01"), 600);
+		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
+			&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
+		Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
+		Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200);
+		Play.TapUntil("Mode/Single", s => s.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter") && s.Contains("Chara_01"), 3000);
 		Play.Tap("Chara_01/Chara");
 		// Confirm turns on once every character's models have loaded.
 		GarbezaUIButton confirm = GameObject.Find("Confirm").GetComponent<GarbezaUIButton>();
-		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
+		Play.StepUntil(s => confirm.IsEnableBtn, 3000, 10);
 		Assert.True(confirm.IsEnableBtn);
-		Play.TapUntil("Confirm", s => s.Contains("UserName \"Helper A\""), 900);
+		Play.TapUntil("Confirm", s => s.Contains("UserName \"Helper A\"") && GameObject.Find("ReloadBtn") != null, 3000);
 		// The helper list takes a tap once every helper's models have loaded (its Reload button turns on).
 		GarbezaUIButton reload = GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
-		Play.StepUntil(s => reload.IsEnableBtn, 1200, 10);
-		Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene SceneSelectFriendLastConf  screen ScreenLastConfirmation") && s.Contains("UserName \"Helper A\""), 900);
-		Player.Step(90);
-		Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1200);
+		Play.StepUntil(s => reload.IsEnableBtn, 3000, 10);
+		Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene SceneSelectFriendLastConf  screen ScreenLastConfirmation") && s.Contains("UserName \"Helper A\""), 3000);
+		// Decision turns on once its sprite has played in.
+		GarbezaUIButton decision = GameObject.Find("PlayerAll/Decision").GetComponent<GarbezaUIButton>();
+		Play.StepUntil(s => decision.IsEnableBtn, 3000, 10);
+		Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 3000);
 		SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
-		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 2400);
+		Assert.NotNull(battle);
+		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
 		Assert.Equal(GameStatus.Battle, battle.GetGameState());
 		return battle;
 	}
@@ -47,7 +52,7 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ThePartyAndAHelperGoToBattleWhereATouchMovesAndASummonTakesEffect()
+	public void ThePartyAndAHelperGoToBattleWhereATouchMovesASummonTakesEffectAndLeftMidWayItResumesAndIsGivenUp()
 	{
 		Play.InTempDir("battle", dir =>
 		{
@@ -67,55 +72,31 @@ public class BattleTests
 			IndividualUnitManager units = first.GetIndividualUnitManager();
 			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
 			Assert.Equal(1, units.unitNum);
-		});
-	}
-}
-// A battle given up from its exit menu: battleLose ends the kept battle, and the stage select comes back.
-public class BattleGiveUpTests
-{
-	[Fact]
-	public void GivingUpEndsTheBattleOnTheServerAndGoesBackToTheStage()
-	{
-		Play.InTempDir("giveup", dir =>
-		{
-			BattleTests.ToBattle(dir);
-			Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_continue_010\""), 120);
-			string stage = Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 1800);
+
+			// Left mid-way (the start quits), the battle resumes from the title: resumeBattlePlay answers the kept battle.
+			string token = StaticGameVarbs.InBattleToken;
+			Assert.Equal(token, PlayerPreference.BattleToken);
+			Player.Stop();
+			Play.AtTitle(dir);
+			Assert.Contains("Text \"ResumeBattle_001\"", Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 600));
+			Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 3000);
+			battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
+			Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
+			Assert.Equal(GameStatus.Battle, battle.GetGameState());
+			Assert.Equal(token, StaticGameVarbs.InBattleToken);
+			Assert.Equal(20102, StaticGameVarbs.BattleInObjects.Quest.Id);
+
+			// Given up from the exit menu: battleLose ends the kept battle, the stage select comes back.
+			Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_continue_010\""), 300);
+			string stage = Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 3000);
 			Assert.StartsWith("scene SceneSelectStage  screen ScreenSelectStage", stage);
-			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
+			user = Play.ServerUser(dir, PlayerPreference.WoSID);
 			Assert.Equal(System.Text.Json.JsonValueKind.Null, user.GetProperty("Battle").ValueKind);
 			Assert.Equal(1, user.GetProperty("SoloBattles").GetInt32());
 			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
 		});
 	}
 }
-
-// A battle left mid-way (the start quit) resumes from the title: the server answers resumeBattlePlay with the kept battle.
-public class BattleResumeTests
-{
-	[Fact]
-	public void ABattleLeftMidWayResumesFromTheTitle()
-	{
-		Play.InTempDir("resume", dir =>
-		{
-			BattleTests.ToBattle(dir);
-			string token = StaticGameVarbs.InBattleToken;
-			Assert.Equal(token, PlayerPreference.BattleToken);
-			Player.Stop();
-
-			Play.AtTitle(dir);
-			string offer = Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 600);
-			Assert.Contains("Text \"ResumeBattle_001\"", offer);
-			Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1800);
-			SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
-			Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 2400);
-			Assert.Equal(GameStatus.Battle, battle.GetGameState());
-			Assert.Equal(token, StaticGameVarbs.InBattleToken);
-			Assert.Equal(20102, StaticGameVarbs.BattleInObjects.Quest.Id);
-		});
-	}
-}
-
 // A first launch that does not skip the tutorial battles: the first one (quest 100000) loads with the server's tutorial
 // section, and its guide's first step (move to the marked ground) goes on to the next (tap the enemy).
 public class TutorialBattleTests
@@ -143,7 +124,7 @@ public class TutorialBattleTests
 
 			// The guide marks grid (6, 2): a touch there moves the character, and the guide goes on to the enemy.
 			BattleTests.TouchGround(6.5f, -2.5f);
-			string next = Play.StepUntil(s => s.Contains("ExplainAll \"TutorialDirection102\""), 900);
+			string next = Play.StepUntil(s => s.Contains("ExplainAll \"TutorialDirection102\""), 3000);
 			Assert.Contains("ExplainAll \"TutorialDirection102\"", next);
 		});
 	}

@@ -176,6 +176,13 @@ public static class Player
 		{
 			loaded.SetValue(null, false);
 		}
+		// The models the game keeps across its scenes were destroyed with the last start's world: a new start (a new process)
+		// has none.
+		FieldInfo models = Engine.FindType("StaticGameVarbs")?.GetField("CharacterResourceDict", BindingFlags.Static | BindingFlags.Public);
+		if (models != null)
+		{
+			models.SetValue(null, null);
+		}
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
