@@ -12,7 +12,7 @@ namespace UnityEngine
 	{
 		readonly List<KeyValuePair<string, byte[]>> entries = new List<KeyValuePair<string, byte[]>>();
 		readonly Dictionary<string, Object> loaded = new Dictionary<string, Object>();
-		static readonly Dictionary<string, Type> kinds = new Dictionary<string, Type> { { ".anim", typeof(AnimationClip) }, { ".png", typeof(Texture2D) }, { ".mat", typeof(Material) }, { ".ttf", typeof(Font) } };
+		internal static readonly Dictionary<string, Type> kinds = new Dictionary<string, Type> { { ".anim", typeof(AnimationClip) }, { ".png", typeof(Texture2D) }, { ".mat", typeof(Material) }, { ".ttf", typeof(Font) } };
 
 		AssetBundle()
 		{

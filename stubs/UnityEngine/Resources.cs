@@ -26,9 +26,22 @@ namespace UnityEngine
 			string key = path + "|" + systemTypeInstance.FullName;
 			Object o;
 			if (loaded.TryGetValue(key, out o) && o) return o;
-			o = Assets.Make(path, systemTypeInstance, ReadText(path));
+			o = Blank(path, systemTypeInstance) ?? Assets.Make(path, systemTypeInstance, ReadText(path));
 			if (o != null) loaded[key] = o;
 			return o;
+		}
+
+		// A file of a kind of art (path.png, .anim, .mat, .ttf; empty) is a blank asset of that kind, as a bundle's entry is.
+		static Object Blank(string path, Type type)
+		{
+			foreach (KeyValuePair<string, Type> kind in AssetBundle.kinds)
+			{
+				if (!type.IsAssignableFrom(kind.Value) || !File.Exists(Path.Combine(Engine.ResourcesDir, path + kind.Key))) continue;
+				Object blank = Engine.Create(kind.Value) as Object;
+				if (blank != null) blank.name = Placeholders.LastPart(path);
+				return blank;
+			}
+			return null;
 		}
 
 		static byte[] ReadText(string path)

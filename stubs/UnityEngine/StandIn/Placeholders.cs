@@ -305,7 +305,8 @@ namespace UnityEngine.StandIn
 			return f.IsPublic || f.IsDefined(typeof(SerializeField), true);
 		}
 
-		// Fills the serialized fields of a component on a placeholder, as the asset would have held them.
+		// Fills the serialized fields of a component on a placeholder, as the asset would have held them: a blank child named
+		// after the field (or the child of that name already there), holding the field's type.
 		internal static void Fill(Component c)
 		{
 			for (Type t = c.GetType(); t != null && t.Assembly != typeof(Object).Assembly; t = t.BaseType)
@@ -315,12 +316,15 @@ namespace UnityEngine.StandIn
 					if (!IsSerialized(f) || f.GetValue(c) != null) continue;
 					Type ft = f.FieldType;
 					object value = null;
-					if (ft == typeof(GameObject)) value = MakeChild(c.go, f.Name);
-					else if (ft == typeof(Transform)) value = MakeChild(c.go, f.Name).transform;
-					else if (typeof(Component).IsAssignableFrom(ft))
+					// A child of the field's name (a layout's line, which may hold the type the game casts to) is that child.
+					Transform named = ChildNamed(c.go.transform, f.Name);
+					if (ft == typeof(GameObject)) value = named != null ? named.gameObject : MakeChild(c.go, f.Name);
+					else if (ft == typeof(Transform)) value = named ?? MakeChild(c.go, f.Name).transform;
+					else if (typeof(Component).IsAssignableFrom(ft) && !SelfRegistering(ft))
 					{
-						value = HeldAbove(c.go, ft);
-						if (value == null && CanAdd(ft)) value = Engine.AddComponent(MakeChild(c.go, f.Name), ft, true);
+						if (named != null) foreach (Component held in named.gameObject.components) if (value == null && ft.IsInstanceOfType(held)) value = held;
+						if (value == null) value = named == null ? HeldAbove(c.go, ft) : null;
+						if (value == null && CanAdd(ft)) value = Engine.AddComponent(named != null ? named.gameObject : MakeChild(c.go, f.Name), ft, true);
 					}
 					else if (ft == typeof(string)) value = "";
 					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
@@ -328,6 +332,14 @@ namespace UnityEngine.StandIn
 					if (value != null) f.SetValue(c, value);
 				}
 			}
+		}
+
+		// The game's system managers register themselves in its Toolbox (they derive from IToolboxSingleton) and live once,
+		// in the system scene, which no prefab can reference: a field of that type is left for the game to set.
+		static bool SelfRegistering(Type t)
+		{
+			Type manager = Engine.FindType("IToolboxSingleton");
+			return manager != null && manager.IsAssignableFrom(t);
 		}
 
 		static Component HeldAbove(GameObject go, Type type)
