@@ -11,15 +11,8 @@ namespace UnityEngine.StandIn
 	{
 		internal const float FrameStep = 1f / 30f;
 
-		// Scene name -> class name of the behaviour its root holds, where that differs from the scene name.
-		public static readonly Dictionary<string, string> SceneRoots = new Dictionary<string, string>
-		{
-			{ "_System", "SystemInitializer" },
-			{ "SceneSingleSelectCharacter", "SceneSelectCharacter" },
-			{ "SceneMultiSelectCharacter", "SceneSelectCharacter" },
-			{ "ScenePvPSelectCharacter", "SceneSelectCharacter" },
-			{ "SceneTutorialBattle", "SceneTutorialBattleBase" },
-		};
+		// Scene name -> class name of the behaviour its root holds, where that differs from the scene name (the start's table).
+		public static readonly Dictionary<string, string> SceneRoots = new Dictionary<string, string>();
 
 		// Set by Application.Quit; the start ends its loop when it sees it.
 		public static bool QuitRequested { get; internal set; }
