@@ -40,7 +40,7 @@ public class MultiTests
 				Play.Tap("PU_All_02/HitRect", 30);
 				Play.TapUntil("Chara_02/Chara", s => s.Contains("Name \"Swordswoman\""), 300);
 				Player.Step(30);
-				string room = Play.TapUntil("Confirm", s => s.StartsWith("scene SceneMultiRoomLastConfirmation") && s.Contains("UserName \"Host\""), 900);
+				string room = TapConfirm(s => s.StartsWith("scene SceneMultiRoomLastConfirmation") && s.Contains("UserName \"Host\""));
 				Assert.Contains("UserName \"Host\"", room);
 
 				guest.Run("tap MultiSelectCharacter");
@@ -51,9 +51,14 @@ public class MultiTests
 				guest.Run("step 30");
 				guest.Run("tap Chara_02/Chara");
 				guest.Until(s => s.Contains("Name \"Swordswoman\""), 300);
-				guest.Run("step 30");
-				guest.Run("tap Confirm");
-				string rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 900);
+				string rooms = "";
+				for (int i = 0; i < 5 && !rooms.StartsWith("scene SceneMultiParticipation"); i++)
+				{
+					// A tap before the button takes input again is lost, as a user's would be: tap again.
+					guest.Run("step 30");
+					guest.Run("tap Confirm");
+					rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 300);
+				}
 				Assert.Contains("QuestName \"Market Street\"", rooms);
 
 				// The guest joins: both rooms show both players.
@@ -75,6 +80,48 @@ public class MultiTests
 		{
 			Directory.Delete(guestDir, true);
 		}
+	}
+
+	// A co-op passcode must be four digits: two are refused with the game's dialog, and the party screen stays.
+	[Fact]
+	public void CoopPasscodeOfTwoDigitsIsRefused()
+	{
+		Play.InTempDir("coop-pass", dir =>
+		{
+			PastTutorial(dir, "Guest");
+			Play.HomeFromTitle();
+			Play.TapUntil("MultiSelectCharacter", s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01") && s.Contains("Lock [button]"), 900);
+			Player.Step(30);
+			Play.Tap("Lock", 30);
+			Assert.StartsWith("typed", Player.TypeText("Lock", "12"));
+			Player.Step(30);
+			Assert.Contains("PassNum \"12\"", Player.Screen());
+			Play.TapUntil("Chara_01/Chara", s => s.Contains("Name \"Swordsman\""), 300);
+			Play.Tap("PU_All_02/HitRect", 30);
+			Play.TapUntil("Chara_02/Chara", s => s.Contains("Name \"Swordswoman\""), 300);
+			Player.Step(30);
+			string refused = TapConfirm(s => s.Contains("Text \"txt_sys_0026\""));
+			Assert.Contains("Text \"txt_sys_0026\"", refused);
+			Player.Step(120);
+			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
+			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
+		});
+	}
+
+	// Taps the party's Confirm until done holds for the screen (a tap before the button takes input again is lost, as a
+	// user's would be).
+	static string TapConfirm(Func<string, bool> done)
+	{
+		string screen = Player.Screen();
+		for (int i = 0; i < 5 && !done(screen); i++)
+		{
+			if (Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver)
+			{
+				Play.Tap("Confirm");
+			}
+			screen = Play.StepUntil(done, 300);
+		}
+		return screen;
 	}
 
 	// Starts the game on dir (keeping the servers already running) to the title, past the tutorial: named, its era
