@@ -53,6 +53,7 @@ namespace UnityEngine
 				}
 			}
 			Dictionary<string, string> sent = headers != null ? new Dictionary<string, string>(headers) : null;
+			Http.Begin();
 			Task.Run(() => Run(postData != null ? "POST" : "GET", postData, sent, cacheVersion));
 		}
 
@@ -75,6 +76,7 @@ namespace UnityEngine
 				Engine.CacheBundle(url, cacheVersion, m_bytes);
 			}
 			m_done = true;
+			Http.End();
 		}
 
 		public static WWW LoadFromCacheOrDownload(string url, int version)

@@ -166,6 +166,7 @@ namespace UnityEngine.Networking
 			{
 				m_cancel.CancelAfter(TimeSpan.FromSeconds(timeout));
 			}
+			Http.Begin();
 			Task.Run(Run);
 			return m_operation;
 		}
@@ -220,6 +221,7 @@ namespace UnityEngine.Networking
 				handler.Complete();
 			}
 			m_done = true;
+			Http.End();
 		}
 
 		public void Abort()

@@ -48,6 +48,7 @@ namespace UnityEngine.StandIn
 		// Advances the frame loop by one frame.
 		public static void Step()
 		{
+			Http.WaitForAnswers();
 			ApplySceneLoads();
 			Time.frames++;
 			Time.gameTime += Time.deltaTime;

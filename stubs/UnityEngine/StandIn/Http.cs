@@ -21,6 +21,26 @@ namespace UnityEngine.StandIn
 			Timeout = Timeout.InfiniteTimeSpan,
 		};
 
+		static int s_inFlight;
+
+		// A request is in flight from its Task.Run until its WWW or UnityWebRequest is done.
+		internal static void Begin()
+		{
+			Interlocked.Increment(ref s_inFlight);
+		}
+
+		internal static void End()
+		{
+			Interlocked.Decrement(ref s_inFlight);
+		}
+
+		// A frame starts once every request in flight has its answer (10 s at the most), so an answer arrives before the
+		// next frame and every run takes the same path whatever the machine's load.
+		internal static void WaitForAnswers()
+		{
+			SpinWait.SpinUntil(() => Volatile.Read(ref s_inFlight) == 0, 10000);
+		}
+
 		internal class Answer
 		{
 			public long status;
