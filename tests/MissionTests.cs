@@ -13,8 +13,11 @@ public class MissionTests
 			// To the home as a returning player, past its daily pop-ups.
 			Play.AtHome(dir);
 
+			// A menu press locks input until the next scene starts (it takes input again, as the taps below show).
+			Play.Tap("Mission");
+			Assert.StartsWith("tap did not reach", Player.Tap("Post"));
 			// The board lists the master's missions; the login mission (third row) is cleared for a new user.
-			string board = Play.TapUntil("Mission", s => s.StartsWith("scene SceneMission  screen ScreenMission") && s.Contains("Item_3"), 1200);
+			string board = Play.StepUntil(s => s.StartsWith("scene SceneMission  screen ScreenMission") && s.Contains("Item_3"), 1200);
 			Assert.Contains("TitleText \"Log in\"", board);
 			Assert.Contains("UserCoinAll\n          Icon\n          Num \"1,000\"", board);
 			Assert.Equal(MissionState.Clear, StaticGameVarbs.MyMissionList.NormalList.Find(m => m.Id == 3).State);
