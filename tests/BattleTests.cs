@@ -8,7 +8,7 @@ public class BattleTests
 {
 	// From the home to Market Street's party screen, the first character picked and confirmed, the first helper, and the
 	// last confirmation's Decision; returns the battle once it has started (its opening camera move done).
-	static SceneSingleBattle ToBattle(string dir)
+	internal static SceneSingleBattle ToBattle(string dir)
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
@@ -27,6 +27,9 @@ public class BattleTests
 		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
 		Assert.True(confirm.IsEnableBtn);
 		Play.TapUntil("Confirm", s => s.Contains("UserName \"Helper A\""), 900);
+		// The helper list takes a tap once every helper's models have loaded (its Reload button turns on).
+		GarbezaUIButton reload = GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
+		Play.StepUntil(s => reload.IsEnableBtn, 1200, 10);
 		Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene SceneSelectFriendLastConf  screen ScreenLastConfirmation") && s.Contains("UserName \"Helper A\""), 900);
 		Player.Step(90);
 		Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1200);
@@ -37,7 +40,7 @@ public class BattleTests
 	}
 
 	// A touch on the map where the camera shows that ground.
-	static void TouchGround(float x, float z)
+	internal static void TouchGround(float x, float z)
 	{
 		Vector3 screen = GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(new Vector3(x, 0f, z));
 		Assert.StartsWith("touched", Player.Touch(screen.x, screen.y, "PlayerMoveRect"));
@@ -64,6 +67,84 @@ public class BattleTests
 			IndividualUnitManager units = first.GetIndividualUnitManager();
 			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
 			Assert.Equal(1, units.unitNum);
+		});
+	}
+}
+// A battle given up from its exit menu: battleLose ends the kept battle, and the stage select comes back.
+public class BattleGiveUpTests
+{
+	[Fact]
+	public void GivingUpEndsTheBattleOnTheServerAndGoesBackToTheStage()
+	{
+		Play.InTempDir("giveup", dir =>
+		{
+			BattleTests.ToBattle(dir);
+			Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_continue_010\""), 120);
+			string stage = Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 1800);
+			Assert.StartsWith("scene SceneSelectStage  screen ScreenSelectStage", stage);
+			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
+			Assert.Equal(System.Text.Json.JsonValueKind.Null, user.GetProperty("Battle").ValueKind);
+			Assert.Equal(1, user.GetProperty("SoloBattles").GetInt32());
+			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
+		});
+	}
+}
+
+// A battle left mid-way (the start quit) resumes from the title: the server answers resumeBattlePlay with the kept battle.
+public class BattleResumeTests
+{
+	[Fact]
+	public void ABattleLeftMidWayResumesFromTheTitle()
+	{
+		Play.InTempDir("resume", dir =>
+		{
+			BattleTests.ToBattle(dir);
+			string token = StaticGameVarbs.InBattleToken;
+			Assert.Equal(token, PlayerPreference.BattleToken);
+			Player.Stop();
+
+			Play.AtTitle(dir);
+			string offer = Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 600);
+			Assert.Contains("Text \"ResumeBattle_001\"", offer);
+			Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 1800);
+			SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
+			Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 2400);
+			Assert.Equal(GameStatus.Battle, battle.GetGameState());
+			Assert.Equal(token, StaticGameVarbs.InBattleToken);
+			Assert.Equal(20102, StaticGameVarbs.BattleInObjects.Quest.Id);
+		});
+	}
+}
+
+// A first launch that does not skip the tutorial battles: the first one (quest 100000) loads with the server's tutorial
+// section, and its guide's first step (move to the marked ground) goes on to the next (tap the enemy).
+public class TutorialBattleTests
+{
+	[Fact]
+	public void TheFirstTutorialBattleLoadsAndItsGuidedMoveGoesOn()
+	{
+		Play.InTempDir("tutorialbattle", dir =>
+		{
+			Play.AtTitle(dir);
+			Player.Step(60);
+			Play.TapUntil("TapToStartButton", s => s.StartsWith("scene SceneAgreement  screen ScreenTermsOfService"), 3000);
+			Play.TapUntil("AgreeButton", s => s.StartsWith("scene SceneInputName  screen ScreenInputName"), 3000);
+			Play.Tap("NameSpace/Root/Label", 2);
+			Assert.StartsWith("typed", Player.TypeText("NameSpace/Root/Label", "Alice"));
+			Player.Step(5);
+			Play.TapUntil("NameEntryAll/ConfirmButton", s => s.StartsWith("scene SceneTutorial  screen ScreenTutorial"), 3000);
+			Player.Step(100);
+			// Not skipping: the first tutorial battle.
+			string guide = Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle")
+				&& s.Contains("ExplainAll \"TutorialDirection101\""), 3000);
+			Assert.Contains("ExplainAll \"TutorialDirection101\"", guide);
+			Assert.Equal(GameConst.BattleTutorial1, StaticGameVarbs.BattleInObjects.Quest.Id);
+			Assert.Equal("cha_f_001", StaticGameVarbs.BattleInObjects.Tutorial.PartnerCharaModelId);
+
+			// The guide marks grid (6, 2): a touch there moves the character, and the guide goes on to the enemy.
+			BattleTests.TouchGround(6.5f, -2.5f);
+			string next = Play.StepUntil(s => s.Contains("ExplainAll \"TutorialDirection102\""), 900);
+			Assert.Contains("ExplainAll \"TutorialDirection102\"", next);
 		});
 	}
 }
