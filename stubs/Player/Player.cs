@@ -176,6 +176,9 @@ public static class Player
 		{
 			loaded.SetValue(null, false);
 		}
+		// The game keeps the models it built for a process: a later start in this process begins without them, as a new
+		// process would (the objects they held ended with the engine's reset).
+		Engine.FindType("StaticGameVarbs")?.GetField("CharacterResourceDict")?.SetValue(null, null);
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
