@@ -176,9 +176,13 @@ public static class Player
 		{
 			loaded.SetValue(null, false);
 		}
-		// The game keeps the models it built for a process: a later start in this process begins without them, as a new
-		// process would (the objects they held ended with the engine's reset).
-		Engine.FindType("StaticGameVarbs")?.GetField("CharacterResourceDict")?.SetValue(null, null);
+		// The models the game keeps across its scenes were destroyed with the last start's world: a new start (a new process)
+		// has none.
+		FieldInfo models = Engine.FindType("StaticGameVarbs")?.GetField("CharacterResourceDict", BindingFlags.Static | BindingFlags.Public);
+		if (models != null)
+		{
+			models.SetValue(null, null);
+		}
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
