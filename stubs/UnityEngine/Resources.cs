@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Resources; text assets come from Engine.ResourcesDir, anything else is a blank placeholder.
+// Stand-in for the Unity engine: Resources; text assets come from Engine.ResourcesDir (an empty <path>.png there marks a
+// texture), anything else is a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -26,7 +27,9 @@ namespace UnityEngine
 			string key = path + "|" + systemTypeInstance.FullName;
 			Object o;
 			if (loaded.TryGetValue(key, out o) && o) return o;
-			o = Assets.Make(path, systemTypeInstance, ReadText(path));
+			// An empty <path>.png marks a texture, as a bundle's .png entry does: an untyped load gives it blank.
+			if (systemTypeInstance == typeof(Object) && File.Exists(Path.Combine(Engine.ResourcesDir, path + ".png"))) o = Assets.Make(path, typeof(Texture2D), null);
+			else o = Assets.Make(path, systemTypeInstance, ReadText(path));
 			if (o != null) loaded[key] = o;
 			return o;
 		}

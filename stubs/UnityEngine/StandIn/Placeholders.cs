@@ -319,8 +319,12 @@ namespace UnityEngine.StandIn
 					else if (ft == typeof(Transform)) value = MakeChild(c.go, f.Name).transform;
 					else if (typeof(Component).IsAssignableFrom(ft))
 					{
-						value = HeldAbove(c.go, ft);
-						if (value == null && CanAdd(ft)) value = Engine.AddComponent(MakeChild(c.go, f.Name), ft, true);
+						// The asset bundle manager is the one that runs (a new one would register itself in the game's Toolbox).
+						if (ft.Name == "AssetBundleManager") value = Object.FindObjectOfType(ft);
+						// A child of the field's name (a layout line, which may give it the type the game casts to) is the one held.
+						Transform named = ChildNamed(c.go.transform, f.Name);
+						value = value ?? HeldAbove(c.go, ft) ?? (named != null ? named.gameObject.components.Find(x => ft.IsInstanceOfType(x) && !x.destroyed) : null);
+						if (value == null && CanAdd(ft)) value = Engine.AddComponent(named != null ? named.gameObject : MakeChild(c.go, f.Name), ft, true);
 					}
 					else if (ft == typeof(string)) value = "";
 					else if (ft.IsArray) value = Array.CreateInstance(ft.GetElementType(), 0);
