@@ -40,6 +40,8 @@ public static class Play
 	public static void Stop(string dir)
 	{
 		Player.Stop();
+		// The process would end here: the models the game keeps across its scenes (statics) go with it.
+		StaticGameVarbs.CharacterResourceDict = null;
 		if (Directory.Exists(dir))
 		{
 			Directory.Delete(dir, true);

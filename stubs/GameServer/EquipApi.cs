@@ -16,6 +16,9 @@ namespace GameServer
 			handlers["carryEquipItems"] = CarryEquipItems;
 			handlers["changeEquipItem"] = ChangeEquipItem;
 			handlers["enhancementSend"] = EnhancementSend;
+			handlers["itemSaleSend"] = ItemSaleSend;
+			handlers["changeLockItem"] = ChangeLockItem;
+			handlers["libraryUpdate"] = LibraryUpdate;
 		}
 
 		// The reinforce bonuses (config.json "enhancement"): the float ones as strings, the others as numbers.
@@ -31,14 +34,16 @@ namespace GameServer
 				{ "gradeWBonus", MasterData.Long(e.GetValueOrDefault("gradeWBonus")) } });
 		}
 
-		// The user's weapons under "0" and costumes under "1".
+		// The user's weapons under "0" and costumes under "1" (each also enters the user's catalogue).
 		void CarryEquipItems(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			List<object> weapons = new List<object>();
 			List<object> costumes = new List<object>();
 			foreach (CarryItem it in req.User.Items)
 			{
-				if (it.TypeId == 0 || it.TypeId == 1) (it.TypeId == 0 ? weapons : costumes).Add(CarryEntry(it));
+				if (it.TypeId != 0 && it.TypeId != 1) continue;
+				(it.TypeId == 0 ? weapons : costumes).Add(CarryEntry(it));
+				if (!req.User.Library.Contains(it.TypeId + ":" + it.Id)) req.User.Library.Add(it.TypeId + ":" + it.Id);
 			}
 			Section(reply, operate, new Dictionary<string, object> { { "0", weapons }, { "1", costumes } });
 		}
@@ -115,6 +120,64 @@ namespace GameServer
 			foreach (string k in it.TypeId == 0 ? new[] { "atk", "atkEnhanceBonus" } : new[] { "def", "hp", "defEnhanceBonus", "hpEnhanceBonus" }) item[k] = d.GetValueOrDefault(k) ?? "0";
 			Section(reply, operate, new Dictionary<string, object> { { "successLv", 0L }, { "successValue", "1" }, { "totalExp", gained },
 				{ "gold", (long)u.Gold }, { it.TypeId.ToString(), item } });
+		}
+
+		// {saleList[{typeId,carryId}]}: the items (none worn or locked) go, their masters' sale prices are paid.
+		void ItemSaleSend(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			List<CarryItem> sold = new List<CarryItem>();
+			foreach (object o in MasterData.List(param.GetValueOrDefault("saleList")))
+			{
+				Dictionary<string, object> d = MasterData.Dict(o);
+				CarryItem it = FindCarry(u, MasterData.Long(d.GetValueOrDefault("typeId")), MasterData.Long(d.GetValueOrDefault("carryId")));
+				if (it == null || it.Lock != 0 || it.Equip != 0 || sold.Contains(it))
+				{
+					Section(reply, operate, Error("a004-0003", "This item cannot be sold."));
+					return;
+				}
+				sold.Add(it);
+			}
+			if (sold.Count == 0)
+			{
+				Section(reply, operate, Error("a004-0003", "No item is chosen."));
+				return;
+			}
+			foreach (CarryItem it in sold)
+			{
+				u.Gold += (int)MasterData.Long(ItemMaster(it.TypeId, it.Id).GetValueOrDefault("salePrice"));
+				u.Items.Remove(it);
+			}
+			Section(reply, operate, new Dictionary<string, object> { { "gold", (long)u.Gold } });
+		}
+
+		// {items[{typeId,carryId,lockFlag}]}: each item's lock is kept.
+		void ChangeLockItem(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			foreach (object o in MasterData.List(param.GetValueOrDefault("items")))
+			{
+				Dictionary<string, object> d = MasterData.Dict(o);
+				CarryItem it = FindCarry(req.User, MasterData.Long(d.GetValueOrDefault("typeId")), MasterData.Long(d.GetValueOrDefault("carryId")));
+				if (it != null) it.Lock = MasterData.Long(d.GetValueOrDefault("lockFlag")) != 0 ? 1 : 0;
+			}
+			Section(reply, operate, new Dictionary<string, object>());
+		}
+
+		// Every weapon and costume of the master lists: carried (2) once the user has owned one, else not found (0).
+		void LibraryUpdate(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			foreach (CarryItem it in u.Items) if (!u.Library.Contains(it.TypeId + ":" + it.Id)) u.Library.Add(it.TypeId + ":" + it.Id);
+			List<object> lib = new List<object>();
+			for (int typeId = 0; typeId < 2; typeId++)
+			{
+				foreach (string id in MasterData.Dict(masters.Get(typeId == 0 ? "weaponMasterList" : "costumeMasterList").GetValueOrDefault("list")).Keys)
+				{
+					lib.Add(new Dictionary<string, object> { { "typeId", (long)typeId }, { "Id", MasterData.Long(id) },
+						{ "libraryState", u.Library.Contains(typeId + ":" + id) ? 2L : 0L } });
+				}
+			}
+			Section(reply, operate, new Dictionary<string, object> { { "libList", lib } });
 		}
 
 		// A costume model's gender letter, its second "_" part ("f" female, anything else male).
