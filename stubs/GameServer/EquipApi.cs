@@ -17,6 +17,8 @@ namespace GameServer
 			handlers["changeEquipItem"] = ChangeEquipItem;
 			handlers["enhancementSend"] = EnhancementSend;
 			handlers["itemSaleSend"] = ItemSaleSend;
+			handlers["evoCarryMaterials"] = EvoCarryMaterials;
+			handlers["evoSend"] = EvoSend;
 			handlers["changeLockItem"] = ChangeLockItem;
 			handlers["libraryUpdate"] = LibraryUpdate;
 		}
@@ -178,6 +180,39 @@ namespace GameServer
 				}
 			}
 			Section(reply, operate, new Dictionary<string, object> { { "libList", lib } });
+		}
+
+		// The highest rarity that may evolve (config.json "evoLimit") and the user's evolution materials {id: count}.
+		void EvoCarryMaterials(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			Dictionary<string, object> materials = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, int> m in req.User.EvoMaterials) materials[m.Key] = (long)m.Value;
+			Section(reply, operate, new Dictionary<string, object> { { "evoLimit", MasterData.Long(config.GetValueOrDefault("evoLimit"), 5) }, { "materials", materials } });
+		}
+
+		// {typeId, Id, carryId}: an item at its max level becomes its master's evolutionId (level 1), using up the master's
+		// evoMatrials {material id: count}; newFlag tells whether the user never owned the evolved item.
+		void EvoSend(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			CarryItem it = FindCarry(u, MasterData.Long(param.GetValueOrDefault("typeId")), MasterData.Long(param.GetValueOrDefault("carryId")));
+			Dictionary<string, object> m = it == null ? new Dictionary<string, object>() : ItemMaster(it.TypeId, it.Id);
+			long next = MasterData.Long(m.GetValueOrDefault("evolutionId"));
+			Dictionary<string, object> need = MasterData.Dict(m.GetValueOrDefault("evoMatrials"));
+			bool enough = true;
+			foreach (KeyValuePair<string, object> n in need) enough &= u.EvoMaterials.GetValueOrDefault(n.Key) >= MasterData.Long(n.Value);
+			if (it == null || next == 0 || ItemMaster(it.TypeId, next).Count == 0 || it.Lv < MasterData.Long(m.GetValueOrDefault("maxLv"), 1) || !enough)
+			{
+				Section(reply, operate, Error("a004-0004", "This item cannot evolve."));
+				return;
+			}
+			foreach (KeyValuePair<string, object> n in need) u.EvoMaterials[n.Key] -= (int)MasterData.Long(n.Value);
+			bool fresh = !u.Library.Contains(it.TypeId + ":" + next);
+			it.Id = (int)next;
+			it.Lv = 1;
+			it.Exp = 0;
+			if (fresh) u.Library.Add(it.TypeId + ":" + next);
+			Section(reply, operate, new Dictionary<string, object> { { "newFlag", fresh ? 1L : 0L } });
 		}
 
 		// A costume model's gender letter, its second "_" part ("f" female, anything else male).

@@ -48,6 +48,7 @@ namespace GameServer
 		public int NextCarryId { get; set; } = 1;
 		public List<int> Characters { get; set; } = new List<int>();
 		public List<CarryItem> Items { get; set; } = new List<CarryItem>();
+		public Dictionary<string, int> EvoMaterials { get; set; } = new Dictionary<string, int>();		// evolution material id -> count (EquipApi.cs)
 		public List<string> Library { get; set; } = new List<string>();		// "typeId:Id" of every item the user has owned (EquipApi.cs)
 		public List<string> ReadStories { get; set; } = new List<string>();		// tutorial stories skipped (GameApi.cs: skipTutorialStoryIds)
 		public List<int> ClearedQuests { get; set; } = new List<int>();		// quest ids cleared (StageApi.cs: stage and quest states)
