@@ -1,5 +1,4 @@
-// Stand-in for the Unity engine: Resources; text assets come from Engine.ResourcesDir (an empty <path>.png there marks a
-// texture), anything else is a blank placeholder.
+// Stand-in for the Unity engine: Resources; text assets come from Engine.ResourcesDir, anything else is a blank placeholder.
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -27,11 +26,22 @@ namespace UnityEngine
 			string key = path + "|" + systemTypeInstance.FullName;
 			Object o;
 			if (loaded.TryGetValue(key, out o) && o) return o;
-			// An empty <path>.png marks a texture, as a bundle's .png entry does: an untyped load gives it blank.
-			if (systemTypeInstance == typeof(Object) && File.Exists(Path.Combine(Engine.ResourcesDir, path + ".png"))) o = Assets.Make(path, typeof(Texture2D), null);
-			else o = Assets.Make(path, systemTypeInstance, ReadText(path));
+			o = Blank(path, systemTypeInstance) ?? Assets.Make(path, systemTypeInstance, ReadText(path));
 			if (o != null) loaded[key] = o;
 			return o;
+		}
+
+		// A file of a kind of art (path.png, .anim, .mat, .ttf; empty) is a blank asset of that kind, as a bundle's entry is.
+		static Object Blank(string path, Type type)
+		{
+			foreach (KeyValuePair<string, Type> kind in AssetBundle.kinds)
+			{
+				if (!type.IsAssignableFrom(kind.Value) || !File.Exists(Path.Combine(Engine.ResourcesDir, path + kind.Key))) continue;
+				Object blank = Engine.Create(kind.Value) as Object;
+				if (blank != null) blank.name = Placeholders.LastPart(path);
+				return blank;
+			}
+			return null;
 		}
 
 		static byte[] ReadText(string path)
