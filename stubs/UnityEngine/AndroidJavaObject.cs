@@ -11,9 +11,6 @@ namespace UnityEngine
 		public T Get<T>(string fieldName) { return Blank<T>(); }
 		public T GetStatic<T>(string fieldName) { return Blank<T>(); }
 		public T Call<T>(string methodName, params object[] args) { return Blank<T>(); }
-		public void Call(string methodName, params object[] args) { }
-		public T CallStatic<T>(string methodName, params object[] args) { return default(T); }
-		public void CallStatic(string methodName, params object[] args) { }
 		public void Dispose() { }
 	}
 

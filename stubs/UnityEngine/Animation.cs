@@ -11,32 +11,15 @@ namespace UnityEngine
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }
 		public AnimationCullingType cullingType { get; set; }
-		public bool playAutomatically { get; set; } = true;
 
 		public AnimationState this[string name]
 		{
 			get { return m_states.Find(s => s.name == name); }
 		}
 
-		public bool isPlaying
-		{
-			get { return m_states.Exists(s => s.enabled); }
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return new List<AnimationState>(m_states).GetEnumerator();
-		}
-
-		public int GetClipCount()
-		{
-			return m_states.Count;
-		}
-
-		public AnimationClip GetClip(string name)
-		{
-			AnimationState s = this[name];
-			return s != null ? s.clip : null;
 		}
 
 		public void AddClip(AnimationClip clip, string newName)
@@ -111,10 +94,6 @@ namespace UnityEngine
 				state.enabled = false;
 				state.time = 0f;
 			}
-		}
-
-		public void Sample()
-		{
 		}
 	}
 }

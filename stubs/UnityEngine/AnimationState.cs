@@ -18,7 +18,6 @@ namespace UnityEngine
 		public string name { get; set; }
 		public float speed { get; set; } = 1f;
 		public int layer { get; set; }
-		public float weight { get; set; } = 1f;
 		public WrapMode wrapMode { get; set; }
 		public float length { get { return clip != null ? clip.length : 0f; } }
 
@@ -26,12 +25,6 @@ namespace UnityEngine
 		{
 			get { Advance(); return m_time; }
 			set { Advance(); m_time = value; }
-		}
-
-		public float normalizedTime
-		{
-			get { return length > 0f ? time / length : 0f; }
-			set { time = value * length; }
 		}
 
 		// Playing. A clip that does not loop stops (and rewinds) once its time leaves 0..length.

@@ -11,30 +11,6 @@ namespace UnityEngine
 
 		public float speed { get; set; } = 1f;
 
-		public static int StringToHash(string name)
-		{
-			// FNV-1a, stable across runs.
-			unchecked
-			{
-				int h = (int)2166136261;
-				foreach (char c in name ?? "")
-				{
-					h = (h ^ c) * 16777619;
-				}
-				return h;
-			}
-		}
-
-		public void Play(string stateName, int layer, float normalizedTime)
-		{
-			Play(StringToHash(stateName), layer, normalizedTime);
-		}
-
-		public void Play(string stateName)
-		{
-			Play(StringToHash(stateName), -1, 0f);
-		}
-
 		public void Play(int stateNameHash, int layer, float normalizedTime)
 		{
 			m_stateHash = stateNameHash;
@@ -50,15 +26,6 @@ namespace UnityEngine
 		{
 			return new AnimatorClipInfo[0];
 		}
-
-		public void SetTrigger(string name) { m_parameters[name] = true; }
-		public void ResetTrigger(string name) { m_parameters.Remove(name); }
-		public void SetBool(string name, bool value) { m_parameters[name] = value; }
-		public bool GetBool(string name) { object v; return m_parameters.TryGetValue(name, out v) && (bool)v; }
-		public void SetFloat(string name, float value) { m_parameters[name] = value; }
-		public float GetFloat(string name) { object v; return m_parameters.TryGetValue(name, out v) ? (float)v : 0f; }
-		public void SetInteger(string name, int value) { m_parameters[name] = value; }
-		public int GetInteger(string name) { object v; return m_parameters.TryGetValue(name, out v) ? (int)v : 0; }
 	}
 
 	public struct AnimatorStateInfo
@@ -75,19 +42,11 @@ namespace UnityEngine
 		}
 
 		public int fullPathHash { get { return m_hash; } }
-		public int shortNameHash { get { return m_hash; } }
 		public float length { get { return m_length; } }
-		public float normalizedTime { get { return m_normalizedTime; } }
-
-		public bool IsName(string name)
-		{
-			return Animator.StringToHash(name) == m_hash;
-		}
 	}
 
 	public struct AnimatorClipInfo
 	{
 		public AnimationClip clip { get; internal set; }
-		public float weight { get; internal set; }
 	}
 }

@@ -19,13 +19,6 @@ namespace UnityEngine
 			get { return finished; }
 		}
 
-		public virtual float progress
-		{
-			get { return isDone ? 1f : 0f; }
-		}
-
-		public bool allowSceneActivation { get; set; } = true;
-
 		// For subclasses (the networking stand-in): marks the operation done.
 		protected void SetDone()
 		{

@@ -7,31 +7,11 @@ namespace UnityEngine
 		public float orthographicSize { get; set; } = 5f;
 		public float fieldOfView { get; set; } = 60f;
 		public float nearClipPlane { get; set; } = 0.3f;
-		public float farClipPlane { get; set; } = 1000f;
-		public float depth { get; set; }
 		public int cullingMask { get; set; } = -1;
-		public CameraClearFlags clearFlags { get; set; } = CameraClearFlags.Skybox;
-		public Color backgroundColor { get; set; } = new Color(0.19f, 0.3f, 0.47f, 0f);
 		public Rect rect { get; set; } = new Rect(0f, 0f, 1f, 1f);
 		public int pixelWidth { get { return (int)(Screen.width * rect.width); } }
 		public int pixelHeight { get { return (int)(Screen.height * rect.height); } }
 		public float aspect { get { return pixelHeight > 0 ? (float)pixelWidth / pixelHeight : 1f; } }
-
-		// The enabled camera tagged MainCamera, if any.
-		public static Camera main
-		{
-			get
-			{
-				foreach (Camera c in FindObjectsOfType<Camera>())
-				{
-					if (c.gameObject.tag == "MainCamera")
-					{
-						return c;
-					}
-				}
-				return null;
-			}
-		}
 
 		// Half the view's height at the given distance from the camera.
 		float HalfHeight(float distance)
@@ -91,10 +71,6 @@ namespace UnityEngine
 		public Ray ScreenPointToRay(Vector3 position)
 		{
 			return ViewportPointToRay(ScreenToViewportPoint(position));
-		}
-
-		public void Render()
-		{
 		}
 	}
 

@@ -4,7 +4,5 @@ namespace UnityEngine
 	public class Collider : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool isTrigger { get; set; }
-		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 	}
 }

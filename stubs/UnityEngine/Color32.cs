@@ -23,7 +23,6 @@ namespace UnityEngine
 			return (byte)Math.Round(Mathf.Clamp01(f) * 255f);
 		}
 
-		public static implicit operator Color32(Color c) { return new Color32(ToByte(c.r), ToByte(c.g), ToByte(c.b), ToByte(c.a)); }
 		public static implicit operator Color(Color32 c) { return new Color(c.r / 255f, c.g / 255f, c.b / 255f, c.a / 255f); }
 
 		public bool Equals(Color32 other) { return r == other.r && g == other.g && b == other.b && a == other.a; }

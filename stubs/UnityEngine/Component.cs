@@ -23,25 +23,9 @@ namespace UnityEngine
 			set { if (go == null) base.name = value; else go.name = value; }
 		}
 
-		public string tag
-		{
-			get { return go.tag; }
-			set { go.tag = value; }
-		}
-
 		public T GetComponent<T>()
 		{
 			return go.GetComponent<T>();
-		}
-
-		public Component GetComponent(Type type)
-		{
-			return go.GetComponent(type);
-		}
-
-		public Component GetComponent(string type)
-		{
-			return go.GetComponent(type);
 		}
 
 		public T[] GetComponents<T>()
@@ -54,39 +38,14 @@ namespace UnityEngine
 			return go.GetComponentInChildren<T>();
 		}
 
-		public T GetComponentInChildren<T>(bool includeInactive)
-		{
-			return go.GetComponentInChildren<T>(includeInactive);
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return go.GetComponentsInChildren<T>();
 		}
 
-		public T[] GetComponentsInChildren<T>(bool includeInactive)
-		{
-			return go.GetComponentsInChildren<T>(includeInactive);
-		}
-
 		public T GetComponentInParent<T>()
 		{
 			return go.GetComponentInParent<T>();
-		}
-
-		public void SendMessage(string methodName)
-		{
-			go.SendMessage(methodName);
-		}
-
-		public void SendMessage(string methodName, object value)
-		{
-			go.SendMessage(methodName, value);
-		}
-
-		public void SendMessage(string methodName, SendMessageOptions options)
-		{
-			go.SendMessage(methodName, options);
 		}
 
 		public void SendMessage(string methodName, object value, SendMessageOptions options)

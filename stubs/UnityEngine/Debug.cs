@@ -17,27 +17,12 @@ namespace UnityEngine
 			Write("Log", message);
 		}
 
-		public static void Log(object message, Object context)
-		{
-			Write("Log", message);
-		}
-
 		public static void LogWarning(object message)
 		{
 			Write("Warning", message);
 		}
 
-		public static void LogWarning(object message, Object context)
-		{
-			Write("Warning", message);
-		}
-
 		public static void LogError(object message)
-		{
-			Write("Error", message);
-		}
-
-		public static void LogError(object message, Object context)
 		{
 			Write("Error", message);
 		}

@@ -3,8 +3,6 @@ namespace UnityEngine
 {
 	public class Font : Object
 	{
-		public Material material { get; set; }
-		public int fontSize { get; set; }
 	}
 
 	public enum FontStyle

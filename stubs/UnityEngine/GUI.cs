@@ -4,17 +4,11 @@ namespace UnityEngine
 	public static class GUI
 	{
 		public static Matrix4x4 matrix { get; set; } = Matrix4x4.identity;
-		public static Color color { get; set; } = Color.white;
-		public static bool enabled { get; set; } = true;
-		public static int depth { get; set; }
 
 		public static void Label(Rect position, string text) { }
 		public static void Label(Rect position, string text, GUIStyle style) { }
-		public static void Box(Rect position, string text) { }
 		public static bool Button(Rect position, string text) { return false; }
-		public static bool Button(Rect position, string text, GUIStyle style) { return false; }
 		public static string TextField(Rect position, string text) { return text; }
-		public static string TextField(Rect position, string text, GUIStyle style) { return text; }
 	}
 
 	public class GUIStyle
@@ -23,28 +17,13 @@ namespace UnityEngine
 		{
 		}
 
-		public GUIStyle(GUIStyle other)
-		{
-			normal = other.normal;
-			fontSize = other.fontSize;
-			fontStyle = other.fontStyle;
-			font = other.font;
-			alignment = other.alignment;
-			wordWrap = other.wordWrap;
-		}
-
 		public GUIStyleState normal { get; set; } = new GUIStyleState();
 		public int fontSize { get; set; }
-		public FontStyle fontStyle { get; set; }
-		public Font font { get; set; }
-		public TextAnchor alignment { get; set; }
-		public bool wordWrap { get; set; }
 	}
 
 	public class GUIStyleState
 	{
 		public Color textColor { get; set; } = Color.black;
-		public Texture2D background { get; set; }
 	}
 
 	public static class GUIUtility

@@ -122,15 +122,6 @@ namespace UnityEngine
 			return default(T);
 		}
 
-		public Component GetComponentInChildren(Type type)
-		{
-			foreach (GameObject go in Walk(this, false))
-			{
-				foreach (Component c in go.components) if (type.IsInstanceOfType(c) && !c.destroyed) return c;
-			}
-			return placeholder ? Placeholders.AddMissing(this, type) : null;
-		}
-
 		public T[] GetComponentsInChildren<T>()
 		{
 			return Collect<T>(true, false, false);
@@ -194,11 +185,6 @@ namespace UnityEngine
 				if (t != null) go.AddComponent(t);
 			}
 			return go;
-		}
-
-		public void SendMessage(string methodName)
-		{
-			SendMessage(methodName, null, SendMessageOptions.RequireReceiver);
 		}
 
 		public void SendMessage(string methodName, object value)

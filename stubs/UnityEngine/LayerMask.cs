@@ -29,24 +29,5 @@ namespace UnityEngine
 			}
 			return Array.IndexOf(s_names, layerName);
 		}
-
-		public static string LayerToName(int layer)
-		{
-			return layer >= 0 && layer < s_names.Length ? s_names[layer] : "";
-		}
-
-		public static int GetMask(params string[] layerNames)
-		{
-			int mask = 0;
-			foreach (string name in layerNames)
-			{
-				int layer = NameToLayer(name);
-				if (layer >= 0)
-				{
-					mask |= 1 << layer;
-				}
-			}
-			return mask;
-		}
 	}
 }

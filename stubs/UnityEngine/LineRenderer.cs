@@ -9,7 +9,6 @@ namespace UnityEngine
 		public Color endColor { get; set; } = Color.white;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
-		public bool useWorldSpace { get; set; } = true;
 
 		public int positionCount
 		{
@@ -25,11 +24,6 @@ namespace UnityEngine
 		public void SetPosition(int index, Vector3 position)
 		{
 			m_positions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return m_positions[index];
 		}
 
 		public void SetColors(Color start, Color end)

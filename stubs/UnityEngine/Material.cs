@@ -44,9 +44,6 @@ namespace UnityEngine
 			set { SetTexture("_MainTex", value); }
 		}
 
-		public Vector2 mainTextureOffset { get; set; }
-		public Vector2 mainTextureScale { get; set; } = Vector2.one;
-
 		// A blank shader has every property the game looks for.
 		public bool HasProperty(string propertyName)
 		{
@@ -57,10 +54,7 @@ namespace UnityEngine
 		public Color GetColor(string propertyName) { Color c; return m_colors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f); }
 		public void SetFloat(string propertyName, float value) { m_floats[propertyName] = value; }
 		public float GetFloat(string propertyName) { float f; return m_floats.TryGetValue(propertyName, out f) ? f : 0f; }
-		public void SetInt(string propertyName, int value) { SetFloat(propertyName, value); }
-		public int GetInt(string propertyName) { return (int)GetFloat(propertyName); }
 		public void SetVector(string propertyName, Vector4 vector) { m_vectors[propertyName] = vector; }
-		public Vector4 GetVector(string propertyName) { Vector4 v; return m_vectors.TryGetValue(propertyName, out v) ? v : Vector4.zero; }
 		public void SetTexture(string propertyName, Texture texture) { m_textures[propertyName] = texture; }
 		public Texture GetTexture(string propertyName) { Texture t; return m_textures.TryGetValue(propertyName, out t) ? t : null; }
 	}

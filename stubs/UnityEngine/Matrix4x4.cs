@@ -48,11 +48,6 @@ namespace UnityEngine
 			return new Vector4(this[0, index], this[1, index], this[2, index], this[3, index]);
 		}
 
-		public Vector4 GetRow(int index)
-		{
-			return new Vector4(this[index, 0], this[index, 1], this[index, 2], this[index, 3]);
-		}
-
 		public static Matrix4x4 zero { get { return new Matrix4x4(); } }
 
 		public static Matrix4x4 identity
@@ -85,11 +80,6 @@ namespace UnityEngine
 			return m;
 		}
 
-		public static Matrix4x4 Scale(Vector3 v)
-		{
-			return TRS(Vector3.zero, Quaternion.identity, v);
-		}
-
 		public void SetTRS(Vector3 pos, Quaternion q, Vector3 s)
 		{
 			this = TRS(pos, q, s);
@@ -110,14 +100,6 @@ namespace UnityEngine
 				m00 * v.x + m01 * v.y + m02 * v.z + m03,
 				m10 * v.x + m11 * v.y + m12 * v.z + m13,
 				m20 * v.x + m21 * v.y + m22 * v.z + m23);
-		}
-
-		public Vector3 MultiplyVector(Vector3 v)
-		{
-			return new Vector3(
-				m00 * v.x + m01 * v.y + m02 * v.z,
-				m10 * v.x + m11 * v.y + m12 * v.z,
-				m20 * v.x + m21 * v.y + m22 * v.z);
 		}
 
 		public Matrix4x4 inverse
@@ -196,18 +178,6 @@ namespace UnityEngine
 			}
 			return m;
 		}
-
-		public static Vector4 operator *(Matrix4x4 a, Vector4 v)
-		{
-			return new Vector4(
-				a.m00 * v.x + a.m01 * v.y + a.m02 * v.z + a.m03 * v.w,
-				a.m10 * v.x + a.m11 * v.y + a.m12 * v.z + a.m13 * v.w,
-				a.m20 * v.x + a.m21 * v.y + a.m22 * v.z + a.m23 * v.w,
-				a.m30 * v.x + a.m31 * v.y + a.m32 * v.z + a.m33 * v.w);
-		}
-
-		public static bool operator ==(Matrix4x4 a, Matrix4x4 b) { return a.Equals(b); }
-		public static bool operator !=(Matrix4x4 a, Matrix4x4 b) { return !a.Equals(b); }
 
 		public bool Equals(Matrix4x4 other)
 		{

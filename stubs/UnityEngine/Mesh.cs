@@ -6,16 +6,9 @@ namespace UnityEngine
 		int[][] m_triangles = { new int[0] };
 
 		public Vector3[] vertices { get; set; } = new Vector3[0];
-		public Vector3[] normals { get; set; } = new Vector3[0];
 		public Vector2[] uv { get; set; } = new Vector2[0];
 		public Color[] colors { get; set; } = new Color[0];
 		public Bounds bounds { get; set; }
-
-		public int[] triangles
-		{
-			get { return m_triangles[0]; }
-			set { m_triangles[0] = value ?? new int[0]; }
-		}
 
 		public int subMeshCount
 		{
@@ -34,20 +27,6 @@ namespace UnityEngine
 		public void SetTriangles(int[] triangles, int submesh)
 		{
 			m_triangles[submesh] = triangles ?? new int[0];
-		}
-
-		public int[] GetTriangles(int submesh)
-		{
-			return m_triangles[submesh];
-		}
-
-		public void Clear()
-		{
-			vertices = new Vector3[0];
-			normals = new Vector3[0];
-			uv = new Vector2[0];
-			colors = new Color[0];
-			m_triangles = new int[][] { new int[0] };
 		}
 
 		public void RecalculateNormals()

@@ -3,7 +3,5 @@ namespace UnityEngine
 {
 	public class MeshCollider : Collider
 	{
-		public Mesh sharedMesh { get; set; }
-		public bool convex { get; set; }
 	}
 }

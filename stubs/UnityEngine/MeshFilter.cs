@@ -6,18 +6,5 @@ namespace UnityEngine
 		Mesh m_mesh;
 
 		public Mesh sharedMesh { get { return m_mesh; } set { m_mesh = value; } }
-
-		public Mesh mesh
-		{
-			get
-			{
-				if (m_mesh == null)
-				{
-					m_mesh = new Mesh();
-				}
-				return m_mesh;
-			}
-			set { m_mesh = value; }
-		}
 	}
 }

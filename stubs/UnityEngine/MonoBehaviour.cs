@@ -29,10 +29,5 @@ namespace UnityEngine
 		{
 			if (routine != null && routine.owner == this) routine.done = true;
 		}
-
-		public void StopAllCoroutines()
-		{
-			Coroutines.StopAll(this);
-		}
 	}
 }

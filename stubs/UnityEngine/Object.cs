@@ -33,11 +33,6 @@ namespace UnityEngine
 			instanceId = ++nextId;
 		}
 
-		public int GetInstanceID()
-		{
-			return instanceId;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().FullName + ")";
@@ -106,11 +101,6 @@ namespace UnityEngine
 		public static void DestroyObject(Object obj)
 		{
 			Destroy(obj, 0f);
-		}
-
-		public static void DestroyObject(Object obj, float t)
-		{
-			Destroy(obj, t);
 		}
 
 		public static void DestroyImmediate(Object obj)

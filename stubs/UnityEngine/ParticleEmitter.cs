@@ -4,11 +4,5 @@ namespace UnityEngine
 	public class ParticleEmitter : Component
 	{
 		public bool enabled { get; set; } = true;
-		public bool emit { get; set; }
-		public int particleCount { get { return 0; } }
-
-		public void ClearParticles()
-		{
-		}
 	}
 }

@@ -12,29 +12,15 @@ namespace UnityEngine
 
 		public float duration { get; set; }
 		public bool loop { get; set; }
-		public bool playOnAwake { get; set; }
 		public float startDelay { get; set; }
 		public float startLifetime { get; set; }
 		public float startSpeed { get; set; }
 		public float startSize { get; set; } = 1f;
-		public float startRotation { get; set; }
-		public Color startColor { get; set; } = Color.white;
 		public float gravityModifier { get; set; }
 		public float playbackSpeed { get; set; } = 1f;
 		public int maxParticles { get; set; } = 1000;
-		public float emissionRate { get; set; }
 		public ParticleSystemSimulationSpace simulationSpace { get; set; }
 		public int particleCount { get { return m_particles.Length; } }
-
-		public float time
-		{
-			get { Advance(); return m_elapsed; }
-			set { Advance(); m_elapsed = value; }
-		}
-
-		public bool isPlaying { get { Advance(); return m_playing && !m_paused; } }
-		public bool isPaused { get { Advance(); return m_playing && m_paused; } }
-		public bool isStopped { get { Advance(); return !m_playing; } }
 
 		void Advance()
 		{
@@ -62,21 +48,11 @@ namespace UnityEngine
 			m_paused = false;
 		}
 
-		public void Play(bool withChildren)
-		{
-			Play();
-		}
-
 		public void Stop()
 		{
 			Advance();
 			m_playing = false;
 			m_paused = false;
-		}
-
-		public void Stop(bool withChildren)
-		{
-			Stop();
 		}
 
 		public void Pause()
@@ -90,26 +66,12 @@ namespace UnityEngine
 			m_particles = new Particle[0];
 		}
 
-		public bool IsAlive()
-		{
-			return !isStopped;
-		}
-
-		public bool IsAlive(bool withChildren)
-		{
-			return IsAlive();
-		}
-
 		public void Simulate(float t)
 		{
 			Advance();
 			m_playing = true;
 			m_elapsed += t;
 			Advance();
-		}
-
-		public void Emit(int count)
-		{
 		}
 
 		public int GetParticles(Particle[] particles)
@@ -132,8 +94,6 @@ namespace UnityEngine
 			public float lifetime { get; set; }
 			public float startLifetime { get; set; }
 			public float startSize { get; set; }
-			public float rotation { get; set; }
-			public Color32 color { get; set; }
 		}
 	}
 

@@ -14,20 +14,6 @@ namespace UnityEngine
 			m_distance = -Vector3.Dot(m_normal, inPoint);
 		}
 
-		public Plane(Vector3 inNormal, float d)
-		{
-			m_normal = inNormal.normalized;
-			m_distance = d;
-		}
-
-		public Vector3 normal { get { return m_normal; } set { m_normal = value; } }
-		public float distance { get { return m_distance; } set { m_distance = value; } }
-
-		public float GetDistanceToPoint(Vector3 point)
-		{
-			return Vector3.Dot(m_normal, point) + m_distance;
-		}
-
 		public bool Raycast(Ray ray, out float enter)
 		{
 			float a = Vector3.Dot(ray.direction, m_normal);

@@ -58,11 +58,6 @@ namespace UnityEngine
 			}
 		}
 
-		public static float GetFloat(string key)
-		{
-			return GetFloat(key, 0f);
-		}
-
 		public static string GetString(string key, string defaultValue)
 		{
 			lock (s_lock)
@@ -103,23 +98,6 @@ namespace UnityEngine
 			{
 				Remove(key);
 				Data.Strings[key] = value ?? "";
-				Write();
-			}
-		}
-
-		public static bool HasKey(string key)
-		{
-			lock (s_lock)
-			{
-				return Data.Ints.ContainsKey(key) || Data.Floats.ContainsKey(key) || Data.Strings.ContainsKey(key);
-			}
-		}
-
-		public static void DeleteKey(string key)
-		{
-			lock (s_lock)
-			{
-				Remove(key);
 				Write();
 			}
 		}

@@ -20,12 +20,6 @@ namespace UnityEngine
 
 		public static Quaternion identity { get { return new Quaternion(0f, 0f, 0f, 1f); } }
 
-		public Vector3 eulerAngles
-		{
-			get { return ToEuler(this); }
-			set { this = Euler(value); }
-		}
-
 		public Quaternion normalized
 		{
 			get
@@ -68,12 +62,6 @@ namespace UnityEngine
 			return a.x * b.x + a.y * b.y + a.z * b.z + a.w * b.w;
 		}
 
-		public static float Angle(Quaternion a, Quaternion b)
-		{
-			float d = Math.Min(Math.Abs(Dot(a, b)), 1f);
-			return d > 0.999999f ? 0f : (float)Math.Acos(d) * 2f * Mathf.Rad2Deg;
-		}
-
 		public static Quaternion FromToRotation(Vector3 fromDirection, Vector3 toDirection)
 		{
 			Vector3 f = fromDirection.normalized;
@@ -90,27 +78,6 @@ namespace UnityEngine
 			}
 			Vector3 c = Vector3.Cross(f, t);
 			return new Quaternion(c.x, c.y, c.z, 1f + d).normalized;
-		}
-
-		public static Quaternion LookRotation(Vector3 forward, Vector3 upwards)
-		{
-			Vector3 f = forward.normalized;
-			if (f.sqrMagnitude < 1e-12f)
-			{
-				return identity;
-			}
-			Vector3 r = Vector3.Cross(upwards, f).normalized;
-			if (r.sqrMagnitude < 1e-12f)
-			{
-				return FromToRotation(Vector3.forward, f);
-			}
-			Vector3 u = Vector3.Cross(f, r);
-			return FromMatrix(r.x, u.x, f.x, r.y, u.y, f.y, r.z, u.z, f.z);
-		}
-
-		public static Quaternion LookRotation(Vector3 forward)
-		{
-			return LookRotation(forward, Vector3.up);
 		}
 
 		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
@@ -137,11 +104,6 @@ namespace UnityEngine
 			return new Quaternion(a.x * wa + b.x * wb, a.y * wa + b.y * wb, a.z * wa + b.z * wb, a.w * wa + b.w * wb);
 		}
 
-		public static Quaternion Lerp(Quaternion a, Quaternion b, float t)
-		{
-			return LerpUnclamped(a, b, Mathf.Clamp01(t));
-		}
-
 		static Quaternion LerpUnclamped(Quaternion a, Quaternion b, float t)
 		{
 			if (Dot(a, b) < 0f)
@@ -149,12 +111,6 @@ namespace UnityEngine
 				b = new Quaternion(-b.x, -b.y, -b.z, -b.w);
 			}
 			return new Quaternion(a.x + (b.x - a.x) * t, a.y + (b.y - a.y) * t, a.z + (b.z - a.z) * t, a.w + (b.w - a.w) * t).normalized;
-		}
-
-		public static Quaternion RotateTowards(Quaternion from, Quaternion to, float maxDegreesDelta)
-		{
-			float angle = Angle(from, to);
-			return angle == 0f ? to : SlerpUnclamped(from, to, Math.Min(1f, maxDegreesDelta / angle));
 		}
 
 		// Rotation matrix rows (m00 m01 m02 / m10 m11 m12 / m20 m21 m22) to a quaternion.

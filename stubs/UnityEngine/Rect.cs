@@ -18,49 +18,10 @@ namespace UnityEngine
 			m_height = height;
 		}
 
-		public Rect(Vector2 position, Vector2 size)
-		{
-			m_x = position.x;
-			m_y = position.y;
-			m_width = size.x;
-			m_height = size.y;
-		}
-
-		public static Rect zero { get { return new Rect(0f, 0f, 0f, 0f); } }
-
-		public static Rect MinMaxRect(float xmin, float ymin, float xmax, float ymax)
-		{
-			return new Rect(xmin, ymin, xmax - xmin, ymax - ymin);
-		}
-
 		public float x { get { return m_x; } set { m_x = value; } }
 		public float y { get { return m_y; } set { m_y = value; } }
 		public float width { get { return m_width; } set { m_width = value; } }
 		public float height { get { return m_height; } set { m_height = value; } }
-
-		public Vector2 position
-		{
-			get { return new Vector2(m_x, m_y); }
-			set { m_x = value.x; m_y = value.y; }
-		}
-
-		public Vector2 size
-		{
-			get { return new Vector2(m_width, m_height); }
-			set { m_width = value.x; m_height = value.y; }
-		}
-
-		public Vector2 center
-		{
-			get { return new Vector2(m_x + m_width / 2f, m_y + m_height / 2f); }
-			set { m_x = value.x - m_width / 2f; m_y = value.y - m_height / 2f; }
-		}
-
-		public Vector2 min
-		{
-			get { return new Vector2(xMin, yMin); }
-			set { xMin = value.x; yMin = value.y; }
-		}
 
 		public Vector2 max
 		{
@@ -91,24 +52,6 @@ namespace UnityEngine
 			get { return m_y + m_height; }
 			set { m_height = value - m_y; }
 		}
-
-		public bool Contains(Vector2 point)
-		{
-			return point.x >= xMin && point.x < xMax && point.y >= yMin && point.y < yMax;
-		}
-
-		public bool Contains(Vector3 point)
-		{
-			return Contains((Vector2)point);
-		}
-
-		public bool Overlaps(Rect other)
-		{
-			return other.xMax > xMin && other.xMin < xMax && other.yMax > yMin && other.yMin < yMax;
-		}
-
-		public static bool operator ==(Rect a, Rect b) { return a.Equals(b); }
-		public static bool operator !=(Rect a, Rect b) { return !a.Equals(b); }
 
 		public bool Equals(Rect other) { return m_x.Equals(other.m_x) && m_y.Equals(other.m_y) && m_width.Equals(other.m_width) && m_height.Equals(other.m_height); }
 		public override bool Equals(object other) { return other is Rect r && Equals(r); }

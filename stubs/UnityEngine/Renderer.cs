@@ -8,10 +8,7 @@ namespace UnityEngine
 		Material[] m_materials;
 
 		public bool enabled { get; set; } = true;
-		public bool isVisible { get { return false; } }
 		public int sortingOrder { get; set; }
-		public string sortingLayerName { get; set; } = "Default";
-		public int sortingLayerID { get; set; }
 		public bool receiveShadows { get; set; }
 		public ShadowCastingMode shadowCastingMode { get; set; }
 		public int lightmapIndex { get; set; } = -1;

@@ -4,10 +4,7 @@ namespace UnityEngine
 	public class Rigidbody : Component
 	{
 		public bool useGravity { get; set; } = true;
-		public bool isKinematic { get; set; }
 		public RigidbodyConstraints constraints { get; set; }
-		public Vector3 velocity { get; set; }
-		public float mass { get; set; } = 1f;
 	}
 
 	[System.Flags]

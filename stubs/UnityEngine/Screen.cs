@@ -8,10 +8,8 @@ namespace UnityEngine
 
 		public static int width { get { return s_width; } }
 		public static int height { get { return s_height; } }
-		public static float dpi { get { return 326f; } }
 		public static bool fullScreen { get; set; }
 		public static int sleepTimeout { get; set; }
-		public static ScreenOrientation orientation { get; set; } = ScreenOrientation.LandscapeLeft;
 
 		public static void SetResolution(int width, int height, bool fullscreen)
 		{

@@ -10,8 +10,6 @@ namespace UnityEngine
 		static readonly Dictionary<string, Color> s_globalColors = new Dictionary<string, Color>();
 
 		public static int globalMaximumLOD { get; set; } = int.MaxValue;
-		public int maximumLOD { get; set; } = int.MaxValue;
-		public bool isSupported { get { return true; } }
 
 		public static Shader Find(string name)
 		{
@@ -29,26 +27,9 @@ namespace UnityEngine
 			return s;
 		}
 
-		public static int PropertyToID(string name)
-		{
-			int id;
-			if (!s_ids.TryGetValue(name, out id))
-			{
-				id = s_ids.Count + 1;
-				s_ids[name] = id;
-			}
-			return id;
-		}
-
 		public static void SetGlobalColor(string propertyName, Color color)
 		{
 			s_globalColors[propertyName] = color;
-		}
-
-		public static Color GetGlobalColor(string propertyName)
-		{
-			Color c;
-			return s_globalColors.TryGetValue(propertyName, out c) ? c : new Color(0f, 0f, 0f, 0f);
 		}
 	}
 }

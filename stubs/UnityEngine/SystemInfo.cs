@@ -7,7 +7,5 @@ namespace UnityEngine
 	{
 		public static string operatingSystem { get { return RuntimeInformation.OSDescription; } }
 		public static string deviceModel { get { return "StandIn"; } }
-		public static string deviceUniqueIdentifier { get { return "00000000000000000000000000000000"; } }
-		public static int systemMemorySize { get { return 4096; } }
 	}
 }

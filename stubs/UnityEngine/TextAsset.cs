@@ -7,15 +7,6 @@ namespace UnityEngine
 	{
 		readonly byte[] data;
 
-		public TextAsset() : this("")
-		{
-		}
-
-		public TextAsset(string text)
-		{
-			data = Encoding.UTF8.GetBytes(text ?? "");
-		}
-
 		internal TextAsset(string name, byte[] bytes)
 		{
 			this.name = name;

@@ -5,9 +5,6 @@ namespace UnityEngine
 	{
 		public virtual int width { get; set; }
 		public virtual int height { get; set; }
-		public TextureWrapMode wrapMode { get; set; }
-		public FilterMode filterMode { get; set; } = FilterMode.Bilinear;
-		public int anisoLevel { get; set; } = 1;
 	}
 
 	public enum TextureWrapMode

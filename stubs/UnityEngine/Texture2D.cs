@@ -25,43 +25,6 @@ namespace UnityEngine
 		public override int width { get { return m_width; } set { } }
 		public override int height { get { return m_height; } set { } }
 
-		public Color GetPixel(int x, int y)
-		{
-			if (m_width == 0 || m_height == 0)
-			{
-				return new Color(0f, 0f, 0f, 0f);
-			}
-			x = Math.Clamp(x, 0, m_width - 1);
-			y = Math.Clamp(y, 0, m_height - 1);
-			return m_pixels[y * m_width + x];
-		}
-
-		public void SetPixel(int x, int y, Color color)
-		{
-			if (x >= 0 && y >= 0 && x < m_width && y < m_height)
-			{
-				m_pixels[y * m_width + x] = color;
-			}
-		}
-
-		public Color[] GetPixels()
-		{
-			return (Color[])m_pixels.Clone();
-		}
-
-		public void SetPixels(Color[] colors)
-		{
-			Array.Copy(colors, m_pixels, Math.Min(colors.Length, m_pixels.Length));
-		}
-
-		public void Apply()
-		{
-		}
-
-		public void Apply(bool updateMipmaps)
-		{
-		}
-
 		public bool Resize(int width, int height)
 		{
 			m_width = width;

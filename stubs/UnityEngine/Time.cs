@@ -31,11 +31,6 @@ namespace UnityEngine
 			get { return gameTime; }
 		}
 
-		public static float unscaledTime
-		{
-			get { return unscaledTimeTotal; }
-		}
-
 		// Counted in frames too, so that every run takes the same path.
 		public static float realtimeSinceStartup
 		{

@@ -71,38 +71,12 @@ namespace UnityEngine
 			return children.ToArray().GetEnumerator();
 		}
 
-		public int GetSiblingIndex()
-		{
-			return parentTransform == null ? 0 : parentTransform.children.IndexOf(this);
-		}
-
 		public void SetSiblingIndex(int index)
 		{
 			if (parentTransform == null) return;
 			List<Transform> list = parentTransform.children;
 			list.Remove(this);
 			list.Insert(Math.Max(0, Math.Min(index, list.Count)), this);
-		}
-
-		public void SetAsFirstSibling()
-		{
-			SetSiblingIndex(0);
-		}
-
-		public void SetAsLastSibling()
-		{
-			SetSiblingIndex(int.MaxValue);
-		}
-
-		public void DetachChildren()
-		{
-			foreach (Transform c in children.ToArray()) c.SetParent(null, true);
-		}
-
-		public bool IsChildOf(Transform p)
-		{
-			for (Transform t = this; t != null; t = t.parentTransform) if (t == p) return true;
-			return false;
 		}
 
 		// A path of names split by '/'. Under a placeholder a missing child is made where the game's code spells its name.
@@ -188,16 +162,6 @@ namespace UnityEngine
 		{
 			get { return QMath.Rotate(rotation, new Vector3(0f, 0f, 1f)); }
 			set { rotation = QMath.LookRotation(value, new Vector3(0f, 1f, 0f)); }
-		}
-
-		public Vector3 right
-		{
-			get { return QMath.Rotate(rotation, new Vector3(1f, 0f, 0f)); }
-		}
-
-		public Vector3 up
-		{
-			get { return QMath.Rotate(rotation, new Vector3(0f, 1f, 0f)); }
 		}
 
 		public Vector3 TransformPoint(Vector3 p)

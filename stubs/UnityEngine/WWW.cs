@@ -25,14 +25,6 @@ namespace UnityEngine
 		{
 		}
 
-		public WWW(string url, WWWForm form) : this(url, form.data, form.headers, -1)
-		{
-		}
-
-		public WWW(string url, byte[] postData) : this(url, postData, null, -1)
-		{
-		}
-
 		public WWW(string url, byte[] postData, Dictionary<string, string> headers) : this(url, postData, headers, -1)
 		{
 		}
@@ -82,22 +74,9 @@ namespace UnityEngine
 			return new WWW(url, null, null, version);
 		}
 
-		public static WWW LoadFromCacheOrDownload(string url, int version, uint crc)
-		{
-			return new WWW(url, null, null, version);
-		}
-
-		public static WWW LoadFromCacheOrDownload(string url, Hash128 hash, uint crc = 0)
-		{
-			return new WWW(url, null, null, hash.GetHashCode() & 0x7fffffff);
-		}
-
 		public string url { get; private set; }
 		public bool isDone { get { return m_done; } }
 		public override bool keepWaiting { get { return !m_done; } }
-		public float progress { get { return m_done ? 1f : 0f; } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
-		public int bytesDownloaded { get { return m_done ? m_bytes.Length : 0; } }
 		public string error { get { return m_done ? m_error : null; } }
 		public byte[] bytes { get { return m_done ? m_bytes : new byte[0]; } }
 
@@ -159,11 +138,6 @@ namespace UnityEngine
 		public void Dispose()
 		{
 			m_cancel.Cancel();
-		}
-
-		public static string EscapeURL(string s)
-		{
-			return WebUtility.UrlEncode(s);
 		}
 
 		public static string UnEscapeURL(string s)

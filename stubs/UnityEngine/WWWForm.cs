@@ -31,27 +31,6 @@ namespace UnityEngine
 			m_fields.Add(new Field { name = fieldName, data = e.GetBytes(value ?? ""), mimeType = "text/plain; charset=\"" + e.WebName + "\"" });
 		}
 
-		public void AddField(string fieldName, int i)
-		{
-			AddField(fieldName, i.ToString());
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents)
-		{
-			AddBinaryData(fieldName, contents, null, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName)
-		{
-			AddBinaryData(fieldName, contents, fileName, null);
-		}
-
-		public void AddBinaryData(string fieldName, byte[] contents, string fileName, string mimeType)
-		{
-			m_multipart = true;
-			m_fields.Add(new Field { name = fieldName, data = contents ?? new byte[0], fileName = fileName ?? fieldName + ".dat", mimeType = mimeType ?? "application/octet-stream" });
-		}
-
 		public Dictionary<string, string> headers
 		{
 			get

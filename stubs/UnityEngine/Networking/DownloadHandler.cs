@@ -12,8 +12,6 @@ namespace UnityEngine.Networking
 		volatile bool m_done;
 
 		public bool isDone { get { return m_done; } }
-		public byte[] data { get { return GetData(); } }
-		public string text { get { return GetText(); } }
 
 		protected virtual byte[] GetData()
 		{
@@ -90,10 +88,6 @@ namespace UnityEngine.Networking
 	// For the game's own handlers: ReceiveData gets each chunk in the buffer given here.
 	public class DownloadHandlerScript : DownloadHandler
 	{
-		public DownloadHandlerScript()
-		{
-		}
-
 		public DownloadHandlerScript(byte[] preallocatedBuffer)
 		{
 			m_buffer = preallocatedBuffer;
@@ -106,10 +100,6 @@ namespace UnityEngine.Networking
 		readonly MemoryStream m_stream = new MemoryStream();
 		AssetBundle m_bundle;
 		bool m_made;
-
-		public DownloadHandlerAssetBundle(string url, uint crc)
-		{
-		}
 
 		public DownloadHandlerAssetBundle(string url, uint version, uint crc)
 		{
@@ -126,12 +116,6 @@ namespace UnityEngine.Networking
 				}
 				return m_bundle;
 			}
-		}
-
-		public static AssetBundle GetContent(UnityWebRequest www)
-		{
-			DownloadHandlerAssetBundle h = www.downloadHandler as DownloadHandlerAssetBundle;
-			return h != null ? h.assetBundle : null;
 		}
 
 		protected override bool ReceiveData(byte[] data, int dataLength)

@@ -11,7 +11,6 @@ namespace UnityEngine.Networking
 	public class UnityWebRequest : IDisposable
 	{
 		public const string kHttpVerbGET = "GET";
-		public const string kHttpVerbPOST = "POST";
 
 		readonly Dictionary<string, string> m_requestHeaders = new Dictionary<string, string>(StringComparer.OrdinalIgnoreCase);
 		readonly CancellationTokenSource m_cancel = new CancellationTokenSource();
@@ -23,16 +22,6 @@ namespace UnityEngine.Networking
 		volatile bool m_aborted;
 		long m_expected = -1;
 		long m_received;
-
-		public UnityWebRequest()
-		{
-			method = kHttpVerbGET;
-		}
-
-		public UnityWebRequest(string url) : this()
-		{
-			this.url = url;
-		}
 
 		public UnityWebRequest(string url, string method)
 		{
@@ -47,34 +36,6 @@ namespace UnityEngine.Networking
 			return r;
 		}
 
-		public static UnityWebRequest Post(string uri, WWWForm formData)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST);
-			r.downloadHandler = new DownloadHandlerBuffer();
-			r.m_body = formData.data;
-			foreach (KeyValuePair<string, string> h in formData.headers)
-			{
-				r.SetRequestHeader(h.Key, h.Value);
-			}
-			return r;
-		}
-
-		public static UnityWebRequest Post(string uri, string postData)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbPOST);
-			r.downloadHandler = new DownloadHandlerBuffer();
-			r.m_body = Encoding.UTF8.GetBytes(postData ?? "");
-			r.SetRequestHeader("Content-Type", "application/x-www-form-urlencoded");
-			return r;
-		}
-
-		public static UnityWebRequest GetAssetBundle(string uri)
-		{
-			UnityWebRequest r = new UnityWebRequest(uri, kHttpVerbGET);
-			r.downloadHandler = new DownloadHandlerAssetBundle(uri, 0);
-			return r;
-		}
-
 		// Kept by Caching under the version; a cached bundle is answered without a request.
 		public static UnityWebRequest GetAssetBundle(string uri, uint version, uint crc)
 		{
@@ -82,11 +43,6 @@ namespace UnityEngine.Networking
 			r.downloadHandler = new DownloadHandlerAssetBundle(uri, version, crc);
 			r.m_cacheVersion = (int)(version & 0x7fffffff);
 			return r;
-		}
-
-		public static UnityWebRequest GetAssetBundle(string uri, Hash128 hash, uint crc)
-		{
-			return GetAssetBundle(uri, (uint)hash.GetHashCode(), crc);
 		}
 
 		public string url { get; set; }
@@ -97,11 +53,8 @@ namespace UnityEngine.Networking
 		public long responseCode { get; private set; }
 		public string error { get; private set; }
 		public bool isNetworkError { get; private set; }
-		public bool isHttpError { get { return m_done && responseCode >= 400; } }
 		// As the engine of the game's time has it: a failure to get an answer (an HTTP error status is not one).
 		public bool isError { get { return isNetworkError; } }
-		public ulong downloadedBytes { get { return (ulong)Interlocked.Read(ref m_received); } }
-		public float uploadProgress { get { return m_done ? 1f : 0f; } }
 
 		public float downloadProgress
 		{
@@ -114,28 +67,6 @@ namespace UnityEngine.Networking
 				long expected = Interlocked.Read(ref m_expected);
 				return expected > 0 ? Math.Min(1f, (float)Interlocked.Read(ref m_received) / expected) : 0f;
 			}
-		}
-
-		public void SetRequestHeader(string name, string value)
-		{
-			m_requestHeaders[name] = value;
-		}
-
-		public string GetRequestHeader(string name)
-		{
-			string v;
-			return m_requestHeaders.TryGetValue(name, out v) ? v : null;
-		}
-
-		public string GetResponseHeader(string name)
-		{
-			string v;
-			return m_responseHeaders != null && m_responseHeaders.TryGetValue(name, out v) ? v : null;
-		}
-
-		public Dictionary<string, string> GetResponseHeaders()
-		{
-			return m_responseHeaders;
 		}
 
 		public UnityWebRequestAsyncOperation SendWebRequest()
@@ -254,11 +185,6 @@ namespace UnityEngine.Networking
 		public override bool isDone
 		{
 			get { return webRequest.isDone; }
-		}
-
-		public override float progress
-		{
-			get { return webRequest.downloadProgress; }
 		}
 	}
 }
