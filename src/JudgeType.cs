@@ -1,10 +1,8 @@
 /// <summary>
-/// How a battle was decided; sent to the server as judgeType. None (0) while undecided.
+/// How a battle was decided; sent to the server as judgeType (0 while undecided).
 /// </summary>
 public enum JudgeType
 {
-	None = 0,
-	BattleStart,
-	Checkmate,
+	Checkmate = 2,
 	CastleDestroy,
 }

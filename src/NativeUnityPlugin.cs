@@ -1,19 +1,12 @@
-// Stand-in for the game's native device bridge: the clipboard is kept in memory, local notifications are only recorded.
-using System.Collections.Generic;
+// Stand-in for the game's native device bridge: the clipboard is kept in memory, local notifications are only logged.
 
 /// <summary>
 /// The device side of the game, as a plain stand-in: no mail account, no community app, a
-/// clipboard in memory and a record of the local notifications asked for.
+/// clipboard in memory and local notifications that are only logged.
 /// </summary>
 public static class NativeUnityPlugin
 {
 	private static string s_clipboard = string.Empty;
-	private static List<string> s_notifications = new List<string>();
-
-	/// <summary>
-	/// Notifications scheduled and not cancelled, each as "seconds&lt;TAB&gt;title&lt;TAB&gt;message".
-	/// </summary>
-	public static IList<string> ScheduledNotifications { get { return s_notifications.AsReadOnly(); } }
 
 	public static string GetApplicationVersion()
 	{
@@ -45,11 +38,10 @@ public static class NativeUnityPlugin
 
 	public static void ScheduledLocalNotify(int seconds, string message, string title)
 	{
-		s_notifications.Add(seconds + "\t" + title + "\t" + message);
+		Console.Log("NativeUnityPlugin: local notification in " + seconds + " s: " + title, true);
 	}
 
 	public static void CancelAllLocalNotify()
 	{
-		s_notifications.Clear();
 	}
 }

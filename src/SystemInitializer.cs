@@ -23,12 +23,7 @@ public class SystemInitializer : MonoBehaviour
 		Create<LoadIndicatorManager>();
 		Create<ServerConnectManager>();
 
-		// The bundle load system sits on the asset manager's object, which requires it.
-		GarbezaAssetManager assetManager = Create<GarbezaAssetManager>();
-		if (assetManager.GetComponent<GarbezaAssetBundleLoadSystem>() == null)
-		{
-			assetManager.gameObject.AddComponent<GarbezaAssetBundleLoadSystem>();
-		}
+		Create<GarbezaAssetManager>();
 
 		Create<AssetBundleManager>();
 		Create<WwiseManager>();
