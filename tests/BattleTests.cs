@@ -78,7 +78,9 @@ public class BattleTests
 			Assert.Equal(token, PlayerPreference.BattleToken);
 			Player.Stop();
 			Play.AtTitle(dir);
-			Assert.Contains("Text \"ResumeBattle_001\"", Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 600));
+			// The title takes taps once its intro has played.
+			Player.Step(60);
+			Assert.Contains("Text \"ResumeBattle_001\"", Play.TapUntil("TapToStartButton", s => s.Contains("Text \"ResumeBattle_001\""), 1500));
 			Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 3000);
 			battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
 			Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
