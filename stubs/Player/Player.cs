@@ -169,25 +169,46 @@ public static class Player
 			Launch(Path.Combine(root, "stubs", "Photon", "Server", "bin", Configuration(), "net10.0", "PhotonServer.dll"), new[] { photonPort.ToString(), pvpPort.ToString(), "http://127.0.0.1:" + gamePort }, photonPort);
 		}
 		Engine.Reset();
-		Assembly.Load(new AssemblyName("Game"));
-		// The game reads its saved settings once a process: a later start in this process reads them again, as a new process would.
-		FieldInfo loaded = Engine.FindType("PlayerPreference")?.GetField("m_loaded", BindingFlags.Static | BindingFlags.NonPublic);
-		if (loaded != null)
-		{
-			loaded.SetValue(null, false);
-		}
-		// The models the game keeps across its scenes were destroyed with the last start's world: a new start (a new process)
-		// has none.
-		FieldInfo models = Engine.FindType("StaticGameVarbs")?.GetField("CharacterResourceDict", BindingFlags.Static | BindingFlags.Public);
-		if (models != null)
-		{
-			models.SetValue(null, null);
-		}
+		ResetStatics(Assembly.Load(new AssemblyName("Game")));
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
 		}
 		UnityEngine.SceneManagement.SceneManager.LoadScene("Boot");
+	}
+
+	// The first value of each static of the game that a type initializer gives: null, a number, a flag, an enum or text.
+	static Dictionary<FieldInfo, object> firstValues;
+
+	// A start is a new process: each static of the game whose first value is null, a number, a flag, an enum or text goes
+	// back to it (a type initializer can't run twice), so what an earlier start in this process kept (saved settings read,
+	// models, the last scene's choices) is gone.
+	static void ResetStatics(Assembly game)
+	{
+		if (firstValues == null)
+		{
+			firstValues = new Dictionary<FieldInfo, object>();
+			foreach (Type t in game.GetTypes())
+			{
+				if (t.ContainsGenericParameters || t.IsDefined(typeof(System.Runtime.CompilerServices.CompilerGeneratedAttribute), false))
+				{
+					continue;
+				}
+				System.Runtime.CompilerServices.RuntimeHelpers.RunClassConstructor(t.TypeHandle);
+				foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
+				{
+					object value = f.IsLiteral || f.IsInitOnly ? null : f.GetValue(null);
+					if (!f.IsLiteral && !f.IsInitOnly && (value == null || value is string || value.GetType().IsPrimitive || value is Enum))
+					{
+						firstValues[f] = value;
+					}
+				}
+			}
+		}
+		foreach (KeyValuePair<FieldInfo, object> first in firstValues)
+		{
+			first.Key.SetValue(null, first.Value);
+		}
 	}
 
 	// Advances n frames (each gives the servers a millisecond of wall time); stops early when the game quits.
