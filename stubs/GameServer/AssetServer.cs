@@ -17,6 +17,8 @@ namespace GameServer
 		// name -> the game's bundle category when bundles.txt gives one (art the game counts as a download: DesignWork3D/2D, SoundWork).
 		readonly Dictionary<string, string> categories = new Dictionary<string, string>();
 		readonly byte[] index;
+		// Clip name pattern -> its "<clip>.anim" entry (clips.txt: its length and events, a line each).
+		readonly List<KeyValuePair<Regex, string>> clipData = new List<KeyValuePair<Regex, string>>();
 
 		public AssetServer(MasterData masters)
 		{
@@ -42,6 +44,15 @@ namespace GameServer
 				names.Add(MasterData.Dict(c.Value)["modelId"] + "_icn");
 				categories.TryAdd(MasterData.Dict(c.Value)["modelId"] + "_icn", "DesignWork2D");
 			}
+			string clips = Path.Combine(masters.Folder, "clips.txt");
+			if (File.Exists(clips))
+			{
+				foreach (string raw in File.ReadAllLines(clips))
+				{
+					string[] words = raw.Split('#')[0].Split('\t', 2);
+					if (words.Length == 2) clipData.Add(new KeyValuePair<Regex, string>(new Regex("^(" + words[0] + ")$"), words[1].Replace(';', '\n')));
+				}
+			}
 			foreach (string name in names)
 			{
 				if (!bundles.ContainsKey(name)) bundles[name] = Zip(Path.Combine(folder, name));
@@ -61,8 +72,8 @@ namespace GameServer
 		static readonly Regex Clip = new Regex(@"^((s|l|h|b|g|w)_[mf]_.+|com_.+|.+_(idle|run|attack|die)|\d\d_(move_loop|hit|change\d)|gatagata_loop|open_(good|bad)|tap_reaction)$");
 
 		// A zip of the folder's files by name; with no folder (an art bundle) it is empty, but for an animation bundle
-		// (Clip): one empty entry "<name>.anim", which the engine reads as a blank clip of that name.
-		static byte[] Zip(string dir)
+		// (Clip): one entry "<name>.anim", which the engine reads as a clip of that name (clips.txt's data, else blank).
+		byte[] Zip(string dir)
 		{
 			using (MemoryStream m = new MemoryStream())
 			{
@@ -85,7 +96,10 @@ namespace GameServer
 					}
 					else if (Clip.IsMatch(Path.GetFileName(dir)))
 					{
-						zip.CreateEntry(Path.GetFileName(dir) + ".anim").LastWriteTime = new DateTimeOffset(2017, 1, 1, 0, 0, 0, TimeSpan.Zero);
+						ZipArchiveEntry e = zip.CreateEntry(Path.GetFileName(dir) + ".anim");
+						e.LastWriteTime = new DateTimeOffset(2017, 1, 1, 0, 0, 0, TimeSpan.Zero);
+						KeyValuePair<Regex, string> data = clipData.Find(c => c.Key.IsMatch(Path.GetFileName(dir)));
+						using (StreamWriter w = new StreamWriter(e.Open())) w.Write(data.Value ?? "");
 					}
 				}
 				return m.ToArray();

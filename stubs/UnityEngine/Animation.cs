@@ -1,4 +1,5 @@
-// Stand-in for the Unity engine: Animation (legacy clips by name; a clip plays for its length in game time, moving nothing).
+// Stand-in for the Unity engine: Animation (legacy clips by name; a clip plays for its length in game time, moving nothing;
+// once a frame, after the Updates, each event whose time a playing clip passed calls its function on the object's scripts).
 using System.Collections;
 using System.Collections.Generic;
 
@@ -6,7 +7,30 @@ namespace UnityEngine
 {
 	public class Animation : Behaviour, IEnumerable
 	{
+		static readonly List<Animation> all = new List<Animation>();
 		readonly List<AnimationState> m_states = new List<AnimationState>();
+
+		public Animation()
+		{
+			all.Add(this);
+		}
+
+		// The engine's animation step: the events the clips passed since the last step, as SendMessage sends them.
+		internal static void Tick()
+		{
+			all.RemoveAll(a => a.destroyed);
+			foreach (Animation a in all.ToArray())
+			{
+				foreach (AnimationState s in a.m_states.ToArray())
+				{
+					if (!s.enabled && s.passed.Count == 0) continue;
+					string[][] passed = s.passed.ToArray();
+					s.passed.Clear();
+					if (!a.enabled || !a.gameObject.activeInHierarchy) continue;
+					foreach (string[] e in passed) a.gameObject.SendMessage(e[0], e[1], SendMessageOptions.DontRequireReceiver);
+				}
+			}
+		}
 
 		public AnimationClip clip { get; set; }
 		public WrapMode wrapMode { get; set; }

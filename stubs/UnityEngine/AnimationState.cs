@@ -1,8 +1,11 @@
 // Stand-in for the Unity engine: AnimationState (one clip on an Animation; its time runs with game time while enabled).
+using System.Collections.Generic;
+
 namespace UnityEngine
 {
 	public class AnimationState
 	{
+		internal readonly List<string[]> passed = new List<string[]>();
 		float m_time;
 		float m_since;
 		bool m_enabled;
@@ -46,15 +49,32 @@ namespace UnityEngine
 			float now = Time.time;
 			if (m_enabled && now > m_since)
 			{
+				float from = m_time;
 				m_time += (now - m_since) * speed;
 				WrapMode mode = wrapMode;
-				if (mode != WrapMode.Loop && mode != WrapMode.PingPong && mode != WrapMode.ClampForever && (m_time >= length || m_time < 0f))
+				bool loop = mode == WrapMode.Loop || mode == WrapMode.PingPong;
+				Pass(from, loop ? m_time : Mathf.Min(m_time, length), loop && length > 0f);
+				if (!loop && mode != WrapMode.ClampForever && (m_time >= length || m_time < 0f))
 				{
 					m_enabled = false;
 					m_time = 0f;
 				}
 			}
 			m_since = now;
+		}
+
+		// The clip's events whose time lies in (from, to], each cycle of a looping clip.
+		void Pass(float from, float to, bool loop)
+		{
+			if (clip == null) return;
+			foreach (KeyValuePair<float, string[]> e in clip.events)
+			{
+				float t = loop ? e.Key + length * Mathf.Floor((from - e.Key) / length + 1f) : e.Key;
+				for (; t <= to; t = loop ? t + length : float.MaxValue)
+				{
+					if (t > from) passed.Add(e.Value);
+				}
+			}
 		}
 	}
 }

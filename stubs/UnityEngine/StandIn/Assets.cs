@@ -12,6 +12,7 @@ namespace UnityEngine.StandIn
 			if (type == null) type = typeof(Object);
 			if (text != null && type.IsAssignableFrom(typeof(TextAsset))) return new TextAsset(name, text);
 			if (type == typeof(TextAsset)) return null;
+			if (type == typeof(AnimationClip)) return AnimationClip.Read(name, text);
 			if (type == typeof(Object) || type == typeof(GameObject)) return Placeholders.MakePrefab(path, null);
 			if (typeof(Component).IsAssignableFrom(type) || type.IsInterface)
 			{

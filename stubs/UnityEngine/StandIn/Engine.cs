@@ -58,6 +58,7 @@ namespace UnityEngine.StandIn
 			StartPending();
 			CallAll("Update");
 			Coroutines.Run(Coroutines.Phase.Update);
+			Animation.Tick();
 			StartPending();
 			CallAll("LateUpdate");
 			Coroutines.Run(Coroutines.Phase.EndOfFrame);
