@@ -11,9 +11,7 @@ namespace UnityEngine
 		internal readonly List<KeyValuePair<float, string[]>> events = new List<KeyValuePair<float, string[]>>();
 
 		public float length { get; set; }
-		public float frameRate { get; set; } = 60f;
 		public WrapMode wrapMode { get; set; }
-		public bool legacy { get; set; } = true;
 
 		internal static AnimationClip Read(string name, byte[] text)
 		{
