@@ -12,7 +12,7 @@ public class MultiTests
 	// home (MultiSelectCharacter → party → SceneMultiParticipation) and joins; both see both in the room's slots; the
 	// host starts and both enter SceneMultiBattle.
 	[Fact]
-	public void CoopHostOpensARoomAGuestJoinsAndBothEnterTheBattle()
+	public void CoopHostOpensARoomAGuestJoinsAndTheyBattleTogether()
 	{
 		string guestDir = Play.TempDir("coop-guest");
 		Play.InTempDir("coop-host", dir =>
@@ -36,10 +36,7 @@ public class MultiTests
 				Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 1200);
 				Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 300);
 				Play.TapUntil("Mode/Multi", s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01"), 600);
-				Play.TapUntil("Chara_01/Chara", s => s.Contains("Name \"Swordsman\""), 300);
-				Play.Tap("PU_All_02/HitRect", 30);
-				Play.TapUntil("Chara_02/Chara", s => s.Contains("Name \"Swordswoman\""), 300);
-				Player.Step(30);
+				FillParty();
 				string room = TapConfirm(s => s.StartsWith("scene SceneMultiRoomLastConfirmation") && s.Contains("UserName \"Host\""));
 				Assert.Contains("UserName \"Host\"", room);
 
@@ -52,9 +49,9 @@ public class MultiTests
 				guest.Run("tap Chara_02/Chara");
 				guest.Until(s => s.Contains("Name \"Swordswoman\""), 300);
 				string rooms = "";
-				for (int i = 0; i < 5 && !rooms.StartsWith("scene SceneMultiParticipation"); i++)
+				for (int i = 0; i < 8 && !rooms.StartsWith("scene SceneMultiParticipation"); i++)
 				{
-					// A tap before the button takes input again is lost, as a user's would be: tap again.
+					// Confirm takes input once the party's models have loaded; a tap before that is lost: tap again.
 					guest.Run("step 30");
 					guest.Run("tap Confirm");
 					rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 300);
@@ -75,6 +72,9 @@ public class MultiTests
 				Assert.StartsWith("scene SceneMultiBattle", guestBattle);
 				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
 			}
+			// The next test's game starts with no Photon connection, as a new process would.
+			PhotonManager.Instance.Disconnect();
+			Player.Step(30);
 		});
 		if (Directory.Exists(guestDir))
 		{
@@ -96,10 +96,7 @@ public class MultiTests
 			Assert.StartsWith("typed", Player.TypeText("Lock", "12"));
 			Player.Step(30);
 			Assert.Contains("PassNum \"12\"", Player.Screen());
-			Play.TapUntil("Chara_01/Chara", s => s.Contains("Name \"Swordsman\""), 300);
-			Play.Tap("PU_All_02/HitRect", 30);
-			Play.TapUntil("Chara_02/Chara", s => s.Contains("Name \"Swordswoman\""), 300);
-			Player.Step(30);
+			FillParty();
 			string refused = TapConfirm(s => s.Contains("Text \"txt_sys_0026\""));
 			Assert.Contains("Text \"txt_sys_0026\"", refused);
 			Player.Step(120);
@@ -108,20 +105,31 @@ public class MultiTests
 		});
 	}
 
-	// Taps the party's Confirm until done holds for the screen (a tap before the button takes input again is lost, as a
-	// user's would be).
+	// Fills the party's empty slots (the party screen keeps the last party chosen): each slot, then a character not yet
+	// in the party.
+	static void FillParty()
+	{
+		SceneSelectCharacter scene = Toolbox.Get<SceneManager>().CurrentScene as SceneSelectCharacter;
+		for (int slot = 0; slot < scene.SelectCharaIds.Count; slot++)
+		{
+			if (scene.SelectCharaIds[slot] != 0)
+			{
+				continue;
+			}
+			Play.Tap("PU_All_0" + (slot + 1) + "/HitRect", 30);
+			int k = scene.CharaDataList.FindIndex(c => !scene.SelectCharaIds.Contains(c.Status.Chara.Id));
+			Play.TapUntil("Chara_0" + (k + 1) + "/Chara", s => scene.SelectCharaIds[slot] != 0, 300);
+		}
+		Player.Step(30);
+	}
+
+	// Taps the party's Confirm once it takes input (once every character's models have loaded), then steps until done
+	// holds for the screen.
 	static string TapConfirm(Func<string, bool> done)
 	{
-		string screen = Player.Screen();
-		for (int i = 0; i < 5 && !done(screen); i++)
-		{
-			if (Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver)
-			{
-				Play.Tap("Confirm");
-			}
-			screen = Play.StepUntil(done, 300);
-		}
-		return screen;
+		GarbezaUIButton confirm = UnityEngine.GameObject.Find("Confirm").GetComponent<GarbezaUIButton>();
+		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
+		return Play.TapUntil("Confirm", done, 1800);
 	}
 
 	// Starts the game on dir (keeping the servers already running) to the title, past the tutorial: named, its era

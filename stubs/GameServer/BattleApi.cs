@@ -12,6 +12,7 @@ namespace GameServer
 		public int QuestId { get; set; }
 		public int PlayType { get; set; }
 		public List<int> Party { get; set; } = new List<int>();
+		public List<string> PartyOwners { get; set; } = new List<string>();		// co-op: the user id of each Party character
 		public string HelperId { get; set; } = "";
 	}
 
@@ -77,6 +78,16 @@ namespace GameServer
 			List<object> list = tutorial ? MasterData.List(b["party"]) : MasterData.List(param.GetValueOrDefault("list"));
 			// The list ends with the helper's character when a helper was chosen (its user's id is helperId).
 			if (battle.HelperId.Length > 0 && list.Count > 0) list.RemoveAt(list.Count - 1);
+			// Co-op: {users: [{userId, photonId, charaId: [..]}]}, each player's characters in the room's order.
+			foreach (object o in MasterData.List(param.GetValueOrDefault("users")))
+			{
+				Dictionary<string, object> member = MasterData.Dict(o);
+				foreach (object id in MasterData.List(member.GetValueOrDefault("charaId")))
+				{
+					battle.Party.Add((int)MasterData.Long(id));
+					battle.PartyOwners.Add(member.GetValueOrDefault("userId") as string);
+				}
+			}
 			foreach (object id in list)
 			{
 				if (!tutorial && !u.Characters.Contains((int)MasterData.Long(id)))
@@ -129,7 +140,8 @@ namespace GameServer
 			List<object> players = new List<object>();
 			foreach (int id in battle.Party)
 			{
-				players.Add(BattleCharacter(u, id, MasterData.Dict(grids[players.Count % grids.Count]), b, u.UserId, u.Level, u.Name));
+				User owner = players.Count < battle.PartyOwners.Count ? users.FindByUserId(battle.PartyOwners[players.Count]) ?? u : u;
+				players.Add(BattleCharacter(owner, id, MasterData.Dict(grids[players.Count % grids.Count]), b, owner.UserId, owner.Level, owner.Name));
 			}
 			foreach (object o in MasterData.List(masters.Get("helpers").GetValueOrDefault("list")))
 			{

@@ -176,6 +176,12 @@ public static class Player
 		{
 			loaded.SetValue(null, false);
 		}
+		// So does the party it last chose (kept in the data folder's local database).
+		FieldInfo party = Engine.FindType("UserSelectCharaData")?.GetField("m_CacheData", BindingFlags.Static | BindingFlags.NonPublic);
+		if (party != null)
+		{
+			party.SetValue(null, null);
+		}
 		foreach (string[] pair in SceneRoots)
 		{
 			Engine.SceneRoots[pair[0]] = pair[1];
