@@ -19,6 +19,7 @@ namespace GameServer
 			handlers["itemSaleSend"] = ItemSaleSend;
 			handlers["evoCarryMaterials"] = EvoCarryMaterials;
 			handlers["evoSend"] = EvoSend;
+			handlers["evoMaterialConversion"] = EvoMaterialConversion;
 			handlers["changeLockItem"] = ChangeLockItem;
 			handlers["libraryUpdate"] = LibraryUpdate;
 		}
@@ -213,6 +214,36 @@ namespace GameServer
 			it.Exp = 0;
 			if (fresh) u.Library.Add(it.TypeId + ":" + next);
 			Section(reply, operate, new Dictionary<string, object> { { "newFlag", fresh ? 1L : 0L } });
+		}
+
+		// {id, count}: count times the material's upConvRate of it become count of the material one size up in its category
+		// (modelId "x_<category>_<size>", sizes s, m, l, se); answers the user's materials as evoCarryMaterials does.
+		void EvoMaterialConversion(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			User u = req.User;
+			string id = MasterData.Long(param.GetValueOrDefault("id")).ToString();
+			long count = MasterData.Long(param.GetValueOrDefault("count"));
+			Dictionary<string, object> all = MasterData.Dict(masters.Get("evoMaterials")["list"]);
+			Dictionary<string, object> from = MasterData.Dict(all.GetValueOrDefault(id));
+			string[] part = (from.GetValueOrDefault("modelId") as string ?? "").Split('_');
+			string[] sizes = { "s", "m", "l", "se" };
+			string up = null;
+			foreach (KeyValuePair<string, object> e in all)
+			{
+				string[] p = (MasterData.Dict(e.Value).GetValueOrDefault("modelId") as string ?? "").Split('_');
+				if (part.Length > 2 && p.Length > 2 && p[1] == part[1] && Array.IndexOf(sizes, p[2]) == Array.IndexOf(sizes, part[2]) + 1) up = e.Key;
+			}
+			long use = count * MasterData.Long(from.GetValueOrDefault("upConvRate"));
+			if (up == null || count < 1 || use < 1 || u.EvoMaterials.GetValueOrDefault(id) < use)
+			{
+				Section(reply, operate, Error("a004-0005", "This material cannot be converted."));
+				return;
+			}
+			u.EvoMaterials[id] -= (int)use;
+			u.EvoMaterials[up] = u.EvoMaterials.GetValueOrDefault(up) + (int)count;
+			Dictionary<string, object> materials = new Dictionary<string, object>();
+			foreach (KeyValuePair<string, int> m in u.EvoMaterials) materials[m.Key] = (long)m.Value;
+			Section(reply, operate, new Dictionary<string, object> { { "materials", materials } });
 		}
 
 		// A costume model's gender letter, its second "_" part ("f" female, anything else male).

@@ -253,9 +253,10 @@ namespace GameServer
 			{
 				Dictionary<string, object> it = MasterData.Dict(o);
 				u.Items.Add(new CarryItem { TypeId = (int)MasterData.Long(it["typeId"]), Id = (int)MasterData.Long(it["Id"]),
-					CarryId = u.NextCarryId++, Equip = (int)MasterData.Long(it.GetValueOrDefault("equip")),
+					CarryId = u.NextCarryId++, Equip = (int)MasterData.Long(it.GetValueOrDefault("equip")), Lv = (int)MasterData.Long(it.GetValueOrDefault("lv"), 1),
 					ReceivedDate = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") });
 			}
+			foreach (KeyValuePair<string, object> m in MasterData.Dict(fresh.GetValueOrDefault("evoMaterials"))) u.EvoMaterials[m.Key] = (int)MasterData.Long(m.Value);
 			req.User = u;
 			Section(reply, "firstRun", new Dictionary<string, object> {
 				{ "fReset", MasterData.Long(param.GetValueOrDefault("fReset")) },
