@@ -156,6 +156,45 @@ public class EquipmentTests
 		});
 	}
 
+	// J20: EvolutionItem: the Evolution Stone, its check window and Yes: evoMaterialConversion turns five stones into a
+	// crystal (the server's and the screen's counts change). Then Evolution with only weapons shown: the spare sword at its
+	// max level, its detail's evolve button and EvolutionButton: evoSend plays the production and returns to the
+	// equipment menu; the server has the sword as its evolved form and the materials used up.
+	[Fact]
+	public void ConvertingAMaterialAndEvolvingAnItem()
+	{
+		Play.InTempDir("evolve", dir =>
+		{
+			Play.AtHome(dir);
+			int sword = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").EnumerateArray().First(i => i.GetProperty("Lv").GetInt32() == 20).GetProperty("CarryId").GetInt32();
+			Open("EvolutionItem", "scene SceneEvolutionItem  screen ScreenEvolutionItem");
+			Play.StepUntil(s => s.Contains("Name \"Evolution Stone\""), 300);
+			Play.TapUntil("CommonAll/Item_S/EvolutionMaterialItemUI/IconPoint/EvolutuionItemIconUI/IconAll", s => s.Contains("Name \"Evolution Crystal\"\n                    m_bitmapFont\n                  Number"), 120);
+			Play.TapUntil("YesButton", s => s.Contains("Text \"txt_evolution_item_0005\""), 300);
+			Assert.Equal(5, StaticGameVarbs.CarryEvoMaterialItems[1].CarryNum);
+			Assert.Equal(2, StaticGameVarbs.CarryEvoMaterialItems[2].CarryNum);
+			Assert.Equal("{\"1\":5,\"2\":2,\"3\":1}", Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("EvoMaterials").GetRawText().Replace(" ", "").Replace("\n", ""));
+			Play.Tap("Btn_1", 30);
+			Play.TapUntil("BackButtonAll/BackButton", s => s.StartsWith("scene SceneEquipment  screen ScreenEquipment"), 900);
+			Player.Step(30);
+
+			Play.TapUntil("Evolution", s => s.StartsWith("scene SceneItemList  screen ScreenItemList") && s.Contains("IconAll_Weapon_"), 900);
+			Play.TapUntil("Filter", s => s.Contains("AllWeaponButton [button]"), 120);
+			Play.Tap("AllWeaponButton", 10);
+			Play.TapUntil("FilterMenu/OKButton", s => s.Contains("IconAll_Weapon_" + sword), 120);
+			Play.TapUntil(IconButton("Weapon", sword), s => s.Contains("DetailUI"), 300);
+			Play.TapUntil("DetailUI/RightButton", s => s.StartsWith("scene SceneEvolution  screen ScreenEvolution") && s.Contains("ItemName \"Steel Sword\""), 900);
+			Player.Step(60);
+			Play.TapUntil("EvolutionButton", s => s.StartsWith("scene SceneEvolution  screen ScreenEvolutionProduction"), 900);
+			Play.StepUntil(s => s.Contains("LeftButton [button]") && s.Contains("Name \"Steel Sword\""), 1800);
+			Play.TapUntil("DetailUI/LeftButton", s => s.StartsWith("scene SceneEquipment  screen ScreenEquipment"), 900);
+			JsonElement after = Item(dir, sword);
+			Assert.Equal(1005, after.GetProperty("Id").GetInt32());
+			Assert.Equal(1, after.GetProperty("Lv").GetInt32());
+			Assert.Equal("{\"1\":3,\"2\":0,\"3\":0}", Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("EvoMaterials").GetRawText().Replace(" ", "").Replace("\n", ""));
+		});
+	}
+
 	// The list's button for a carried item (its icon is named after its kind and carry id).
 	static string IconButton(string kind, int carryId)
 	{

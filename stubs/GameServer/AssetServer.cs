@@ -57,8 +57,8 @@ namespace GameServer
 
 		// The animation clips as the game names them (ModelCreator, ModelStaticData): a character's "<weapon>_<gender>_<anim>"
 		// and the common "com_*" (each with its head's "_h"), a unit's "<unit>_<idle|run|attack|die>", a castle's
-		// "<state>_<move_loop|hit|changeN>", the pandora box's.
-		static readonly Regex Clip = new Regex(@"^((s|l|h|b|g|w)_[mf]_.+|com_.+|.+_(idle|run|attack|die)|\d\d_(move_loop|hit|change\d)|gatagata_loop|open_(good|bad)|tap_reaction)$");
+		// "<state>_<move_loop|hit|changeN>", the pandora box's, the evolution production's "evolution_*".
+		static readonly Regex Clip = new Regex(@"^((s|l|h|b|g|w)_[mf]_.+|com_.+|.+_(idle|run|attack|die)|\d\d_(move_loop|hit|change\d)|gatagata_loop|open_(good|bad)|tap_reaction|evolution_.+)$");
 
 		// A zip of the folder's files by name; with no folder (an art bundle) it is empty, but for an animation bundle
 		// (Clip): one empty entry "<name>.anim", which the engine reads as a blank clip of that name.
