@@ -99,3 +99,35 @@ public class BattleTests
 		});
 	}
 }
+
+// The first tutorial battle, from a first launch that does not skip it: its guide, the partner, and the guided move.
+public class TutorialBattleTests
+{
+	[Fact]
+	public void TheFirstTutorialBattleLoadsAndItsGuidedMoveGoesOn()
+	{
+		Play.InTempDir("tutorialbattle", dir =>
+		{
+			Play.AtTitle(dir);
+			Player.Step(60);
+			Play.TapUntil("TapToStartButton", s => s.StartsWith("scene SceneAgreement  screen ScreenTermsOfService"), 3000);
+			Play.TapUntil("AgreeButton", s => s.StartsWith("scene SceneInputName  screen ScreenInputName"), 3000);
+			Play.Tap("NameSpace/Root/Label", 2);
+			Assert.StartsWith("typed", Player.TypeText("NameSpace/Root/Label", "Alice"));
+			Player.Step(5);
+			Play.TapUntil("NameEntryAll/ConfirmButton", s => s.StartsWith("scene SceneTutorial  screen ScreenTutorial"), 3000);
+			Player.Step(100);
+			// Not skipping: the first tutorial battle.
+			string guide = Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle")
+				&& s.Contains("ExplainAll \"TutorialDirection101\""), 3000);
+			Assert.Contains("ExplainAll \"TutorialDirection101\"", guide);
+			Assert.Equal(GameConst.BattleTutorial1, StaticGameVarbs.BattleInObjects.Quest.Id);
+			Assert.Equal("cha_f_001", StaticGameVarbs.BattleInObjects.Tutorial.PartnerCharaModelId);
+
+			// The guide marks grid (6, 2): a touch there moves the character, and the guide goes on to the enemy.
+			BattleTests.TouchGround(6.5f, -2.5f);
+			string next = Play.StepUntil(s => s.Contains("ExplainAll \"TutorialDirection102\""), 3000);
+			Assert.Contains("ExplainAll \"TutorialDirection102\"", next);
+		});
+	}
+}
