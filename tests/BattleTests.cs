@@ -13,9 +13,7 @@ public class BattleTests
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
-		StaticGameVarbs.SelectAgeData = AgeType.Present;
-		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-		Player.Step(60);
+		Play.ChooseEra(AgeType.Present);
 		Play.HomeFromTitle();
 		Play.Tap("SelectStage");
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null

@@ -14,9 +14,7 @@ public class LinkTests
 			Play.AtTitle(dir);
 			Play.ReturningPlayer();
 			// The era the player chose in the tutorial, with the game's own request: the past, whose first stage holds quest 10101.
-			StaticGameVarbs.SelectAgeData = AgeType.Past;
-			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-			Player.Step(60);
+			Play.ChooseEra(AgeType.Past);
 			Play.HomeFromTitle();
 
 			Follow("bannerBtn_0", "scene SceneGacha  screen ScreenGacha", "\"Standard Draw\"", "BackAll/UIButton_Back");

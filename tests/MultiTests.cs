@@ -141,9 +141,7 @@ public class MultiTests
 		StaticGameVarbs.EditedUserName = name;
 		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserNameSign, string.Empty);
 		Player.Step(60);
-		StaticGameVarbs.SelectAgeData = AgeType.Present;
-		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-		Player.Step(60);
+		Play.ChooseEra(AgeType.Present);
 	}
 
 	// The second player: the start as its own process, one typed command a line; each answer ends with its frame line.

@@ -78,6 +78,14 @@ public static class Play
 		Tutorial.progress = Tutorial.Progress.End;
 	}
 
+	// The era the player chose in the tutorial, sent with the game's own request (UserAgeDone).
+	public static void ChooseEra(AgeType age)
+	{
+		StaticGameVarbs.SelectAgeData = age;
+		Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
+		Player.Step(60);
+	}
+
 	// Taps the named object (it must be there and active) once it takes taps, as a user waits while input is off for an
 	// animation (at most 300 frames), then steps settleFrames frames.
 	public static void Tap(string name, int settleFrames = 0)

@@ -12,9 +12,7 @@ public class StageTests
 			Play.AtTitle(dir);
 			Play.ReturningPlayer();
 			// The era the player chose in the tutorial, with the game's own request: the present.
-			StaticGameVarbs.SelectAgeData = AgeType.Present;
-			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-			Player.Step(60);
+			Play.ChooseEra(AgeType.Present);
 			Assert.Equal(AgeType.Present, PlayerPreference.SelectedAge);
 			Play.HomeFromTitle();
 

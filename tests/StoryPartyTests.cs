@@ -12,9 +12,7 @@ public class StoryPartyTests
 		{
 			Play.AtTitle(dir);
 			Play.ReturningPlayer();
-			StaticGameVarbs.SelectAgeData = AgeType.Present;
-			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-			Player.Step(60);
+			Play.ChooseEra(AgeType.Present);
 			Play.HomeFromTitle();
 
 			Play.Tap("SelectStage");
@@ -49,9 +47,7 @@ public class StoryPartyTests
 		{
 			Play.AtTitle(dir);
 			Play.ReturningPlayer();
-			StaticGameVarbs.SelectAgeData = AgeType.Present;
-			Toolbox.Get<ServerConnectManager>().PostRequest(ReqID.UserAgeDone, string.Empty);
-			Player.Step(60);
+			Play.ChooseEra(AgeType.Present);
 			Play.HomeFromTitle();
 			Play.Tap("SelectStage");
 			Play.StepUntil(s => s.Contains("Title \"Arrival\"") && UnityEngine.Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 1200);

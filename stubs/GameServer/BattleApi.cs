@@ -232,19 +232,30 @@ namespace GameServer
 			return list;
 		}
 
+		// Ends the user's kept battle of that token and returns it; null, with the game's error in the reply, if it is over.
+		SavedBattle EndBattle(User u, string token, string operate, List<object> reply)
+		{
+			SavedBattle battle = u.Battle;
+			if (battle == null || battle.Token != token)
+			{
+				Section(reply, operate, Error("a003-0003", "This battle is over."));
+				return null;
+			}
+			u.Battle = null;
+			return battle;
+		}
+
 		// {battleToken, score, nice, mission}: the kept battle is won: experience for the user and each member, gold and
 		// the drops stored, the quest cleared; the result the game shows.
 		void BattleWinResult(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
-			SavedBattle battle = u.Battle;
 			string token = param.GetValueOrDefault("battleToken") as string;
-			if (battle == null || battle.Token != token)
+			SavedBattle battle = EndBattle(u, token, operate, reply);
+			if (battle == null)
 			{
-				Section(reply, operate, Error("a003-0003", "This battle is over."));
 				return;
 			}
-			u.Battle = null;
 			Dictionary<string, object> b = BattleSettings(battle.QuestId);
 			Dictionary<string, object> reward = MasterData.Dict(b["reward"]);
 			long stageId, age, difficulty;
@@ -320,14 +331,12 @@ namespace GameServer
 		void BattleLose(Request req, string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			User u = req.User;
-			SavedBattle battle = u.Battle;
 			string token = param.GetValueOrDefault("battleToken") as string;
-			if (battle == null || battle.Token != token)
+			SavedBattle battle = EndBattle(u, token, operate, reply);
+			if (battle == null)
 			{
-				Section(reply, operate, Error("a003-0003", "This battle is over."));
 				return;
 			}
-			u.Battle = null;
 			u.SoloBattles++;
 			long stageId, age, difficulty;
 			FindQuest(battle.QuestId, out stageId, out age, out difficulty);
