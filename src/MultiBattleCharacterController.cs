@@ -171,9 +171,7 @@ public class MultiBattleCharacterController : MultiBattleBaseController
 			UnitData.SIZE targetSize = targetCharacter.GetIndividualUnitManager().unitData.Size;
 			float attackLevelBonus = GetLevelAttackBonus(myParameter.GetGridPosition(), targetCharacterParameter.GetGridPosition(), GetRangeType());
 			float specialAttackRate = GetSpecialAttackRate(weapon.GetData(), targetSize);
-			// myNo is passed both as the hit count and as the source number, so the number of hits
-			// equals this character's own number.
-			DamageInfoBean damageBean = targetCharacter.CalculateDamage(weapon.GetAttackType(), GetAttack(), myNo, myNo,
+			DamageInfoBean damageBean = targetCharacter.CalculateDamage(weapon.GetAttackType(), GetAttack(), 1, myNo,
 				attackLevelBonus, skillPowerRate, 1.0f, specialAttackRate, 1.0f, PandoraAttackRate);
 			return damageBean;
 		}

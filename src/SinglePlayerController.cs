@@ -1161,6 +1161,7 @@ public class SinglePlayerController : PlayerController
                 case (int)BaseStatus.Building:
                 case (int)BaseStatus.GoBackward:
                 case (int)Status.OPENING_PANDORA_BOX_SKILL:
+                case (int)BaseStatus.WaitForceMove:
                 {
                     if (queueType == TouchType.Double && ExistsRoot)
                     {

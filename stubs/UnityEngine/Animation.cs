@@ -8,7 +8,7 @@ namespace UnityEngine
 	public class Animation : Behaviour, IEnumerable
 	{
 		static readonly List<Animation> all = new List<Animation>();
-		readonly List<AnimationState> m_states = new List<AnimationState>();
+		List<AnimationState> m_states = new List<AnimationState>();
 
 		public Animation()
 		{
@@ -30,6 +30,12 @@ namespace UnityEngine
 					foreach (string[] e in passed) a.gameObject.SendMessage(e[0], e[1], SendMessageOptions.DontRequireReceiver);
 				}
 			}
+		}
+
+		// Instantiate's copy: the same clips under the same names, each in a state of its own, none playing.
+		internal void OwnStates()
+		{
+			m_states = m_states.ConvertAll(s => new AnimationState(s.clip, s.name) { wrapMode = s.wrapMode, layer = s.layer });
 		}
 
 		public AnimationClip clip { get; set; }

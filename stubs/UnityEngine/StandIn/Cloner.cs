@@ -41,6 +41,7 @@ namespace UnityEngine.StandIn
 			{
 				Component from = pair.Key as Component;
 				if (from != null && !(from is Transform)) CopyFields(from, (Component)pair.Value, map);
+				if (pair.Value is Animation) ((Animation)pair.Value).OwnStates();
 			}
 			if (root.activeInHierarchy) Engine.Propagate(root, true);
 			return map[original];
