@@ -19,4 +19,44 @@ public class BattleWinTests
 			Assert.Contains("GiveupButton", screen);
 		});
 	}
+
+	[Fact]
+	public void DestroyingTheEnemyCastleWinsTheResultShowsRankDropsAndExpAndNextGoesToTheStageSelect()
+	{
+		Play.InTempDir("battlewin", dir =>
+		{
+			SceneSingleBattle battle = BattleTests.ToBattle(dir);
+			int items = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();
+			// A touch on the enemy castle sends the first character there; its hits bring the castle down.
+			UnityEngine.Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
+			BattleTests.TouchGround(castle.x, castle.z);
+			Play.StepUntil(s => s.Contains("NextPhaseButton [button]"), 2400);
+			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
+			Play.TapUntil("NextPhaseButton", s => s.Contains("NiceWindowAll"), 300);
+			// battleWinResult, then the result: the rank's stars, each member's luck (the helper's too) and the drop.
+			string result = Play.TapUntil("NiceWindowAll/ConfirmButton", s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
+			Assert.Contains("Name \"Swordsman\"", result);
+			Assert.Contains("Name \"Archer\"", result);
+			Assert.Equal(1, StaticGameVarbs.ResultsInfo.RewardStars.WinStar);
+			// A tap skips each step; then the level-up: the character's and the castle's EXP and new level.
+			string input = "AnchorResultFront/AnchorCenter/UIScaler/Input";
+			string levelUp = result;
+			for (int i = 0; i < 6 && !levelUp.Contains("AnchorLevelUp"); i++) levelUp = Play.TapUntil(input, s => s.Contains("AnchorLevelUp"), 90);
+			levelUp = Play.StepUntil(s => s.Contains("EXPNum \"120/250\""), 600);
+			Assert.Contains("Name \"Swordsman\"", levelUp);
+			Assert.Contains("EXPNum \"150/250\"", levelUp);
+			Assert.Contains("EXPNum \"120/250\"", levelUp);
+			Assert.Contains("LvUPNum \"2\"", levelUp);
+			// Next: the stage list again, and the server keeps the cleared quest, the EXP and the drop.
+			string stage = levelUp;
+			for (int i = 0; i < 6 && !stage.StartsWith("scene SceneSelectStage"); i++) stage = Play.TapUntil(input, s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 300);
+			Assert.StartsWith("scene SceneSelectStage  screen ScreenSelectStage", stage);
+			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
+			Assert.Contains(20102, System.Linq.Enumerable.Select(user.GetProperty("ClearedQuests").EnumerateArray(), e => e.GetInt32()));
+			Assert.Equal(150, user.GetProperty("CharaExp").GetProperty("1").GetInt32());
+			Assert.Equal(120, user.GetProperty("Exp").GetInt32());
+			Assert.Equal(2, user.GetProperty("Level").GetInt32());
+			Assert.Equal(items + 1, user.GetProperty("Items").GetArrayLength());
+		});
+	}
 }

@@ -257,6 +257,8 @@ namespace GameServer
 				return;
 			}
 			Dictionary<string, object> b = BattleSettings(battle.QuestId);
+			// The stars: the win, a clear within the quest's time, the player's castle unhurt (the game's score).
+			Dictionary<string, object> score = MasterData.Dict(param.GetValueOrDefault("score"));
 			Dictionary<string, object> reward = MasterData.Dict(b["reward"]);
 			long stageId, age, difficulty;
 			FindQuest(battle.QuestId, out stageId, out age, out difficulty);
@@ -269,23 +271,33 @@ namespace GameServer
 			Dictionary<string, object> charas = masters.Get("characters");
 			Dictionary<string, object> status = MasterData.Dict(masters.Get("characterStatus")["base"]);
 			List<object> members = new List<object>();
-			foreach (int id in battle.Party)
+			// One entry a member, the helper last (its experience is its owner's, not stored here).
+			List<KeyValuePair<int, Dictionary<string, object>>> party = battle.Party.ConvertAll(id => new KeyValuePair<int, Dictionary<string, object>>(id, null));
+			foreach (object o in MasterData.List(masters.Get("helpers").GetValueOrDefault("list")))
 			{
+				Dictionary<string, object> h = MasterData.Dict(o);
+				if (battle.HelperId.Length > 0 && (h["uId"] as string) == battle.HelperId) party.Add(new KeyValuePair<int, Dictionary<string, object>>((int)MasterData.Long(h["charaId"]), h));
+			}
+			foreach (KeyValuePair<int, Dictionary<string, object>> member in party)
+			{
+				int id = member.Key;
 				int oldExp;
 				u.CharaExp.TryGetValue(id.ToString(), out oldExp);
+				List<object> levels = MasterData.List(config["levelExp"]);
+				if (member.Value != null) oldExp = (int)MasterData.Long(levels[Math.Min((int)MasterData.Long(member.Value["uLv"]), levels.Count) - 1]);
 				int oldLv = LevelOf(oldExp);
-				u.CharaExp[id.ToString()] = oldExp + charaExp;
+				if (member.Value == null) u.CharaExp[id.ToString()] = oldExp + charaExp;
 				int newLv = LevelOf(oldExp + charaExp);
 				Dictionary<string, object> c = MasterData.Dict(charas.GetValueOrDefault(id.ToString()));
 				string hp = MasterData.Long(status["hp"]).ToString(), atk = MasterData.Long(status["atk"]).ToString(), def = MasterData.Long(status["def"]).ToString();
 				members.Add(new Dictionary<string, object> {
-					{ "user", new Dictionary<string, object> { { "uId", u.UserId }, { "uName", u.Name } } },
+					{ "user", new Dictionary<string, object> { { "uId", member.Value == null ? u.UserId : member.Value["uId"] }, { "uName", member.Value == null ? u.Name : member.Value["uName"] } } },
 					{ "Id", (long)id }, { "name", c.GetValueOrDefault("name") ?? "" }, { "modelId", c.GetValueOrDefault("modelId") ?? "" },
-					{ "age", (long)Math.Max(1, u.MyAge) }, { "gender", (c.GetValueOrDefault("modelId") as string ?? "").Contains("_f_") ? 1L : 0L },
+					{ "age", (long)Math.Max(1, u.MyAge) }, { "gender", (c.GetValueOrDefault("modelId") as string ?? "").Contains("_f_") ? 0L : 1L },
 					{ "oldLv", (long)oldLv }, { "maxLv", MasterData.Long(status["maxLv"]) }, { "luck", 0L }, { "luckyRewards", new List<object>() },
 					{ "baseExp", (long)oldExp }, { "lastExp", (long)(oldExp + charaExp) }, { "targetExpList", TargetExpList(oldLv, newLv) },
 					{ "oldHp", hp }, { "newHp", hp }, { "oldAtk", atk }, { "newAtk", atk }, { "oldDef", def }, { "newDef", def },
-					{ "learningSkills", new Dictionary<string, object>() }, { "mainParty", 1L } });
+					{ "learningSkills", new Dictionary<string, object>() }, { "mainParty", member.Value == null ? 1L : 0L } });
 			}
 
 			int userExp = (int)MasterData.Long(reward["userExp"]);
@@ -299,16 +311,28 @@ namespace GameServer
 			List<object> newGets = new List<object>();
 			Dictionary<string, object> weapons = MasterData.Dict(masters.Get("weaponMasterList").GetValueOrDefault("list"));
 			Dictionary<string, object> costumes = MasterData.Dict(masters.Get("costumeMasterList").GetValueOrDefault("list"));
+			Dictionary<string, object> units = MasterData.Dict(masters.Get("unitMasterList").GetValueOrDefault("list"));
 			foreach (object o in MasterData.List(reward["drops"]))
 			{
 				Dictionary<string, object> d = MasterData.Dict(o);
 				int typeId = (int)MasterData.Long(d["typeId"]), itemId = (int)MasterData.Long(d["itemId"]);
 				Dictionary<string, object> item = MasterData.Dict((typeId == 0 ? weapons : costumes).GetValueOrDefault(itemId.ToString()));
 				bool isNew = !u.Items.Exists(i => i.TypeId == typeId && i.Id == itemId);
-				u.Items.Add(new CarryItem { TypeId = typeId, Id = itemId, CarryId = u.NextCarryId++, ReceivedDate = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") });
+				CarryItem got = new CarryItem { TypeId = typeId, Id = itemId, CarryId = u.NextCarryId++, ReceivedDate = DateTime.UtcNow.ToString("yyyy-MM-dd HH:mm:ss") };
+				u.Items.Add(got);
+				// A weapon's models are its own and its unit's; a new item's detail is its newGetList entry (newCnt: its index).
+				List<object> models = new List<object> { item.GetValueOrDefault("modelId") ?? "" };
+				Dictionary<string, object> unit = MasterData.Dict(units.GetValueOrDefault(MasterData.Long(item.GetValueOrDefault("unitId")).ToString()));
+				if (typeId == 0) models.Add(unit.GetValueOrDefault("modelId") ?? "");
 				rewards.Add(new Dictionary<string, object> { { "typeId", (long)typeId }, { "rewardType", 0L }, { "boxType", 0L }, { "itemId", (long)itemId },
 					{ "rarity", MasterData.Long(item.GetValueOrDefault("rarity"), 1) }, { "rubyNum", 0L }, { "goldNum", 0L }, { "evoMaterialNum", 0L },
-					{ "modelList", new List<object> { item.GetValueOrDefault("modelId") ?? "" } }, { "newCnt", isNew ? "1" : "0" } });
+					{ "modelList", models }, { "newCnt", isNew ? newGets.Count.ToString() : "" } });
+				if (!isNew) continue;
+				Dictionary<string, object> detail = ItemDetail(got);
+				detail["prevExp"] = 0L;
+				Dictionary<string, object> newGet = new Dictionary<string, object> { { "typeId", (long)typeId }, { typeId == 0 ? "weapon" : "costume", detail } };
+				if (typeId == 0) newGet["unit"] = unit;
+				newGets.Add(newGet);
 			}
 
 			Section(reply, operate, new Dictionary<string, object> {
@@ -317,11 +341,12 @@ namespace GameServer
 				{ "quest", new Dictionary<string, object> { { "fEvent", 0L }, { "id", (long)battle.QuestId }, { "eventId", 0L }, { "difficulty", difficulty },
 					{ "playType", (long)battle.PlayType }, { "firstClear", first ? 1L : 0L }, { "isPvpUnlock", 0L } } },
 				{ "unlockGacha", "" },
-				{ "rewardStars", new Dictionary<string, object> { { "win", 1L }, { "time", 1L }, { "damage", 1L } } },
+				{ "rewardStars", new Dictionary<string, object> { { "win", 1L }, { "time", MasterData.Long(score.GetValueOrDefault("clearTime")) <= MasterData.Long(b["normaTime"]) ? 1L : 0L },
+					{ "damage", MasterData.Long(score.GetValueOrDefault("lastCastleHp")) >= MasterData.Long(castle["hp"]) ? 1L : 0L } } },
 				{ "characters", members },
-				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "newModelId", castle["modelId"] }, { "oldLv", (long)oldUserLv },
+				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "newModelId", "" }, { "oldLv", (long)oldUserLv },
 					{ "maxLv", (long)MasterData.List(config["levelExp"]).Count }, { "baseExp", (long)oldUserExp }, { "lastExp", (long)u.Exp },
-					{ "oldVar", 0L }, { "newVar", 0L }, { "oldHp", MasterData.Long(castle["hp"]) }, { "newHp", MasterData.Long(castle["hp"]) },
+					{ "oldVar", (long)oldUserLv }, { "newVar", (long)u.Level }, { "oldHp", MasterData.Long(castle["hp"]) }, { "newHp", MasterData.Long(castle["hp"]) },
 					{ "oldStamina", (long)oldStamina }, { "newStamina", (long)MaxStamina(u) }, { "targetExpList", TargetExpList(oldUserLv, u.Level) } } },
 				{ "rewardList", rewards },
 				{ "newGetList", newGets } });
