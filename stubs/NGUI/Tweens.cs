@@ -61,6 +61,12 @@ public abstract class UITweener : MonoBehaviour
 		}
 	}
 
+	// A from or to that the asset's maker set (view data) stays: a copy made from the asset takes no current value.
+	void OnValidate()
+	{
+		mCaptured = true;
+	}
+
 	protected virtual void OnDisable()
 	{
 		mStarted = false;

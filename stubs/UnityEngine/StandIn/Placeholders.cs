@@ -8,7 +8,8 @@
 //   path : Type.field = value  a serialized value the prefab sets on that object's component of that Type (added
 //                              when missing; or an engine type's public property where it has no such field);
 //                              the object is the first of that path, made when missing.
-//                              `GameObject.layer = NAME` sets the object's layer by name.
+//                              `GameObject.layer = NAME` sets the object's layer by name, `GameObject.activeSelf =
+//                              false` saves it inactive; a value set on a script is told to it (OnValidate).
 // A value is read as the field's type: a number, true/false, an enum member's name, text, a vector as `x y z`, a
 // GameObject or component as the resource path of a prefab (loaded as Resources.Load does); an array or a list is its
 // elements split by `,`.
@@ -83,6 +84,11 @@ namespace UnityEngine.StandIn
 				go.layer = LayerMask.NameToLayer(value);
 				return;
 			}
+			if (t == typeof(GameObject) && name == "activeSelf")
+			{
+				go.SetActive(bool.Parse(value));
+				return;
+			}
 			Component c = null;
 			foreach (Component held in go.components) if (t != null && t.IsInstanceOfType(held) && !held.destroyed) c = held;
 			if (c == null && t != null) c = Engine.AddComponent(go, t, true);
@@ -101,6 +107,8 @@ namespace UnityEngine.StandIn
 				return;
 			}
 			f.SetValue(c, Parse(f.FieldType, value));
+			// As the editor tells a script of a value set in its inspector.
+			if (c is MonoBehaviour) Messages.Call((MonoBehaviour)c, "OnValidate");
 		}
 
 		static object Parse(Type type, string value)
