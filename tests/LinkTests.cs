@@ -2,10 +2,13 @@ using System;
 using Xunit;
 
 // The home's banners (serviceStatus homeBanners), one a link code: each tap goes through LinkCommander to its screen
-// (the gacha, the shop, the ruby store and its own banner, a quest's stage, the running event), then back home; the News and Support
+// (the gacha, the shop, the ruby store and its own banner, a quest's stage, the running event, the reinforce and evolution
+// lists), then back home; the News and Support
 // commands open the news view and the support dialog over the home.
 public class LinkTests
 {
+	const string ItemList = "scene SceneItemList  screen ScreenItemList";
+
 	[Fact]
 	public void EachHomeBannerOpensItsScreen()
 	{
@@ -28,6 +31,15 @@ public class LinkTests
 			Follow("bannerBtn_3", "scene SceneSelectStage  screen ScreenSelectStage", "Title \"Setting Out\"", "BackButtonAll/Home");
 			Assert.Equal(101, StaticGameVarbs.SelectStageData.StageId);
 			Follow("bannerBtn_4", "scene SceneSelectStage  screen ScreenSelectStage", "TitleText \"Harvest Festival\"", "BackButtonAll/Home");
+			// Reinforce and Evolution: the item list to choose from (enhancementItems, evoCarryItems), back through the
+			// equipment menu.
+			foreach (string banner in new[] { "bannerBtn_5", "bannerBtn_6" })
+			{
+				Assert.Contains("IconAll_Weapon_", Play.TapUntil(banner, s => s.StartsWith(ItemList) && s.Contains("IconAll_Weapon_"), 900));
+				Assert.Equal(banner == "bannerBtn_5" ? ItemListType.SelectBase : ItemListType.SelectEvolution, StaticGameVarbs.ItListType);
+				Player.Step(100);
+				Follow("BackButtonAll/UIButton", "scene SceneEquipment  screen ScreenEquipment", "", "UIButton_Back");
+			}
 
 			Assert.Contains("WebViewControlUI", Play.TapUntil("bannerBtn_7", s => s.Contains("WebViewControlUI"), 300));
 			Play.Tap("WebViewControlUI/BackButtonAll/UIButton_Back", 100);
