@@ -1,37 +1,39 @@
 /// <summary>
-/// States of a unit (soldier) in UnitController; only compared with each other.
+/// States of a unit (soldier) in UnitController, in BaseStatus's numbers: a unit's state is read with BaseStatus's
+/// checks and names (isDead, IsMoving, IsAttacking*, idle 1), so each attack runs Attack*, RotateToAttack*,
+/// WaitAttack* (the swing) and WaitFinishAttack* (the swing's end).
 /// </summary>
 public static class UnitStatus
 {
-	public const int IDLE = 0;
-	public const int MOVING = 1;
-	public const int MOVING_SWORD = 2;
-	public const int MOVE_END = 3;
-	public const int ATTACK_ENEMY_START = 4;
-	public const int ATTACK_ENEMY_START_WAIT = 5;
-	public const int ATTACK_ENEMY_TURN = 6;
-	public const int ATTACK_ENEMY = 7;
-	public const int ATTACK_PLAYER_START = 8;
-	public const int ATTACK_PLAYER_START_WAIT = 9;
-	public const int ATTACK_PLAYER_TURN = 10;
-	public const int ATTACK_PLAYER = 11;
-	public const int ATTACK_PLAYER_END = 12;
-	public const int ATTACK_CASTLE_ENEMY_START = 13;
-	public const int ATTACK_CASTLE_ENEMY_TURN = 14;
-	public const int ATTACK_CASTLE_ENEMY = 15;
-	public const int ATTACK_CASTLE_PLAYER_START = 16;
-	public const int ATTACK_CASTLE_PLAYER_TURN = 17;
-	public const int ATTACK_CASTLE_PLAYER = 18;
-	public const int ATTACK_HEART_MACHINE_ENEMY_START = 19;
-	public const int ATTACK_HEART_MACHINE_ENEMY_TURN = 20;
-	public const int ATTACK_HEART_MACHINE_ENEMY = 21;
-	public const int ATTACK_HEART_MACHINE_PLAYER_START = 22;
-	public const int ATTACK_HEART_MACHINE_PLAYER_TURN = 23;
-	public const int ATTACK_HEART_MACHINE_PLAYER = 24;
-	public const int MOVE_HEART_MACHINE_END = 25;
-	public const int MOVE_HEART_MACHINE_END_SWORD = 26;
-	public const int DEAD = 27;
-	public const int DEAD_SWORD = 28;
-	public const int VANISH = 29;
-	public const int GIVE_UP_ATTACK = 30;
+	public const int IDLE = BaseStatus.Idle;
+	public const int MOVING = BaseStatus.Move;
+	public const int MOVING_SWORD = BaseStatus.ForceMove;
+	public const int ATTACK_ENEMY_START = BaseStatus.AttackEnemy;
+	public const int ATTACK_ENEMY_TURN = BaseStatus.RotateToAttackEnemy;
+	public const int ATTACK_ENEMY_START_WAIT = BaseStatus.WaitAttackEnemy;
+	public const int ATTACK_ENEMY = BaseStatus.WaitFinishAttackEnemy;
+	public const int ATTACK_PLAYER_START = BaseStatus.AttackPlayer;
+	public const int ATTACK_PLAYER_TURN = BaseStatus.RotateToAttackPlayer;
+	public const int ATTACK_PLAYER_START_WAIT = BaseStatus.WaitAttackPlayer;
+	public const int ATTACK_PLAYER = BaseStatus.WaitFinishAttackPlayer;
+	public const int ATTACK_CASTLE_ENEMY_START = BaseStatus.AttackEnemyCastle;
+	public const int ATTACK_CASTLE_ENEMY_TURN = BaseStatus.RotateToAttackEnemyCastle;
+	public const int ATTACK_CASTLE_ENEMY = BaseStatus.WaitAttackEnemyCastle;
+	public const int MOVE_END = BaseStatus.WaitFinishAttackEnemyCastle;
+	public const int ATTACK_CASTLE_PLAYER_START = BaseStatus.AttackPlayerCastle;
+	public const int ATTACK_CASTLE_PLAYER_TURN = BaseStatus.RotateToAttackPlayerCastle;
+	public const int ATTACK_CASTLE_PLAYER = BaseStatus.WaitAttackPlayerCastle;
+	public const int ATTACK_PLAYER_END = BaseStatus.WaitFinishAttackPlayerCastle;
+	public const int ATTACK_HEART_MACHINE_ENEMY_START = BaseStatus.AttackEnemyHeartMachine;
+	public const int ATTACK_HEART_MACHINE_ENEMY_TURN = BaseStatus.RotateToAttackEnemyHeartMachine;
+	public const int ATTACK_HEART_MACHINE_ENEMY = BaseStatus.WaitAttackEnemyHeartMachine;
+	public const int MOVE_HEART_MACHINE_END_SWORD = BaseStatus.WaitFinishAttackEnemyHeartMachine;
+	public const int ATTACK_HEART_MACHINE_PLAYER_START = BaseStatus.AttackPlayerHeartMachine;
+	public const int ATTACK_HEART_MACHINE_PLAYER_TURN = BaseStatus.RotateToAttackPlayerHeartMachine;
+	public const int ATTACK_HEART_MACHINE_PLAYER = BaseStatus.WaitAttackPlayerHeartMachine;
+	public const int MOVE_HEART_MACHINE_END = BaseStatus.WaitFinishAttackPlayerHeartMachine;
+	public const int DEAD = BaseStatus.Dead;
+	public const int DEAD_SWORD = BaseStatus.WaitDead;
+	public const int VANISH = BaseStatus.UnitDeadWait;
+	public const int GIVE_UP_ATTACK = BaseStatus.GiveUp;
 }
