@@ -156,7 +156,7 @@ namespace GameServer
 			{
 				Dictionary<string, object> e = MasterData.Dict(o);
 				Dictionary<string, object> c = BattleCharacter(null, (int)MasterData.Long(e["charaId"]), MasterData.Dict(enemyGrids[enemies.Count % enemyGrids.Count]), b, "", 1, "");
-				MasterData.Dict(c["chara"])["ai"] = MasterData.Long(e.GetValueOrDefault("ai"));
+				foreach (KeyValuePair<string, object> kv in e) if (kv.Key != "charaId") MasterData.Dict(c["chara"])[kv.Key] = kv.Value;		// ai, and any field of its own
 				enemies.Add(c);
 			}
 			Dictionary<string, object> castle = MasterData.Dict(config["castle"]);

@@ -95,6 +95,30 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A finger held down on target (OnPress(true)) or lifted from it (OnPress(false), no click: a drag's release); a
+	/// press reaches the object as a tap does (false when it does not).
+	/// </summary>
+	public static bool Press(GameObject target, bool down)
+	{
+		if (target == null || (down && (!target.activeInHierarchy || !Reaches(target))))
+		{
+			return false;
+		}
+		mPressed = down ? target : null;
+		target.SendMessage("OnPress", down, SendMessageOptions.DontRequireReceiver);
+		return true;
+	}
+
+	/// <summary>The held finger moved by delta (pixels) over target: OnDrag(delta).</summary>
+	public static void Drag(GameObject target, Vector2 delta)
+	{
+		if (target != null)
+		{
+			target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+		}
+	}
+
+	/// <summary>
 	/// Types text into the UIInput on target (or below it): its value becomes the text, raising
 	/// onChange, then it is submitted, raising onSubmit, as pressing return does. With no UIInput there,
 	/// the text goes to the on-screen keyboard the game opened, if one is open.

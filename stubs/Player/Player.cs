@@ -104,10 +104,15 @@ public static class Player
 				float x, y;
 				return xy.Length < 2 || !float.TryParse(xy[0], out x) || !float.TryParse(xy[1], out y) ? "usage: touch X Y [NAME]\n"
 					: Touch(x, y, xy.Length > 2 ? xy[2] : null) + "\n";
+			case "drag":
+				string[] d = parts.Length > 2 ? (parts[1] + " " + parts[2]).Split(' ') : new string[0];
+				float x1, y1, x2, y2;
+				return d.Length < 5 || !float.TryParse(d[0], out x1) || !float.TryParse(d[1], out y1) || !float.TryParse(d[2], out x2)
+					|| !float.TryParse(d[3], out y2) ? "usage: drag X1 Y1 X2 Y2 NAME\n" : Drag(x1, y1, x2, y2, d[4]) + "\n";
 			case "type":
 				return parts.Length < 2 ? "usage: type NAME TEXT\n" : TypeText(parts[1], parts.Length > 2 ? parts[2] : "") + "\n";
 			default:
-				return "commands: step N | tap NAME | touch X Y [NAME] | type NAME TEXT | screen | quit\n";
+				return "commands: step N | tap NAME | touch X Y [NAME] | drag X1 Y1 X2 Y2 NAME | type NAME TEXT | screen | quit\n";
 		}
 	}
 
@@ -279,6 +284,37 @@ public static class Player
 		{
 			Input.Release();
 		}
+	}
+
+	// A finger pressed on that object at (x1, y1), moved to (x2, y2) over ten frames, the object getting each frame's OnDrag,
+	// then lifted (a drag's release: no click).
+	public static string Drag(float x1, float y1, float x2, float y2, string name)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			return "no active object " + name;
+		}
+		Input.Press(new Vector2(x1, y1));
+		if (!UICamera.Press(go, true))
+		{
+			Input.Release();
+			return "drag did not reach " + PathOf(go);
+		}
+		Step(1);
+		Vector2 last = new Vector2(x1, y1);
+		for (int i = 1; i <= 10; i++)
+		{
+			Vector2 at = new Vector2(x1, y1) + (new Vector2(x2, y2) - new Vector2(x1, y1)) * (i / 10f);
+			Input.Press(at);
+			UICamera.Drag(go, at - last);
+			last = at;
+			Step(1);
+		}
+		Input.Release();
+		UICamera.Press(go, false);
+		Step(1);
+		return "dragged " + PathOf(go) + " from " + x1 + " " + y1 + " to " + x2 + " " + y2;
 	}
 
 	public static string TypeText(string name, string text)
