@@ -17,7 +17,7 @@ public class EquipmentTests
 	}
 
 	// From the home: Equipment, then one of its buttons; returns the screen once the list or screen it opens shows.
-	static string Open(string button, string screen, int frames = 900)
+	internal static string Open(string button, string screen, int frames = 900)
 	{
 		Play.Tap("Equipment");
 		Play.StepUntil("scene SceneEquipment  screen ScreenEquipment", 600);
@@ -195,11 +195,11 @@ public class EquipmentTests
 		});
 	}
 
-	// The list's button for a carried item (its icon is named after its kind and carry id).
-	static string IconButton(string kind, int carryId)
+	// The list's button for a carried item (its icon is named after its kind and carry id; a slot's name is unique in its row).
+	internal static string IconButton(string kind, int carryId)
 	{
 		Transform t = GameObject.Find("IconAll_" + kind + "_" + carryId).transform;
 		while (t.name != "Btn") t = t.parent;
-		return t.parent.name + "/Btn";
+		return t.parent.parent.name + "/" + t.parent.name + "/Btn";
 	}
 }

@@ -340,6 +340,7 @@ namespace GameServer
 			u.SoloBattles++;
 			long stageId, age, difficulty;
 			FindQuest(battle.QuestId, out stageId, out age, out difficulty);
+			CountForChanceTime(u, operate, reply);
 			Section(reply, operate, new Dictionary<string, object> {
 				{ "battleToken", token },
 				{ "stage", new Dictionary<string, object> { { "age", age }, { "id", stageId } } },

@@ -1,5 +1,5 @@
-// Stand-in for the game server's chance time: the right a user is granted (a lost battle, PvP, a reinforce: their
-// handlers call GrantChanceTime), the offer it opens (data/chanceTime.json: a gacha, a ruby sale or a warehouse
+// Stand-in for the game server's chance time: the right a user is granted (a lost battle or a reinforce: their handlers
+// count them, and every grantEvery-th of data/chanceTime.json gives it, answered in the same reply), the offer it opens (data/chanceTime.json: a gacha, a ruby sale or a warehouse
 // extension), its draw (gachaSend with the chance gacha's button, GachaShopApi.cs) and its end.
 using System.Collections.Generic;
 
@@ -13,6 +13,20 @@ namespace GameServer
 		{
 			handlers["chanceTimeInfo"] = ChanceTimeInfo;
 			handlers["endChanceTime"] = EndChanceTime;
+		}
+
+		// Counts this request of the user's (battleLose, enhancementSend); every grantEvery[operate]-th one gives the right.
+		// Call it before the request's own section: the game reads the offer before it goes on from its answer.
+		void CountForChanceTime(User u, string operate, List<object> reply)
+		{
+			long every = MasterData.Long(MasterData.Dict(masters.Get("chanceTime").GetValueOrDefault("grantEvery")).GetValueOrDefault(operate));
+			int n;
+			u.ChanceTimeCounts.TryGetValue(operate, out n);
+			u.ChanceTimeCounts[operate] = ++n;
+			if (every > 0 && n % every == 0)
+			{
+				GrantChanceTime(u, reply);
+			}
 		}
 
 		// Gives the user the right and adds the offer to the reply (the game opens the chance time on it).

@@ -121,6 +121,7 @@ namespace GameServer
 			Dictionary<string, object> d = ItemDetail(it);
 			Dictionary<string, object> item = new Dictionary<string, object> { { "lv", d["lv"] }, { "nowExp", d["nowExp"] }, { "targetExp", d["targetExp"] }, { "luck", d["luck"] } };
 			foreach (string k in it.TypeId == 0 ? new[] { "atk", "atkEnhanceBonus" } : new[] { "def", "hp", "defEnhanceBonus", "hpEnhanceBonus" }) item[k] = d.GetValueOrDefault(k) ?? "0";
+			CountForChanceTime(u, operate, reply);
 			Section(reply, operate, new Dictionary<string, object> { { "successLv", 0L }, { "successValue", "1" }, { "totalExp", gained },
 				{ "gold", (long)u.Gold }, { it.TypeId.ToString(), item } });
 		}

@@ -72,6 +72,7 @@ namespace GameServer
 		public Dictionary<string, int> CharaExp { get; set; } = new Dictionary<string, int>();		// character Id -> its experience from battles
 		public string PushToken { get; set; } = "";		// the device's push registration id (MenuApi.cs)
 		public int ChanceTimeRight { get; set; }		// 1 while the user holds a chance time (ChanceTimeApi.cs)
+		public Dictionary<string, int> ChanceTimeCounts { get; set; } = new Dictionary<string, int>();		// lost battles, reinforces counted toward it
 		public int WarehouseAdded { get; set; }		// warehouse extensions bought (RubyApi.cs)
 		public int BirthYear { get; set; }		// the birth month the ruby store asks for (RubyApi.cs)
 		public int BirthMonth { get; set; }
