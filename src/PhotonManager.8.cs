@@ -915,6 +915,129 @@ public partial class PhotonManager
                     HeartMachines((BattleSide)I(3)).GetHeartMachineController(I(2)).MultiDestroy();
                 break;
 
+            // Enemies' moves and attacks, which the master decides: the others follow from the enemy's place there.
+            case MultiBattleEventCode.TrailPlayerToOthers:
+                if (Enemy(I(2)) != null)
+                {
+                    SyncSenderGridPosition(I(2), F(6), F(7), BaseController.GameSide.Enemy);
+                    enemy.DoMoveToTargetPlayerCharacter(I(3), P(4, 5), true);
+                }
+                break;
+            case MultiBattleEventCode.MoveToStrayHeartToOthers:
+            case MultiBattleEventCode.MoveToPlayerCastleToOthers:
+            case MultiBattleEventCode.MoveToPlayerHeartMachineToOthers:
+            case MultiBattleEventCode.EnemyMoveToTargetPatrolPointToOthers:
+            case MultiBattleEventCode.EnemyMoveToTargetStartGridToOthers:
+            case MultiBattleEventCode.EnemyMoveToTargetCharacterForDefenceToOthers:
+                if (Enemy(I(2)) != null)
+                {
+                    SyncSenderGridPosition(I(2), F(5), F(6), BaseController.GameSide.Enemy);
+                    enemy.DoMoveToTarget(P(3, 4), true);
+                }
+                break;
+            case MultiBattleEventCode.AttackPlayerToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.DoAttackTargetPlayerCharacter(I(3));
+                break;
+            case MultiBattleEventCode.AttackPlayerCastleToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.DoAttackTargetPlayerCastle();
+                break;
+            case MultiBattleEventCode.AttackPlayerHeartMachineToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.DoAttackTargetPlayerHeartMachine(I(3));
+                break;
+            // The master alone keeps the enemies' hearts (HeartMachineController.GainHeart) and has paid for the build.
+            case MultiBattleEventCode.EnemyBuildStrayHeartToOthers:
+                if (Enemy(I(1)) != null)
+                {
+                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Enemy);
+                    enemy.DoBuildTargetHeart(P(3, 4), true);
+                }
+                break;
+            case MultiBattleEventCode.EnemyStateToIdleFromSyncWaitToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.ChangeStateToIdleFromSyncWait();
+                break;
+
+            // Damage: what hits an enemy, its castle or its heart machines goes to the master, which applies it, hands it
+            // on to the others and ends an enemy it kills; the enemies' hits on the players' side come from the master.
+            case MultiBattleEventCode.DamageEnemyToMaster:
+            case MultiBattleEventCode.UnitDamageEnemyToMaster:
+                if (Enemy(I(2)) != null)
+                {
+                    BaseController.DamageInfoBean bean = DamageBean(I(1), I(3), S(4), S(5));
+                    if (code == MultiBattleEventCode.DamageEnemyToMaster)
+                        SendDamageEnemyEventToOthers(I(1), I(2), bean);
+                    else
+                        SendUnitDamageEnemyEventToOthers(I(1), I(2), bean);
+                    if (enemy.MultiDamageProc(bean))
+                    {
+                        enemy.MultiDie();
+                        SendDeadEnemyEventToOthers(I(2));
+                    }
+                }
+                break;
+            case MultiBattleEventCode.DamageEnemyToOthers:
+            case MultiBattleEventCode.UnitDamageEnemyToOthers:
+                if (Enemy(I(2)) != null)
+                    enemy.MultiDamageProc(DamageBean(I(1), I(3), S(4), S(5)));
+                break;
+            case MultiBattleEventCode.GetDamageMod:
+                if (Player(I(1)) != null)
+                {
+                    player.MultiUnitDamage(DamageBean(I(2), I(3), S(4), S(5)).UnitDamage);
+                    player.MultiCharaDamage(I(3));
+                }
+                break;
+            case MultiBattleEventCode.DamageEnemyCastleToMaster:
+                SendDamageEnemyCastleEventToOthers(I(1), I(2));
+                goto case MultiBattleEventCode.DamageEnemyCastleToOthers;
+            case MultiBattleEventCode.UnitDamageEnemyCastleToMaster:
+                SendUnitDamageEnemyCastleEventToOthers(I(1), I(2));
+                goto case MultiBattleEventCode.DamageEnemyCastleToOthers;
+            case MultiBattleEventCode.DamageEnemyCastleToOthers:
+            case MultiBattleEventCode.UnitDamageEnemyCastleToOthers:
+                if (battle != null)
+                    battle.Get<CastleManager>().GetCastleController(BattleSide.Enemys).Damage(I(2));
+                break;
+            case MultiBattleEventCode.DamagePlayerCastleToAll:
+                if (Enemy(I(2)) != null)
+                    enemy.MultiPlayerCastleDamage(I(3));
+                break;
+            case MultiBattleEventCode.UnitDamagePlayerCastleToMaster:
+                SendUnitDamagePlayerCastleEventToAll(I(1), I(2));
+                break;
+            case MultiBattleEventCode.UnitDamagePlayerCastleToAll:
+                if (battle != null)
+                    battle.Get<CastleManager>().GetCastleController(BattleSide.Player).Damage(I(2));
+                break;
+            case MultiBattleEventCode.DamageEnemyHeartMachineToMaster:
+                SendDamageEnemyHeartMachineEventToOthers(I(1), I(2), I(3));
+                goto case MultiBattleEventCode.DamageEnemyHeartMachineToOthers;
+            case MultiBattleEventCode.UnitDamageEnemyHeartMachineToMaster:
+                SendUnitDamageEnemyHeartMachineEventToOthers(I(1), I(2), I(3));
+                goto case MultiBattleEventCode.DamageEnemyHeartMachineToOthers;
+            case MultiBattleEventCode.DamageEnemyHeartMachineToOthers:
+            case MultiBattleEventCode.UnitDamageEnemyHeartMachineToOthers:
+                if (battle != null && HeartMachines(BattleSide.Enemys).GetHeartMachineController(I(2)) != null)
+                    HeartMachines(BattleSide.Enemys).GetHeartMachineController(I(2)).Damage(I(3), I(1));
+                break;
+            case MultiBattleEventCode.DamagePlayerHeartMachineToMaster:
+                SendDamagePlayerHeartMachineEventToAll(I(1), I(2), I(3), I(4));
+                break;
+            case MultiBattleEventCode.DamagePlayerHeartMachineToAll:
+                if (Enemy(I(2)) != null)
+                    enemy.MultiPlayerHeartMachineDamage(I(3), I(4));
+                break;
+            case MultiBattleEventCode.UnitDamagePlayerHeartMachineToMaster:
+                SendUnitDamagePlayerHeartMachineEventToAll(I(1), I(2), I(3));
+                break;
+            case MultiBattleEventCode.UnitDamagePlayerHeartMachineToAll:
+                if (battle != null && HeartMachines(BattleSide.Player).GetHeartMachineController(I(2)) != null)
+                    HeartMachines(BattleSide.Player).GetHeartMachineController(I(2)).Damage(I(3), I(1));
+                break;
+
             // Hearts and messages.
             case MultiBattleEventCode.SyncHeartNumToAll:
             case MultiBattleEventCode.SyncHeartNumToOthers:
@@ -1001,6 +1124,17 @@ public partial class PhotonManager
             ((SceneMultiRoomLastConfirmation)scene).SyncJoinUserInfo(joinUserDataList);
         else if (scene is ScenePvPOpponentConfirm)
             ((ScenePvPOpponentConfirm)scene).SyncJoinUserInfo(joinUserDataList);
+    }
+
+    // The damage the senders pack: the character's, and each unit's as "id,id" and "value,value".
+    private BaseController.DamageInfoBean DamageBean(int fromNo, int characterDamage, string unitIds, string unitValues)
+    {
+        BaseController.DamageInfoBean bean = new BaseController.DamageInfoBean { FromNo = fromNo, CharacterDamage = characterDamage, UnitDamage = new Dictionary<int, int>() };
+        string[] ids = SplitIds(unitIds);
+        string[] values = SplitIds(unitValues);
+        for (int i = 0; i < ids.Length; i++)
+            bean.UnitDamage[int.Parse(ids[i])] = int.Parse(values[i]);
+        return bean;
     }
 
     private HeartMachineManager HeartMachines(BattleSide side)
