@@ -2,6 +2,7 @@ using System;
 using System.Diagnostics;
 using System.IO;
 using System.Text;
+using UnityEngine;
 using Xunit;
 
 // Co-op and PvP with two players: the host is the game in the test process, the guest a second start of the game
@@ -10,7 +11,8 @@ public class MultiTests
 {
 	// Co-op (J12): the host opens a room for a quest (SelectStage → Multi → party → room), the guest finds it from the
 	// home (MultiSelectCharacter → party → SceneMultiParticipation) and joins; both see both in the room's slots; the
-	// host starts and both enter SceneMultiBattle.
+	// host starts and both enter SceneMultiBattle, where the guest's summon and move act on the host, and the enemies
+	// act on both until the battle is lost on both.
 	[Fact]
 	public void CoopHostOpensARoomAGuestJoinsAndTheyBattleTogether()
 	{
@@ -71,6 +73,40 @@ public class MultiTests
 				string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
 				Assert.StartsWith("scene SceneMultiBattle", guestBattle);
 				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
+				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+
+				// Both battle screens report ready (events 32/33) and the master starts the game on both.
+				guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
+				Assert.Equal(GameStatus.Battle, battle.GetGameState());
+
+				// The guest leads characters 3 and 4: its summon appears on the host, and its unit follows the guest's move there.
+				Assert.False(PhotonManager.Instance.IsMyCharacter(3));
+				PlayerController guestLeader = battle.Get<PlayerManager>().GetPlayerController(3);
+				IndividualUnitManager units = guestLeader.GetIndividualUnitManager();
+				guest.Run("tap Character_03/CharaBase/UnitIconAll/UnitIcon");
+				guest.Until(s => units.unitNum == 1, 300);
+				Assert.Equal(1, units.unitNum);
+				Transform unit = units.GetUnitObject(units.GetActiveIndexList()[0]).transform;
+				float unitX = unit.position.x;
+				// Each side's camera looks down on its own first character: the guest's touch 4 cells right of its leader is
+				// where the host's camera shows the ground 4 cells right of the host's leader.
+				Vector3 hostLeader = battle.Get<PlayerManager>().GetPlayerController(1).transform.position;
+				Vector3 ground = GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(hostLeader + new Vector3(4f, 0f, 0f));
+				Assert.StartsWith("touched", guest.Run("touch " + ground.x + " " + ground.y + " PlayerMoveRect"));
+				guest.Until(s => guestLeader.transform.position.x > 6f && unit.position.x > unitX + 2f, 600);
+				Assert.True(guestLeader.transform.position.x > 6f);
+				Assert.True(unit.position.x > unitX + 2f);
+
+				// The enemies, moved by the master, bring the players' castle down on both sides; the guest's loss reaches the
+				// master, whose side then offers to continue.
+				CastleParameter castle = battle.Get<CastleManager>().GetCastleParameter(BattleSide.Player);
+				string guestScreen = guest.Until(s => castle.GetCurrentHp() < castle.GetMaxHp() && s.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\""), 3600);
+				Assert.True(castle.GetCurrentHp() < castle.GetMaxHp());
+				Assert.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\"", guestScreen);
+				guest.Until(s => Player.Screen().Contains("GiveupButton"), 3600);
+				Assert.Equal(0, castle.GetCurrentHp());
+				Assert.True(PhotonManager.Instance.IsAllGuestLoseGame());
+				Assert.Contains("PlayerNum \"0\"", guest.Run("screen"));
 			}
 			// The next test's game starts with no Photon connection, as a new process would.
 			PhotonManager.Instance.Disconnect();
