@@ -664,6 +664,9 @@ public partial class ServerConnectManager : IToolboxSingleton
 
 			// ここでAB処理予約リストを作成しておく
 			StaticGameVarbs.AsyncBattleIdBundleNames = StaticGameVarbs.MakeBattleBundleList(StaticGameVarbs.BattleInObjects);
+			if (Toolbox.Get<SceneManager>().CurrentSceneObject.name == "ScenePvPOpponentConfirm") {
+				((ScenePvPOpponentConfirm)Toolbox.Get<SceneManager>().CurrentScene).ResponsedBeginBattle(true);
+			}
 		}
 	}
 

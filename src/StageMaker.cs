@@ -170,7 +170,7 @@ public class StageMaker
         ModelBean model;
         ModelBean playerShaderModel;
         CharacterAnimationPlayer animationPlayer;
-        if (battleMode == BattleMode.Multi)
+        if (battleMode == BattleMode.Multi || battleMode == BattleMode.PvP)
         {
             // Multi uses the shared StaticGameVarbs.AttackPatternNo, while single play picks a
             // random pattern. Range(1, 7) on ints excludes 7, so the result is 1 to 6.
@@ -223,7 +223,7 @@ public class StageMaker
 
         //▼プレイヤーのコントローラーをセット
         PlayerController playerController;
-        if (battleMode == BattleMode.Multi)
+        if (battleMode == BattleMode.Multi || battleMode == BattleMode.PvP)
         {
             // The body must carry the controller type that matches the mode. Otherwise
             // GetComponent returns null and the next assignment throws.
@@ -316,7 +316,7 @@ public class StageMaker
         ModelBean model;
         ModelBean enemyShaderModel;
         CharacterAnimationPlayer animationPlayer;
-		if (battleMode == BattleMode.Multi)
+		if (battleMode == BattleMode.Multi || battleMode == BattleMode.PvP)
 		{
             // Enemies use the same pattern rule as players: the shared number in multi, random 1
             // to 6 otherwise.

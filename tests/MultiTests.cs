@@ -107,7 +107,7 @@ public class MultiTests
 
 	// Fills the party's empty slots (the party screen keeps the last party chosen): each slot, then a character not yet
 	// in the party.
-	static void FillParty()
+	internal static void FillParty()
 	{
 		SceneSelectCharacter scene = Toolbox.Get<SceneManager>().CurrentScene as SceneSelectCharacter;
 		for (int slot = 0; slot < scene.SelectCharaIds.Count; slot++)
@@ -125,7 +125,7 @@ public class MultiTests
 
 	// Taps the party's Confirm once it takes input (once every character's models have loaded), then steps until done
 	// holds for the screen.
-	static string TapConfirm(Func<string, bool> done)
+	internal static string TapConfirm(Func<string, bool> done)
 	{
 		GarbezaUIButton confirm = UnityEngine.GameObject.Find("Confirm").GetComponent<GarbezaUIButton>();
 		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
@@ -134,7 +134,7 @@ public class MultiTests
 
 	// Starts the game on dir (keeping the servers already running) to the title, past the tutorial: named, its era
 	// chosen, with the game's own requests.
-	static void PastTutorial(string dir, string name)
+	internal static void PastTutorial(string dir, string name)
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
@@ -145,7 +145,7 @@ public class MultiTests
 	}
 
 	// The second player: the start as its own process, one typed command a line; each answer ends with its frame line.
-	class Guest : IDisposable
+	internal class Guest : IDisposable
 	{
 		readonly Process process;
 		readonly StringBuilder errors = new StringBuilder();
@@ -184,6 +184,8 @@ public class MultiTests
 			};
 			process.BeginErrorReadLine();
 		}
+
+		public string Errors { get { lock (errors) { return errors.ToString(); } } }
 
 		// Sends one command and returns its answer.
 		public string Run(string command)

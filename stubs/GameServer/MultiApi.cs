@@ -88,12 +88,20 @@ namespace GameServer
 					return;
 				}
 				SavedBattle battle = new SavedBattle { PlayType = 2, HelperId = param.GetValueOrDefault(side + "HelperId") as string ?? "" };
-				foreach (object id in MasterData.List(param.GetValueOrDefault(side + "List")))
+				List<object> list = MasterData.List(param.GetValueOrDefault(side + "List"));
+				// The list ends with the helper's character when a helper was chosen, as beginBattlePlay's does.
+				if (battle.HelperId.Length > 0 && list.Count > 0) list.RemoveAt(list.Count - 1);
+				foreach (object id in list)
 				{
 					battle.Party.Add((int)MasterData.Long(id));
 				}
 				battle.Token = p == null ? users.NewToken() : (string)p["battleToken"];
 				Dictionary<string, object> sideReply = BattleReply(u, battle);
+				object player = sideReply["player"];
+				foreach (object c in MasterData.List(MasterData.Dict(player)["characters"]))
+				{
+					MasterData.Dict(MasterData.Dict(c)["user"])["photonId"] = MasterData.Long(param.GetValueOrDefault(side + "PhotonId"));
+				}
 				if (p == null)
 				{
 					p = sideReply;
@@ -103,7 +111,7 @@ namespace GameServer
 					Dictionary<string, object> map = MasterData.Dict(masters.Get("maps").GetValueOrDefault(listed.GetValueOrDefault("mapModelId") as string ?? ""));
 					if (map.Count > 0) p["map"] = map["map"];
 				}
-				p[side] = sideReply["player"];
+				p[side] = player;
 			}
 			Section(reply, operate, p);
 		}

@@ -381,14 +381,15 @@ public static class PhotonServer
 	}
 
 	// The PvP server as the master client. A battle event (code 1) is a table {0: event code, 1: trace, 2..: parameters}.
-	// It answers with battle events of its own (sender 0): GameStart (34) once every player's battle screen is ready
+	// It answers with battle events of its own (sender 0): the room's joined players (ProvideJoinUserToMaster, 197) to
+	// every player as ProvideJoinUserToOthers (198), as a master hands them on; GameStart (34) once every player's battle screen is ready
 	// (FinishInitializeToMaster, 32); for BeginBattleParameter (10001, {fromNo, the game's begin parameters as JSON}) the
 	// game server's beginPvpBattlePlay reply as JSON, under the same code; the result (PvpGameResult, 10008) as JSON once
 	// a player has left the battle; each player's rematch choice (PvpGameResult from a player) to the others as
 	// PvpRematchSelected (10012, {fromNo, choice}), and a new battle once both chose a rematch; ServerError (10009, the
 	// message) when the game server does not answer.
 	const int GameStart = 34, FinishInitializeToMaster = 32, BeginBattleParameter = 10001, PvpGameResult = 10008,
-		PvpRematchSelected = 10012, ServerError = 10009;
+		PvpRematchSelected = 10012, ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198;
 	const int RematchChosen = 2;
 
 	static void PvpMaster(Room room, Peer peer, JsonObject content)
@@ -407,6 +408,9 @@ public static class PhotonServer
 					room.Ready.Clear();
 					PvpSend(room, GameStart, Typed("i", 0));
 				}
+				break;
+			case ProvideJoinUserToMaster:
+				PvpSend(room, ProvideJoinUserToOthers, table[2].DeepClone().AsObject());
 				break;
 			case BeginBattleParameter:
 				room.Battle = JsonNode.Parse((string)table[3]["v"]).AsObject();

@@ -1,0 +1,84 @@
+using System.IO;
+using Xunit;
+
+// PvP (J13) with two players: the host is the game in the test process, the guest a second start (MultiTests.Guest).
+public class PvpTests
+{
+	// Both pick PvP from the home, their party and helper, then auto matching: the host finds no room and makes one,
+	// the guest's random join finds it; both see both teams on the opponent confirmation; the PvP server takes the
+	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle.
+	[Fact]
+	public void TwoPlayersAutoMatchAndEnterTheBattle()
+	{
+		string guestDir = Play.TempDir("pvp-guest");
+		Play.InTempDir("pvp-host", dir =>
+		{
+			MultiTests.PastTutorial(guestDir, "Guest");
+			MultiTests.PastTutorial(dir, "Host");
+			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
+			{
+				guest.Until(Play.Title, 6000);
+				guest.Run("tap TapToStartButton");
+				guest.Until(s => s.StartsWith(Play.Home) && s.Contains("UIButton_Back"), 3000);
+				guest.Run("tap UIButton_Back");
+				guest.Until(s => s.Contains("OKButton"), 300);
+				guest.Run("tap OKButton");
+				guest.Until(s => !s.Contains("OKButton"), 300);
+				guest.Run("tap PvPSelectCharacter");
+				guest.Until(s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
+				for (int slot = 1; slot <= 3; slot++)
+				{
+					guest.Run("tap PU_All_0" + slot + "/HitRect");
+					guest.Run("step 30");
+					guest.Run("tap Chara_0" + slot + "/Chara");
+					guest.Run("step 30");
+				}
+				string screen = "";
+				for (int i = 0; i < 8 && !screen.StartsWith("scene ScenePvPSelectMatching"); i++)
+				{
+					// Confirm and the helper take input once their models have loaded: tap again until the next screen.
+					guest.Run("step 30");
+					guest.Run(screen.StartsWith("scene SceneSelectFriendLastConf") ? "tap FriendList_01/FrameBtn" : "tap Confirm");
+					screen = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching") || s.StartsWith("scene SceneSelectFriendLastConf") && s.Contains("FriendList_01") && !screen.StartsWith("scene SceneSelectFriendLastConf"), 300);
+				}
+				Assert.StartsWith("scene ScenePvPSelectMatching", screen);
+
+				Play.HomeFromTitle();
+				Play.TapUntil("PvPSelectCharacter", s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
+				MultiTests.FillParty();
+				MultiTests.TapConfirm(s => s.StartsWith("scene SceneSelectFriendLastConf"));
+				GarbezaUIButton reload = UnityEngine.GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
+				Play.StepUntil(s => reload.IsEnableBtn, 3000, 10);
+				Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene ScenePvPSelectMatching"), 3000);
+				Player.Step(60);
+				Play.Tap("AutoMatching", 60);
+				guest.Run("step 60");
+				guest.Run("tap AutoMatching");
+
+				// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle.
+				string host = "";
+				bool hostSawGuest = false, guestSawHost = false;
+				for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
+				{
+					// Both move a few frames at a time, as two devices run side by side.
+					guest.Run("step 5");
+					Player.Step(5);
+					host = Player.Screen();
+					screen = guest.Run("screen");
+					hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Host\"") && host.Contains("Name \"Guest\"");
+					guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains("Name \"Guest\"");
+				}
+				Assert.True(hostSawGuest, "host");
+				Assert.True(guestSawHost, "guest");
+				Assert.StartsWith("scene SceneMultiBattle", screen);
+				Assert.StartsWith("scene SceneMultiBattle", host);
+			}
+			PhotonManager.Instance.Disconnect();
+			Player.Step(30);
+		});
+		if (Directory.Exists(guestDir))
+		{
+			Directory.Delete(guestDir, true);
+		}
+	}
+}
