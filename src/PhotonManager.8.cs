@@ -681,9 +681,12 @@ public partial class PhotonManager
                 readyPlayers[I(1)] = true;
                 break;
             case MultiBattleEventCode.GameStart:
-            case MultiBattleEventCode.PlayPvPBattleStart:
                 if (battle != null)
                     battle.StartGame();
+                break;
+            case MultiBattleEventCode.PlayPvPBattleStart:
+                if (battle != null)
+                    ScreenBattle.PlayBattleStart();
                 break;
 
             // Players' moves.

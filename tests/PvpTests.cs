@@ -1,4 +1,5 @@
 using System.IO;
+using System.Linq;
 using Xunit;
 
 // PvP (J13) with two players: the host is the game in the test process, the guest a second start (MultiTests.Guest).
@@ -6,9 +7,10 @@ public class PvpTests
 {
 	// Both pick PvP from the home, their party and helper, then auto matching: the host finds no room and makes one,
 	// the guest's random join finds it; both see both teams on the opponent confirmation; the PvP server takes the
-	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle.
+	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle;
+	// the host gives up and both get the result with the battle points the game server keeps.
 	[Fact]
-	public void TwoPlayersAutoMatchAndEnterTheBattle()
+	public void TwoPlayersAutoMatchBattleAndGetTheResult()
 	{
 		string guestDir = Play.TempDir("pvp-guest");
 		Play.InTempDir("pvp-host", dir =>
@@ -72,6 +74,18 @@ public class PvpTests
 				Assert.True(guestSawHost, "guest");
 				Assert.StartsWith("scene SceneMultiBattle", screen);
 				Assert.StartsWith("scene SceneMultiBattle", host);
+
+				// Once both opening cameras have ended the PvP server starts the fight; the host gives up from the exit
+				// menu: the server judges it, the game server keeps the battle points, and both get the result.
+				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+				guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_004\""), 300);
+				Play.Tap("DoubleBtnAll/Btn_2");
+				screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
+				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
+				Assert.Contains("ReMatchButton", Player.Screen());
+				Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
+				Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
 			}
 			PhotonManager.Instance.Disconnect();
 			Player.Step(30);

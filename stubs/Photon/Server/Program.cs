@@ -318,7 +318,7 @@ public static class PhotonServer
 			if (room.Pvp && room.Battle != null && !room.Ended)
 			{
 				// A player who leaves the battle loses it.
-				PvpResult(room, room.Players[0].Actor, peer.Actor, 2);
+				PvpResult(room, room.Players[0].Actor, peer.Actor, LoseDisconnect);
 			}
 		}
 		LobbyChanged(room.Lobby);
@@ -354,6 +354,12 @@ public static class PhotonServer
 			PvpMaster(room, peer, msg["content"] as JsonObject);
 			return;
 		}
+		if (room.Pvp && room.Battle != null && !room.Ended && (int)msg["code"] == 1 && EventCode(msg["content"] as JsonObject) == SendGiveUpToOthers)
+		{
+			// A player's give-up is the server's to judge: the other player wins.
+			PvpResult(room, room.Players.First(p => p != peer).Actor, peer.Actor, LoseGiveUp);
+			return;
+		}
 		foreach (Peer p in room.Players)
 		{
 			bool send;
@@ -383,22 +389,37 @@ public static class PhotonServer
 	// The PvP server as the master client. A battle event (code 1) is a table {0: event code, 1: trace, 2..: parameters}.
 	// It answers with battle events of its own (sender 0): the room's joined players (ProvideJoinUserToMaster, 197) to
 	// every player as ProvideJoinUserToOthers (198), as a master hands them on; GameStart (34) once every player's battle screen is ready
-	// (FinishInitializeToMaster, 32); for BeginBattleParameter (10001, {fromNo, the game's begin parameters as JSON}) the
+	// (FinishInitializeToMaster, 32); PlayPvPBattleStart (244) once every player's opening camera has ended
+	// (FinishPlayStartCamera, 243); for BeginBattleParameter (10001, {fromNo, the game's begin parameters as JSON}) the
 	// game server's beginPvpBattlePlay reply as JSON, under the same code; the result (PvpGameResult, 10008) as JSON once
 	// a player has left the battle; each player's rematch choice (PvpGameResult from a player) to the others as
 	// PvpRematchSelected (10012, {fromNo, choice}), and a new battle once both chose a rematch; ServerError (10009, the
-	// message) when the game server does not answer.
+	// message) when the game server does not answer. A player's give-up (SendGiveUpToOthers, 110) is not handed on: the
+	// server answers the result (the other player wins).
 	const int GameStart = 34, FinishInitializeToMaster = 32, BeginBattleParameter = 10001, PvpGameResult = 10008,
-		PvpRematchSelected = 10012, ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198;
-	const int RematchChosen = 2;
+		PvpRematchSelected = 10012, ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198,
+		SendGiveUpToOthers = 110, FinishPlayStartCamera = 243, PlayPvPBattleStart = 244;
+	const int RematchChosen = 2, LoseGiveUp = 1, LoseDisconnect = 2;
 
-	static void PvpMaster(Room room, Peer peer, JsonObject content)
+	static Dictionary<int, JsonNode> Table(JsonObject content)
 	{
 		Dictionary<int, JsonNode> table = new Dictionary<int, JsonNode>();
 		foreach (JsonNode pair in content["v"].AsArray())
 		{
 			table[(int)pair[0]["v"]] = pair[1];
 		}
+		return table;
+	}
+
+	static int EventCode(JsonObject content)
+	{
+		JsonNode code;
+		return content != null && Table(content).TryGetValue(0, out code) ? (int)code["v"] : -1;
+	}
+
+	static void PvpMaster(Room room, Peer peer, JsonObject content)
+	{
+		Dictionary<int, JsonNode> table = Table(content);
 		switch ((int)table[0]["v"])
 		{
 			case FinishInitializeToMaster:
@@ -407,6 +428,14 @@ public static class PhotonServer
 				{
 					room.Ready.Clear();
 					PvpSend(room, GameStart, Typed("i", 0));
+				}
+				break;
+			case FinishPlayStartCamera:
+				room.Ready.Add(peer.Actor);
+				if (room.Players.All(p => room.Ready.Contains(p.Actor)))
+				{
+					room.Ready.Clear();
+					PvpSend(room, PlayPvPBattleStart);
 				}
 				break;
 			case ProvideJoinUserToMaster:
