@@ -119,6 +119,14 @@ public class UICamera : MonoBehaviour
 
 	static bool Reaches(GameObject target)
 	{
+		// A widget scaled to nothing (a window before it scales in) has no area to touch.
+		for (Transform t = target.transform; t != null; t = t.parent)
+		{
+			if (t.localScale == Vector3.zero)
+			{
+				return false;
+			}
+		}
 		Collider[] colliders = target.GetComponents<Collider>();
 		if (colliders.Length > 0)
 		{

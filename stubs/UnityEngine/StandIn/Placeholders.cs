@@ -8,8 +8,8 @@
 //   path : Type.field = value  a serialized value the prefab sets on that object's component of that Type (added
 //                              when missing; or an engine type's public property where it has no such field);
 //                              the object is the first of that path, made when missing.
-//                              `GameObject.layer = NAME` sets the object's layer by name, `GameObject.activeSelf =
-//                              false` saves it inactive; a value set on a script is told to it (OnValidate).
+//                              `GameObject.layer = NAME` sets the object's layer by name. A value set on a script is
+//                              told to it (OnValidate), as the editor's inspector does.
 // A value is read as the field's type: a number, true/false, an enum member's name, text, a vector as `x y z`, a
 // GameObject or component as the resource path of a prefab (loaded as Resources.Load does); an array or a list is its
 // elements split by `,`.
@@ -82,11 +82,6 @@ namespace UnityEngine.StandIn
 			if (t == typeof(GameObject) && name == "layer")
 			{
 				go.layer = LayerMask.NameToLayer(value);
-				return;
-			}
-			if (t == typeof(GameObject) && name == "activeSelf")
-			{
-				go.SetActive(bool.Parse(value));
 				return;
 			}
 			Component c = null;
