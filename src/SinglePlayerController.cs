@@ -521,6 +521,7 @@ public class SinglePlayerController : PlayerController
             case (int)BaseStatus.MoveToCenterForAttackCastle:
             case (int)BaseStatus.MoveToCenterForStay:
             case (int)BaseStatus.MoveToCenterForAttackEnemyHeartMachine:
+            case (int)BaseStatus.MoveToCenterForBuildHeartMachine:
             case (int)BaseStatus.MoveToCenterForChangedSide:
             {
                 // 移動回転.
@@ -1161,6 +1162,7 @@ public class SinglePlayerController : PlayerController
                 case (int)BaseStatus.Building:
                 case (int)BaseStatus.GoBackward:
                 case (int)Status.OPENING_PANDORA_BOX_SKILL:
+                case (int)BaseStatus.WaitForceMove:
                 {
                     if (queueType == TouchType.Double && ExistsRoot)
                     {
