@@ -7,14 +7,15 @@ using Xunit;
 // mid-way and resumed from the title, then given up.
 public class BattleTests
 {
-	// From the home to Market Street's party screen, the first character picked and confirmed, the first helper, and the
-	// last confirmation's Decision; returns the battle once it has started (its opening camera move done).
-	internal static SceneSingleBattle ToBattle(string dir)
+	// From the home (after atHome's steps there) to Market Street's party screen, the first character picked and confirmed,
+	// the first helper, and the last confirmation's Decision; returns the battle once it has started (its opening camera move).
+	internal static SceneSingleBattle ToBattle(string dir, System.Action atHome = null)
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
 		Play.ChooseEra(AgeType.Present);
 		Play.HomeFromTitle();
+		atHome?.Invoke();
 		Play.Tap("SelectStage");
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
 			&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);

@@ -2,7 +2,8 @@ using System.Text.Json;
 using Xunit;
 
 // The single battle's hits: the game deals damage from its attack clips' events (the clip data the asset server ships),
-// so the enemies that walk to the player's castle bring it down, and the lost battle offers to continue.
+// so the enemies that walk to the player's castle bring it down, and the lost battle offers to continue: paid in rubies,
+// the battle loads again; with too few, the ruby store.
 public class BattleWinTests
 {
 	[Fact]
@@ -37,6 +38,33 @@ public class BattleWinTests
 			Assert.Equal(rubies - price, user.GetProperty("FreeRuby").GetInt32() + user.GetProperty("ChargeRuby").GetInt32());
 			Assert.Equal(rubies - price, StaticGameVarbs.PlayerUserStatus.Ruby);
 			Assert.Equal(StaticGameVarbs.InBattleToken, user.GetProperty("Battle").GetProperty("Token").GetString());
+		});
+	}
+
+	// A user who spent the rubies (the store's two warehouse extensions) loses: the window shows the shortage text, and
+	// Continue opens the ruby store instead of continuing.
+	[Fact]
+	public void ALossWithTooFewRubiesOffersTheRubyStore()
+	{
+		Play.InTempDir("battleshort", dir =>
+		{
+			SceneSingleBattle battle = BattleTests.ToBattle(dir, () =>
+			{
+				Play.TapUntil("MainMenuAll/Ruby", s => s.StartsWith("scene SceneRuby  screen ScreenRuby"), 600);
+				Play.TapUntil("StockAddButton", s => s.Contains("Large warehouse"), 300);
+				Play.Tap("WarehouseList/Warehouse2", 100);
+				Play.TapUntil("StockAddButton", s => s.Contains("Warehouse +10"), 300);
+				Play.Tap("WarehouseList/Warehouse1", 100);
+				Play.TapUntil("BackAll/UIButton_Back", s => s.StartsWith(Play.Home), 600);
+			});
+			Assert.Equal(0, StaticGameVarbs.PlayerUserStatus.Ruby);
+			string screen = Play.StepUntil(s => s.Contains("ContinueButton"), 4800);
+			Assert.Contains("Text \"txt_continue_013\"", screen);
+			Assert.DoesNotContain("Ruby3Num", screen);
+			string store = Play.TapUntil("ContinueButton", s => s.Contains("AnchorRubyFrontWindow"), 300);
+			Assert.Contains("Product1", store);
+			Assert.Same(battle, Toolbox.Get<SceneManager>().CurrentScene);
+			Assert.Equal(StaticGameVarbs.InBattleToken, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Battle").GetProperty("Token").GetString());
 		});
 	}
 }
