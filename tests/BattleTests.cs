@@ -101,8 +101,71 @@ public class BattleTests
 // The first tutorial battle, from a first launch that does not skip it: its guide, the partner, and the guided move.
 public class TutorialBattleTests
 {
+	// The guide's text on the screen, or "" when none shows.
+	static string Guide(string screen)
+	{
+		int i = screen.IndexOf("ExplainAll \"");
+		return i < 0 ? "" : screen.Substring(i + 12, screen.IndexOf('"', i + 12) - i - 12);
+	}
+
+	static void TouchGrid(int x, int y)
+	{
+		BattleTests.TouchGround(x + 0.5f, -y - 0.5f);
+	}
+
+	// The battle screen's button of that part of a party member's slot.
+	static void TapMember(int player, string part)
+	{
+		ScreenBattle screen = Toolbox.Get<GarbezaScreenManager>().CurrentScreen as ScreenBattle;
+		Play.Tap("Character_0" + (screen.GetPlayerIndexWithEmpty(player - 1) + 1) + "/CharaBase/" + part);
+	}
+
+	// Does what the guide asks: a touch on the grid, enemy or castle it marks, a swipe, a summon; once a lesson's last
+	// guide has been followed, the enemy castle.
+	static void FollowGuide(SceneTutorialBattleBase battle, string guide, bool again)
+	{
+		GameObject enemy;
+		switch (again && (guide == "TutorialDirection106" || guide == "TutorialDirection204") ? "" : guide)
+		{
+			case "TutorialDirection101": TouchGrid(6, 2); break;
+			case "TutorialDirection102": case "TutorialDirection105": case "TutorialDirection208": case "TutorialDirection210":
+				enemy = battle.Get<EnemyManager>().GetEnemy(guide == "TutorialDirection102" ? 1 : guide == "TutorialDirection105" ? 2 : 3);
+				if (enemy != null) BattleTests.TouchGround(enemy.transform.position.x, enemy.transform.position.z);
+				break;
+			case "TutorialDirection103": Assert.StartsWith("dragged", Player.Drag(900, 300, 300, 400, "PlayerMoveRect")); break;
+			case "TutorialDirection104": case "TutorialDirection202": TapMember(1, "UnitIconAll/UnitIcon"); break;
+			// Away from the enemy it fights: a double tap.
+			case "TutorialDirection209": TouchGrid(3, 2); TouchGrid(3, 2); break;
+			case "TutorialDirection201": TouchGrid(5, 9); break;
+			case "TutorialDirection203": case "TutorialDirection204": TouchGrid(16, 2); break;
+			default: TouchGrid(18, 7); break;
+		}
+	}
+
+	// Plays the tutorial battle on screen by its guides to its win, and goes on from the win.
+	static void PlayLesson()
+	{
+		SceneTutorialBattleBase battle = Toolbox.Get<SceneManager>().CurrentScene as SceneTutorialBattleBase;
+		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
+		string last = null;
+		// Between the guides the lesson's stories play (ConversationEvent).
+		for (int f = 0, same = 0; f < 9000 && (battle.GetGameState() == GameStatus.Battle || battle.GetGameState() == GameStatus.ConversationEvent);
+			f += 30, Player.Step(30))
+		{
+			string guide = Guide(Player.Screen());
+			if (battle.GetGameState() == GameStatus.Battle && (guide != last || ++same == 10))
+			{
+				FollowGuide(battle, guide, guide == last);
+				last = guide;
+				same = 0;
+			}
+		}
+		Play.StepUntil(s => s.Contains("NextPhaseButton [button]"), 900);
+		Play.TapUntil("NextPhaseButton", s => s.StartsWith("scene SceneTutorial  screen ScreenTutorial"), 3000);
+	}
+
 	[Fact]
-	public void TheFirstTutorialBattleLoadsAndItsGuidedMoveGoesOn()
+	public void AFirstLaunchThatDoesNotSkipPlaysTheTutorialBattlesToTheirWins()
 	{
 		Play.InTempDir("tutorialbattle", dir =>
 		{
@@ -121,11 +184,16 @@ public class TutorialBattleTests
 			Assert.Contains("ExplainAll \"TutorialDirection101\"", guide);
 			Assert.Equal(GameConst.BattleTutorial1, StaticGameVarbs.BattleInObjects.Quest.Id);
 			Assert.Equal("cha_f_001", StaticGameVarbs.BattleInObjects.Tutorial.PartnerCharaModelId);
+			PlayLesson();
+			Player.Step(100);
+			Assert.Equal(Tutorial.Progress.BattleHeartMachine, PlayerPreference.TutorialProgress);
 
-			// The guide marks grid (6, 2): a touch there moves the character, and the guide goes on to the enemy.
-			BattleTests.TouchGround(6.5f, -2.5f);
-			string next = Play.StepUntil(s => s.Contains("ExplainAll \"TutorialDirection102\""), 3000);
-			Assert.Contains("ExplainAll \"TutorialDirection102\"", next);
+			// The second: heart machines.
+			Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle"), 3000);
+			Assert.Equal(GameConst.BattleTutorial2, StaticGameVarbs.BattleInObjects.Quest.Id);
+			PlayLesson();
+			Player.Step(100);
+			Assert.Equal(Tutorial.Progress.BattleMultipleOperation, PlayerPreference.TutorialProgress);
 		});
 	}
 }
