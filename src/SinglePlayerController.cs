@@ -521,6 +521,7 @@ public class SinglePlayerController : PlayerController
             case (int)BaseStatus.MoveToCenterForAttackCastle:
             case (int)BaseStatus.MoveToCenterForStay:
             case (int)BaseStatus.MoveToCenterForAttackEnemyHeartMachine:
+            case (int)BaseStatus.MoveToCenterForBuildHeartMachine:
             case (int)BaseStatus.MoveToCenterForChangedSide:
             {
                 // 移動回転.

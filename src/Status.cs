@@ -7,8 +7,8 @@ public static class Status
 {
 	public const int Start = BaseStatus.Idle;
 	public const int Wait = BaseStatus.Idle;
-	public const int OPENING_SKILL = BaseStatus.OpenSkill;
-	public const int DOING_SKILL = BaseStatus.SkillWait;
+	public const int OPENING_SKILL = BaseStatus.SkillWait;
+	public const int DOING_SKILL = BaseStatus.OpenSkill;
 	public const int OPENING_PANDORA_BOX_SKILL = BaseStatus.OpenPandoraBox;
 	public const int LOSE_READY = 100;
 	public const int ATTACK_ENEMY_INIT_FINISHED_BY_CUT_IN = 101;

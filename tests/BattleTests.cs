@@ -96,6 +96,48 @@ public class BattleTests
 			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
 		});
 	}
+
+	[Fact]
+	public void AHeartBuildAndASkillTakeEffectAndTheEnemyActs()
+	{
+		Play.InTempDir("battleskill", dir =>
+		{
+			SceneSingleBattle battle = ToBattle(dir);
+			PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
+			EnemyManager enemies = battle.Get<EnemyManager>();
+			EnemysHeartMachineManager enemyMachines = battle.Get<EnemysHeartMachineManager>();
+			int enemyMachinesAtStart = enemyMachines.GetHeartMachinesCount();
+
+			// Next to the stray heart at grid (9, 5), a touch on it builds a heart machine there for the heart cost.
+			TouchGround(8.5f, -5.5f);
+			Play.StepUntil(s => first.transform.position.x > 8f && first.GetStatus() == BaseStatus.Idle, 300, 10);
+			PlayerHeartMachineManager machines = battle.Get<PlayerHeartMachineManager>();
+			PlayerHeartManager hearts = battle.Get<PlayerHeartManager>();
+			int heartsBefore = hearts.GetCurrentHeart();
+			TouchGround(9.5f, -5.5f);
+			Player.Step(10);
+			Assert.Equal(BaseStatus.Building, first.GetStatus());
+			Assert.True(hearts.GetCurrentHeart() <= heartsBefore - StaticGameVarbs.BattleInObjects.Player.Heart.BuildCost + 1);
+			HeartMachineParameter built = machines.GetHeartMachineParameter(machines.GetHeartMachinesIdOnGridPosition(new Point(9, 5)));
+			Play.StepUntil(s => built.BuildState == HeartMachineController.State.Completed, 600, 10);
+			Assert.Equal(HeartMachineController.State.Completed, built.BuildState);
+			Assert.Equal(BaseStatus.Idle, first.GetStatus());
+
+			// The enemy acts on its thinking: its characters left their castle's side and it built a heart machine.
+			Assert.All(enemies.GetEnemyControllerDictionary().Values, e => Assert.True(e.transform.position.x < 21f));
+			Assert.True(enemyMachines.GetHeartMachinesCount() > enemyMachinesAtStart);
+
+			// A swipe on the character's icon opens its skill (Skill 1: 100 damage on every enemy); its clip's events
+			// deal it, and once the clip has played the character goes on.
+			EnemyController[] targets = enemies.GetEnemyControllerDictionary().Values.ToArray();
+			Assert.Equal(2, targets.Length);
+			Assert.StartsWith("dragged", Player.Drag("Character_01/CharaBase/CharIconAll/CharIcon", 0f, 200f));
+			Assert.Equal(BaseStatus.OpenSkill, first.GetStatus());
+			Play.StepUntil(s => first.GetStatus() != BaseStatus.OpenSkill, 300, 10);
+			Assert.Equal(BaseStatus.Idle, first.GetStatus());
+			Assert.All(targets, e => Assert.True(e.isDead()));
+		});
+	}
 }
 
 // The first tutorial battle, from a first launch that does not skip it: its guide, the partner, and the guided move.

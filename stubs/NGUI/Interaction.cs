@@ -95,6 +95,38 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
+	/// A drag on target, as a finger moving on it does: OnPress(true), OnDrag(delta), then held while held runs (the
+	/// frames the finger stays down), then OnPress(false) and no click. False, and nothing sent, where a tap would not reach.
+	/// </summary>
+	public static bool Drag(GameObject target, Vector2 delta, System.Action held)
+	{
+		if (target == null || !target.activeInHierarchy || !Reaches(target))
+		{
+			return false;
+		}
+		currentTouch = new MouseOrTouch();
+		currentTouch.current = target;
+		try
+		{
+			mPressed = target;
+			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
+			target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+			held();
+			mPressed = null;
+			if (target != null)
+			{
+				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
+			}
+		}
+		finally
+		{
+			mPressed = null;
+			currentTouch = null;
+		}
+		return true;
+	}
+
+	/// <summary>
 	/// Types text into the UIInput on target (or below it): its value becomes the text, raising
 	/// onChange, then it is submitted, raising onSubmit, as pressing return does. With no UIInput there,
 	/// the text goes to the on-screen keyboard the game opened, if one is open.

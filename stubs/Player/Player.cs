@@ -104,10 +104,15 @@ public static class Player
 				float x, y;
 				return xy.Length < 2 || !float.TryParse(xy[0], out x) || !float.TryParse(xy[1], out y) ? "usage: touch X Y [NAME]\n"
 					: Touch(x, y, xy.Length > 2 ? xy[2] : null) + "\n";
+			case "drag":
+				string[] d = parts.Length > 2 ? parts[2].Split(' ') : new string[0];
+				float dx, dy;
+				return d.Length < 2 || !float.TryParse(d[0], out dx) || !float.TryParse(d[1], out dy) ? "usage: drag NAME DX DY\n"
+					: Drag(parts[1], dx, dy) + "\n";
 			case "type":
 				return parts.Length < 2 ? "usage: type NAME TEXT\n" : TypeText(parts[1], parts.Length > 2 ? parts[2] : "") + "\n";
 			default:
-				return "commands: step N | tap NAME | touch X Y [NAME] | type NAME TEXT | screen | quit\n";
+				return "commands: step N | tap NAME | touch X Y [NAME] | drag NAME DX DY | type NAME TEXT | screen | quit\n";
 		}
 	}
 
@@ -279,6 +284,17 @@ public static class Player
 		{
 			Input.Release();
 		}
+	}
+
+	// A finger put down on that object and moved by (dx, dy) pixels, held for one frame, then lifted (a swipe).
+	public static string Drag(string name, float dx, float dy)
+	{
+		GameObject go = GameObject.Find(name);
+		if (go == null)
+		{
+			return "no active object " + name;
+		}
+		return UICamera.Drag(go, new Vector2(dx, dy), () => Step(1)) ? "dragged " + PathOf(go) : "drag did not reach " + PathOf(go);
 	}
 
 	public static string TypeText(string name, string text)

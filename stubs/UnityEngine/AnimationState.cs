@@ -17,6 +17,12 @@ namespace UnityEngine
 			wrapMode = clip != null ? clip.wrapMode : WrapMode.Default;
 		}
 
+		// The same clip's state on a copy of its Animation (not playing).
+		internal AnimationState Copy()
+		{
+			return new AnimationState(clip, name) { wrapMode = wrapMode, speed = speed, layer = layer };
+		}
+
 		public AnimationClip clip { get; private set; }
 		public string name { get; set; }
 		public float speed { get; set; } = 1f;

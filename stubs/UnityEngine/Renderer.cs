@@ -15,14 +15,14 @@ namespace UnityEngine
 		public Vector4 lightmapScaleOffset { get; set; } = new Vector4(1f, 1f, 0f, 0f);
 		public Bounds bounds { get { return new Bounds(transform.position, Vector3.zero); } }
 
-		// A placeholder renderer holds one blank material, as the asset would have.
+		// A placeholder renderer holds one blank material with a blank shader, as the asset would have.
 		public Material[] sharedMaterials
 		{
 			get
 			{
 				if (m_materials == null)
 				{
-					m_materials = new Material[] { new Material((Shader)null) };
+					m_materials = new Material[] { new Material(Shader.Find("")) };
 				}
 				return (Material[])m_materials.Clone();
 			}

@@ -93,6 +93,8 @@ namespace UnityEngine.StandIn
 						Object o = v as Object;
 						Object mapped;
 						if (o != null && map.TryGetValue(o, out mapped)) v = mapped;
+						// An Animation's clone plays its clips on states of its own.
+						if (v is List<AnimationState>) v = ((List<AnimationState>)v).ConvertAll(s => s.Copy());
 						f.SetValue(to, v);
 						continue;
 					}
