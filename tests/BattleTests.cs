@@ -131,7 +131,7 @@ public class BattleTests
 			// deal it, and once the clip has played the character goes on.
 			EnemyController[] targets = enemies.GetEnemyControllerDictionary().Values.ToArray();
 			Assert.Equal(2, targets.Length);
-			Assert.StartsWith("dragged", Player.Drag("Character_01/CharaBase/CharIconAll/CharIcon", 0f, 200f));
+			Assert.StartsWith("dragged", Player.Drag(100f, 100f, 100f, 300f, "Character_01/CharaBase/CharIconAll/CharIcon"));
 			Assert.Equal(BaseStatus.OpenSkill, first.GetStatus());
 			Play.StepUntil(s => first.GetStatus() != BaseStatus.OpenSkill, 300, 10);
 			Assert.Equal(BaseStatus.Idle, first.GetStatus());

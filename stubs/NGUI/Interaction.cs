@@ -95,35 +95,27 @@ public class UICamera : MonoBehaviour
 	}
 
 	/// <summary>
-	/// A drag on target, as a finger moving on it does: OnPress(true), OnDrag(delta), then held while held runs (the
-	/// frames the finger stays down), then OnPress(false) and no click. False, and nothing sent, where a tap would not reach.
+	/// A finger held down on target (OnPress(true)) or lifted from it (OnPress(false), no click: a drag's release); a
+	/// press reaches the object as a tap does (false when it does not).
 	/// </summary>
-	public static bool Drag(GameObject target, Vector2 delta, System.Action held)
+	public static bool Press(GameObject target, bool down)
 	{
-		if (target == null || !target.activeInHierarchy || !Reaches(target))
+		if (target == null || (down && (!target.activeInHierarchy || !Reaches(target))))
 		{
 			return false;
 		}
-		currentTouch = new MouseOrTouch();
-		currentTouch.current = target;
-		try
-		{
-			mPressed = target;
-			target.SendMessage("OnPress", true, SendMessageOptions.DontRequireReceiver);
-			target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
-			held();
-			mPressed = null;
-			if (target != null)
-			{
-				target.SendMessage("OnPress", false, SendMessageOptions.DontRequireReceiver);
-			}
-		}
-		finally
-		{
-			mPressed = null;
-			currentTouch = null;
-		}
+		mPressed = down ? target : null;
+		target.SendMessage("OnPress", down, SendMessageOptions.DontRequireReceiver);
 		return true;
+	}
+
+	/// <summary>The held finger moved by delta (pixels) over target: OnDrag(delta).</summary>
+	public static void Drag(GameObject target, Vector2 delta)
+	{
+		if (target != null)
+		{
+			target.SendMessage("OnDrag", delta, SendMessageOptions.DontRequireReceiver);
+		}
 	}
 
 	/// <summary>
