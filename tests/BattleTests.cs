@@ -117,13 +117,16 @@ public class BattleTests
 			TouchGround(9.5f, -5.5f);
 			Player.Step(10);
 			Assert.Equal(BaseStatus.Building, first.GetStatus());
-			Assert.True(hearts.GetCurrentHeart() <= heartsBefore - StaticGameVarbs.BattleInObjects.Player.Heart.BuildCost + 1);
+			// The cost is spent (less what the machines made meanwhile).
+			int cost = StaticGameVarbs.BattleInObjects.Player.Heart.BuildCost;
+			Assert.InRange(heartsBefore - hearts.GetCurrentHeart(), cost - 10, cost);
 			HeartMachineParameter built = machines.GetHeartMachineParameter(machines.GetHeartMachinesIdOnGridPosition(new Point(9, 5)));
 			Play.StepUntil(s => built.BuildState == HeartMachineController.State.Completed, 600, 10);
 			Assert.Equal(HeartMachineController.State.Completed, built.BuildState);
 			Assert.Equal(BaseStatus.Idle, first.GetStatus());
 
-			// The enemy acts on its thinking: its characters left their castle's side and it built a heart machine.
+			// The enemy acts on its thinking: its characters left their castle's side, and it set up a heart machine of
+			// its own.
 			Assert.All(enemies.GetEnemyControllerDictionary().Values, e => Assert.True(e.transform.position.x < 21f));
 			Assert.True(enemyMachines.GetHeartMachinesCount() > enemyMachinesAtStart);
 
