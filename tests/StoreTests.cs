@@ -1,10 +1,12 @@
 using System.Text.Json;
+using UnityEngine;
 using Xunit;
 
 // The ruby store, in-process from the home: the product list, from the header's "+" and the store (its purchase ends
 // unpaid at the billing stand-in), the warehouse extensions and the stamina recovery, charged from the rubies the server
 // keeps and kept after a relaunch;
-// purchase data the server cannot verify, and an extension the user cannot pay for, get the game's error dialog.
+// purchase data the server cannot verify, and an extension the user cannot pay for, get the game's error dialog; a stamina
+// shortage on a quest opens the same stamina recovery.
 public class StoreTests
 {
 	const string Ruby = "scene SceneRuby  screen ScreenRuby";
@@ -89,6 +91,52 @@ public class StoreTests
 			Assert.Equal(id, PlayerPreference.PushNotifyToken);
 			Player.Step(30);
 			Assert.Equal(id, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("PushToken").GetString());
+		});
+	}
+
+	// J17: a quest whose stamina cost is more than the user has opens the header's stamina recovery window; its Yes pays
+	// the rubies (staminaRuby) and the quest then opens. The user starts with no stamina: the server's record is set
+	// between two launches, since playing it down would take five battles of Market Street (20 stamina, 4 a battle).
+	[Fact]
+	public void AStaminaShortageOnAQuestOpensTheStaminaRecovery()
+	{
+		Play.InTempDir("stamina", dir =>
+		{
+			Play.AtTitle(dir);
+			Play.ReturningPlayer();
+			Play.ChooseEra(AgeType.Present);
+			string wosid = PlayerPreference.WoSID;
+			Player.Stop();
+			string file = System.IO.Path.Combine(dir, "serverdata", "users.json");
+			System.Text.Json.Nodes.JsonNode users = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
+			foreach (System.Text.Json.Nodes.JsonNode u in users.AsArray())
+			{
+				if ((string)u["WoSID"] == wosid)
+				{
+					u["Stamina"] = 0;
+					u["StaminaAt"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
+				}
+			}
+			System.IO.File.WriteAllText(file, users.ToJsonString());
+			Play.AtTitle(dir);
+			Play.ReturningPlayer();
+			Player.Step(60);
+			Play.HomeFromTitle();
+			int ruby = StaticGameVarbs.PlayerUserStatus.Ruby;
+
+			Play.Tap("SelectStage");
+			Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
+				&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
+			Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
+			string shortage = Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("AnchorWarehouseTopWindow") && s.Contains("UIButton_Yes"), 600);
+			// The recovery window with its price (serviceStatus staminaRubyPrice), and not the play-mode choice.
+			Assert.Contains("MessageLabel \"5\"", shortage.Substring(shortage.IndexOf("AnchorWarehouseTopWindow")));
+			Assert.DoesNotContain("SoloMultiMessegeBox", shortage);
+			Play.Tap("AnchorWarehouseTopWindow/UIButton_Yes", 100);
+			Assert.Equal(ruby - 5, StaticGameVarbs.PlayerUserStatus.Ruby);
+			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, StaticGameVarbs.PlayerUserStatus.NowStamina);
+			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, Play.ServerUser(dir, wosid).GetProperty("Stamina").GetInt32());
+			Assert.Contains("SoloMultiMessegeBox", Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200));
 		});
 	}
 }
