@@ -12,7 +12,7 @@ public class MultiTests
 	// Co-op (J12): the host opens a room for a quest (SelectStage → Multi → party → room), the guest finds it from the
 	// home (MultiSelectCharacter → party → SceneMultiParticipation) and joins; both see both in the room's slots; the
 	// host starts and both enter SceneMultiBattle, where the guest's summon and move act on the host, and the enemies
-	// act on both until the battle is lost on both.
+	// act on both until the battle is lost on both, and the host's give-up ends it on both.
 	[Fact]
 	public void CoopHostOpensARoomAGuestJoinsAndTheyBattleTogether()
 	{
@@ -107,6 +107,22 @@ public class MultiTests
 				Assert.Equal(0, castle.GetCurrentHp());
 				Assert.True(PhotonManager.Instance.IsAllGuestLoseGame());
 				Assert.Contains("PlayerNum \"0\"", guest.Run("screen"));
+
+				// The master gives up: each side ends its battle on the server (battleLose) and leaves it, the host to the
+				// stage select, the guest home.
+				Play.Tap("GiveupButton");
+				string guestHome = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 900);
+				Assert.StartsWith(Play.Home, guestHome);
+				Assert.StartsWith("scene SceneSelectStage", Player.Screen());
+				using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
+				{
+					Assert.Equal(2, users.RootElement.GetArrayLength());
+					foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
+					{
+						Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
+						Assert.Equal(1, u.GetProperty("SoloBattles").GetInt32());
+					}
+				}
 			}
 			// The next test's game starts with no Photon connection, as a new process would.
 			PhotonManager.Instance.Disconnect();
