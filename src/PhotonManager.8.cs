@@ -1039,6 +1039,17 @@ public partial class PhotonManager
                 break;
 
             // Hearts and messages.
+            case MultiBattleEventCode.GainPlayerHeartToMaster:
+                SendGainPlayerHeartEventToOthers(I(1), I(2));
+                goto case MultiBattleEventCode.GainPlayerHeartToOthers;
+            case MultiBattleEventCode.GainPlayerHeartToOthers:
+                if (battle != null)
+                    battle.Get<PlayerHeartManager>().PlusHeart(I(2));
+                break;
+            case MultiBattleEventCode.OpenSkillToAll:
+                if (Player(I(1)) != null)
+                    player.MultiOpenSkill(SplitIds(S(2)).Select(int.Parse).ToList(), (SkillTarget)I(3));
+                break;
             case MultiBattleEventCode.SyncHeartNumToAll:
             case MultiBattleEventCode.SyncHeartNumToOthers:
                 if (battle != null)
