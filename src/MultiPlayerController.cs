@@ -1662,7 +1662,7 @@ public class MultiPlayerController : PlayerController
 	
 	private void SendUpdateTrailTargetEvent( Point goal, Vector3 position )
 	{
-		photonManager.SendUpdateTrailTargetEvent( myNo, goal.x, goal.y, position.x, position.z );
+		photonManager.SendUpdateTrailTargetEvent( myNo, goal.x, goal.y, position.x, position.z, myParameter.GetTargetEnemyNo() );
 	}
 	
 	private void SendDeadEvent()

@@ -634,9 +634,10 @@ public partial class PhotonManager
 
     private void ProcMultiBattleEvent(MultiBattleEventCode code, Hashtable param, int senderId, string logContent)
     {
-        // In PvP another player's event is first turned to this client's point of view.
-        if (ManagePlayType == PlayType.MultiPvp && senderId != GetID())
-            PvpMultiBattleSharedLogic.FlipEvent(senderId, ref code, param);
+        // In PvP the other player's event is first turned to this client's point of view. Each side tells its own
+        // units as Player (the side its events end with), so the other's event is flipped as the flip's actor 2's.
+        if (ManagePlayType == PlayType.MultiPvp && senderId != GetID() && senderId != masterClientId)
+            PvpMultiBattleSharedLogic.FlipEvent(2, ref code, param);
         PhotonReceiveLog(code, logContent, senderId, string.Empty, "マルチバトルイベントを受信しました。");
 
         Func<int, int> I = k => Convert.ToInt32(param[(byte)k]);

@@ -351,6 +351,8 @@ public partial class PhotonManager
 		{
 			data.Add((byte)(i + 2) , param[i]);
 		}
+		// In PvP an event ends with its sender's side, its own units being Player; the receiver's flip reads it.
+		if (m_ManagePlayType == PlayType.MultiPvp) data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
 
 		//使用者決定
 		RaiseEventOptions options = new RaiseEventOptions();
@@ -376,6 +378,7 @@ public partial class PhotonManager
 		{
 			data.Add((byte)(i + 2), param[i]);
 		}
+		if (m_ManagePlayType == PlayType.MultiPvp) data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
 
 		//使用者決定
 		RaiseEventOptions options = new RaiseEventOptions();
@@ -707,7 +710,7 @@ public partial class PhotonManager
 	}
 	
 	//追跡先更新イベント送信（対象の敵が死亡し、追跡先が変わった場合に送られる。）
-	public void SendUpdateTrailTargetEvent( int fromNo , int goalX , int goalY , float posX , float posZ )
+	public void SendUpdateTrailTargetEvent( int fromNo , int goalX , int goalY , float posX , float posZ , int targetNo )
 	{
 		//処理内容
 		string contentLog = "キャラNo:" + fromNo + " " + GetPointLogString( "更新追跡先" , goalX , goalY ) + " " + GetVectorLogString( "現在位置" , posX , posZ );
@@ -717,7 +720,7 @@ public partial class PhotonManager
 			PhotonManager.MultiBattleEventCode.UpdateTrailTarget,
 			PhotonManager.SendEventReceiver.Others,
 			debugLog ,
-			fromNo , goalX , goalY , posX , posZ );
+			fromNo , goalX , goalY , posX , posZ , targetNo );
 	}
 	
 	//WaitStartTrailEvent送信

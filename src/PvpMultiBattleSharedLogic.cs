@@ -83,7 +83,7 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuildStrayHeartToOthers:
 		{
-			bool flag4 = isOpponentSide(8);
+			bool flag4 = isOpponentSide(7);
 			if (flag4)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyBuildStrayHeartToOthers;
