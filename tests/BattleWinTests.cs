@@ -59,9 +59,15 @@ public class BattleWinTests
 			Assert.Contains("Name \"Swordsman\"", result);
 			Assert.Contains("Name \"Archer\"", result);
 			Assert.Equal(1, StaticGameVarbs.ResultsInfo.RewardStars.WinStar);
-			// A tap skips each step; then the level-up: the character's and the castle's EXP and new level.
+			// A tap skips each step; the drop is new to this user (newGetList): its chest opens on its detail, the weapon
+			// and its unit, which goes out again.
 			string input = "AnchorResultFront/AnchorCenter/UIScaler/Input";
-			string levelUp = result;
+			string detail = result;
+			for (int i = 0; i < 4 && !detail.Contains("WeaponName \"Steel Sword\""); i++) detail = Play.TapUntil(input, s => s.Contains("WeaponName \"Steel Sword\""), 90);
+			Assert.Contains("UnitName \"Sword unit\"", detail);
+			Assert.Equal("uni_s_001", (Toolbox.Get<SceneManager>().CurrentScene as SceneResult).NewItemModelList[0].UnitModel.name);
+			// Then the level-up: the character's and the castle's EXP and new level.
+			string levelUp = Play.TapUntil(input, s => !s.Contains("WeaponUnitStatusAll"), 300);
 			for (int i = 0; i < 6 && !levelUp.Contains("AnchorLevelUp"); i++) levelUp = Play.TapUntil(input, s => s.Contains("AnchorLevelUp"), 90);
 			levelUp = Play.StepUntil(s => s.Contains("EXPNum \"120/250\""), 600);
 			Assert.Contains("Name \"Swordsman\"", levelUp);
