@@ -58,6 +58,8 @@ public class MultiTests
 					guest.Run("tap Confirm");
 					rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 300);
 				}
+				// The lobby's room list comes over Photon, in real time: under load it may come after the screen.
+				rooms = guest.Until(s => s.Contains("MultiRoom_001"), 900);
 				Assert.Contains("QuestName \"Market Street\"", rooms);
 
 				// The guest joins: both rooms show both players.
