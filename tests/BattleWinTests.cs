@@ -41,10 +41,10 @@ public class BattleWinTests
 		});
 	}
 
-	// A user who spent the rubies (the store's two warehouse extensions) loses: the window shows the shortage text, and
-	// Continue opens the ruby store instead of continuing.
+	// A user who spent the rubies (the store's two warehouse extensions) loses: the window shows the shortage text,
+	// Continue opens the ruby store instead of continuing, and the window's Give up ends the battle.
 	[Fact]
-	public void ALossWithTooFewRubiesOffersTheRubyStore()
+	public void ALossWithTooFewRubiesOffersTheRubyStoreAndGivingUpEndsIt()
 	{
 		Play.InTempDir("battleshort", dir =>
 		{
@@ -65,6 +65,10 @@ public class BattleWinTests
 			Assert.Contains("Product1", store);
 			Assert.Same(battle, Toolbox.Get<SceneManager>().CurrentScene);
 			Assert.Equal(StaticGameVarbs.InBattleToken, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Battle").GetProperty("Token").GetString());
+			// The store closed, the window is back; its Give up ends the battle (battleLose) and goes to the stage select.
+			Play.TapUntil("AnchorRubyFrontWindow/UIButton_Close", s => s.Contains("GiveupButton"), 300);
+			Assert.StartsWith("scene SceneSelectStage", Play.TapUntil("GiveupButton", s => s.StartsWith("scene SceneSelectStage"), 3000));
+			Assert.Equal(JsonValueKind.Null, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Battle").ValueKind);
 		});
 	}
 }
