@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using UnityEngine;
@@ -120,24 +121,55 @@ public class TutorialBattleTests
 		Play.Tap("Character_0" + (screen.GetPlayerIndexWithEmpty(player - 1) + 1) + "/CharaBase/" + part);
 	}
 
-	// Does what the guide asks: a touch on the grid, enemy or castle it marks, a swipe, a summon; once a lesson's last
-	// guide has been followed, the enemy castle.
+	// The enemy each guide marks ("... enemy": the one the last lesson asks to defeat).
+	static readonly Dictionary<string, int> GuideEnemy = new Dictionary<string, int> { { "TutorialDirection102", 1 }, { "TutorialDirection105", 2 },
+		{ "TutorialDirection208", 3 }, { "TutorialDirection210", 3 }, { "TutorialDirection307", 1 }, { "TutorialDirection402", 1 },
+		{ "TutorialDirection406 enemy", 2 } };
+
+	// Does what the guide asks: a touch on the grid or enemy it marks, a swipe, a summon, a change of character, a skill,
+	// an order to all; once a lesson's last guide has been followed (again), a touch on the enemy castle.
 	static void FollowGuide(SceneTutorialBattleBase battle, string guide, bool again)
 	{
-		GameObject enemy;
-		switch (again && (guide == "TutorialDirection106" || guide == "TutorialDirection204") ? "" : guide)
+		// The last lesson's point is on the way to the enemy that it asks to defeat.
+		if (again && guide == "TutorialDirection406")
+		{
+			guide = "TutorialDirection406 enemy";
+		}
+		if (GuideEnemy.ContainsKey(guide))
+		{
+			GameObject enemy = battle.Get<EnemyManager>().GetEnemy(GuideEnemy[guide]);
+			if (enemy != null)
+			{
+				BattleTests.TouchGround(enemy.transform.position.x, enemy.transform.position.z);
+				return;
+			}
+			again = true;
+		}
+		switch (again && (guide == "TutorialDirection106" || guide == "TutorialDirection204" || guide == "TutorialDirection310"
+			|| guide == "TutorialDirection406 enemy") ? "" : guide)
 		{
 			case "TutorialDirection101": TouchGrid(6, 2); break;
-			case "TutorialDirection102": case "TutorialDirection105": case "TutorialDirection208": case "TutorialDirection210":
-				enemy = battle.Get<EnemyManager>().GetEnemy(guide == "TutorialDirection102" ? 1 : guide == "TutorialDirection105" ? 2 : 3);
-				if (enemy != null) BattleTests.TouchGround(enemy.transform.position.x, enemy.transform.position.z);
-				break;
 			case "TutorialDirection103": Assert.StartsWith("dragged", Player.Drag(900, 300, 300, 400, "PlayerMoveRect")); break;
-			case "TutorialDirection104": case "TutorialDirection202": TapMember(1, "UnitIconAll/UnitIcon"); break;
+			case "TutorialDirection104": case "TutorialDirection202": case "TutorialDirection401": TapMember(1, "UnitIconAll/UnitIcon"); break;
+			case "TutorialDirection305": case "TutorialDirection405": TapMember(2, "UnitIconAll/UnitIcon"); break;
 			// Away from the enemy it fights: a double tap.
 			case "TutorialDirection209": TouchGrid(3, 2); TouchGrid(3, 2); break;
 			case "TutorialDirection201": TouchGrid(5, 9); break;
 			case "TutorialDirection203": case "TutorialDirection204": TouchGrid(16, 2); break;
+			case "TutorialDirection301": case "TutorialDirection306": TapMember(2, "CharIconAll/CharIcon"); break;
+			case "TutorialDirection303": TapMember(1, "CharIconAll/CharIcon"); break;
+			case "TutorialDirection302": TouchGrid(4, 14); break;
+			case "TutorialDirection304": TouchGrid(3, 13); break;
+			// A skill opens by a drag on the character's icon.
+			case "TutorialDirection308":
+				ScreenBattle screen = Toolbox.Get<GarbezaScreenManager>().CurrentScreen as ScreenBattle;
+				Assert.StartsWith("dragged", Player.Drag(100, 100, 100, 400, "Character_0" + (screen.GetPlayerIndexWithEmpty(
+					battle.Get<PlayerManager>().GetCurrentPlayerNo() - 1) + 1) + "/CharaBase/CharIconAll/CharIcon"));
+				break;
+			case "TutorialDirection309": Play.Tap("MsgBaseBtnAll/MsgBaseBtn"); break;
+			case "TutorialDirection310": TouchGrid(7, 11); break;
+			case "TutorialDirection404": Play.Tap("DamageIcon/Player2/BodyAll"); break;
+			case "TutorialDirection406": TouchGrid(7, 8); break;
 			default: TouchGrid(18, 7); break;
 		}
 	}
@@ -165,7 +197,7 @@ public class TutorialBattleTests
 	}
 
 	[Fact]
-	public void AFirstLaunchThatDoesNotSkipPlaysTheTutorialBattlesToTheirWins()
+	public void AFirstLaunchThatDoesNotSkipPlaysTheFourTutorialBattlesToTheEraChoice()
 	{
 		Play.InTempDir("tutorialbattle", dir =>
 		{
@@ -188,12 +220,17 @@ public class TutorialBattleTests
 			Player.Step(100);
 			Assert.Equal(Tutorial.Progress.BattleHeartMachine, PlayerPreference.TutorialProgress);
 
-			// The second: heart machines.
-			Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle"), 3000);
-			Assert.Equal(GameConst.BattleTutorial2, StaticGameVarbs.BattleInObjects.Quest.Id);
-			PlayLesson();
-			Player.Step(100);
-			Assert.Equal(Tutorial.Progress.BattleMultipleOperation, PlayerPreference.TutorialProgress);
+			// The second to fourth: heart machines, two characters with skills and orders, units of another kind; the last
+			// win ends the tutorial's battles (its closing story) on the era choice.
+			for (int lesson = 2; lesson <= 4; lesson++)
+			{
+				Player.Step(100);
+				Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle"), 3000);
+				Assert.Equal(GameConst.BattleTutorial1 + lesson - 1, StaticGameVarbs.BattleInObjects.Quest.Id);
+				PlayLesson();
+			}
+			Assert.StartsWith("scene SceneSelectAge", Play.StepUntil("scene SceneSelectAge", 1500));
+			Assert.Equal(Tutorial.Progress.SelectAge, PlayerPreference.TutorialProgress);
 		});
 	}
 }
