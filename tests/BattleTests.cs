@@ -174,8 +174,8 @@ public class TutorialBattleTests
 		}
 	}
 
-	// Plays the tutorial battle on screen by its guides to its win, and goes on from the win.
-	static void PlayLesson()
+	// Plays the tutorial battle on screen by its guides to its win, and goes on from the win (to the scene named).
+	static void PlayLesson(string next = "scene SceneTutorial  screen ScreenTutorial")
 	{
 		SceneTutorialBattleBase battle = Toolbox.Get<SceneManager>().CurrentScene as SceneTutorialBattleBase;
 		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
@@ -193,7 +193,7 @@ public class TutorialBattleTests
 			}
 		}
 		Play.StepUntil(s => s.Contains("NextPhaseButton [button]"), 900);
-		Play.TapUntil("NextPhaseButton", s => s.StartsWith("scene SceneTutorial  screen ScreenTutorial"), 3000);
+		Assert.StartsWith(next, Play.TapUntil("NextPhaseButton", s => s.StartsWith(next), 3000));
 	}
 
 	[Fact]
@@ -231,6 +231,33 @@ public class TutorialBattleTests
 			}
 			Assert.StartsWith("scene SceneSelectAge", Play.StepUntil("scene SceneSelectAge", 1500));
 			Assert.Equal(Tutorial.Progress.SelectAge, PlayerPreference.TutorialProgress);
+		});
+	}
+
+	[Fact]
+	public void TheMenusTutorialAndPrologueReplaysReturnToTheMenuWithTheSavedProgressUntouched()
+	{
+		Play.InTempDir("tutorialreplay", dir =>
+		{
+			Play.AtHome(dir);
+			Play.Tap("SubMenuAll/Option");
+			Assert.StartsWith("scene SceneMenu  screen ScreenMenu", Play.StepUntil("scene SceneMenu  screen ScreenMenu", 1200));
+			// Tutorial: the first lesson's page, then its battle; won, it goes back to the menu.
+			Play.Tap("Grid/Tutorial", 30);
+			Play.Tap("ListAll/List1Button", 30);
+			Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle"), 3000);
+			Assert.Equal(GameConst.BattleTutorial1, StaticGameVarbs.BattleInObjects.Quest.Id);
+			PlayLesson("scene SceneMenu  screen ScreenMenu");
+			Assert.Equal(Tutorial.Progress.End, PlayerPreference.TutorialProgress);
+
+			// The prologue: its story plays and ends on the menu.
+			Play.Tap("Grid/Tutorial", 30);
+			Assert.StartsWith("scene ScenePrologue", Play.TapUntil("WindowAll/LeftButton2", s => s.StartsWith("scene ScenePrologue"), 3000));
+			Assert.StartsWith("scene SceneMenu  screen ScreenMenu", Play.StepUntil("scene SceneMenu  screen ScreenMenu", 3000));
+			Assert.Equal(Tutorial.Progress.End, PlayerPreference.TutorialProgress);
+			Player.Stop();
+			Play.AtTitle(dir);
+			Assert.Equal(Tutorial.Progress.End, PlayerPreference.TutorialProgress);
 		});
 	}
 }
