@@ -8,14 +8,15 @@ using Xunit;
 // mid-way and resumed from the title, then given up.
 public class BattleTests
 {
-	// From the home to Market Street's party screen, the first character picked and confirmed, the first helper, and the
-	// last confirmation's Decision; returns the battle once it has started (its opening camera move done).
-	internal static SceneSingleBattle ToBattle(string dir)
+	// From the home (after atHome's steps there) to Market Street's party screen, the first character picked and confirmed,
+	// the first helper, and the last confirmation's Decision; returns the battle once it has started (its opening camera move).
+	internal static SceneSingleBattle ToBattle(string dir, System.Action atHome = null)
 	{
 		Play.AtTitle(dir);
 		Play.ReturningPlayer();
 		Play.ChooseEra(AgeType.Present);
 		Play.HomeFromTitle();
+		atHome?.Invoke();
 		Play.Tap("SelectStage");
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
 			&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
@@ -95,6 +96,51 @@ public class BattleTests
 			Assert.Equal(System.Text.Json.JsonValueKind.Null, user.GetProperty("Battle").ValueKind);
 			Assert.Equal(1, user.GetProperty("SoloBattles").GetInt32());
 			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
+		});
+	}
+
+	[Fact]
+	public void AHeartBuildAndASkillTakeEffectAndTheEnemyActs()
+	{
+		Play.InTempDir("battleskill", dir =>
+		{
+			SceneSingleBattle battle = ToBattle(dir);
+			PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
+			EnemyManager enemies = battle.Get<EnemyManager>();
+			EnemysHeartMachineManager enemyMachines = battle.Get<EnemysHeartMachineManager>();
+			int enemyMachinesAtStart = enemyMachines.GetHeartMachinesCount();
+
+			// Next to the stray heart at grid (9, 5), a touch on it builds a heart machine there for the heart cost.
+			TouchGround(8.5f, -5.5f);
+			Play.StepUntil(s => first.transform.position.x > 8f && first.GetStatus() == BaseStatus.Idle, 300, 10);
+			PlayerHeartMachineManager machines = battle.Get<PlayerHeartMachineManager>();
+			PlayerHeartManager hearts = battle.Get<PlayerHeartManager>();
+			int heartsBefore = hearts.GetCurrentHeart();
+			TouchGround(9.5f, -5.5f);
+			Player.Step(10);
+			Assert.Equal(BaseStatus.Building, first.GetStatus());
+			// The cost is spent (less what the machines made meanwhile).
+			int cost = StaticGameVarbs.BattleInObjects.Player.Heart.BuildCost;
+			Assert.InRange(heartsBefore - hearts.GetCurrentHeart(), cost - 10, cost);
+			HeartMachineParameter built = machines.GetHeartMachineParameter(machines.GetHeartMachinesIdOnGridPosition(new Point(9, 5)));
+			Play.StepUntil(s => built.BuildState == HeartMachineController.State.Completed, 600, 10);
+			Assert.Equal(HeartMachineController.State.Completed, built.BuildState);
+			Assert.Equal(BaseStatus.Idle, first.GetStatus());
+
+			// The enemy acts on its thinking: its characters left their castle's side, and it set up a heart machine of
+			// its own.
+			Assert.All(enemies.GetEnemyControllerDictionary().Values, e => Assert.True(e.transform.position.x < 21f));
+			Assert.True(enemyMachines.GetHeartMachinesCount() > enemyMachinesAtStart);
+
+			// A swipe on the character's icon opens its skill (Skill 1: 100 damage on every enemy); its clip's events
+			// deal it, and once the clip has played the character goes on.
+			EnemyController[] targets = enemies.GetEnemyControllerDictionary().Values.ToArray();
+			Assert.Equal(2, targets.Length);
+			Assert.StartsWith("dragged", Player.Drag(100f, 100f, 100f, 300f, "Character_01/CharaBase/CharIconAll/CharIcon"));
+			Assert.Equal(BaseStatus.OpenSkill, first.GetStatus());
+			Play.StepUntil(s => first.GetStatus() != BaseStatus.OpenSkill, 300, 10);
+			Assert.Equal(BaseStatus.Idle, first.GetStatus());
+			Assert.All(targets, e => Assert.True(e.isDead()));
 		});
 	}
 }

@@ -2,7 +2,8 @@ using System.Text.Json;
 using Xunit;
 
 // The single battle's hits: the game deals damage from its attack clips' events (the clip data the asset server ships),
-// so the enemies that walk to the player's castle bring it down, and the lost battle offers to continue.
+// so the enemies that walk to the player's castle bring it down, and the lost battle offers to continue: paid in rubies,
+// the battle loads again; with too few, the ruby store.
 public class BattleWinTests
 {
 	[Fact]
@@ -37,6 +38,73 @@ public class BattleWinTests
 			Assert.Equal(rubies - price, user.GetProperty("FreeRuby").GetInt32() + user.GetProperty("ChargeRuby").GetInt32());
 			Assert.Equal(rubies - price, StaticGameVarbs.PlayerUserStatus.Ruby);
 			Assert.Equal(StaticGameVarbs.InBattleToken, user.GetProperty("Battle").GetProperty("Token").GetString());
+		});
+	}
+
+	[Fact]
+	public void DestroyingTheEnemyCastleWinsTheResultShowsRankDropsAndExpAndNextGoesToTheStageSelect()
+	{
+		Play.InTempDir("battlewin", dir =>
+		{
+			SceneSingleBattle battle = BattleTests.ToBattle(dir);
+			int items = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();
+			// A touch on the enemy castle sends the first character there; its hits bring the castle down.
+			UnityEngine.Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
+			BattleTests.TouchGround(castle.x, castle.z);
+			Play.StepUntil(s => s.Contains("NextPhaseButton [button]"), 2400);
+			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
+			Play.TapUntil("NextPhaseButton", s => s.Contains("NiceWindowAll"), 300);
+			// battleWinResult, then the result: the rank's stars, each member's luck (the helper's too) and the drop.
+			string result = Play.TapUntil("NiceWindowAll/ConfirmButton", s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
+			Assert.Contains("Name \"Swordsman\"", result);
+			Assert.Contains("Name \"Archer\"", result);
+			Assert.Equal(1, StaticGameVarbs.ResultsInfo.RewardStars.WinStar);
+			// A tap skips each step; then the level-up: the character's and the castle's EXP and new level.
+			string input = "AnchorResultFront/AnchorCenter/UIScaler/Input";
+			string levelUp = result;
+			for (int i = 0; i < 6 && !levelUp.Contains("AnchorLevelUp"); i++) levelUp = Play.TapUntil(input, s => s.Contains("AnchorLevelUp"), 90);
+			levelUp = Play.StepUntil(s => s.Contains("EXPNum \"120/250\""), 600);
+			Assert.Contains("Name \"Swordsman\"", levelUp);
+			Assert.Contains("EXPNum \"150/250\"", levelUp);
+			Assert.Contains("EXPNum \"120/250\"", levelUp);
+			Assert.Contains("LvUPNum \"2\"", levelUp);
+			// Next: the stage list again, and the server keeps the cleared quest, the EXP and the drop.
+			string stage = levelUp;
+			for (int i = 0; i < 6 && !stage.StartsWith("scene SceneSelectStage"); i++) stage = Play.TapUntil(input, s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 300);
+			Assert.StartsWith("scene SceneSelectStage  screen ScreenSelectStage", stage);
+			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
+			Assert.Contains(20102, System.Linq.Enumerable.Select(user.GetProperty("ClearedQuests").EnumerateArray(), e => e.GetInt32()));
+			Assert.Equal(150, user.GetProperty("CharaExp").GetProperty("1").GetInt32());
+			Assert.Equal(120, user.GetProperty("Exp").GetInt32());
+			Assert.Equal(2, user.GetProperty("Level").GetInt32());
+			Assert.Equal(items + 1, user.GetProperty("Items").GetArrayLength());
+		});
+	}
+
+	// A user who spent the rubies (the store's two warehouse extensions) loses: the window shows the shortage text, and
+	// Continue opens the ruby store instead of continuing.
+	[Fact]
+	public void ALossWithTooFewRubiesOffersTheRubyStore()
+	{
+		Play.InTempDir("battleshort", dir =>
+		{
+			SceneSingleBattle battle = BattleTests.ToBattle(dir, () =>
+			{
+				Play.TapUntil("MainMenuAll/Ruby", s => s.StartsWith("scene SceneRuby  screen ScreenRuby"), 600);
+				Play.TapUntil("StockAddButton", s => s.Contains("Large warehouse"), 300);
+				Play.Tap("WarehouseList/Warehouse2", 100);
+				Play.TapUntil("StockAddButton", s => s.Contains("Warehouse +10"), 300);
+				Play.Tap("WarehouseList/Warehouse1", 100);
+				Play.TapUntil("BackAll/UIButton_Back", s => s.StartsWith(Play.Home), 600);
+			});
+			Assert.Equal(0, StaticGameVarbs.PlayerUserStatus.Ruby);
+			string screen = Play.StepUntil(s => s.Contains("ContinueButton"), 4800);
+			Assert.Contains("Text \"txt_continue_013\"", screen);
+			Assert.DoesNotContain("Ruby3Num", screen);
+			string store = Play.TapUntil("ContinueButton", s => s.Contains("AnchorRubyFrontWindow"), 300);
+			Assert.Contains("Product1", store);
+			Assert.Same(battle, Toolbox.Get<SceneManager>().CurrentScene);
+			Assert.Equal(StaticGameVarbs.InBattleToken, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Battle").GetProperty("Token").GetString());
 		});
 	}
 }
