@@ -8,7 +8,7 @@ public class PvpTests
 	// Both pick PvP from the home, their party and helper, then auto matching: the host finds no room and makes one,
 	// the guest's random join finds it; both see both teams on the opponent confirmation; the PvP server takes the
 	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle;
-	// the host gives up and both get the result with the battle points the game server keeps.
+	// the host gives up and both get the result with the battle points the game server keeps; the loser goes home.
 	[Fact]
 	public void TwoPlayersAutoMatchBattleAndGetTheResult()
 	{
@@ -70,8 +70,7 @@ public class PvpTests
 					hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Host\"") && host.Contains("Name \"Guest\"");
 					guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains("Name \"Guest\"");
 				}
-				Assert.True(hostSawGuest, "host");
-				Assert.True(guestSawHost, "guest");
+				Assert.True(hostSawGuest && guestSawHost);
 				Assert.StartsWith("scene SceneMultiBattle", screen);
 				Assert.StartsWith("scene SceneMultiBattle", host);
 
@@ -86,6 +85,15 @@ public class PvpTests
 				Assert.Contains("ReMatchButton", Player.Screen());
 				Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
 				Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
+
+				// The winner has declined the rematch: the loser taps through its result and goes home.
+				string home = Player.Screen();
+				for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
+				{
+					Player.Tap("PvPBattleResultAllUI/InputShield");
+					home = Play.StepUntil(Play.Home, 60);
+				}
+				Assert.StartsWith(Play.Home, home);
 			}
 			PhotonManager.Instance.Disconnect();
 			Player.Step(30);

@@ -358,7 +358,7 @@ namespace GameServer
 			Recover(u, out recoverSec);
 			Dictionary<string, object> castle = MasterData.Dict(config["castle"]);
 			Section(reply, "userStatus", new Dictionary<string, object> {
-				{ "userId", u.UserId }, { "name", u.Name }, { "loginDayCnt", (long)u.LoginDays }, { "nice", 0L },
+				{ "userId", u.UserId }, { "name", u.Name }, { "loginDayCnt", (long)u.LoginDays }, { "nice", (long)u.Nice },
 				{ "myAge", (long)u.MyAge }, { "level", (long)u.Level }, { "maxLevel", (long)maxLevel },
 				{ "prevExp", prevExp }, { "nowExp", (long)u.Exp }, { "targetExp", targetExp },
 				{ "nowStamina", (long)u.Stamina }, { "maxStamina", (long)MaxStamina(u) }, { "recoverStaminaSec", (long)recoverSec },

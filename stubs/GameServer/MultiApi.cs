@@ -24,6 +24,8 @@ namespace GameServer
 			handlers["lobbyNames"] = (req, operate, param, reply) => Section(reply, operate, new Dictionary<string, object> { { "names", new List<object> { OpenLobby } } });
 			handlers["sendLobbyState"] = (req, operate, param, reply) => Section(reply, operate, new Dictionary<string, object>());
 			handlers["pvpSelectMapList"] = PvpSelectMapList;
+			handlers["pvpNiceUser"] = PvpNiceUser;
+			handlers["insertRematchLog"] = InsertRematchLog;
 		}
 
 		// The PvP maps (mapList.json) by era ("1".."4"), each era's groups with their maps; all open.
@@ -48,6 +50,29 @@ namespace GameServer
 					{ "name", m["name"] }, { "diffName", m["diffName"] }, { "sizeText", m["sizeText"] }, { "unlocked", 1L } });
 			}
 			Section(reply, operate, new Dictionary<string, object> { { "ageList", ageList } });
+		}
+
+		// {nice: [userId]}: each opponent the player liked after a PvP battle gets a "nice".
+		void PvpNiceUser(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			foreach (object id in MasterData.List(param.GetValueOrDefault("nice")))
+			{
+				User u = users.FindByUserId(Convert.ToString(id));
+				if (u != null) u.Nice++;
+			}
+			Section(reply, operate, new Dictionary<string, object>());
+		}
+
+		// {winlose: [1 win / 2 lose], yesno: [1 rematch / 2 not]}: the player's rematch choices after its PvP results.
+		void InsertRematchLog(Request req, string operate, Dictionary<string, object> param, List<object> reply)
+		{
+			List<object> winLose = MasterData.List(param.GetValueOrDefault("winlose"));
+			List<object> yesNo = MasterData.List(param.GetValueOrDefault("yesno"));
+			for (int i = 0; i < winLose.Count && i < yesNo.Count; i++)
+			{
+				req.User.RematchLog.Add(MasterData.Long(winLose[i]) + ":" + MasterData.Long(yesNo[i]));
+			}
+			Section(reply, operate, new Dictionary<string, object>());
 		}
 
 		// The PvP server's requests: POST /pvp/<operate>, the params as plain JSON; the answer is the plain JSON list of

@@ -43,6 +43,8 @@ namespace GameServer
 		public int CoopUnLock { get; set; }		// co-op and PvP on the home menu: 0 locked, 1 open (once the tutorial's era is chosen)
 		public int PvpUnLock { get; set; }
 		public int Bp { get; set; }		// PvP battle points (MultiApi.cs)
+		public int Nice { get; set; }		// "nice"s from PvP opponents (MultiApi.cs)
+		public List<string> RematchLog { get; set; } = new List<string>();		// "winlose:yesno" of each PvP result's rematch choice
 		public int PlaySec { get; set; }
 		public Dictionary<string, int> PageViews { get; set; } = new Dictionary<string, int>();		// screen id -> views (pvCounter)
 		public int NextCarryId { get; set; } = 1;
