@@ -1122,6 +1122,7 @@ public class MultiPlayerController : PlayerController
 			case BaseStatus.GoBackward:
 			case BaseStatus.Building:
 			case BaseStatus.OpenPandoraBox:
+			case BaseStatus.WaitForceMove:
 				if ( touchType == TouchType.Double && this.ExistsRoot )
 				{
 					this.OrderPlayerUnitToMove( currentPoint, this.pGoal, touchType );
