@@ -9,6 +9,6 @@ public static class Human
 		public const int ForceMove = BaseStatus.ForceMove;
 		public const int Build = BaseStatus.Building;
 		public const int CreateFacility = BaseStatus.Building;
-		public const int CheerUP = BaseStatus.SkillWait;
+		public const int CheerUP = global::Status.DOING_SKILL;
 	}
 }

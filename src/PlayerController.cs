@@ -717,7 +717,7 @@ public abstract class PlayerController : BaseController
         }
         else
         {
-            ChangeStatus(EnemyStatus.WaitStartTrail);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position , goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -744,7 +744,7 @@ public abstract class PlayerController : BaseController
         }
         else
         {
-            ChangeStatus(EnemyStatus.WaitStartTrail);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position , goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -782,7 +782,7 @@ public abstract class PlayerController : BaseController
         }
         else
         {
-            ChangeStatus(EnemyStatus.WaitStartTrail);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position,goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double);
         }
@@ -805,7 +805,7 @@ public abstract class PlayerController : BaseController
         }
         else
         {
-            ChangeStatus(EnemyStatus.WaitStartTrail);
+            ChangeStatus(EnemyStatus.WaitForceMove);
             UpdateStartAndGoalPosition(position,goal.Value);
             StartSearchPlayerNsRouteAsync(pStart , pGoal , TouchType.Double); 
         }
