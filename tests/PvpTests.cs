@@ -7,7 +7,8 @@ public class PvpTests
 {
 	// Both pick PvP from the home, their party and helper, then auto matching: the host finds no room and makes one,
 	// the guest's random join finds it; both see both teams on the opponent confirmation; the PvP server takes the
-	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle;
+	// host's begin parameters, gets the battle from the game server and hands it to both, and both enter the battle; the
+	// guest's summon reaches the host as the enemy's;
 	// the host gives up and both get the result with the battle points the game server keeps; the loser goes home.
 	[Fact]
 	public void TwoPlayersAutoMatchBattleAndGetTheResult()
@@ -74,10 +75,27 @@ public class PvpTests
 				Assert.StartsWith("scene SceneMultiBattle", screen);
 				Assert.StartsWith("scene SceneMultiBattle", host);
 
-				// Once both opening cameras have ended the PvP server starts the fight; the host gives up from the exit
-				// menu: the server judges it, the game server keeps the battle points, and both get the result.
+				// Once both opening cameras have ended the PvP server starts the fight.
 				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 				guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+
+				// The guest's summon goes to the PvP server, which hands it on as a master does: on the host the guest's
+				// character is an enemy, and the summon is that enemy's.
+				System.Collections.Generic.IEnumerable<IndividualUnitManager> enemyUnits = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.Select(e => e.GetIndividualUnitManager());
+				Assert.Equal(0, enemyUnits.Sum(u => u.allUnitNum));
+				string tap = "";
+				for (int i = 0; i < 20 && !tap.StartsWith("tapped"); i++)
+				{
+					// The guest's battle takes input once its own start has played.
+					tap = guest.Run("tap Character_01/CharaBase/UnitIconAll/UnitIcon");
+					guest.Run("step 30");
+				}
+				guest.Until(s => enemyUnits.Sum(u => u.allUnitNum) == 1, 300);
+				Assert.Equal(1, enemyUnits.Sum(u => u.allUnitNum));
+				Assert.Equal(0, battle.Get<PlayerManager>().GetPlayerControllerDictionary().Values.Sum(p => p.GetIndividualUnitManager().allUnitNum));
+
+				// The host gives up from the exit menu: the server judges it, the game server keeps the battle points, and
+				// both get the result.
 				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_004\""), 300);
 				Play.Tap("DoubleBtnAll/Btn_2");
 				screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);

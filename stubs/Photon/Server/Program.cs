@@ -360,6 +360,15 @@ public static class PhotonServer
 			PvpResult(room, room.Players.First(p => p != peer).Actor, peer.Actor, LoseGiveUp);
 			return;
 		}
+		if (room.Pvp && room.Battle != null && !room.Ended && (int)msg["code"] == 1 && EventCode(msg["content"] as JsonObject) == GameEndToAll)
+		{
+			// A player's castle has fallen (GameEndToAll, {the fallen castle's side as the sender sees it}): the server
+			// judges it, the castle's owner loses.
+			int other = room.Players.First(p => p != peer).Actor;
+			bool ownFell = (int)Table(msg["content"].AsObject())[2]["v"] == SidePlayer;
+			PvpResult(room, ownFell ? other : peer.Actor, ownFell ? peer.Actor : other, LoseCastleDestroy);
+			return;
+		}
 		foreach (Peer p in room.Players)
 		{
 			bool send;
@@ -394,12 +403,13 @@ public static class PhotonServer
 	// game server's beginPvpBattlePlay reply as JSON, under the same code; the result (PvpGameResult, 10008) as JSON once
 	// a player has left the battle; each player's rematch choice (PvpGameResult from a player) to the others as
 	// PvpRematchSelected (10012, {fromNo, choice}), and a new battle once both chose a rematch; ServerError (10009, the
-	// message) when the game server does not answer. A player's give-up (SendGiveUpToOthers, 110) is not handed on: the
-	// server answers the result (the other player wins).
+	// message) when the game server does not answer. A player's give-up (SendGiveUpToOthers, 110) and a fallen castle
+	// (GameEndToAll, 69) are not handed on: the server answers the result. The players' other events to the master go on
+	// as the master hands them on (Relays).
 	const int GameStart = 34, FinishInitializeToMaster = 32, BeginBattleParameter = 10001, PvpGameResult = 10008,
 		PvpRematchSelected = 10012, ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198,
-		SendGiveUpToOthers = 110, FinishPlayStartCamera = 243, PlayPvPBattleStart = 244;
-	const int RematchChosen = 2, LoseGiveUp = 1, LoseDisconnect = 2;
+		SendGiveUpToOthers = 110, FinishPlayStartCamera = 243, PlayPvPBattleStart = 244, GameEndToAll = 69;
+	const int RematchChosen = 2, LoseGiveUp = 1, LoseDisconnect = 2, LoseCastleDestroy = 3, SidePlayer = 0;
 
 	static Dictionary<int, JsonNode> Table(JsonObject content)
 	{
@@ -454,6 +464,68 @@ public static class PhotonServer
 					PvpBegin(room);
 				}
 				break;
+			default:
+				int[] relay;
+				if (Relays.TryGetValue((int)table[0]["v"], out relay))
+				{
+					Relay(room, peer, table, relay[0], relay[1] == 1);
+				}
+				break;
+		}
+	}
+
+	// A battle event a player sends the master goes on to both players as the master hands it on (PhotonManager's
+	// ProcMultiBattleEvent), with its parameters and its sender's side as they came, the sender kept as the event's sender
+	// (so the other player flips it). Code → {code, 1 when the sender's actor goes first}. Not here: the damage to a
+	// character or unit (DamageEnemyToMaster, UnitDamageEnemyToMaster: the master applies it and judges the death from
+	// the HP it keeps), and the co-op continue (SendGuestLoseToMaster, SendCompleteContinueProcToMaster).
+	static readonly Dictionary<int, int[]> Relays = new Dictionary<int, int[]>
+	{
+		// SummonToMaster goes on as SummonToOthers (its sender first): PvP's flip turns that, not SummonToAll, to the enemy's.
+		[3] = new[] { 142, 1 },
+		[5] = new[] { 6, 0 },		// BuildStrayHeart
+		[7] = new[] { 8, 0 },		// PauseBuildHeart
+		[9] = new[] { 10, 0 },		// AttackEnemyCastle
+		[11] = new[] { 12, 0 },		// DamageEnemyCastle
+		[13] = new[] { 14, 0 },		// AttackEnemyHeartMachine
+		[15] = new[] { 16, 0 },		// DamageEnemyHeartMachine
+		[17] = new[] { 18, 0 },		// AttackEnemy
+		[28] = new[] { 29, 0 },		// CounterAttackEnemy
+		[30] = new[] { 31, 1 },		// PlayerRevive (its sender first)
+		[37] = new[] { 38, 0 },		// UnitDamageEnemyCastle
+		[39] = new[] { 40, 0 },		// UnitDamageEnemyHeartMachine
+		[53] = new[] { 54, 0 },		// DamagePlayerHeartMachine
+		[71] = new[] { 72, 0 },		// UnitDamagePlayerHeartMachine
+		[73] = new[] { 74, 0 },		// UnitDamagePlayerCastle
+		[78] = new[] { 79, 0 },		// SwapStatusToAttackEnemyHeartMachine
+		[82] = new[] { 83, 0 },		// SwapStatusToAttackEnemy
+		[140] = new[] { 141, 0 },	// GainPlayerHeart
+		[189] = new[] { 190, 0 },	// PlayerUnitDead
+		[194] = new[] { 195, 0 },	// EnemyUnitDead
+		[201] = new[] { 202, 0 },	// HeartMachineBuildComplete
+		[204] = new[] { 205, 0 },	// HeartMachineDestroy
+		[212] = new[] { 213, 0 },	// EnemyTap02
+		[222] = new[] { 223, 0 },	// TapHeartMachine02
+		[224] = new[] { 225, 0 },	// EnemyCastleTap02
+		[228] = new[] { 230, 0 },	// StrayHeartTap01
+	};
+
+	static void Relay(Room room, Peer sender, Dictionary<int, JsonNode> table, int code, bool senderFirst)
+	{
+		JsonArray pairs = new JsonArray(new JsonArray(Typed("y", 0), Typed("i", code)), new JsonArray(Typed("y", 1), table[1].DeepClone()));
+		int shift = senderFirst ? 1 : 0;
+		if (senderFirst)
+		{
+			pairs.Add(new JsonArray(Typed("y", 2), Typed("i", sender.Actor)));
+		}
+		for (int key = 2; table.ContainsKey(key); key++)
+		{
+			pairs.Add(new JsonArray(Typed("y", key + shift), table[key].DeepClone()));
+		}
+		JsonObject ev = new JsonObject { ["op"] = "event", ["code"] = 1, ["content"] = new JsonObject { ["t"] = "H", ["v"] = pairs }, ["sender"] = sender.Actor };
+		foreach (Peer p in room.Players)
+		{
+			Send(p, ev);
 		}
 	}
 
