@@ -16,8 +16,100 @@ public class MultiTests
 	[Fact]
 	public void CoopHostOpensARoomAGuestJoinsAndTheyBattleTogether()
 	{
-		string guestDir = Play.TempDir("coop-guest");
-		Play.InTempDir("coop-host", dir =>
+		ToCoopBattle("coop", (guest, battle, guestDir) =>
+		{
+			// The guest leads characters 3 and 4: its summon appears on the host, and its unit follows the guest's move there.
+			Assert.False(PhotonManager.Instance.IsMyCharacter(3));
+			PlayerController guestLeader = battle.Get<PlayerManager>().GetPlayerController(3);
+			IndividualUnitManager units = guestLeader.GetIndividualUnitManager();
+			guest.Run("tap Character_03/CharaBase/UnitIconAll/UnitIcon");
+			guest.Until(s => units.unitNum == 1, 300);
+			Assert.Equal(1, units.unitNum);
+			Transform unit = units.GetUnitObject(units.GetActiveIndexList()[0]).transform;
+			float unitX = unit.position.x;
+			// Each side's camera looks down on its own first character: the guest's touch 4 cells right of its leader is
+			// where the host's camera shows the ground 4 cells right of the host's leader.
+			Vector3 hostLeader = battle.Get<PlayerManager>().GetPlayerController(1).transform.position;
+			Vector3 ground = GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(hostLeader + new Vector3(4f, 0f, 0f));
+			Assert.StartsWith("touched", guest.Run("touch " + ground.x + " " + ground.y + " PlayerMoveRect"));
+			guest.Until(s => guestLeader.transform.position.x > 6f && unit.position.x > unitX + 2f, 600);
+			Assert.True(guestLeader.transform.position.x > 6f);
+			Assert.True(unit.position.x > unitX + 2f);
+
+			// The enemies, moved by the master, bring the players' castle down on both sides; the guest's loss reaches the
+			// master, whose side then offers to continue.
+			CastleParameter castle = battle.Get<CastleManager>().GetCastleParameter(BattleSide.Player);
+			string guestScreen = guest.Until(s => castle.GetCurrentHp() < castle.GetMaxHp() && s.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\""), 3600);
+			Assert.True(castle.GetCurrentHp() < castle.GetMaxHp());
+			Assert.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\"", guestScreen);
+			guest.Until(s => Player.Screen().Contains("GiveupButton"), 3600);
+			Assert.Equal(0, castle.GetCurrentHp());
+			Assert.True(PhotonManager.Instance.IsAllGuestLoseGame());
+			Assert.Contains("PlayerNum \"0\"", guest.Run("screen"));
+
+			// The master gives up: each side ends its battle on the server (battleLose) and leaves it, the host to the
+			// stage select, the guest home.
+			Play.Tap("GiveupButton");
+			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 900);
+			Assert.StartsWith(Play.Home, guestHome);
+			Assert.StartsWith("scene SceneSelectStage", Player.Screen());
+			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
+			{
+				Assert.Equal(2, users.RootElement.GetArrayLength());
+				foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
+				{
+					Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
+					Assert.Equal(1, u.GetProperty("SoloBattles").GetInt32());
+				}
+			}
+		});
+	}
+
+	// The co-op win: right after the start (the players' characters fall early), the host's touch on the enemy castle
+	// sends its first character there; its hits, through the master, bring the castle down on both sides, each sends
+	// battleWinResult and shows the result.
+	[Fact]
+	public void CoopHostsTouchOnTheEnemyCastleWinsOnBothSides()
+	{
+		ToCoopBattle("coopwin", (guest, battle, guestDir) =>
+		{
+			Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
+			BattleTests.TouchGround(castle.x, castle.z);
+			string guestWin = guest.Until(s => s.Contains("NextPhaseButton [button]") && Player.Screen().Contains("NextPhaseButton [button]"), 2400);
+			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
+			Assert.Contains("NextPhaseButton [button]", guestWin);
+		});
+	}
+
+	// A co-op passcode must be four digits: two are refused with the game's dialog, and the party screen stays.
+	[Fact]
+	public void CoopPasscodeOfTwoDigitsIsRefused()
+	{
+		Play.InTempDir("coop-pass", dir =>
+		{
+			PastTutorial(dir, "Guest");
+			Play.HomeFromTitle();
+			Play.TapUntil("MultiSelectCharacter", s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01") && s.Contains("Lock [button]"), 900);
+			Player.Step(30);
+			Play.Tap("Lock", 30);
+			Assert.StartsWith("typed", Player.TypeText("Lock", "12"));
+			Player.Step(30);
+			Assert.Contains("PassNum \"12\"", Player.Screen());
+			FillParty();
+			string refused = TapConfirm(s => s.Contains("Text \"txt_sys_0026\""));
+			Assert.Contains("Text \"txt_sys_0026\"", refused);
+			Player.Step(120);
+			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
+			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
+		});
+	}
+
+	// Two starts to a co-op battle: the guest's account and the host's past the tutorial, the host's room for a quest,
+	// the guest's join from the home, the host's start; then fight runs on both battles, started.
+	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight)
+	{
+		string guestDir = Play.TempDir(name + "-guest");
+		Play.InTempDir(name + "-host", dir =>
 		{
 			// The guest's account first (its first launch), on the servers this start launches; then the host's.
 			PastTutorial(guestDir, "Guest");
@@ -81,50 +173,7 @@ public class MultiTests
 				guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
 				Assert.Equal(GameStatus.Battle, battle.GetGameState());
 
-				// The guest leads characters 3 and 4: its summon appears on the host, and its unit follows the guest's move there.
-				Assert.False(PhotonManager.Instance.IsMyCharacter(3));
-				PlayerController guestLeader = battle.Get<PlayerManager>().GetPlayerController(3);
-				IndividualUnitManager units = guestLeader.GetIndividualUnitManager();
-				guest.Run("tap Character_03/CharaBase/UnitIconAll/UnitIcon");
-				guest.Until(s => units.unitNum == 1, 300);
-				Assert.Equal(1, units.unitNum);
-				Transform unit = units.GetUnitObject(units.GetActiveIndexList()[0]).transform;
-				float unitX = unit.position.x;
-				// Each side's camera looks down on its own first character: the guest's touch 4 cells right of its leader is
-				// where the host's camera shows the ground 4 cells right of the host's leader.
-				Vector3 hostLeader = battle.Get<PlayerManager>().GetPlayerController(1).transform.position;
-				Vector3 ground = GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(hostLeader + new Vector3(4f, 0f, 0f));
-				Assert.StartsWith("touched", guest.Run("touch " + ground.x + " " + ground.y + " PlayerMoveRect"));
-				guest.Until(s => guestLeader.transform.position.x > 6f && unit.position.x > unitX + 2f, 600);
-				Assert.True(guestLeader.transform.position.x > 6f);
-				Assert.True(unit.position.x > unitX + 2f);
-
-				// The enemies, moved by the master, bring the players' castle down on both sides; the guest's loss reaches the
-				// master, whose side then offers to continue.
-				CastleParameter castle = battle.Get<CastleManager>().GetCastleParameter(BattleSide.Player);
-				string guestScreen = guest.Until(s => castle.GetCurrentHp() < castle.GetMaxHp() && s.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\""), 3600);
-				Assert.True(castle.GetCurrentHp() < castle.GetMaxHp());
-				Assert.Contains("PlayerNum \"" + castle.GetCurrentHp() + "\"", guestScreen);
-				guest.Until(s => Player.Screen().Contains("GiveupButton"), 3600);
-				Assert.Equal(0, castle.GetCurrentHp());
-				Assert.True(PhotonManager.Instance.IsAllGuestLoseGame());
-				Assert.Contains("PlayerNum \"0\"", guest.Run("screen"));
-
-				// The master gives up: each side ends its battle on the server (battleLose) and leaves it, the host to the
-				// stage select, the guest home.
-				Play.Tap("GiveupButton");
-				string guestHome = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 900);
-				Assert.StartsWith(Play.Home, guestHome);
-				Assert.StartsWith("scene SceneSelectStage", Player.Screen());
-				using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
-				{
-					Assert.Equal(2, users.RootElement.GetArrayLength());
-					foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
-					{
-						Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
-						Assert.Equal(1, u.GetProperty("SoloBattles").GetInt32());
-					}
-				}
+				fight(guest, battle, guestDir);
 			}
 			// The next test's game starts with no Photon connection, as a new process would.
 			PhotonManager.Instance.Disconnect();
@@ -134,29 +183,6 @@ public class MultiTests
 		{
 			Directory.Delete(guestDir, true);
 		}
-	}
-
-	// A co-op passcode must be four digits: two are refused with the game's dialog, and the party screen stays.
-	[Fact]
-	public void CoopPasscodeOfTwoDigitsIsRefused()
-	{
-		Play.InTempDir("coop-pass", dir =>
-		{
-			PastTutorial(dir, "Guest");
-			Play.HomeFromTitle();
-			Play.TapUntil("MultiSelectCharacter", s => s.StartsWith("scene SceneMultiSelectCharacter") && s.Contains("Chara_01") && s.Contains("Lock [button]"), 900);
-			Player.Step(30);
-			Play.Tap("Lock", 30);
-			Assert.StartsWith("typed", Player.TypeText("Lock", "12"));
-			Player.Step(30);
-			Assert.Contains("PassNum \"12\"", Player.Screen());
-			FillParty();
-			string refused = TapConfirm(s => s.Contains("Text \"txt_sys_0026\""));
-			Assert.Contains("Text \"txt_sys_0026\"", refused);
-			Player.Step(120);
-			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
-			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
-		});
 	}
 
 	// Fills the party's empty slots (the party screen keeps the last party chosen): each slot, then a character not yet
