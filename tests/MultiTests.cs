@@ -78,6 +78,25 @@ public class MultiTests
 			string guestWin = guest.Until(s => s.Contains("NextPhaseButton [button]") && Player.Screen().Contains("NextPhaseButton [button]"), 2400);
 			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
 			Assert.Contains("NextPhaseButton [button]", guestWin);
+			// Each side goes on to its result: battleWinResult with its own battle's token, then SceneResult.
+			Play.TapUntil("NextPhaseButton", s => s.Contains("NiceWindowAll"), 300);
+			Play.TapUntil("NiceWindowAll/ConfirmButton", s => s.StartsWith("scene SceneResult"), 3000);
+			guest.Run("tap NextPhaseButton");
+			guest.Until(s => s.Contains("NiceWindowAll"), 300);
+			guest.Run("tap NiceWindowAll/ConfirmButton");
+			string guestResult = guest.Until(s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
+			Assert.StartsWith("scene SceneResult  screen ScreenResult", guestResult);
+			Assert.StartsWith("scene SceneResult  screen ScreenResult", Player.Screen());
+			// Each player's win ends its battle and gives its own characters their experience, once.
+			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
+			{
+				foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
+				{
+					Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
+					Assert.Equal(150, u.GetProperty("CharaExp").GetProperty("1").GetInt32());
+					Assert.Equal(150, u.GetProperty("CharaExp").GetProperty("2").GetInt32());
+				}
+			}
 		});
 	}
 

@@ -278,20 +278,23 @@ namespace GameServer
 				Dictionary<string, object> h = MasterData.Dict(o);
 				if (battle.HelperId.Length > 0 && (h["uId"] as string) == battle.HelperId) party.Add(new KeyValuePair<int, Dictionary<string, object>>((int)MasterData.Long(h["charaId"]), h));
 			}
-			foreach (KeyValuePair<int, Dictionary<string, object>> member in party)
+			for (int m = 0; m < party.Count; m++)
 			{
+				// Co-op: a member is its owner's, whose experience it shows; each player's own win stores its own.
+				KeyValuePair<int, Dictionary<string, object>> member = party[m];
+				User owner = m < battle.PartyOwners.Count ? users.FindByUserId(battle.PartyOwners[m]) ?? u : u;
 				int id = member.Key;
 				int oldExp;
-				u.CharaExp.TryGetValue(id.ToString(), out oldExp);
+				owner.CharaExp.TryGetValue(id.ToString(), out oldExp);
 				List<object> levels = MasterData.List(config["levelExp"]);
 				if (member.Value != null) oldExp = (int)MasterData.Long(levels[Math.Min((int)MasterData.Long(member.Value["uLv"]), levels.Count) - 1]);
 				int oldLv = LevelOf(oldExp);
-				if (member.Value == null) u.CharaExp[id.ToString()] = oldExp + charaExp;
+				if (member.Value == null && owner.UserId == u.UserId) u.CharaExp[id.ToString()] = oldExp + charaExp;
 				int newLv = LevelOf(oldExp + charaExp);
 				Dictionary<string, object> c = MasterData.Dict(charas.GetValueOrDefault(id.ToString()));
 				string hp = MasterData.Long(status["hp"]).ToString(), atk = MasterData.Long(status["atk"]).ToString(), def = MasterData.Long(status["def"]).ToString();
 				members.Add(new Dictionary<string, object> {
-					{ "user", new Dictionary<string, object> { { "uId", member.Value == null ? u.UserId : member.Value["uId"] }, { "uName", member.Value == null ? u.Name : member.Value["uName"] } } },
+					{ "user", new Dictionary<string, object> { { "uId", member.Value == null ? owner.UserId : member.Value["uId"] }, { "uName", member.Value == null ? owner.Name : member.Value["uName"] } } },
 					{ "Id", (long)id }, { "name", c.GetValueOrDefault("name") ?? "" }, { "modelId", c.GetValueOrDefault("modelId") ?? "" },
 					{ "age", (long)Math.Max(1, u.MyAge) }, { "gender", (c.GetValueOrDefault("modelId") as string ?? "").Contains("_f_") ? 0L : 1L },
 					{ "oldLv", (long)oldLv }, { "maxLv", MasterData.Long(status["maxLv"]) }, { "luck", 0L }, { "luckyRewards", new List<object>() },
