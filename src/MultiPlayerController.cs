@@ -487,6 +487,7 @@ public class MultiPlayerController : PlayerController
 		case BaseStatus.MoveToCenterForAttackCastle:
 		case BaseStatus.MoveToCenterForStay:
 		case BaseStatus.MoveToCenterForAttackEnemyHeartMachine:
+		case BaseStatus.MoveToCenterForBuildHeartMachine:
 		case BaseStatus.MoveToCenterForStayEvent:
 
 			RotateWithSlerp( this.centerGridPosition, this.rotateSpeed * 2 );
