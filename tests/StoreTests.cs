@@ -95,8 +95,8 @@ public class StoreTests
 	}
 
 	// J17: a quest whose stamina cost is more than the user has opens the header's stamina recovery window; its Yes pays
-	// the rubies (staminaRuby) and the quest then opens. The user starts with no stamina: the server's record is set
-	// between two launches, since playing it down would take five battles of Market Street (20 stamina, 4 a battle).
+	// the rubies (staminaRuby) and the quest then opens. The user plays the stamina down in one run: two battles of Market
+	// Street's Extreme quest (9 of the 20 stamina each, a party of three), each given up, leave too little for a third.
 	[Fact]
 	public void AStaminaShortageOnAQuestOpensTheStaminaRecovery()
 	{
@@ -105,29 +105,46 @@ public class StoreTests
 			Play.AtTitle(dir);
 			Play.ReturningPlayer();
 			Play.ChooseEra(AgeType.Present);
-			string wosid = PlayerPreference.WoSID;
-			Player.Stop();
-			string file = System.IO.Path.Combine(dir, "serverdata", "users.json");
-			System.Text.Json.Nodes.JsonNode users = System.Text.Json.Nodes.JsonNode.Parse(System.IO.File.ReadAllText(file));
-			foreach (System.Text.Json.Nodes.JsonNode u in users.AsArray())
-			{
-				if ((string)u["WoSID"] == wosid)
-				{
-					u["Stamina"] = 0;
-					u["StaminaAt"] = System.DateTimeOffset.UtcNow.ToUnixTimeSeconds();
-				}
-			}
-			System.IO.File.WriteAllText(file, users.ToJsonString());
-			Play.AtTitle(dir);
-			Play.ReturningPlayer();
-			Player.Step(60);
 			Play.HomeFromTitle();
 			int ruby = StaticGameVarbs.PlayerUserStatus.Ruby;
-
 			Play.Tap("SelectStage");
-			Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
-				&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
-			Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
+			for (int i = 0; i < 3; i++)
+			{
+				Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
+					&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
+				Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
+				if (i == 0)
+				{
+					Play.TapUntil("UIScaler/QuestAll/LevelBtnAll/Extreme_OFF", s => s.Contains("Stamina \"9\""), 600);
+				}
+				if (i == 2)
+				{
+					break;
+				}
+				Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200);
+				Play.TapUntil("Mode/Single", s => s.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter") && s.Contains("Chara_01"), 3000);
+				// Extreme takes three characters: a slot, then its character.
+				Play.Tap("Chara_01/Chara", 10);
+				Play.Tap("PU_All_02/HitRect", 10);
+				Play.Tap("Chara_02/Chara", 10);
+				Play.Tap("PU_All_03/HitRect", 10);
+				Play.Tap("Chara_03/Chara", 10);
+				GarbezaUIButton confirm = GameObject.Find("Confirm").GetComponent<GarbezaUIButton>();
+				Play.StepUntil(s => confirm.IsEnableBtn, 3000, 10);
+				Play.TapUntil("Confirm", s => GameObject.Find("ReloadBtn") != null, 3000);
+				GarbezaUIButton reload = GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
+				Play.StepUntil(s => reload.IsEnableBtn, 3000, 10);
+				Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene SceneSelectFriendLastConf  screen ScreenLastConfirmation"), 3000);
+				GarbezaUIButton decision = GameObject.Find("PlayerAll/Decision").GetComponent<GarbezaUIButton>();
+				Play.StepUntil(s => decision.IsEnableBtn, 3000, 10);
+				Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 3000);
+				SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
+				Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
+				Assert.Equal(9 * (i + 1), StaticGameVarbs.PlayerUserStatus.MaxStamina - StaticGameVarbs.PlayerUserStatus.NowStamina);
+				// Given up from the exit menu (the second time with the first battle's closed give-up window behind).
+				Play.TapUntil("ExitAll/Exit", s => Toolbox.Get<MessageBoxManager>().IsOpen, 300);
+				Assert.StartsWith("scene SceneSelectStage", Play.TapUntil("DoubleBtnAll/Btn_2", s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage"), 3000));
+			}
 			string shortage = Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("AnchorWarehouseTopWindow") && s.Contains("UIButton_Yes"), 600);
 			// The recovery window with its price (serviceStatus staminaRubyPrice), and not the play-mode choice.
 			Assert.Contains("MessageLabel \"5\"", shortage.Substring(shortage.IndexOf("AnchorWarehouseTopWindow")));
@@ -135,7 +152,7 @@ public class StoreTests
 			Play.Tap("AnchorWarehouseTopWindow/UIButton_Yes", 100);
 			Assert.Equal(ruby - 5, StaticGameVarbs.PlayerUserStatus.Ruby);
 			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, StaticGameVarbs.PlayerUserStatus.NowStamina);
-			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, Play.ServerUser(dir, wosid).GetProperty("Stamina").GetInt32());
+			Assert.Equal(StaticGameVarbs.PlayerUserStatus.MaxStamina, Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Stamina").GetInt32());
 			Assert.Contains("SoloMultiMessegeBox", Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200));
 		});
 	}
