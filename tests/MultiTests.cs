@@ -87,6 +87,17 @@ public class MultiTests
 			string guestResult = guest.Until(s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", guestResult);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", Player.Screen());
+			// Taps skip the result's steps; then the host goes to the stage select, the guest home.
+			string input = "AnchorResultFront/AnchorCenter/UIScaler/Input";
+			string home = guestResult;
+			for (int i = 0; i < 12 && !(home.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage")); i++)
+			{
+				Player.Tap(input);
+				guest.Run("tap " + input);
+				home = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 60);
+			}
+			Assert.StartsWith(Play.Home, home);
+			Assert.StartsWith("scene SceneSelectStage", Player.Screen());
 			// Each player's win ends its battle and gives its own characters their experience, once.
 			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
 			{
