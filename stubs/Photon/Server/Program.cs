@@ -478,7 +478,9 @@ public static class PhotonServer
 	// ProcMultiBattleEvent), with its parameters and its sender's side as they came, the sender kept as the event's sender
 	// (so the other player flips it). Code → {code, 1 when the sender's actor goes first}. Not here: the damage to a
 	// character or unit (DamageEnemyToMaster, UnitDamageEnemyToMaster: the master applies it and judges the death from
-	// the HP it keeps), and the co-op continue (SendGuestLoseToMaster, SendCompleteContinueProcToMaster).
+	// the HP it keeps), and the co-op continue (SendGuestLoseToMaster, SendCompleteContinueProcToMaster). What PvP's master
+	// decides from the battle's state is not played either: a player's tap (TapForMultiBattle, 10000, to which no player
+	// answers) as its character's move, and a summon's end (the master completes it and sends PlayerSummonCompleteToOthers).
 	static readonly Dictionary<int, int[]> Relays = new Dictionary<int, int[]>
 	{
 		// SummonToMaster goes on as SummonToOthers (its sender first): PvP's flip turns that, not SummonToAll, to the enemy's.
