@@ -146,13 +146,7 @@ public class MultiTests
 			PastTutorial(dir, "Host");
 			using (Guest guest = new Guest(guestDir))
 			{
-				guest.Until(Play.Title, 6000);
-				guest.Run("tap TapToStartButton");
-				guest.Until(s => s.StartsWith(Play.Home) && s.Contains("UIButton_Back"), 3000);
-				guest.Run("tap UIButton_Back");
-				guest.Until(s => s.Contains("OKButton"), 300);
-				guest.Run("tap OKButton");
-				guest.Until(s => !s.Contains("OKButton"), 300);
+				guest.Home();
 
 				Play.HomeFromTitle();
 				Play.Tap("SelectStage");
@@ -334,6 +328,18 @@ public class MultiTests
 				screen = Run("screen");
 			}
 			return screen;
+		}
+
+		// From the title to the home, past its daily pop-ups.
+		public void Home()
+		{
+			Until(Play.Title, 6000);
+			Run("tap TapToStartButton");
+			Until(s => s.StartsWith(Play.Home) && s.Contains("UIButton_Back"), 3000);
+			Run("tap UIButton_Back");
+			Until(s => s.Contains("OKButton"), 300);
+			Run("tap OKButton");
+			Until(s => !s.Contains("OKButton"), 300);
 		}
 
 		public string Until(string want, int maxFrames)

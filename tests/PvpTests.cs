@@ -20,13 +20,7 @@ public class PvpTests
 			MultiTests.PastTutorial(dir, "Host");
 			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
 			{
-				guest.Until(Play.Title, 6000);
-				guest.Run("tap TapToStartButton");
-				guest.Until(s => s.StartsWith(Play.Home) && s.Contains("UIButton_Back"), 3000);
-				guest.Run("tap UIButton_Back");
-				guest.Until(s => s.Contains("OKButton"), 300);
-				guest.Run("tap OKButton");
-				guest.Until(s => !s.Contains("OKButton"), 300);
+				guest.Home();
 				guest.Run("tap PvPSelectCharacter");
 				guest.Until(s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
 				for (int slot = 1; slot <= 3; slot++)
