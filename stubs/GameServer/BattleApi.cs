@@ -226,10 +226,16 @@ namespace GameServer
 		// The thresholds from the old level to the level after the new one (at least two), as the result's bars read them.
 		List<object> TargetExpList(int oldLv, int newLv)
 		{
-			List<object> levels = MasterData.List(config["levelExp"]);
 			List<object> list = new List<object>();
-			for (int lv = oldLv; lv <= newLv + 1; lv++) list.Add(MasterData.Long(levels[Math.Min(lv, levels.Count) - 1]));
+			for (int lv = oldLv; lv <= newLv + 1; lv++) list.Add(LevelExp(lv));
 			return list;
+		}
+
+		// The experience a level starts at (the table's last level for any past it).
+		long LevelExp(int lv)
+		{
+			List<object> levels = MasterData.List(config["levelExp"]);
+			return MasterData.Long(levels[Math.Min(lv, levels.Count) - 1]);
 		}
 
 		// Ends the user's kept battle of that token and returns it; null, with the game's error in the reply, if it is over.
@@ -286,8 +292,7 @@ namespace GameServer
 				int id = member.Key;
 				int oldExp;
 				owner.CharaExp.TryGetValue(id.ToString(), out oldExp);
-				List<object> levels = MasterData.List(config["levelExp"]);
-				if (member.Value != null) oldExp = (int)MasterData.Long(levels[Math.Min((int)MasterData.Long(member.Value["uLv"]), levels.Count) - 1]);
+				if (member.Value != null) oldExp = (int)LevelExp((int)MasterData.Long(member.Value["uLv"]));
 				int oldLv = LevelOf(oldExp);
 				if (member.Value == null && owner.UserId == u.UserId) u.CharaExp[id.ToString()] = oldExp + charaExp;
 				int newLv = LevelOf(oldExp + charaExp);

@@ -354,13 +354,15 @@ public static class PhotonServer
 			PvpMaster(room, peer, msg["content"] as JsonObject);
 			return;
 		}
-		if (room.Pvp && room.Battle != null && !room.Ended && (int)msg["code"] == 1 && EventCode(msg["content"] as JsonObject) == SendGiveUpToOthers)
+		// A battle event (code 1) of a PvP battle under way, which the server may judge.
+		int judged = room.Pvp && room.Battle != null && !room.Ended && (int)msg["code"] == 1 ? EventCode(msg["content"] as JsonObject) : -1;
+		if (judged == SendGiveUpToOthers)
 		{
 			// A player's give-up is the server's to judge: the other player wins.
 			PvpResult(room, room.Players.First(p => p != peer).Actor, peer.Actor, LoseGiveUp);
 			return;
 		}
-		if (room.Pvp && room.Battle != null && !room.Ended && (int)msg["code"] == 1 && EventCode(msg["content"] as JsonObject) == GameEndToAll)
+		if (judged == GameEndToAll)
 		{
 			// A player's castle has fallen (GameEndToAll, {the fallen castle's side as the sender sees it}): the server
 			// judges it, the castle's owner loses.
