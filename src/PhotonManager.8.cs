@@ -893,6 +893,52 @@ public partial class PhotonManager
                     GetDeadMultiPlayerController(I(2)).MultiRevive(P(3, 4));
                 break;
 
+            // Strategy-skill effects: a guest's effect goes to the master, which hands it on to all, and each applies it.
+            case MultiBattleEventCode.DirectDamageEnemyToMaster:
+                SendDirectDamageEnemyEventToAll(I(1), S(2), I(3), S(4), S(5));
+                break;
+            case MultiBattleEventCode.DirectDamageEnemyToAll:
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    if (Enemy(no) != null && !enemy.isDead() && enemy.DirectDamage(I(3), I(1)) && IsMeMasterClient())
+                    {
+                        enemy.MultiDie();
+                        SendDeadEnemyEventToOthers(no);
+                    }
+                }
+                PlaySkillSe(S(5));
+                break;
+            case MultiBattleEventCode.DirectDamagePlayerToMaster:
+                SendDirectDamagePlayerEventToAll(I(1), S(2), I(3), S(4), S(5));
+                break;
+            case MultiBattleEventCode.DirectDamagePlayerToAll:
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    if (Player(no) != null && !player.isDead())
+                        player.DirectDamage(I(1), I(3));
+                }
+                PlaySkillSe(S(5));
+                break;
+            case MultiBattleEventCode.PlayerHpRecoveryToMaster:
+                SendPlayerHpRecoveryToAll(I(1), S(2), I(3), F(4), F(5), S(6), S(7));
+                break;
+            case MultiBattleEventCode.PlayerHpRecoveryToAll:
+                if (battle != null)
+                    battle.Get<PlayerManager>().MultiPlusTargetHp(S(2), I(3));
+                PlaySkillSe(S(7));
+                break;
+            case MultiBattleEventCode.EnemyHpRecoveryToMaster:
+                SendEnemyHpRecoveryToAll(I(1), S(2), I(3), F(4), F(5), S(6), S(7));
+                break;
+            case MultiBattleEventCode.EnemyHpRecoveryToAll:
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    if (Enemy(no) != null)
+                        battle.Get<EnemyManager>().MultiPlusHp(no, I(3));
+                }
+                PlaySkillSe(S(7));
+                break;
+
             // Enemies, which the master moves.
             case MultiBattleEventCode.DeadEnemyToAll:
             case MultiBattleEventCode.DeadEnemyToOthers:

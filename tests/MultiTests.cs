@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.Text;
 using UnityEngine;
 using Xunit;
@@ -131,6 +132,29 @@ public class MultiTests
 			Player.Step(120);
 			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
 			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
+		});
+	}
+
+	// A co-op strategy skill: the guest's swipe on its character's icon opens its skill (Skill 1: 100 damage on every
+	// enemy); its damage goes to the master, which hands it on to all and ends the enemies it kills: they fall on the host.
+	[Fact]
+	public void CoopGuestsSkillTakesEffectOnBothSides()
+	{
+		ToCoopBattle("coopskill", (guest, battle, guestDir) =>
+		{
+			EnemyController[] targets = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.ToArray();
+			Assert.NotEmpty(targets);
+			// The battle screen takes input once its start has shown: swipe again until it does.
+			string dragged = "";
+			for (int i = 0; i < 10 && !dragged.StartsWith("dragged"); i++)
+			{
+				guest.Run("step 30");
+				Player.Step(30);
+				dragged = guest.Run("drag 100 100 100 300 Character_03/CharaBase/CharIconAll/CharIcon");
+			}
+			Assert.StartsWith("dragged", dragged);
+			guest.Until(s => targets.All(e => e.isDead()), 600);
+			Assert.All(targets, e => Assert.True(e.isDead()));
 		});
 	}
 
