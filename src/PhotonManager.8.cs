@@ -938,6 +938,242 @@ public partial class PhotonManager
                 }
                 PlaySkillSe(S(7));
                 break;
+            case MultiBattleEventCode.BuffPlayerPowerUpToMaster:
+                SendBuffPlayerPowerUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.BuffPlayerRunSpeedUpToMaster:
+                SendBuffPlayerRunSpeedUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.BuffPlayerDefenseUpToMaster:
+                SendBuffPlayerDefenseUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.BuffPlayerSummonSpeedUpToMaster:
+                SendBuffPlayerSummonSpeedUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.DebuffEnemyPowerDownToMaster:
+                SendDebuffEnemyPowerDownToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.DebuffEnemyRunSpeedDownToMaster:
+                SendDebuffEnemyRunSpeedDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.DebuffEnemyDefenseDownToMaster:
+                SendDebuffEnemyDefenseDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.DebuffEnemySummonSpeedDownToMaster:
+                SendDebuffEnemySummonSpeedDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.RemovePlayerDebuffToMaster:
+                SendRemovePlayerDebuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.RemoveEnemyDebuffToMaster:
+                SendRemoveEnemyDebuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.RemovePlayerBuffToMaster:
+                SendRemovePlayerBuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.RemoveEnemyBuffToMaster:
+                SendRemoveEnemyBuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.BuffPlayerInvincibleToMaster:
+                SendPlayerInvincibleEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.PoisonEnemyToMaster:
+                SendPoisonEnemyEventToAll(I(1), S(2), I(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            // Each live target takes the (converted) rate, poison or guard for the time, as the single battle sets it.
+            case MultiBattleEventCode.BuffPlayerPowerUpToAll:
+            case MultiBattleEventCode.BuffEnemyPowerUpToAll:
+            case MultiBattleEventCode.DebuffEnemyPowerDownToAll:
+            case MultiBattleEventCode.DebuffPlayerPowerDownToAll:
+            case MultiBattleEventCode.BuffPlayerRunSpeedUpToAll:
+            case MultiBattleEventCode.BuffEnemyRunSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll:
+            case MultiBattleEventCode.DebuffPlayerRunSpeedDownToAll:
+            case MultiBattleEventCode.BuffPlayerDefenseUpToAll:
+            case MultiBattleEventCode.BuffEnemyDefenseUpToAll:
+            case MultiBattleEventCode.DebuffEnemyDefenseDownToAll:
+            case MultiBattleEventCode.DebuffPlayerDefenseDownToAll:
+            case MultiBattleEventCode.BuffPlayerSummonSpeedUpToAll:
+            case MultiBattleEventCode.BuffEnemySummonSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll:
+            case MultiBattleEventCode.DebuffPlayerSummonSpeedDownToAll:
+            case MultiBattleEventCode.BuffPlayerInvincibleToAll:
+            case MultiBattleEventCode.BuffEnemyInvincibleToAll:
+            case MultiBattleEventCode.PoisonEnemyToAll:
+            case MultiBattleEventCode.PoisonPlayerToAll:
+            case MultiBattleEventCode.RemovePlayerDebuffToAll:
+            case MultiBattleEventCode.RemoveEnemyDebuffToAll:
+            case MultiBattleEventCode.RemovePlayerBuffToAll:
+            case MultiBattleEventCode.RemoveEnemyBuffToAll:
+            {
+                string effect = code.ToString();
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    BaseController target = effect.Contains("Enemy") ? (BaseController)Enemy(no) : Player(no);
+                    if (target == null || target.isDead())
+                        continue;
+                    if (effect.StartsWith("Remove"))
+                    {
+                        if (effect.EndsWith("DebuffToAll"))
+                            target.DeactivateBadEffect();
+                        else
+                            target.DeactivateGoodEffect();
+                    }
+                    else if (effect.Contains("Power"))
+                    {
+                        target.SetSkillPowerRate(F(3));
+                        target.SetSkillPowerTime(F(4));
+                        target.SetSkillPowerTimer(0);
+                    }
+                    else if (effect.Contains("RunSpeed"))
+                    {
+                        target.SetSkillRunSpeedRate(F(3));
+                        target.SetSkillRunSpeedTime(F(4));
+                        target.SetSkillRunSpeedTimer(0);
+                    }
+                    else if (effect.Contains("Defense"))
+                    {
+                        target.SetSkillDefenseRate(F(3));
+                        target.SetSkillDefenseTime(F(4));
+                        target.SetSkillDefenseTimer(0);
+                    }
+                    else if (effect.Contains("SummonSpeed"))
+                    {
+                        target.SetSkillSummonSpeedRate(F(3));
+                        target.SetSkillSummonSpeedTime(F(4));
+                        target.SetSkillSummonSpeedTimer(0);
+                    }
+                    else if (effect.Contains("Invincible"))
+                    {
+                        target.SetInvincible(true);
+                        target.SetInvincibleTime(F(4));
+                        target.SetInvincibleTimer(0);
+                    }
+                    else
+                    {
+                        target.SetPoisonDamage(I(3));
+                        target.SetPoisonTime(F(4));
+                        target.SetPoisonTimer(0.01f);
+                    }
+                }
+                PlaySkillSe(S(8));
+                break;
+            }
+            case MultiBattleEventCode.DirectDamagePlayerCastleToMaster:
+                SendPlayerCastleDirectDamageEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                break;
+            case MultiBattleEventCode.DirectDamageEnemyCastleToMaster:
+                SendEnemyCastleDirectDamageEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                break;
+            case MultiBattleEventCode.DirectRecoveryPlayerCastleToMaster:
+                SendPlayerCastleDirectRecoveryEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                break;
+            case MultiBattleEventCode.DirectRecoveryEnemyCastleToMaster:
+                SendEnemyCastleDirectRecoveryEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                break;
+            case MultiBattleEventCode.DirectDamagePlayerCastleToAll:
+            case MultiBattleEventCode.DirectDamageEnemyCastleToAll:
+            case MultiBattleEventCode.DirectRecoveryPlayerCastleToAll:
+            case MultiBattleEventCode.DirectRecoveryEnemyCastleToAll:
+            {
+                BattleSide side = code.ToString().Contains("Enemy") ? BattleSide.Enemys : BattleSide.Player;
+                if (battle == null || battle.Get<CastleManager>().GetCastleParameter(side).GetCurrentHp() <= 0)
+                    break;
+                if (code.ToString().Contains("Damage"))
+                    battle.Get<CastleManager>().GetCastleController(side).Damage((int)F(2));
+                else
+                    battle.Get<CastleManager>().GetCastleController(side).Recovery((int)F(2));
+                PlaySkillSe(S(6));
+                break;
+            }
+            case MultiBattleEventCode.ChangePlayerHeartToMaster:
+                SendChangePlayerHeartEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.ChangeEnemyHeartToMaster:
+                SendChangeEnemyHeartEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                break;
+            case MultiBattleEventCode.ChangePlayerHeartToAll:
+                if (battle != null)
+                    battle.Get<PlayerHeartManager>().PlusHeart((int)F(3));
+                PlaySkillSe(S(8));
+                break;
+            case MultiBattleEventCode.ChangeEnemyHeartToAll:
+                if (battle != null)
+                    battle.Get<EnemyHeartManager>().PlusHeart((int)F(3));
+                PlaySkillSe(S(8));
+                break;
+            // A heart machines' output change for the time: the ...ToMaster form names no target, so none is handed on.
+            case MultiBattleEventCode.ChangePlayerHeartIncreaseToMaster:
+                SendChangePlayerHeartIncreaseEventToAll(I(1), string.Empty, F(2), F(3), F(4), F(5), S(6), S(7));
+                break;
+            case MultiBattleEventCode.ChangeEnemyHeartIncreaseToMaster:
+                SendChangeEnemyHeartIncreaseEventToAll(I(1), string.Empty, F(2), F(3), F(4), F(5), S(6), S(7));
+                break;
+            case MultiBattleEventCode.ChangePlayerHeartIncreaseToAll:
+            case MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll:
+                if (battle == null)
+                    break;
+                foreach (HeartMachineController machine in HeartMachines(code == MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll ? BattleSide.Enemys : BattleSide.Player).GetHeartMachineChontrollers().Values)
+                {
+                    machine.PandoraHeartIncreaseRate = F(3);
+                    machine.PandoraHeartIncreaseTime = F(4);
+                    machine.PandoraHeartIncreaseTimer = 0;
+                }
+                PlaySkillSe(S(8));
+                break;
+            // Units: the owner of a player's units (the master, of the enemies') hits or heals as many as named, then hands
+            // on which, for each character.
+            case MultiBattleEventCode.PlayerUnitDirectDamageToTarget:
+            case MultiBattleEventCode.PlayerUnitHealToTarget:
+            case MultiBattleEventCode.EnemyUnitDirectDamageToMaster:
+            case MultiBattleEventCode.EnemyUnitHealToMaster:
+            {
+                bool onEnemy = code == MultiBattleEventCode.EnemyUnitDirectDamageToMaster || code == MultiBattleEventCode.EnemyUnitHealToMaster;
+                bool heal = code == MultiBattleEventCode.PlayerUnitHealToTarget || code == MultiBattleEventCode.EnemyUnitHealToMaster;
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    BaseController owner = onEnemy ? (BaseController)Enemy(no) : Player(no);
+                    if (owner == null || owner.isDead())
+                        continue;
+                    IndividualUnitManager units = owner.GetIndividualUnitManager();
+                    string ids = string.Join(",", (heal ? units.HealHp(I(3), (int)F(4)).unitHealDict : units.ProcessDamage(I(3), (int)F(4)).unitDamageDict).Select(u => u.Key));
+                    if (!heal)
+                        units.SendUnitDeadEvent();
+                    if (code == MultiBattleEventCode.PlayerUnitDirectDamageToTarget)
+                        SendPlayerUnitDiretDamageEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                    else if (code == MultiBattleEventCode.PlayerUnitHealToTarget)
+                        SendPlayerUnitHealEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                    else if (heal)
+                        SendEnemyUnitHealEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                    else
+                        SendEnemyUnitDiretDamageEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                }
+                PlaySkillSe(S(8));
+                break;
+            }
+            case MultiBattleEventCode.PlayerUnitDirectDamageToOthers:
+            case MultiBattleEventCode.PlayerUnitHealToOthers:
+            case MultiBattleEventCode.EnemyUnitDirectDamageToOthers:
+            case MultiBattleEventCode.EnemyUnitHealToOthers:
+            {
+                Dictionary<int, int> hit = SplitIds(S(3)).ToDictionary(int.Parse, u => (int)F(4));
+                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                {
+                    BaseController owner = code.ToString().StartsWith("Enemy") ? (BaseController)Enemy(no) : Player(no);
+                    if (owner == null)
+                        continue;
+                    if (code == MultiBattleEventCode.PlayerUnitHealToOthers || code == MultiBattleEventCode.EnemyUnitHealToOthers)
+                        owner.GetIndividualUnitManager().MultiHealHp(hit);
+                    else
+                        owner.GetIndividualUnitManager().MultiProcessDamage(hit);
+                }
+                PlaySkillSe(S(8));
+                break;
+            }
+            case MultiBattleEventCode.OpenSkillEnemyToAll:
+                if (Enemy(I(1)) != null)
+                    enemy.MultiOpenSkill();
+                break;
 
             // Enemies, which the master moves.
             case MultiBattleEventCode.DeadEnemyToAll:
