@@ -21,39 +21,14 @@ public class PvpTests
 			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
 			{
 				guest.Home();
-				guest.Run("tap PvPSelectCharacter");
-				guest.Until(s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
-				for (int slot = 1; slot <= 3; slot++)
-				{
-					guest.Run("tap PU_All_0" + slot + "/HitRect");
-					guest.Run("step 30");
-					guest.Run("tap Chara_0" + slot + "/Chara");
-					guest.Run("step 30");
-				}
-				string screen = "";
-				for (int i = 0; i < 8 && !screen.StartsWith("scene ScenePvPSelectMatching"); i++)
-				{
-					// Confirm and the helper take input once their models have loaded: tap again until the next screen.
-					guest.Run("step 30");
-					guest.Run(screen.StartsWith("scene SceneSelectFriendLastConf") ? "tap FriendList_01/FrameBtn" : "tap Confirm");
-					screen = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching") || s.StartsWith("scene SceneSelectFriendLastConf") && s.Contains("FriendList_01") && !screen.StartsWith("scene SceneSelectFriendLastConf"), 300);
-				}
-				Assert.StartsWith("scene ScenePvPSelectMatching", screen);
-
-				Play.HomeFromTitle();
-				Play.TapUntil("PvPSelectCharacter", s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
-				MultiTests.FillParty();
-				MultiTests.TapConfirm(s => s.StartsWith("scene SceneSelectFriendLastConf"));
-				GarbezaUIButton reload = UnityEngine.GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
-				Play.StepUntil(s => reload.IsEnableBtn, 3000, 10);
-				Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene ScenePvPSelectMatching"), 3000);
-				Player.Step(60);
+				GuestToMatching(guest);
+				HostToMatching();
 				Play.Tap("AutoMatching", 60);
 				guest.Run("step 60");
 				guest.Run("tap AutoMatching");
 
 				// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle.
-				string host = "";
+				string screen = "", host = "";
 				bool hostSawGuest = false, guestSawHost = false;
 				for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
 				{
@@ -114,5 +89,149 @@ public class PvpTests
 		{
 			Directory.Delete(guestDir, true);
 		}
+	}
+
+	// The private room: the host locks a passcode, waits for an opponent and picks a map of its own era from the game
+	// server's list; the guest with another passcode finds no room, with the host's passcode finds the host's room
+	// and its map, and joins; both see both teams and the map on the opponent confirmation and enter the battle.
+	[Fact]
+	public void PrivateRoomHostPicksAMapAndTheGuestJoinsWithThePasscode()
+	{
+		string guestDir = Play.TempDir("pvp-room-guest");
+		Play.InTempDir("pvp-room-host", dir =>
+		{
+			MultiTests.PastTutorial(guestDir, "Guest");
+			MultiTests.PastTutorial(dir, "Host");
+			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
+			{
+				guest.Home();
+				GuestToMatching(guest);
+				HostToMatching();
+				Play.Tap("Lock", 30);
+				Player.TypeText("Lock", "1234");
+				Player.Step(30);
+				string maps = Play.TapUntil("WaitOpponent", s => s.StartsWith("scene ScenePvPMapSelect") && s.Contains("MapName \"Ford\""), 600);
+				Assert.Contains("Title \"Present\"", maps);
+				Assert.Contains("MapName \"Plains\"", maps);
+				Play.TapUntil("Parts_1/LeftPosition/MapDataAll/DownParts/CenterButton", s => s.StartsWith("scene ScenePvPOpponentConfirm"), 600);
+				Player.Step(60);
+
+				// Photon's lobby is picked by the passcode's last two digits: 5534 shares the host's, and the rooms of
+				// another passcode are not listed.
+				guest.Run("tap Lock");
+				guest.Run("step 30");
+				guest.Run("type Lock 5534");
+				guest.Run("step 30");
+				guest.Run("tap SerchOpponent");
+				string rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
+				Assert.Contains("PassNum \"5534\"", rooms);
+				// Photon's room list comes in real time: once Reload takes input (3 s), it lists the lobby as it is now.
+				System.Threading.Thread.Sleep(500);
+				guest.Run("step 240");
+				guest.Run("tap ReloadBtn");
+				rooms = guest.Until(s => s.Contains("UserName \"Host\""), 60);
+				Assert.DoesNotContain("UserName \"Host\"", rooms);
+				for (int i = 0; i < 10 && !rooms.StartsWith("scene ScenePvPSelectMatching"); i++)
+				{
+					// Back takes input once the screen has faded in: tap again until the matching choice.
+					guest.Run("tap UIButton_Back");
+					rooms = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching"), 90);
+				}
+				// The lock is on and its code kept: off and on again opens the keyboard for a new code.
+				guest.Run("tap Lock");
+				guest.Run("step 30");
+				guest.Run("tap Lock");
+				guest.Run("step 30");
+				guest.Run("type Lock 1234");
+				guest.Run("step 30");
+				guest.Run("tap SerchOpponent");
+				rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
+				for (int i = 0; i < 10 && !rooms.Contains("UserName \"Host\""); i++)
+				{
+					System.Threading.Thread.Sleep(300);
+					guest.Run("step 240");
+					guest.Run("tap ReloadBtn");
+					rooms = guest.Until(s => s.Contains("UserName \"Host\""), 60);
+				}
+				Assert.Contains("Name \"Plains\"", rooms);
+
+				guest.Run("tap PvPOpponentSelectScrollParts/Button");
+				string screen = "", host = "";
+				bool hostSawGuest = false, guestSawHost = false;
+				for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
+				{
+					guest.Run("step 5");
+					Player.Step(5);
+					host = Player.Screen();
+					screen = guest.Run("screen");
+					hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Guest\"") && host.Contains("Plains");
+					guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains("Plains");
+				}
+				Assert.True(hostSawGuest && guestSawHost);
+				Assert.StartsWith("scene SceneMultiBattle", screen);
+				Assert.StartsWith("scene SceneMultiBattle", host);
+			}
+			PhotonManager.Instance.Disconnect();
+			Player.Step(30);
+		});
+		if (Directory.Exists(guestDir))
+		{
+			Directory.Delete(guestDir, true);
+		}
+	}
+
+	// A PvP passcode must be four digits: with two, the search for an opponent is refused with the game's dialog.
+	[Fact]
+	public void PvpPasscodeOfTwoDigitsIsRefused()
+	{
+		Play.InTempDir("pvp-pass", dir =>
+		{
+			MultiTests.PastTutorial(dir, "Host");
+			HostToMatching();
+			Play.Tap("Lock", 30);
+			Player.TypeText("Lock", "12");
+			Player.Step(30);
+			Assert.Contains("PassNum \"12\"", Player.Screen());
+			string refused = Play.TapUntil("SerchOpponent", s => s.Contains("Text \"txt_sys_0026\""), 300);
+			Assert.Contains("Text \"txt_sys_0026\"", refused);
+			Player.Step(120);
+			Assert.StartsWith("scene ScenePvPSelectMatching", Player.Screen());
+		});
+	}
+
+	// The guest from its home through PvP's party and helper to the matching choice.
+	static void GuestToMatching(MultiTests.Guest guest)
+	{
+		guest.Run("tap PvPSelectCharacter");
+		guest.Until(s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
+		for (int slot = 1; slot <= 3; slot++)
+		{
+			guest.Run("tap PU_All_0" + slot + "/HitRect");
+			guest.Run("step 30");
+			guest.Run("tap Chara_0" + slot + "/Chara");
+			guest.Run("step 30");
+		}
+		string screen = "";
+		for (int i = 0; i < 8 && !screen.StartsWith("scene ScenePvPSelectMatching"); i++)
+		{
+			// Confirm and the helper take input once their models have loaded: tap again until the next screen.
+			guest.Run("step 30");
+			guest.Run(screen.StartsWith("scene SceneSelectFriendLastConf") ? "tap FriendList_01/FrameBtn" : "tap Confirm");
+			screen = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching") || s.StartsWith("scene SceneSelectFriendLastConf") && s.Contains("FriendList_01") && !screen.StartsWith("scene SceneSelectFriendLastConf"), 300);
+		}
+		Assert.StartsWith("scene ScenePvPSelectMatching", screen);
+	}
+
+	// The host from the title through PvP's party and helper to the matching choice.
+	static void HostToMatching()
+	{
+		Play.HomeFromTitle();
+		Play.TapUntil("PvPSelectCharacter", s => s.StartsWith("scene ScenePvPSelectCharacter") && s.Contains("Chara_01"), 900);
+		MultiTests.FillParty();
+		MultiTests.TapConfirm(s => s.StartsWith("scene SceneSelectFriendLastConf"));
+		GarbezaUIButton reload = UnityEngine.GameObject.Find("ReloadBtn").GetComponent<GarbezaUIButton>();
+		Play.StepUntil(s => reload.IsEnableBtn, 3000, 10);
+		Play.TapUntil("FriendList_01/FrameBtn", s => s.StartsWith("scene ScenePvPSelectMatching"), 3000);
+		Player.Step(60);
 	}
 }
