@@ -93,7 +93,8 @@ public class PvpTests
 
 	// The private room: the host locks a passcode, waits for an opponent and picks a map of its own era from the game
 	// server's list; the guest with another passcode finds no room, with the host's passcode finds the host's room
-	// and its map, and joins; both see both teams and the map on the opponent confirmation and enter the battle.
+	// and its map, and joins; both see both teams and the map on the opponent confirmation and enter the battle; the
+	// host's give-up ends it with the private result, no battle points changed; the loser goes home.
 	[Fact]
 	public void PrivateRoomHostPicksAMapAndTheGuestJoinsWithThePasscode()
 	{
@@ -170,6 +171,24 @@ public class PvpTests
 				Assert.True(hostSawGuest && guestSawHost);
 				Assert.StartsWith("scene SceneMultiBattle", screen);
 				Assert.StartsWith("scene SceneMultiBattle", host);
+
+				// The host gives up (the private room's own question): both get the private result, with no battle
+				// points won or lost; the loser taps through it and goes home.
+				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+				guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_008\""), 300);
+				Play.Tap("DoubleBtnAll/Btn_2");
+				screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
+				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
+				Assert.True(PvP.StaticStatus.IsPrivateMatch);
+				Assert.Equal(0, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => System.Math.Abs(bp.NewBp - bp.OldBp)));
+				string home = Player.Screen();
+				for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
+				{
+					Player.Tap("PvPBattleResultAllUI/InputShield");
+					home = Play.StepUntil(Play.Home, 60);
+				}
+				Assert.StartsWith(Play.Home, home);
 			}
 			PhotonManager.Instance.Disconnect();
 			Player.Step(30);

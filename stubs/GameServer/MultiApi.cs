@@ -142,7 +142,8 @@ namespace GameServer
 		}
 
 		// {winnerUserId, loserUserId, loseType, matchType, fPrivateRoom}: the winner gains battle points, the loser loses
-		// some (not below 0); the answer is what the game's result reads.
+		// some (not below 0), except in a private room, whose result the game shows without them; the answer is what
+		// the game's result reads.
 		void PvpBattleResult(string operate, Dictionary<string, object> param, List<object> reply)
 		{
 			Dictionary<string, object> p = new Dictionary<string, object> {
@@ -153,7 +154,7 @@ namespace GameServer
 				User u = users.FindByUserId(param.GetValueOrDefault(side + "UserId") as string);
 				if (u == null) continue;
 				int old = u.Bp;
-				u.Bp = Math.Max(0, u.Bp + (side == "winner" ? WinBp : -LoseBp));
+				if (MasterData.Long(param.GetValueOrDefault("fPrivateRoom")) == 0) u.Bp = Math.Max(0, u.Bp + (side == "winner" ? WinBp : -LoseBp));
 				if (side == "winner") u.PvpWins++;
 				u.PvpBattles++;
 				p[side + "User"] = new Dictionary<string, object> { { "userId", u.UserId }, { "oldBp", (long)old }, { "newBp", (long)u.Bp } };
