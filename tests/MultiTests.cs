@@ -49,11 +49,12 @@ public class MultiTests
 			Assert.Contains("PlayerNum \"0\"", guest.Run("screen"));
 
 			// The master gives up: each side ends its battle on the server (battleLose) and leaves it, the host to the
-			// stage select, the guest home.
+			// stage select (home on a new login-bonus day), the guest home.
+			DateTime newDay = DateTime.Parse(PlayerPreference.NextLoginBonusDate);
 			Play.Tap("GiveupButton");
-			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 900);
+			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && AtHostsEnd(newDay), 900);
 			Assert.StartsWith(Play.Home, guestHome);
-			Assert.StartsWith("scene SceneSelectStage", Player.Screen());
+			Assert.True(AtHostsEnd(newDay), Player.Screen());
 			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
 			{
 				Assert.Equal(2, users.RootElement.GetArrayLength());
@@ -88,17 +89,19 @@ public class MultiTests
 			string guestResult = guest.Until(s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", guestResult);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", Player.Screen());
-			// Taps skip the result's steps; then the host goes to the stage select, the guest home.
+			// Taps skip the result's steps; then the host goes to the stage select (home on a new login-bonus day), the
+			// guest home.
+			DateTime newDay = DateTime.Parse(PlayerPreference.NextLoginBonusDate);
 			string input = "AnchorResultFront/AnchorCenter/UIScaler/Input";
 			string home = guestResult;
-			for (int i = 0; i < 12 && !(home.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage")); i++)
+			for (int i = 0; i < 12 && !(home.StartsWith(Play.Home) && AtHostsEnd(newDay)); i++)
 			{
 				Player.Tap(input);
 				guest.Run("tap " + input);
-				home = guest.Until(s => s.StartsWith(Play.Home) && Player.Screen().StartsWith("scene SceneSelectStage"), 60);
+				home = guest.Until(s => s.StartsWith(Play.Home) && AtHostsEnd(newDay), 60);
 			}
 			Assert.StartsWith(Play.Home, home);
-			Assert.StartsWith("scene SceneSelectStage", Player.Screen());
+			Assert.True(AtHostsEnd(newDay), Player.Screen());
 			// Each player's win ends its battle and gives its own characters their experience, once.
 			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
 			{
@@ -221,9 +224,12 @@ public class MultiTests
 				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
 				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 
-				// Both battle screens report ready (events 32/33) and the master starts the game on both.
-				guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
+				// Both battle screens report ready (events 32/33) and the master starts the game on both. The start comes over
+				// Photon in real time, so the guest's opening may end after the host's: its battle screen takes input once
+				// the opening has ended, as its move area shows.
+				string guestStart = guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03") && s.Contains("PlayerMoveRect [button]"), 1800);
 				Assert.Equal(GameStatus.Battle, battle.GetGameState());
+				Assert.Contains("PlayerMoveRect [button]", guestStart);
 
 				fight(guest, battle, guestDir);
 			}
@@ -262,6 +268,14 @@ public class MultiTests
 		GarbezaUIButton confirm = UnityEngine.GameObject.Find("Confirm").GetComponent<GarbezaUIButton>();
 		Play.StepUntil(s => confirm.IsEnableBtn, 1200);
 		return Play.TapUntil("Confirm", done, 1800);
+	}
+
+	// Where the master goes after a co-op battle: the stage select; or, once the login bonus's next date (newDay, the
+	// host's home gave it) has come, home for the new day's bonus (the game's CheckLoginBonusDate, at midnight here).
+	internal static bool AtHostsEnd(DateTime newDay)
+	{
+		string screen = Player.Screen();
+		return screen.StartsWith("scene SceneSelectStage") || (DateTime.Now >= newDay && screen.StartsWith(Play.Home));
 	}
 
 	// Starts the game on dir (keeping the servers already running) to the title, past the tutorial: named, its era
