@@ -680,13 +680,11 @@ public class PvpMultiBattleSharedLogic
 			}
 			break;
 		}
-		case PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToTarget:
+		case PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToOthers:
 		{
 			bool flag67 = isOpponentSide(9);
 			if (flag67)
 			{
-				// This pair maps across different suffixes (ToTarget and ToOthers), yet the
-				// mapping is still its own inverse.
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyUnitDirectDamageToOthers;
 			}
 			break;
@@ -696,11 +694,11 @@ public class PvpMultiBattleSharedLogic
 			bool flag68 = isOpponentSide(9);
 			if (flag68)
 			{
-				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToTarget;
+				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToOthers;
 			}
 			break;
 		}
-		case PhotonManager.MultiBattleEventCode.PlayerUnitHealToTarget:
+		case PhotonManager.MultiBattleEventCode.PlayerUnitHealToOthers:
 		{
 			bool flag69 = isOpponentSide(9);
 			if (flag69)
@@ -714,7 +712,7 @@ public class PvpMultiBattleSharedLogic
 			bool flag70 = isOpponentSide(9);
 			if (flag70)
 			{
-				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitHealToTarget;
+				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitHealToOthers;
 			}
 			break;
 		}
