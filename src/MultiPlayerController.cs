@@ -2487,7 +2487,7 @@ public class MultiPlayerController : PlayerController
 	
 	private void SendCancelOpenPandoraBoxEventToTarget( int index, Vector3 position )
 	{
-		int[] targetIds = photonManager.GetPlayerIdExceptArg( myNo );
+		int[] targetIds = photonManager.GetPlayerIdExceptArg( photonManager.GetID() );
 		photonManager.SendCancelOpenPandoraBoxToTarget( targetIds, myNo, index, position.x, position.z );
 	}
 	

@@ -1064,6 +1064,80 @@ public partial class PhotonManager
                     battle.Get<MultiBattleMessageManager>().AddStrategyMessage(I(1), I(2), false);
                 break;
 
+            // Heart gifts (target, sender, hearts), Pandora boxes, heart gains and the summon count: the master moves a gift
+            // (the sender pays, the target gains and sends back what it cannot hold) and lets a box open once at a time.
+            case MultiBattleEventCode.SendHeartToMaster:
+                SendSendHeartToAll(I(1), I(2), I(3));
+                SendReceiveHeartToAll(I(1), I(2), I(3));
+                break;
+            case MultiBattleEventCode.SendBackPlusHeartToMaster:
+                SendReceiveHeartToAll(I(2), I(1), I(3));
+                break;
+            case MultiBattleEventCode.SendHeartToAll:
+                if (battle != null && I(2) == GetID())
+                {
+                    m_SendingHeart = false;
+                    battle.Get<PlayerHeartManager>().MinusHeart(I(3));
+                }
+                else if (battle != null)
+                    UpdatePlayerHeartNum(I(2), GetPlayerHeartNum(I(2)) - I(3), true);
+                break;
+            case MultiBattleEventCode.ReceiveHeartToAll:
+                if (battle != null && I(1) == GetID())
+                {
+                    PlayerHeartManager hearts = battle.Get<PlayerHeartManager>();
+                    int room = hearts.GetMaxHeart() - hearts.GetCurrentHeart();
+                    hearts.PlusHeart(I(3));
+                    ShakeMyHeartIcon(true);
+                    if (I(3) > room)
+                        SendBackPlusHeartEventToMaster(I(1), I(2), I(3) - room);
+                }
+                else if (battle != null)
+                    UpdatePlayerHeartNum(I(1), GetPlayerHeartNum(I(1)) + I(3), true);
+                break;
+            case MultiBattleEventCode.OpenPandoraBoxToMaster:
+                if (battle != null && battle.Get<PandoraBoxManager>().IsExists(I(2)) && battle.Get<PandoraBoxManager>().IsCanOpen(I(2)))
+                    SendOpenPandoraBoxEventToAll(I(1), I(2), battle.Get<PandoraBoxManager>().GetPandoraBoxExpectedGrade(I(2)), F(3), F(4));
+                break;
+            case MultiBattleEventCode.OpenPandoraBoxToAll:
+                if (Player(I(1)) != null)
+                {
+                    SyncSenderGridPosition(I(1), F(4), F(5), BaseController.GameSide.Player);
+                    player.MultiOpenPandoraBox(I(1), I(2), I(3));
+                }
+                break;
+            case MultiBattleEventCode.CancelOpenPandoraBoxToMaster:
+                SendCancelOpenPandoraBoxToAll(I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.CancelOpenPandoraBoxToMasterForOther:
+                SendCancelOpenPandoraBoxToTarget(GetPlayerIdExceptArg(senderId), I(1), I(2), F(3), F(4));
+                break;
+            case MultiBattleEventCode.CancelOpenPandoraBoxToAll:
+            case MultiBattleEventCode.CancelOpenPandoraBoxToTarget:
+                if (Player(I(1)) != null)
+                    player.MultiCancelOpenPandoraBox(I(2));
+                else if (battle != null && GetDeadMultiPlayerController(I(1)) != null)
+                    GetDeadMultiPlayerController(I(1)).MultiCancelOpenPandoraBoxAfterDie(I(2));
+                break;
+            case MultiBattleEventCode.CompleteMakePandoraBoxToMaster:
+                completeMakePandoraPlayers[senderId] = true;
+                break;
+            case MultiBattleEventCode.GainPlayerHeartToAll:
+                PlusLocalPlayerHeart(I(1));
+                break;
+            case MultiBattleEventCode.GainEnemyHeartToAll:
+                if (battle != null)
+                    battle.Get<EnemyHeartManager>().PlusHeart(I(1));
+                break;
+            case MultiBattleEventCode.GainEnemyHeartToOthers:
+                if (battle != null)
+                    battle.Get<EnemyHeartManager>().PlusHeart(I(2));
+                break;
+            case MultiBattleEventCode.SyncSummonNum:
+                if (battle != null && ScreenBattle != null)
+                    ScreenBattle.UpdateUnitNum(I(2));
+                break;
+
             // The end: the master decides it and tells the others.
             case MultiBattleEventCode.FinishCastleToOthers:
                 if (battle != null)

@@ -134,6 +134,50 @@ public class MultiTests
 		});
 	}
 
+	// Heart gifts: the host taps the heart button on the guest's character, twice; each time the master moves a gift's five
+	// hearts, the host's count drops and the guest's rises, and each screen shows the other's count as its own screen
+	// does. Both sides gain the same hearts meanwhile, so the gifts show in the difference of the two counts.
+	[Fact]
+	public void CoopHeartButtonSendsHeartsToTheOtherPlayer()
+	{
+		ToCoopBattle("coopheart", (guest, battle, guestDir) =>
+		{
+			Func<int, bool> moved = hearts =>
+			{
+				for (int i = 0; i < 600; i++)
+				{
+					Player.Step(1);
+					guest.Run("step 1");
+					string host = Player.Screen(), other = guest.Run("screen");
+					int hostOwn = Shown(host, "HeartAll", "Num \""), guestOwn = Shown(other, "HeartAll", "Num \"");
+					if (guestOwn - hostOwn == hearts && Shown(host, "Character_03", "MultiHeart [button]", "Label \"") == guestOwn
+						&& Shown(other, "Character_01", "MultiHeart [button]", "Label \"") == hostOwn)
+					{
+						return true;
+					}
+				}
+				return false;
+			};
+			Assert.True(moved(0));
+			Play.Tap("Character_03/CharaBase/MultiHeartAll/MultiHeart");
+			Assert.True(moved(10));
+			// The first gift's answer has freed the sender for the next.
+			Play.Tap("Character_03/CharaBase/MultiHeartAll/MultiHeart");
+			Assert.True(moved(20));
+		});
+	}
+
+	// The number a screen's label shows after the given parts, in order.
+	static int Shown(string screen, params string[] parts)
+	{
+		int at = 0;
+		foreach (string part in parts)
+		{
+			at = screen.IndexOf(part, at) + part.Length;
+		}
+		return int.Parse(screen.Substring(at, screen.IndexOf('"', at) - at));
+	}
+
 	// Two starts to a co-op battle: the guest's account and the host's past the tutorial, the host's room for a quest,
 	// the guest's join from the home, the host's start; then fight runs on both battles, started.
 	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight)
