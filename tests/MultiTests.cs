@@ -245,12 +245,6 @@ public class MultiTests
 					guest.Run("tap Confirm");
 					rooms = guest.Until(s => s.StartsWith("scene SceneMultiParticipation") && s.Contains("MultiRoom_001"), 300);
 				}
-				// The lobby's room list comes over Photon, in real time: under load it may come after the screen.
-				for (int i = 0; i < 50 && !rooms.Contains("MultiRoom_001"); i++)
-				{
-					System.Threading.Thread.Sleep(200);
-					rooms = guest.Until(s => s.Contains("MultiRoom_001"), 30);
-				}
 				Assert.Contains("QuestName \"Market Street\"", rooms);
 
 				// The guest joins: both rooms show both players.

@@ -414,7 +414,8 @@ public static class PhotonNetwork
 				{
 					state = PeerState.JoinedLobby;
 				}
-				break;
+				// The join carries the lobby's room list: the client has it once it is in the lobby.
+				goto case "rooms";
 			case "rooms":
 				JsonArray rooms = msg["rooms"].AsArray();
 				RoomInfo[] list = new RoomInfo[rooms.Count];

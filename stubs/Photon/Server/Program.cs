@@ -164,8 +164,13 @@ public static class PhotonServer
 				if (peer.Room == null)
 				{
 					peer.Lobby = (int)msg["type"] + ":" + (string)msg["lobby"];
-					Send(peer, new JsonObject { ["op"] = "lobby", ["lobby"] = (string)msg["lobby"], ["type"] = (int)msg["type"] });
-					Send(peer, RoomList(peer.Lobby));
+					// The lobby's room list comes with the join, as Photon's join response and room list reach the client
+					// together (the game reads the list as soon as it is in the lobby).
+					JsonObject joined = RoomList(peer.Lobby);
+					joined["op"] = "lobby";
+					joined["lobby"] = (string)msg["lobby"];
+					joined["type"] = (int)msg["type"];
+					Send(peer, joined);
 				}
 				break;
 			case "join":
