@@ -134,9 +134,46 @@ public class MultiTests
 		});
 	}
 
+	// A guest who leaves the room by its back button goes to its home, and the host's room shows its slot empty again,
+	// the start button off.
+	[Fact]
+	public void CoopGuestWhoLeavesTheRoomIsGoneFromTheHostsRoom()
+	{
+		ToCoopBattle("coopleave", null, guest =>
+		{
+			guest.Run("tap BackButtonAll/Home");
+			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && !Player.Screen().Contains("UserName \"Guest\""), 900);
+			Assert.StartsWith(Play.Home, guestHome);
+			string room = Player.Screen();
+			Assert.StartsWith("scene SceneMultiRoomLastConfirmation", room);
+			Assert.Contains("UserName \"Host\"", room);
+			Assert.DoesNotContain("UserName \"Guest\"", room);
+			Assert.False(GameObject.Find("Decision").GetComponent<GarbezaUIButton>().IsEnableBtn);
+		});
+	}
+
+	// A guest whose game quits during the battle is announced on the host's battle: the disconnect window of each of the
+	// guest's characters opens, the host's own stay closed, and the battle goes on.
+	[Fact]
+	public void CoopGuestWhoQuitsTheBattleIsAnnounced()
+	{
+		ToCoopBattle("coopquit", (guest, battle, guestDir) =>
+		{
+			Func<int, Transform> window = no => GameObject.Find("CharacterUIAll/Character_0" + no + "/ConnectBreakAll").transform;
+			Assert.Equal(Vector3.zero, window(3).localScale);
+			guest.Dispose();
+			Play.StepUntil(s => window(3).localScale == Vector3.one && window(4).localScale == Vector3.one, 600);
+			Assert.Equal(Vector3.one, window(3).localScale);
+			Assert.Equal(Vector3.one, window(4).localScale);
+			Assert.Equal(Vector3.zero, window(1).localScale);
+			Assert.Equal(GameStatus.Battle, battle.GetGameState());
+		});
+	}
+
 	// Two starts to a co-op battle: the guest's account and the host's past the tutorial, the host's room for a quest,
-	// the guest's join from the home, the host's start; then fight runs on both battles, started.
-	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight)
+	// the guest's join from the home, the host's start; then fight runs on both battles, started (with no fight, inRoom
+	// runs in the room instead).
+	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight, Action<Guest> inRoom = null)
 	{
 		string guestDir = Play.TempDir(name + "-guest");
 		Play.InTempDir(name + "-host", dir =>
@@ -189,19 +226,25 @@ public class MultiTests
 				Assert.Contains("UserName \"Host\"", guestRoom);
 				room = Play.StepUntil(s => s.Contains("UserName \"Guest\""), 300);
 				Assert.Contains("UserName \"Guest\"", room);
+				if (fight == null)
+				{
+					inRoom(guest);
+				}
+				else
+				{
+					// The host starts: both go to the battle.
+					Play.Tap("Decision");
+					string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
+					Assert.StartsWith("scene SceneMultiBattle", guestBattle);
+					Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
+					SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 
-				// The host starts: both go to the battle.
-				Play.Tap("Decision");
-				string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
-				Assert.StartsWith("scene SceneMultiBattle", guestBattle);
-				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
-				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+					// Both battle screens report ready (events 32/33) and the master starts the game on both.
+					guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
+					Assert.Equal(GameStatus.Battle, battle.GetGameState());
 
-				// Both battle screens report ready (events 32/33) and the master starts the game on both.
-				guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
-				Assert.Equal(GameStatus.Battle, battle.GetGameState());
-
-				fight(guest, battle, guestDir);
+					fight(guest, battle, guestDir);
+				}
 			}
 			// The next test's game starts with no Photon connection, as a new process would.
 			PhotonManager.Instance.Disconnect();

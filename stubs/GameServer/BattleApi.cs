@@ -13,6 +13,7 @@ namespace GameServer
 		public int PlayType { get; set; }
 		public List<int> Party { get; set; } = new List<int>();
 		public List<string> PartyOwners { get; set; } = new List<string>();		// co-op: the user id of each Party character
+		public List<long> PartyPhotonIds { get; set; } = new List<long>();		// co-op: the Photon id of each Party character's owner
 		public string HelperId { get; set; } = "";
 	}
 
@@ -86,6 +87,7 @@ namespace GameServer
 				{
 					battle.Party.Add((int)MasterData.Long(id));
 					battle.PartyOwners.Add(member.GetValueOrDefault("userId") as string);
+					battle.PartyPhotonIds.Add(MasterData.Long(member.GetValueOrDefault("photonId")));
 				}
 			}
 			foreach (object id in list)
@@ -141,7 +143,8 @@ namespace GameServer
 			foreach (int id in battle.Party)
 			{
 				User owner = players.Count < battle.PartyOwners.Count ? users.FindByUserId(battle.PartyOwners[players.Count]) ?? u : u;
-				players.Add(BattleCharacter(owner, id, MasterData.Dict(grids[players.Count % grids.Count]), b, owner.UserId, owner.Level, owner.Name));
+				players.Add(BattleCharacter(owner, id, MasterData.Dict(grids[players.Count % grids.Count]), b, owner.UserId, owner.Level, owner.Name,
+					players.Count < battle.PartyPhotonIds.Count ? battle.PartyPhotonIds[players.Count] : 0));
 			}
 			foreach (object o in MasterData.List(masters.Get("helpers").GetValueOrDefault("list")))
 			{
@@ -178,7 +181,7 @@ namespace GameServer
 
 		// One side's character as the battle reads it: characterDetails' entry (the user's equipment, or the master's for a
 		// helper or an enemy) with the battle's own fields.
-		Dictionary<string, object> BattleCharacter(User owner, int charaId, Dictionary<string, object> grid, Dictionary<string, object> b, string uId, int uLv, string uName)
+		Dictionary<string, object> BattleCharacter(User owner, int charaId, Dictionary<string, object> grid, Dictionary<string, object> b, string uId, int uLv, string uName, long photonId = 0)
 		{
 			List<object> entries = CharacterEntries(new User { Characters = new List<int> { charaId }, Items = owner != null ? owner.Items : new List<CarryItem>(),
 				CharaSkills = owner != null ? owner.CharaSkills : new Dictionary<string, int>() });
@@ -203,7 +206,7 @@ namespace GameServer
 			skill["effAtkCarry"] = 1L;
 			skill["effDmgCarry"] = 1L;
 			return new Dictionary<string, object> {
-				{ "user", new Dictionary<string, object> { { "uId", uId }, { "uLv", (long)uLv }, { "uName", uName ?? "" }, { "nice", 0L }, { "niceEnable", 0L }, { "photonId", 0L } } },
+				{ "user", new Dictionary<string, object> { { "uId", uId }, { "uLv", (long)uLv }, { "uName", uName ?? "" }, { "nice", 0L }, { "niceEnable", 0L }, { "photonId", photonId } } },
 				{ "chara", chara }, { "weapon", weapon }, { "unit", unit }, { "costume", c["costume"] }, { "skill", skill } };
 		}
 
