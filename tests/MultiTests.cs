@@ -141,6 +141,8 @@ public class MultiTests
 	{
 		ToCoopBattle("coopleave", null, guest =>
 		{
+			GarbezaUIButton decision = GameObject.Find("Decision").GetComponent<GarbezaUIButton>();
+			Assert.True(decision.IsEnableBtn);
 			guest.Run("tap BackButtonAll/Home");
 			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && !Player.Screen().Contains("UserName \"Guest\""), 900);
 			Assert.StartsWith(Play.Home, guestHome);
@@ -148,7 +150,7 @@ public class MultiTests
 			Assert.StartsWith("scene SceneMultiRoomLastConfirmation", room);
 			Assert.Contains("UserName \"Host\"", room);
 			Assert.DoesNotContain("UserName \"Guest\"", room);
-			Assert.False(GameObject.Find("Decision").GetComponent<GarbezaUIButton>().IsEnableBtn);
+			Assert.False(decision.IsEnableBtn);
 		});
 	}
 
