@@ -414,7 +414,7 @@ public static class PhotonNetwork
 				{
 					state = PeerState.JoinedLobby;
 				}
-				break;
+				goto case "rooms";
 			case "rooms":
 				JsonArray rooms = msg["rooms"].AsArray();
 				RoomInfo[] list = new RoomInfo[rooms.Count];

@@ -164,8 +164,8 @@ public static class PhotonServer
 				if (peer.Room == null)
 				{
 					peer.Lobby = (int)msg["type"] + ":" + (string)msg["lobby"];
-					Send(peer, new JsonObject { ["op"] = "lobby", ["lobby"] = (string)msg["lobby"], ["type"] = (int)msg["type"] });
-					Send(peer, RoomList(peer.Lobby));
+					// The lobby's room list comes with the join: a game that reads it on the frame it has joined finds it there.
+					Send(peer, new JsonObject { ["op"] = "lobby", ["lobby"] = (string)msg["lobby"], ["type"] = (int)msg["type"], ["rooms"] = RoomList(peer.Lobby)["rooms"].DeepClone() });
 				}
 				break;
 			case "join":
