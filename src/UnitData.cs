@@ -7,12 +7,12 @@ using System.Collections.Generic;
 public class UnitData
 {
 	/// <summary>
-	/// A unit's size. The numbers are the master data's target size numbers, in the order of
-	/// UnitModelRegulation.ModelType (small, middle, large).
+	/// A unit's size. The numbers are the master data's target size numbers (small, middle, large), and
+	/// each is what one unit of that size weighs against a side's SIZE_MAX (MultiBattleIndividualUnitManager.totalSize).
 	/// </summary>
 	public enum SIZE
 	{
-		SMALL = 0,
+		SMALL = 1,
 		MIDDLE,
 		LAEGE,
 	}
