@@ -72,6 +72,8 @@ public class BattleTests
 			IndividualUnitManager units = first.GetIndividualUnitManager();
 			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
 			Assert.Equal(1, units.unitNum);
+			// The side's units weigh against its limit by size: the small unit counts 1.
+			Assert.Matches("UnitAll[^\\n]*\\n\\s*Num \"1\"", Player.Screen());
 
 			// Left mid-way (the start quits), the battle resumes from the title: resumeBattlePlay answers the kept battle.
 			string token = StaticGameVarbs.InBattleToken;
