@@ -83,9 +83,9 @@ public class MultiTests
 			// Each side goes on to its result: battleWinResult with its own battle's token, then SceneResult.
 			Play.TapUntil("NextPhaseButton", s => s.Contains("NiceWindowAll"), 300);
 			Play.TapUntil("NiceWindowAll/ConfirmButton", s => s.StartsWith("scene SceneResult"), 3000);
-			guest.Run("tap NextPhaseButton");
+			Assert.StartsWith("tapped", guest.Tap("NextPhaseButton", 60));
 			guest.Until(s => s.Contains("NiceWindowAll"), 300);
-			guest.Run("tap NiceWindowAll/ConfirmButton");
+			Assert.StartsWith("tapped", guest.Tap("NiceWindowAll/ConfirmButton", 60));
 			string guestResult = guest.Until(s => s.StartsWith("scene SceneResult  screen ScreenResult") && s.Contains("Item01"), 3000);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", guestResult);
 			Assert.StartsWith("scene SceneResult  screen ScreenResult", Player.Screen());
@@ -135,6 +135,44 @@ public class MultiTests
 			Player.Step(120);
 			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
 			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
+		});
+	}
+
+	// A guest who leaves the room by its back button goes to its home, and the host's room shows its slot empty again,
+	// the start button off.
+	[Fact]
+	public void CoopGuestWhoLeavesTheRoomIsGoneFromTheHostsRoom()
+	{
+		ToCoopBattle("coopleave", null, guest =>
+		{
+			GarbezaUIButton decision = GameObject.Find("Decision").GetComponent<GarbezaUIButton>();
+			Assert.True(decision.IsEnableBtn);
+			guest.Run("tap BackButtonAll/Home");
+			string guestHome = guest.Until(s => s.StartsWith(Play.Home) && !Player.Screen().Contains("UserName \"Guest\""), 900);
+			Assert.StartsWith(Play.Home, guestHome);
+			string room = Player.Screen();
+			Assert.StartsWith("scene SceneMultiRoomLastConfirmation", room);
+			Assert.Contains("UserName \"Host\"", room);
+			Assert.DoesNotContain("UserName \"Guest\"", room);
+			Assert.False(decision.IsEnableBtn);
+		});
+	}
+
+	// A guest whose game quits during the battle is announced on the host's battle: the disconnect window of each of the
+	// guest's characters opens, the host's own stay closed, and the battle goes on.
+	[Fact]
+	public void CoopGuestWhoQuitsTheBattleIsAnnounced()
+	{
+		ToCoopBattle("coopquit", (guest, battle, guestDir) =>
+		{
+			Func<int, Transform> window = no => GameObject.Find("CharacterUIAll/Character_0" + no + "/ConnectBreakAll").transform;
+			Assert.Equal(Vector3.zero, window(3).localScale);
+			guest.Dispose();
+			Play.StepUntil(s => window(3).localScale == Vector3.one && window(4).localScale == Vector3.one, 600);
+			Assert.Equal(Vector3.one, window(3).localScale);
+			Assert.Equal(Vector3.one, window(4).localScale);
+			Assert.Equal(Vector3.zero, window(1).localScale);
+			Assert.Equal(GameStatus.Battle, battle.GetGameState());
 		});
 	}
 
@@ -206,8 +244,9 @@ public class MultiTests
 	}
 
 	// Two starts to a co-op battle: the guest's account and the host's past the tutorial, the host's room for a quest,
-	// the guest's join from the home, the host's start; then fight runs on both battles, started.
-	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight)
+	// the guest's join from the home, the host's start; then fight runs on both battles, started (with no fight, inRoom
+	// runs in the room instead).
+	internal static void ToCoopBattle(string name, Action<Guest, SceneMultiBattle, string> fight, Action<Guest> inRoom = null)
 	{
 		string guestDir = Play.TempDir(name + "-guest");
 		Play.InTempDir(name + "-host", dir =>
@@ -254,22 +293,28 @@ public class MultiTests
 				Assert.Contains("UserName \"Host\"", guestRoom);
 				room = Play.StepUntil(s => s.Contains("UserName \"Guest\""), 300);
 				Assert.Contains("UserName \"Guest\"", room);
+				if (fight == null)
+				{
+					inRoom(guest);
+				}
+				else
+				{
+					// The host starts: both go to the battle.
+					Play.Tap("Decision");
+					string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
+					Assert.StartsWith("scene SceneMultiBattle", guestBattle);
+					Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
+					SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 
-				// The host starts: both go to the battle.
-				Play.Tap("Decision");
-				string guestBattle = guest.Until(s => s.StartsWith("scene SceneMultiBattle"), 1200);
-				Assert.StartsWith("scene SceneMultiBattle", guestBattle);
-				Assert.StartsWith("scene SceneMultiBattle", Play.StepUntil("scene SceneMultiBattle", 600));
-				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+					// Both battle screens report ready (events 32/33) and the master starts the game on both. The start comes
+					// over Photon in real time, so the guest's opening may end after the host's: its battle screen takes input
+					// once the opening has ended, as its move area shows.
+					string guestStart = guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03") && s.Contains("PlayerMoveRect [button]"), 1800);
+					Assert.Equal(GameStatus.Battle, battle.GetGameState());
+					Assert.Contains("PlayerMoveRect [button]", guestStart);
 
-				// Both battle screens report ready (events 32/33) and the master starts the game on both. The start comes over
-				// Photon in real time, so the guest's opening may end after the host's: its battle screen takes input once
-				// the opening has ended, as its move area shows.
-				string guestStart = guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03") && s.Contains("PlayerMoveRect [button]"), 1800);
-				Assert.Equal(GameStatus.Battle, battle.GetGameState());
-				Assert.Contains("PlayerMoveRect [button]", guestStart);
-
-				fight(guest, battle, guestDir);
+					fight(guest, battle, guestDir);
+				}
 			}
 			// The next test's game starts with no Photon connection, as a new process would.
 			PhotonManager.Instance.Disconnect();
@@ -391,6 +436,19 @@ public class MultiTests
 				throw new Exception("the guest stopped: " + errors);
 			}
 			return answer.ToString();
+		}
+
+		// Taps name once it takes a tap (a widget still scaling in, or a screen with its input off, takes none yet), trying
+		// a frame later each time, for at most maxFrames.
+		public string Tap(string name, int maxFrames)
+		{
+			string answer = Run("tap " + name);
+			for (int i = 0; i < maxFrames && !answer.StartsWith("tapped"); i++)
+			{
+				Run("step 1");
+				answer = Run("tap " + name);
+			}
+			return answer;
 		}
 
 		// Steps the guest and the host (so both sides' messages move) until the guest's screen satisfies done.
