@@ -308,16 +308,17 @@ public class MultiTests
 
 					// Both battle screens report ready (events 32/33) and the master starts the game on both. The start comes
 					// over Photon in real time, so the guest's opening may end after the host's: its battle screen takes input
-					// once the opening has ended, as its move area shows. The guest alone steps to it, so the host's battle
-					// has run no longer than its own opening when fight starts.
+					// once the opening has ended, as its move area shows. The guest alone steps to it and on as long as the
+					// host's battle has run, so both battles have run as long (their cameras alike) when fight starts.
 					string guestStart = guest.Until(s => battle.GetGameState() == GameStatus.Battle && s.Contains("Character_03"), 1800);
 					Assert.Equal(GameStatus.Battle, battle.GetGameState());
-					for (int i = 0; i < 120 && !guestStart.Contains("PlayerMoveRect [button]"); i++)
+					for (int i = 0; i < 300 && !guestStart.Contains("PlayerMoveRect [button]"); i++)
 					{
-						guest.Run("step 5");
+						guest.Run("step 1");
 						guestStart = guest.Run("screen");
 					}
 					Assert.Contains("PlayerMoveRect [button]", guestStart);
+					guest.Run("step " + (int)Math.Round(StaticGameVarbs.BattlePlayTime / Time.deltaTime));
 
 					fight(guest, battle, guestDir);
 				}
