@@ -145,6 +145,27 @@ public class BattleTests
 			Assert.All(targets, e => Assert.True(e.isDead()));
 		});
 	}
+
+	[Fact]
+	public void ALongPressNextToThePandoraBoxOpensItAndItsGradesEffectTakesHold()
+	{
+		Play.InTempDir("battlebox", dir =>
+		{
+			SceneSingleBattle battle = ToBattle(dir);
+			PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
+			// The quest's box stands at grid (13, 5); the character goes next to it, then a long press (half a second) opens it.
+			Assert.True(battle.Get<PandoraBoxManager>().IsExists(1));
+			TouchGround(12.5f, -5.5f);
+			Play.StepUntil(s => first.transform.position.x > 12f && first.GetStatus() == BaseStatus.Idle, 600, 10);
+			Assert.StartsWith("pressed", Player.Press(100f, 100f, 40, "PlayerMoveRect"));
+			Assert.Equal(BaseStatus.OpenPandoraBox, first.GetStatus());
+			// Once it has opened (5 s, then its result's 3 s), the first grade's attack up (1.5) holds on the party's living
+			// characters: the helper by the castle (the opener, out in the field, may have fallen to the enemy meanwhile).
+			Play.StepUntil(s => !battle.Get<PandoraBoxManager>().IsExists(1), 900, 10);
+			Assert.False(battle.Get<PandoraBoxManager>().IsExists(1));
+			Assert.Equal(1.5f, battle.Get<PlayerManager>().GetPlayerController(2).PandoraAttackRate);
+		});
+	}
 }
 
 // The first tutorial battle, from a first launch that does not skip it: its guide, the partner, and the guided move.

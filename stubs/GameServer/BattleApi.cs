@@ -169,7 +169,7 @@ namespace GameServer
 					{ "sight", MasterData.Long(b["sight"]) }, { "fEvent", 0L }, { "id", (long)battle.QuestId }, { "fEnemyRevive", MasterData.Long(b["fEnemyRevive"]) },
 					{ "aiTimer", MasterData.Long(b["aiTimer"]) }, { "normaTime", MasterData.Long(b["normaTime"]) }, { "summonOrderList", b["summonOrderList"] } } },
 				{ "map", field["map"] },
-				{ "pandorasBox", new Dictionary<string, object> { { "grid", field["pandoraGrid"] }, { "list", new Dictionary<string, object>() } } },
+				{ "pandorasBox", new Dictionary<string, object> { { "grid", field["pandoraGrid"] }, { "list", PandoraList(b) } } },
 				{ "effectList", masters.Get("battleEffects").GetValueOrDefault("effectList") ?? new List<object>() },
 				{ "player", new Dictionary<string, object> { { "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] },
 					{ "lv", (long)u.Level }, { "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } },
@@ -177,6 +177,14 @@ namespace GameServer
 				{ "enemy", new Dictionary<string, object> { { "castle", enemy["castle"] }, { "heart", b["heart"] }, { "characters", enemies } } } };
 			p["tutorial"] = b["tutorial"];		// read for every battle: its states are 0 outside the tutorial battles
 			return p;
+		}
+
+		// The battle's Pandora boxes (one a grade, from 1) keyed "0", "1", ... as the game reads the list.
+		static Dictionary<string, object> PandoraList(Dictionary<string, object> b)
+		{
+			Dictionary<string, object> list = new Dictionary<string, object>();
+			foreach (object o in MasterData.List(b.GetValueOrDefault("pandorasBox"))) list[list.Count.ToString()] = o;
+			return list;
 		}
 
 		// One side's character as the battle reads it: characterDetails' entry (the user's equipment, or the master's for a

@@ -109,10 +109,16 @@ public static class Player
 				float x1, y1, x2, y2;
 				return d.Length < 5 || !float.TryParse(d[0], out x1) || !float.TryParse(d[1], out y1) || !float.TryParse(d[2], out x2)
 					|| !float.TryParse(d[3], out y2) ? "usage: drag X1 Y1 X2 Y2 NAME\n" : Drag(x1, y1, x2, y2, d[4]) + "\n";
+			case "press":
+				string[] pr = parts.Length > 2 ? (parts[1] + " " + parts[2]).Split(' ') : new string[0];
+				float px, py;
+				int frames;
+				return pr.Length < 3 || !float.TryParse(pr[0], out px) || !float.TryParse(pr[1], out py) || !int.TryParse(pr[2], out frames)
+					? "usage: press X Y FRAMES [NAME]\n" : Press(px, py, frames, pr.Length > 3 ? pr[3] : null) + "\n";
 			case "type":
 				return parts.Length < 2 ? "usage: type NAME TEXT\n" : TypeText(parts[1], parts.Length > 2 ? parts[2] : "") + "\n";
 			default:
-				return "commands: step N | tap NAME | touch X Y [NAME] | drag X1 Y1 X2 Y2 NAME | type NAME TEXT | screen | quit\n";
+				return "commands: step N | tap NAME | touch X Y [NAME] | press X Y FRAMES [NAME] | drag X1 Y1 X2 Y2 NAME | type NAME TEXT | screen | quit\n";
 		}
 	}
 
@@ -284,6 +290,28 @@ public static class Player
 		{
 			Input.Release();
 		}
+	}
+
+	// A finger held still at (x, y) (on that object, if named) for that many frames, then lifted: a long press when held
+	// 0.5 s or more (no click).
+	public static string Press(float x, float y, int frames, string name)
+	{
+		GameObject go = name == null ? null : GameObject.Find(name);
+		if (name != null && go == null)
+		{
+			return "no active object " + name;
+		}
+		Input.Press(new Vector2(x, y));
+		if (go != null && !UICamera.Press(go, true))
+		{
+			Input.Release();
+			return "press did not reach " + PathOf(go);
+		}
+		Step(frames);
+		Input.Release();
+		UICamera.Press(go, false);
+		Step(1);
+		return "pressed " + (go == null ? "" : PathOf(go) + " ") + "at " + x + " " + y + " for " + frames + " frames";
 	}
 
 	// A finger pressed on that object at (x1, y1), moved to (x2, y2) over ten frames, the object getting each frame's OnDrag,
