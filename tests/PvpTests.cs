@@ -27,26 +27,9 @@ public class PvpTests
 				guest.Run("step 60");
 				guest.Run("tap AutoMatching");
 
-				// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle.
-				string screen = "", host = "";
-				bool hostSawGuest = false, guestSawHost = false;
-				for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
-				{
-					// Both move a few frames at a time, as two devices run side by side.
-					guest.Run("step 5");
-					Player.Step(5);
-					host = Player.Screen();
-					screen = guest.Run("screen");
-					hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Host\"") && host.Contains("Name \"Guest\"");
-					guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains("Name \"Guest\"");
-				}
-				Assert.True(hostSawGuest && guestSawHost);
-				Assert.StartsWith("scene SceneMultiBattle", screen);
-				Assert.StartsWith("scene SceneMultiBattle", host);
-
-				// Once both opening cameras have ended the PvP server starts the fight.
-				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
-				guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+				// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle; once both
+				// opening cameras have ended the PvP server starts the fight.
+				SceneMultiBattle battle = BothToBattle(guest, "Name \"Host\"");
 
 				// The guest's summon goes to the PvP server, which hands it on as a master does: on the host the guest's
 				// character is an enemy, and the summon is that enemy's.
@@ -67,7 +50,7 @@ public class PvpTests
 				// both get the result.
 				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_004\""), 300);
 				Play.Tap("DoubleBtnAll/Btn_2");
-				screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
+				string screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
 				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
 				Assert.Contains("ReMatchButton", Player.Screen());
 				Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
@@ -157,28 +140,12 @@ public class PvpTests
 				Assert.Contains("Name \"Plains\"", rooms);
 
 				guest.Run("tap PvPOpponentSelectScrollParts/Button");
-				string screen = "", host = "";
-				bool hostSawGuest = false, guestSawHost = false;
-				for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
-				{
-					guest.Run("step 5");
-					Player.Step(5);
-					host = Player.Screen();
-					screen = guest.Run("screen");
-					hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Guest\"") && host.Contains("Plains");
-					guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains("Plains");
-				}
-				Assert.True(hostSawGuest && guestSawHost);
-				Assert.StartsWith("scene SceneMultiBattle", screen);
-				Assert.StartsWith("scene SceneMultiBattle", host);
-
 				// The host gives up (the private room's own question): both get the private result, with no battle
 				// points won or lost; the loser taps through it and goes home.
-				SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
-				guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+				SceneMultiBattle battle = BothToBattle(guest, "Plains");
 				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_008\""), 300);
 				Play.Tap("DoubleBtnAll/Btn_2");
-				screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
+				string screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
 				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
 				Assert.True(PvP.StaticStatus.IsPrivateMatch);
 				Assert.Equal(0, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => System.Math.Abs(bp.NewBp - bp.OldBp)));
@@ -219,6 +186,29 @@ public class PvpTests
 	}
 
 	// The guest from its home through PvP's party and helper to the matching choice.
+	// Both step side by side (as two devices run) from the opponent confirmation, where each sees the other's team and
+	// what else it must, to SceneMultiBattle, until the fight starts; the host's battle.
+	static SceneMultiBattle BothToBattle(MultiTests.Guest guest, string sees)
+	{
+		string screen = "", host = "";
+		bool hostSawGuest = false, guestSawHost = false;
+		for (int frame = 0; frame < 2400 && !(screen.StartsWith("scene SceneMultiBattle") && host.StartsWith("scene SceneMultiBattle")); frame += 5)
+		{
+			guest.Run("step 5");
+			Player.Step(5);
+			host = Player.Screen();
+			screen = guest.Run("screen");
+			hostSawGuest |= host.StartsWith("scene ScenePvPOpponentConfirm") && host.Contains("Name \"Guest\"") && host.Contains(sees);
+			guestSawHost |= screen.StartsWith("scene ScenePvPOpponentConfirm") && screen.Contains("Name \"Host\"") && screen.Contains(sees);
+		}
+		Assert.True(hostSawGuest && guestSawHost);
+		Assert.StartsWith("scene SceneMultiBattle", screen);
+		Assert.StartsWith("scene SceneMultiBattle", host);
+		SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+		guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
+		return battle;
+	}
+
 	static void GuestToMatching(MultiTests.Guest guest)
 	{
 		guest.Run("tap PvPSelectCharacter");
