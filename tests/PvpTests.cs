@@ -57,13 +57,7 @@ public class PvpTests
 				Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
 
 				// The winner has declined the rematch: the loser taps through its result and goes home.
-				string home = Player.Screen();
-				for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
-				{
-					Player.Tap("PvPBattleResultAllUI/InputShield");
-					home = Play.StepUntil(Play.Home, 60);
-				}
-				Assert.StartsWith(Play.Home, home);
+				LoserGoesHome();
 			}
 			PhotonManager.Instance.Disconnect();
 			Player.Step(30);
@@ -149,13 +143,7 @@ public class PvpTests
 				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
 				Assert.True(PvP.StaticStatus.IsPrivateMatch);
 				Assert.Equal(0, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => System.Math.Abs(bp.NewBp - bp.OldBp)));
-				string home = Player.Screen();
-				for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
-				{
-					Player.Tap("PvPBattleResultAllUI/InputShield");
-					home = Play.StepUntil(Play.Home, 60);
-				}
-				Assert.StartsWith(Play.Home, home);
+				LoserGoesHome();
 			}
 			PhotonManager.Instance.Disconnect();
 			Player.Step(30);
@@ -207,6 +195,18 @@ public class PvpTests
 		SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 		guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
 		return battle;
+	}
+
+	// The loser (the host) taps through its result to the home.
+	static void LoserGoesHome()
+	{
+		string home = Player.Screen();
+		for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
+		{
+			Player.Tap("PvPBattleResultAllUI/InputShield");
+			home = Play.StepUntil(Play.Home, 60);
+		}
+		Assert.StartsWith(Play.Home, home);
 	}
 
 	static void GuestToMatching(MultiTests.Guest guest)
