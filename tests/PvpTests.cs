@@ -13,59 +13,36 @@ public class PvpTests
 	[Fact]
 	public void TwoPlayersAutoMatchBattleAndGetTheResult()
 	{
-		string guestDir = Play.TempDir("pvp-guest");
-		Play.InTempDir("pvp-host", dir =>
+		ToMatching("pvp", guest =>
 		{
-			MultiTests.PastTutorial(guestDir, "Guest");
-			MultiTests.PastTutorial(dir, "Host");
-			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
-			{
-				guest.Home();
-				GuestToMatching(guest);
-				HostToMatching();
-				Play.Tap("AutoMatching", 60);
-				guest.Run("step 60");
-				guest.Run("tap AutoMatching");
+			Play.Tap("AutoMatching", 60);
+			guest.Run("step 60");
+			guest.Run("tap AutoMatching");
 
-				// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle; once both
-				// opening cameras have ended the PvP server starts the fight.
-				SceneMultiBattle battle = BothToBattle(guest, "Name \"Host\"");
+			// Each sees both teams on the opponent confirmation, then the countdown takes both to the battle; once both
+			// opening cameras have ended the PvP server starts the fight.
+			SceneMultiBattle battle = BothToBattle(guest, "Name \"Host\"");
 
-				// The guest's summon goes to the PvP server, which hands it on as a master does: on the host the guest's
-				// character is an enemy, and the summon is that enemy's.
-				System.Collections.Generic.IEnumerable<IndividualUnitManager> enemyUnits = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.Select(e => e.GetIndividualUnitManager());
-				Assert.Equal(0, enemyUnits.Sum(u => u.allUnitNum));
-				string tap = "";
-				for (int i = 0; i < 20 && !tap.StartsWith("tapped"); i++)
-				{
-					// The guest's battle takes input once its own start has played.
-					tap = guest.Run("tap Character_01/CharaBase/UnitIconAll/UnitIcon");
-					guest.Run("step 30");
-				}
-				guest.Until(s => enemyUnits.Sum(u => u.allUnitNum) == 1, 300);
-				Assert.Equal(1, enemyUnits.Sum(u => u.allUnitNum));
-				Assert.Equal(0, battle.Get<PlayerManager>().GetPlayerControllerDictionary().Values.Sum(p => p.GetIndividualUnitManager().allUnitNum));
+			// The guest's summon goes to the PvP server, which hands it on as a master does: on the host the guest's
+			// character is an enemy, and the summon is that enemy's.
+			System.Collections.Generic.IEnumerable<IndividualUnitManager> enemyUnits = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.Select(e => e.GetIndividualUnitManager());
+			Assert.Equal(0, enemyUnits.Sum(u => u.allUnitNum));
+			// The guest's battle takes input once its own start has played.
+			Assert.StartsWith("tapped", guest.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 600));
+			guest.Until(s => enemyUnits.Sum(u => u.allUnitNum) == 1, 300);
+			Assert.Equal(1, enemyUnits.Sum(u => u.allUnitNum));
+			Assert.Equal(0, battle.Get<PlayerManager>().GetPlayerControllerDictionary().Values.Sum(p => p.GetIndividualUnitManager().allUnitNum));
 
-				// The host gives up from the exit menu: the server judges it, the game server keeps the battle points, and
-				// both get the result.
-				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_004\""), 300);
-				Play.Tap("DoubleBtnAll/Btn_2");
-				string screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
-				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
-				Assert.Contains("ReMatchButton", Player.Screen());
-				Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
-				Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
+			// The host gives up from the exit menu: the server judges it, the game server keeps the battle points, and
+			// both get the result.
+			HostGivesUp(guest, "txt_common_pvp_004");
+			Assert.Contains("ReMatchButton", Player.Screen());
+			Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
+			Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
 
-				// The winner has declined the rematch: the loser taps through its result and goes home.
-				LoserGoesHome();
-			}
-			PhotonManager.Instance.Disconnect();
-			Player.Step(30);
+			// The winner has declined the rematch: the loser taps through its result and goes home.
+			LoserGoesHome();
 		});
-		if (Directory.Exists(guestDir))
-		{
-			Directory.Delete(guestDir, true);
-		}
 	}
 
 	// The private room: the host locks a passcode, waits for an opponent and picks a map of its own era from the game
@@ -75,83 +52,65 @@ public class PvpTests
 	[Fact]
 	public void PrivateRoomHostPicksAMapAndTheGuestJoinsWithThePasscode()
 	{
-		string guestDir = Play.TempDir("pvp-room-guest");
-		Play.InTempDir("pvp-room-host", dir =>
+		ToMatching("pvp-room", guest =>
 		{
-			MultiTests.PastTutorial(guestDir, "Guest");
-			MultiTests.PastTutorial(dir, "Host");
-			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
-			{
-				guest.Home();
-				GuestToMatching(guest);
-				HostToMatching();
-				Play.Tap("Lock", 30);
-				Player.TypeText("Lock", "1234");
-				Player.Step(30);
-				string maps = Play.TapUntil("WaitOpponent", s => s.StartsWith("scene ScenePvPMapSelect") && s.Contains("MapName \"Ford\""), 600);
-				Assert.Contains("Title \"Present\"", maps);
-				Assert.Contains("MapName \"Plains\"", maps);
-				Play.TapUntil("Parts_1/LeftPosition/MapDataAll/DownParts/CenterButton", s => s.StartsWith("scene ScenePvPOpponentConfirm"), 600);
-				Player.Step(60);
+			Play.Tap("Lock", 30);
+			Player.TypeText("Lock", "1234");
+			Player.Step(30);
+			string maps = Play.TapUntil("WaitOpponent", s => s.StartsWith("scene ScenePvPMapSelect") && s.Contains("MapName \"Ford\""), 600);
+			Assert.Contains("Title \"Present\"", maps);
+			Assert.Contains("MapName \"Plains\"", maps);
+			Play.TapUntil("Parts_1/LeftPosition/MapDataAll/DownParts/CenterButton", s => s.StartsWith("scene ScenePvPOpponentConfirm"), 600);
+			Player.Step(60);
 
-				// Photon's lobby is picked by the passcode's last two digits: 5534 shares the host's, and the rooms of
-				// another passcode are not listed.
-				guest.Run("tap Lock");
-				guest.Run("step 30");
-				guest.Run("type Lock 5534");
-				guest.Run("step 30");
-				guest.Run("tap SerchOpponent");
-				string rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
-				Assert.Contains("PassNum \"5534\"", rooms);
-				// Photon's room list comes in real time: once Reload takes input (3 s), it lists the lobby as it is now.
-				System.Threading.Thread.Sleep(500);
+			// Photon's lobby is picked by the passcode's last two digits: 5534 shares the host's, and the rooms of
+			// another passcode are not listed.
+			guest.Run("tap Lock");
+			guest.Run("step 30");
+			guest.Run("type Lock 5534");
+			guest.Run("step 30");
+			guest.Run("tap SerchOpponent");
+			string rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
+			Assert.Contains("PassNum \"5534\"", rooms);
+			// Photon's room list comes in real time: once Reload takes input (3 s), it lists the lobby as it is now.
+			System.Threading.Thread.Sleep(500);
+			guest.Run("step 240");
+			guest.Run("tap ReloadBtn");
+			rooms = guest.Until(s => s.Contains("UserName \"Host\""), 60);
+			Assert.DoesNotContain("UserName \"Host\"", rooms);
+			for (int i = 0; i < 10 && !rooms.StartsWith("scene ScenePvPSelectMatching"); i++)
+			{
+				// Back takes input once the screen has faded in: tap again until the matching choice.
+				guest.Run("tap UIButton_Back");
+				rooms = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching"), 90);
+			}
+			// The lock is on and its code kept: off and on again opens the keyboard for a new code.
+			guest.Run("tap Lock");
+			guest.Run("step 30");
+			guest.Run("tap Lock");
+			guest.Run("step 30");
+			guest.Run("type Lock 1234");
+			guest.Run("step 30");
+			guest.Run("tap SerchOpponent");
+			rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
+			for (int i = 0; i < 10 && !rooms.Contains("UserName \"Host\""); i++)
+			{
+				System.Threading.Thread.Sleep(300);
 				guest.Run("step 240");
 				guest.Run("tap ReloadBtn");
 				rooms = guest.Until(s => s.Contains("UserName \"Host\""), 60);
-				Assert.DoesNotContain("UserName \"Host\"", rooms);
-				for (int i = 0; i < 10 && !rooms.StartsWith("scene ScenePvPSelectMatching"); i++)
-				{
-					// Back takes input once the screen has faded in: tap again until the matching choice.
-					guest.Run("tap UIButton_Back");
-					rooms = guest.Until(s => s.StartsWith("scene ScenePvPSelectMatching"), 90);
-				}
-				// The lock is on and its code kept: off and on again opens the keyboard for a new code.
-				guest.Run("tap Lock");
-				guest.Run("step 30");
-				guest.Run("tap Lock");
-				guest.Run("step 30");
-				guest.Run("type Lock 1234");
-				guest.Run("step 30");
-				guest.Run("tap SerchOpponent");
-				rooms = guest.Until(s => s.StartsWith("scene ScenePvPOpponentSelect") && s.Contains("ReloadBtn"), 900);
-				for (int i = 0; i < 10 && !rooms.Contains("UserName \"Host\""); i++)
-				{
-					System.Threading.Thread.Sleep(300);
-					guest.Run("step 240");
-					guest.Run("tap ReloadBtn");
-					rooms = guest.Until(s => s.Contains("UserName \"Host\""), 60);
-				}
-				Assert.Contains("Name \"Plains\"", rooms);
-
-				guest.Run("tap PvPOpponentSelectScrollParts/Button");
-				// The host gives up (the private room's own question): both get the private result, with no battle
-				// points won or lost; the loser taps through it and goes home.
-				SceneMultiBattle battle = BothToBattle(guest, "Plains");
-				Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_common_pvp_008\""), 300);
-				Play.Tap("DoubleBtnAll/Btn_2");
-				string screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
-				Assert.Contains("Text \"txt_common_pvp_003\"", screen);
-				Assert.True(PvP.StaticStatus.IsPrivateMatch);
-				Assert.Equal(0, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => System.Math.Abs(bp.NewBp - bp.OldBp)));
-				LoserGoesHome();
 			}
-			PhotonManager.Instance.Disconnect();
-			Player.Step(30);
+			Assert.Contains("Name \"Plains\"", rooms);
+
+			guest.Run("tap PvPOpponentSelectScrollParts/Button");
+			// The host gives up (the private room's own question): both get the private result, with no battle
+			// points won or lost; the loser taps through it and goes home.
+			SceneMultiBattle battle = BothToBattle(guest, "Plains");
+			HostGivesUp(guest, "txt_common_pvp_008");
+			Assert.True(PvP.StaticStatus.IsPrivateMatch);
+			Assert.Equal(0, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => System.Math.Abs(bp.NewBp - bp.OldBp)));
+			LoserGoesHome();
 		});
-		if (Directory.Exists(guestDir))
-		{
-			Directory.Delete(guestDir, true);
-		}
 	}
 
 	// A PvP passcode must be four digits: with two, the search for an opponent is refused with the game's dialog.
@@ -174,6 +133,31 @@ public class PvpTests
 	}
 
 	// The guest from its home through PvP's party and helper to the matching choice.
+	// Two starts past the tutorial (the host in the test process, the guest a second start), each from the home through
+	// PvP's party and helper to the matching choice; then play; then both leave.
+	static void ToMatching(string name, System.Action<MultiTests.Guest> play)
+	{
+		string guestDir = Play.TempDir(name + "-guest");
+		Play.InTempDir(name + "-host", dir =>
+		{
+			MultiTests.PastTutorial(guestDir, "Guest");
+			MultiTests.PastTutorial(dir, "Host");
+			using (MultiTests.Guest guest = new MultiTests.Guest(guestDir))
+			{
+				guest.Home();
+				GuestToMatching(guest);
+				HostToMatching();
+				play(guest);
+			}
+			PhotonManager.Instance.Disconnect();
+			Player.Step(30);
+		});
+		if (Directory.Exists(guestDir))
+		{
+			Directory.Delete(guestDir, true);
+		}
+	}
+
 	// Both step side by side (as two devices run) from the opponent confirmation, where each sees the other's team and
 	// what else it must, to SceneMultiBattle, until the fight starts; the host's battle.
 	static SceneMultiBattle BothToBattle(MultiTests.Guest guest, string sees)
@@ -195,6 +179,16 @@ public class PvpTests
 		SceneMultiBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
 		guest.Until(s => battle.GetGameState() == GameStatus.Battle, 1800);
 		return battle;
+	}
+
+	// The host gives up from the exit menu, answering its question (the text id) yes; the guest shows it the winner's
+	// result, the host the loser's.
+	static void HostGivesUp(MultiTests.Guest guest, string question)
+	{
+		Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"" + question + "\""), 300);
+		Play.Tap("DoubleBtnAll/Btn_2");
+		string screen = guest.Until(s => s.Contains("Text \"txt_common_pvp_003\"") && Player.Screen().Contains("LoseAnimation"), 600);
+		Assert.Contains("Text \"txt_common_pvp_003\"", screen);
 	}
 
 	// The loser (the host) taps through its result to the home.
