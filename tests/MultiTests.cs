@@ -229,15 +229,7 @@ public class MultiTests
 		{
 			EnemyController[] targets = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.ToArray();
 			Assert.NotEmpty(targets);
-			// The battle screen takes input once its start has shown: swipe again until it does.
-			string dragged = "";
-			for (int i = 0; i < 10 && !dragged.StartsWith("dragged"); i++)
-			{
-				guest.Run("step 30");
-				Player.Step(30);
-				dragged = guest.Run("drag 100 100 100 300 Character_03/CharaBase/CharIconAll/CharIcon");
-			}
-			Assert.StartsWith("dragged", dragged);
+			Assert.StartsWith("dragged", guest.Run("drag 100 100 100 300 Character_03/CharaBase/CharIconAll/CharIcon"));
 			guest.Until(s => targets.All(e => e.isDead()), 600);
 			Assert.All(targets, e => Assert.True(e.isDead()));
 		});
