@@ -12,10 +12,7 @@ public class BattleTests
 	// the first helper, and the last confirmation's Decision; returns the battle once it has started (its opening camera move).
 	internal static SceneSingleBattle ToBattle(string dir, System.Action atHome = null)
 	{
-		Play.AtTitle(dir);
-		Play.ReturningPlayer();
-		Play.ChooseEra(AgeType.Present);
-		Play.HomeFromTitle();
+		Play.AtHome(dir, AgeType.Present);
 		atHome?.Invoke();
 		Play.Tap("SelectStage");
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null

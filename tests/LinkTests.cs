@@ -14,11 +14,8 @@ public class LinkTests
 	{
 		Play.InTempDir("links", dir =>
 		{
-			Play.AtTitle(dir);
-			Play.ReturningPlayer();
 			// The era the player chose in the tutorial, with the game's own request: the past, whose first stage holds quest 10101.
-			Play.ChooseEra(AgeType.Past);
-			Play.HomeFromTitle();
+			Play.AtHome(dir, AgeType.Past);
 
 			Follow("bannerBtn_0", "scene SceneGacha  screen ScreenGacha", "\"Standard Draw\"", "BackAll/UIButton_Back");
 			Follow("bannerBtn_1", "scene SceneShop  screen ScreenShop", "", "BackAll/UIButton_Back");

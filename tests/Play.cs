@@ -121,12 +121,16 @@ public static class Play
 		return sceneHome;
 	}
 
-	// Starts the game on dir and goes to the home as a returning player, past its daily pop-ups.
-	public static SceneHome AtHome(string dir)
+	// Starts the game on dir and goes to the home as a returning player (who chose era, if given, in the tutorial), past
+	// its daily pop-ups.
+	public static SceneHome AtHome(string dir, AgeType? era = null)
 	{
 		AtTitle(dir);
 		ReturningPlayer();
-		Player.Step(60);
+		if (era.HasValue)
+			ChooseEra(era.Value);
+		else
+			Player.Step(60);
 		return HomeFromTitle();
 	}
 

@@ -102,10 +102,7 @@ public class StoreTests
 	{
 		Play.InTempDir("stamina", dir =>
 		{
-			Play.AtTitle(dir);
-			Play.ReturningPlayer();
-			Play.ChooseEra(AgeType.Present);
-			Play.HomeFromTitle();
+			Play.AtHome(dir, AgeType.Present);
 			int ruby = StaticGameVarbs.PlayerUserStatus.Ruby;
 			Play.Tap("SelectStage");
 			for (int i = 0; i < 3; i++)

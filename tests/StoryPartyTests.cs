@@ -10,10 +10,7 @@ public class StoryPartyTests
 	{
 		Play.InTempDir("story", dir =>
 		{
-			Play.AtTitle(dir);
-			Play.ReturningPlayer();
-			Play.ChooseEra(AgeType.Present);
-			Play.HomeFromTitle();
+			Play.AtHome(dir, AgeType.Present);
 
 			Play.Tap("SelectStage");
 			string stage = Play.StepUntil(s => s.StartsWith("scene SceneSelectStage  screen ScreenSelectStage") && s.Contains("Title \"Arrival\"")
@@ -45,10 +42,7 @@ public class StoryPartyTests
 	{
 		Play.InTempDir("party", dir =>
 		{
-			Play.AtTitle(dir);
-			Play.ReturningPlayer();
-			Play.ChooseEra(AgeType.Present);
-			Play.HomeFromTitle();
+			Play.AtHome(dir, AgeType.Present);
 			Play.Tap("SelectStage");
 			Play.StepUntil(s => s.Contains("Title \"Arrival\"") && UnityEngine.Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 1200);
 			Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 1200);
