@@ -1,6 +1,7 @@
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
 
@@ -46,6 +47,14 @@ public class BattleTests
 	{
 		Vector3 screen = GameObject.Find("Main Camera").GetComponent<Camera>().WorldToScreenPoint(new Vector3(x, 0f, z));
 		Assert.StartsWith("touched", Player.Touch(screen.x, screen.y, "PlayerMoveRect"));
+	}
+
+	// A touch where the screen shows that world object (its line "NAME CONTROLLER at X Y"), as a user reads it.
+	internal static void TouchShown(string name)
+	{
+		Match at = Regex.Match(Player.Screen(), "^" + Regex.Escape(name) + " \\w+ at (\\d+) (\\d+)$", RegexOptions.Multiline);
+		Assert.True(at.Success, name + " is not in view");
+		Assert.StartsWith("touched", Player.Touch(float.Parse(at.Groups[1].Value), float.Parse(at.Groups[2].Value), "PlayerMoveRect"));
 	}
 
 	[Fact]

@@ -48,9 +48,10 @@ public class BattleWinTests
 		{
 			SceneSingleBattle battle = BattleTests.ToBattle(dir);
 			int items = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();
-			// A touch on the enemy castle sends the first character there; its hits bring the castle down.
-			UnityEngine.Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
-			BattleTests.TouchGround(castle.x, castle.z);
+			// A swipe brings the enemy castle into view; a touch where the screen shows it sends the first character there;
+			// its hits bring the castle down.
+			Assert.StartsWith("dragged", Player.Drag(900f, 300f, 300f, 300f, "PlayerMoveRect"));
+			BattleTests.TouchShown("EnemysCastle_Lv1");
 			Play.StepUntil(s => s.Contains("NextPhaseButton [button]"), 2400);
 			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
 			Play.TapUntil("NextPhaseButton", s => s.Contains("NiceWindowAll"), 300);

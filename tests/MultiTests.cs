@@ -67,16 +67,16 @@ public class MultiTests
 		});
 	}
 
-	// The co-op win: right after the start (the players' characters fall early), the host's touch on the enemy castle
-	// sends its first character there; its hits, through the master, bring the castle down on both sides, each sends
-	// battleWinResult and shows the result.
+	// The co-op win: right after the start (the players' characters fall early), the host's swipe brings the enemy castle
+	// into view, and its touch where the screen shows it sends its first character there; its hits, through the master,
+	// bring the castle down on both sides, each sends battleWinResult and shows the result.
 	[Fact]
 	public void CoopHostsTouchOnTheEnemyCastleWinsOnBothSides()
 	{
 		ToCoopBattle("coopwin", (guest, battle, guestDir) =>
 		{
-			Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
-			BattleTests.TouchGround(castle.x, castle.z);
+			Assert.StartsWith("dragged", Player.Drag(900f, 300f, 300f, 300f, "PlayerMoveRect"));
+			BattleTests.TouchShown("EnemysCastle_Lv1");
 			string guestWin = guest.Until(s => s.Contains("NextPhaseButton [button]") && Player.Screen().Contains("NextPhaseButton [button]"), 2400);
 			Assert.Equal(GameStatus.BattleWin, battle.GetGameState());
 			Assert.Contains("NextPhaseButton [button]", guestWin);

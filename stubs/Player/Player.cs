@@ -46,6 +46,10 @@ public static class Player
 
 	static readonly string[] Panels = { "PanelGUI", "PanelFrontGUI", "PanelTopGUI", "PanelSystemGUI" };
 
+	// The battle's world objects that the game's touches aim at, by their controllers: characters, castles, heart machines,
+	// stray hearts, Pandora boxes.
+	static readonly string[] Targets = { "PlayerController", "EnemyController", "CastleController", "HeartMachineController", "HeartObjController", "PandoraBoxController" };
+
 	static readonly List<Process> servers = new List<Process>();
 
 	// Set when Start wrote the host map for servers it launched; Stop then drops it, so a later Start launches them again.
@@ -355,7 +359,8 @@ public static class Player
 		return UICamera.TypeText(go, text) ? "typed into " + PathOf(go) : "no input at " + PathOf(go);
 	}
 
-	// The current scene and screen, then the active UI objects under the screen manager's panels, indented, with labels and buttons.
+	// The current scene and screen, then the active UI objects under the screen manager's panels, indented, with labels and
+	// buttons, then the battle's world objects in view of Main Camera with the screen position where a touch lands on them.
 	public static string Screen()
 	{
 		Component scenes = FindComponent("SceneManager");
@@ -371,6 +376,20 @@ public static class Player
 				if (Array.IndexOf(Panels, panel.name) >= 0 && panel.gameObject.activeInHierarchy)
 				{
 					Write(sb, panel.gameObject, 0);
+				}
+			}
+		}
+		GameObject main = GameObject.Find("Main Camera");
+		Camera camera = main != null ? main.GetComponent<Camera>() : null;
+		foreach (string name in camera != null ? Targets : new string[0])
+		{
+			foreach (Component c in UnityEngine.Object.FindObjectsOfType(Engine.FindType(name)))
+			{
+				// Touches meet the ground (height 0): the point there under the object.
+				Vector3 at = camera.WorldToScreenPoint(new Vector3(c.transform.position.x, 0f, c.transform.position.z));
+				if (at.z > 0f && at.x >= 0f && at.x < camera.pixelWidth && at.y >= 0f && at.y < camera.pixelHeight)
+				{
+					sb.Append(c.name + " " + name + " at " + Mathf.RoundToInt(at.x) + " " + Mathf.RoundToInt(at.y) + "\n");
 				}
 			}
 		}
