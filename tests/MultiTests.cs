@@ -61,7 +61,7 @@ public class MultiTests
 				foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
 				{
 					Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
-					Assert.Equal(1, u.GetProperty("SoloBattles").GetInt32());
+					Assert.Equal(1, u.GetProperty("MultiBattles").GetInt32());
 				}
 			}
 		});

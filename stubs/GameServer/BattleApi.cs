@@ -281,8 +281,16 @@ namespace GameServer
 			FindQuest(battle.QuestId, out stageId, out age, out difficulty);
 			bool first = !u.ClearedQuests.Contains(battle.QuestId);
 			if (first) u.ClearedQuests.Add(battle.QuestId);
-			u.SoloWins++;
-			u.SoloBattles++;
+			if (battle.PlayType == 1)		// co-op (the game's PlayType.MultiCoop); PvP counts in /pvp/battleResult
+			{
+				u.MultiWins++;
+				u.MultiBattles++;
+			}
+			else
+			{
+				u.SoloWins++;
+				u.SoloBattles++;
+			}
 
 			int charaExp = (int)MasterData.Long(reward["charaExp"]);
 			Dictionary<string, object> charas = masters.Get("characters");
@@ -381,7 +389,8 @@ namespace GameServer
 			{
 				return;
 			}
-			u.SoloBattles++;
+			if (battle.PlayType == 1) u.MultiBattles++;
+			else u.SoloBattles++;
 			long stageId, age, difficulty;
 			FindQuest(battle.QuestId, out stageId, out age, out difficulty);
 			CountForChanceTime(u, operate, reply);

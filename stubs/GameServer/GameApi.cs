@@ -366,7 +366,7 @@ namespace GameServer
 				{ "ruby", (long)(u.FreeRuby + u.ChargeRuby) }, { "freeRuby", (long)u.FreeRuby }, { "chargeRuby", (long)u.ChargeRuby },
 				{ "gold", (long)u.Gold }, { "carryItemNow", (long)u.Items.Count }, { "carryItemMax", (long)CarryMax(u) },
 				{ "coopUnLock", (long)u.CoopUnLock }, { "pvpUnLock", (long)u.PvpUnLock }, { "gvgUnLock", 0L }, { "doneGachaTutorial", (long)u.DoneGachaTutorial },
-				{ "pvpRankId", MasterData.Long(config["pvpRankId"], 1) }, { "nowBp", 0L },
+				{ "pvpRankId", MasterData.Long(config["pvpRankId"], 1) }, { "nowBp", (long)u.Bp },
 				{ "castle", new Dictionary<string, object> { { "modelId", castle["modelId"] }, { "lv", MasterData.Long(castle["lv"]) },
 					{ "hp", MasterData.Long(castle["hp"]) }, { "def", MasterData.Long(castle["def"]) } } } });
 		}
