@@ -1,4 +1,3 @@
-using System;
 using System.IO;
 using System.Text.Json;
 using Xunit;
@@ -12,28 +11,7 @@ public class GachaShopTests
 	{
 		Play.InTempDir("gacha", dir =>
 		{
-			// The server reads a copy of its masters where the costume line has rate 0: the draw is a weapon (its unit idles).
-			string data = Path.Combine(AppContext.BaseDirectory, "..", "..", "..", "..", "stubs", "GameServer", "data");
-			string master = dir + "-master";
-			foreach (string f in Directory.GetFiles(data, "*", SearchOption.AllDirectories))
-			{
-				string to = Path.Combine(master, Path.GetRelativePath(data, f));
-				Directory.CreateDirectory(Path.GetDirectoryName(to));
-				File.Copy(f, to);
-			}
-			System.Text.Json.Nodes.JsonNode gachaJson = System.Text.Json.Nodes.JsonNode.Parse(File.ReadAllText(Path.Combine(master, "gacha.json")));
-			gachaJson["list"][0]["lines"][2]["rate"] = 0;
-			File.WriteAllText(Path.Combine(master, "gacha.json"), gachaJson.ToJsonString());
-			Environment.SetEnvironmentVariable("GAME_SERVER_MASTER", master);
-			try
-			{
-				Play.AtHome(dir);
-			}
-			finally
-			{
-				Environment.SetEnvironmentVariable("GAME_SERVER_MASTER", null);
-				Directory.Delete(master, true);
-			}
+			Play.AtHome(dir);
 			int itemsBefore = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();
 
 			// The gacha list from gacha.json: its name, its two buttons (5 rubies, 300 gold) and the user's 50 rubies.
@@ -46,7 +24,7 @@ public class GachaShopTests
 			// The one-ruby-draw button opens the final confirm with the price and the rubies held; buying sends the draw.
 			string confirm = Play.TapUntil("Button_0_1", s => s.Contains("Before \"50\""), 300);
 			Assert.Contains("Number \"5\"", confirm);
-			// The result and its animation (the weapon's unit plays its idle clip) log no exception.
+			// The result and its animation (a weapon's unit plays its idle clip, a costume its model) log no exception.
 			TextWriter stderr = System.Console.Error;
 			StringWriter log = new StringWriter();
 			System.Console.SetError(TextWriter.Synchronized(log));
@@ -64,7 +42,6 @@ public class GachaShopTests
 			}
 			Assert.StartsWith("scene SceneGachaResult  screen ScreenGachaResult", result);
 			Assert.DoesNotContain("[Exception]", log.ToString());
-			Assert.Equal(ItemType.Weapon, StaticGameVarbs.GachaResultList[0].Type);
 
 			// The server took the price and carried the drawn item; the game holds the new balance and the item.
 			Assert.Equal(45, StaticGameVarbs.PlayerUserStatus.Ruby);
@@ -77,6 +54,7 @@ public class GachaShopTests
 			JsonElement last = items[items.GetArrayLength() - 1];
 			Assert.Equal(drawn.Id, last.GetProperty("Id").GetInt32());
 			Assert.Equal(drawn.CarryId, last.GetProperty("CarryId").GetInt32());
+			Assert.Equal((int)drawn.Type, last.GetProperty("TypeId").GetInt32());
 		});
 	}
 
@@ -87,9 +65,9 @@ public class GachaShopTests
 		{
 			Play.AtHome(dir);
 
-			// The home's GachaShop opens the shop when the shop was the last one seen.
-			PlayerPreference.InGachaShopMem = true;
-			string shop = Play.TapUntil("GachaShop", s => s.StartsWith("scene SceneShop  screen ScreenShop") && s.Contains("Label \"Leather Armor\""), 1200);
+			// The gacha's toShop opens the shop.
+			Play.TapUntil("GachaShop", s => s.StartsWith("scene SceneGacha  screen ScreenGacha"), 1200);
+			string shop = Play.TapUntil("toShop", s => s.StartsWith("scene SceneShop  screen ScreenShop") && s.Contains("Label \"Leather Armor\""), 1200);
 			Assert.Contains("Label \"Iron Sword\"", shop);
 			int goldBefore = StaticGameVarbs.PlayerUserStatus.Gold;
 			int itemsBefore = Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").GetArrayLength();

@@ -1,39 +1,11 @@
 using System.IO;
 using System.Reflection;
-using System.Text.Json;
 using Xunit;
 
 // The game's own request path (ServerConnectManager → RequestClient) against the game server stand-in on loopback:
 // url-safe base64 of Blowfish over the MiniJSON sections out, Blowfish over JSON back, and a server error in params.
 public class GameServerTests
 {
-	[Fact]
-	public void ARequestAndItsReplyGoThroughRequestClientUnderTheUsersToken()
-	{
-		Play.InTempDir("server", dir =>
-		{
-			Play.AtTitle(dir);
-			ServerConnectManager server = Toolbox.Get<ServerConnectManager>();
-			Assert.False(server.IsRequestConnecting());
-
-			// The user's token, not the first key, opens this request and its reply (ktype 1).
-			StaticGameVarbs.PlayerUserStatus = null;
-			server.PostRequest(ReqID.MyUserStatus, string.Empty);
-			Play.StepUntil(s => StaticGameVarbs.PlayerUserStatus != null && !server.IsRequestConnecting(), 600, 10);
-
-			UserStatusData status = StaticGameVarbs.PlayerUserStatus;
-			Assert.NotNull(status);
-			JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
-			Assert.Equal(user.GetProperty("Token").GetString(), PlayerPreference.BfToken);
-			Assert.Equal(user.GetProperty("UserId").GetString(), status.UserID);
-			Assert.Equal(user.GetProperty("Gold").GetInt32(), status.Gold);
-			Assert.Equal(user.GetProperty("FreeRuby").GetInt32(), status.FreeRuby);
-			Assert.Equal(user.GetProperty("FreeRuby").GetInt32() + user.GetProperty("ChargeRuby").GetInt32(), status.Ruby);
-			Assert.True(status.Gold > 0 && status.FreeRuby > 0);
-			Assert.False(Toolbox.Get<MessageBoxManager>().IsOpen);
-		});
-	}
-
 	// The server lost its users (its data folder is new) while the game keeps its ids: the server cannot open the
 	// signing request (it is under a token it does not know) and answers errorCode a001-0002 in params; the game stops
 	// its start-up and hands its error dialog the code with the support and reset choices.

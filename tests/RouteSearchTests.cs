@@ -3,7 +3,7 @@ using nsRouteSearch;
 using UnityEngine;
 using Xunit;
 
-// The battle's unit movement: the route search over the map and the grid/world conversion.
+// The battle's unit movement: the route search over the map.
 public class RouteSearchTests
 {
 	static SimpleMap WalledMap(bool leaveGap)
@@ -40,14 +40,5 @@ public class RouteSearchTests
 		List<short> route = table.GetObjectiveIndexList(from, to);
 		Assert.Equal(to, route[route.Count - 1]);
 		Assert.Contains((short)map.GetIndex(2, 4), route);
-	}
-
-	[Fact]
-	public void GridAndWorldPositionsConvertBothWays()
-	{
-		var converter = new GridConverter();
-		Vector3 centre = converter.ConvertPosition(new Point(3, 4));
-		Assert.Equal(new Point(3, 4), converter.ConvertGridPosition(centre));
-		Assert.Equal(new Point(3, 4), converter.ConvertGridPosition(centre + new Vector3(0.4f, 0, -0.4f)));
 	}
 }

@@ -1,8 +1,8 @@
 // Stand-in for the game's own server and its asset server: one plain program on loopback (127.0.0.1 only).
-// Start: dotnet run --project stubs/GameServer -- [--port 8080 | --urls http://127.0.0.1:8080] [--data DIR] [--master DIR]
+// Start: dotnet run --project stubs/GameServer -- [--port 8080 | --urls http://127.0.0.1:8080] [--data DIR]
 //   --data (or env GAME_SERVER_DATA, default ./serverdata): where the users are kept (users.json), so a second launch
-//   of the same user works; --master (or env GAME_SERVER_MASTER, default the data/ folder beside the program): the
-//   master data (*.json), the bundle list (bundles.txt) and the bundles' text assets (bundles/<name>/...).
+//   of the same user works. The data/ folder beside the program holds the master data (*.json), the bundle list
+//   (bundles.txt) and the bundles' text assets (bundles/<name>/...).
 // Game server: POST (any path, the game uses /api) with form field JsonData = url-safe base64 of Blowfish-ECB of the
 //   MiniJSON list of sections; the reply is raw Blowfish-ECB of the JSON list [{"bundle":…},{"response":…,"params":{…}},…]
 //   with header ENCRYPTED: 1 (see GameApi.cs).
@@ -25,18 +25,16 @@ namespace GameServer
 		{
 			int port = 8080;
 			string data = Environment.GetEnvironmentVariable("GAME_SERVER_DATA");
-			string master = Environment.GetEnvironmentVariable("GAME_SERVER_MASTER");
 			for (int i = 0; i < args.Length; i++)
 			{
 				string next = i + 1 < args.Length ? args[i + 1] : null;
 				if (args[i] == "--port" && next != null) { port = int.Parse(next); i++; }
 				else if (args[i] == "--urls" && next != null) { port = new Uri(next.Split(';')[0]).Port; i++; }
 				else if (args[i] == "--data" && next != null) { data = next; i++; }
-				else if (args[i] == "--master" && next != null) { master = next; i++; }
 				else if (int.TryParse(args[i], out int p)) { port = p; }
 			}
 			if (string.IsNullOrEmpty(data)) data = Path.Combine(Directory.GetCurrentDirectory(), "serverdata");
-			if (string.IsNullOrEmpty(master)) master = Path.Combine(AppContext.BaseDirectory, "data");
+			string master = Path.Combine(AppContext.BaseDirectory, "data");
 
 			MasterData masters = new MasterData(master);
 			UserStore users = new UserStore(data);

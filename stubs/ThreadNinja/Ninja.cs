@@ -1,4 +1,4 @@
-// Stand-in for the Thread Ninja coroutine plug-in (CielaSpike): StartCoroutineAsync runs a coroutine on a worker thread between JumpBack and JumpToUnity.
+// Stand-in for the Thread Ninja coroutine plug-in (CielaSpike): StartCoroutineAsync runs a coroutine on a worker thread until it yields JumpToUnity.
 using System.Collections;
 using System.Threading.Tasks;
 using UnityEngine;
@@ -9,9 +9,6 @@ namespace CielaSpike
 	{
 		// Yielded by a coroutine: go on with the next step on the frame loop.
 		public static readonly object JumpToUnity = new object();
-
-		// Yielded by a coroutine: go on with the next step on a worker thread.
-		public static readonly object JumpBack = new object();
 	}
 
 	public static class NinjaExtensions
@@ -52,10 +49,6 @@ namespace CielaSpike
 				if (current == Ninja.JumpToUnity)
 				{
 					background = false;
-				}
-				else if (current == Ninja.JumpBack)
-				{
-					background = true;
 				}
 				else if (current != null || !background)
 				{
