@@ -102,7 +102,7 @@ public class MultiTests
 			}
 			Assert.StartsWith(Play.Home, home);
 			Assert.True(AtHostsEnd(newDay), Player.Screen());
-			// Each player's win ends its battle and gives its own characters their experience, once.
+			// Each player's win ends its battle, counts as a co-op win and gives its own characters their experience, once.
 			using (System.Text.Json.JsonDocument users = System.Text.Json.JsonDocument.Parse(File.ReadAllText(Path.Combine(guestDir, "serverdata", "users.json"))))
 			{
 				foreach (System.Text.Json.JsonElement u in users.RootElement.EnumerateArray())
@@ -110,6 +110,7 @@ public class MultiTests
 					Assert.Equal(System.Text.Json.JsonValueKind.Null, u.GetProperty("Battle").ValueKind);
 					Assert.Equal(150, u.GetProperty("CharaExp").GetProperty("1").GetInt32());
 					Assert.Equal(150, u.GetProperty("CharaExp").GetProperty("2").GetInt32());
+					Assert.Equal(1, u.GetProperty("MultiWins").GetInt32());
 				}
 			}
 		});
