@@ -181,8 +181,6 @@ public class CastleController : BaseController
             }
             else
             {
-                if (StaticGameVarbs.NowPlayType == PlayType.MultiPvp)
-                    PhotonManager.Instance.SendGameEndEventToAll((int)myParameter.side);
                 ProcFinish(myParameter.side, clearTime);
             }
         }

@@ -637,36 +637,35 @@ public partial class PhotonManager
         // In PvP the other player's event is first turned to this client's point of view. Each side tells its own
         // units as Player (the side its events end with), so the other's event is flipped as the flip's actor 2's.
         if (ManagePlayType == PlayType.MultiPvp && senderId != GetID() && senderId != masterClientId)
+        {
             PvpMultiBattleSharedLogic.FlipEvent(2, ref code, param);
+        }
         PhotonReceiveLog(code, logContent, senderId, string.Empty, "マルチバトルイベントを受信しました。");
 
-        Func<int, int> I = k => Convert.ToInt32(param[(byte)k]);
-        Func<int, float> F = k => Convert.ToSingle(param[(byte)k]);
-        Func<int, string> S = k => (string)param[(byte)k];
-        Func<int, int, Point> P = (x, y) => new Point(I(x), I(y));
         SceneBase scene = Toolbox.Get<SceneManager>().CurrentScene;
         SceneMultiBattle battle = scene as SceneMultiBattle;
+        // Most battle events name a character first; they are applied only once the battle scene holds it.
         MultiPlayerController player = null;
         MultiEnemyController enemy = null;
-        // Most battle events name a character first; they are applied only once the battle scene holds it.
-        Func<int, MultiPlayerController> Player = no => battle == null ? null : (player = GetMultiPlayerController(no));
-        Func<int, MultiEnemyController> Enemy = no => battle == null ? null : (enemy = GetMultiEnemyController(no));
 
         switch (code)
         {
             // The room: the master hands the joined players (senderId-slot pairs) on to the others, and each shows them.
             case MultiBattleEventCode.ProvideJoinUserToMaster:
-                SendJoinUserInfoToOthers(S(1));
-                ProcJoinUserInfo(S(1), scene);
+            {
+                string joinUsers = (string)param[(byte)1];
+                SendJoinUserInfoToOthers(joinUsers);
+                ProcJoinUserInfo(joinUsers, scene);
                 break;
+            }
             case MultiBattleEventCode.ProvideJoinUserToOthers:
-                ProcJoinUserInfo(S(1), scene);
+                ProcJoinUserInfo((string)param[(byte)1], scene);
                 break;
             case MultiBattleEventCode.PushBattleStart:
             case MultiBattleEventCode.PushBattleStartToTarget:
             {
-                StaticGameVarbs.AttackPatternNo = I(1);
-                List<int> ids = SplitIds(S(2)).Select(int.Parse).ToList();
+                StaticGameVarbs.AttackPatternNo = (int)param[(byte)1];
+                List<int> ids = SplitIds((string)param[(byte)2]).Select(int.Parse).ToList();
                 joinedPlayers = ids;
                 if (scene is SceneMultiRoomLastConfirmation)
                     ((SceneMultiRoomLastConfirmation)scene).ShowEmptyPlayers(ids);
@@ -679,7 +678,7 @@ public partial class PhotonManager
                 readyPlayers[senderId] = true;
                 break;
             case MultiBattleEventCode.FinishInitializeToAll:
-                readyPlayers[I(1)] = true;
+                readyPlayers[(int)param[(byte)1]] = true;
                 break;
             case MultiBattleEventCode.GameStart:
                 if (battle != null)
@@ -692,435 +691,474 @@ public partial class PhotonManager
 
             // Players' moves.
             case MultiBattleEventCode.TapForMove:
-                if (Player(I(1)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                player = battle != null ? GetMultiPlayerController(fromNo) : null;
+                if (player != null)
                 {
-                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Player);
-                    player.MultiMove((TouchType)I(2), P(3, 4));
+                    SyncSenderGridPosition(fromNo, (float)param[(byte)5], (float)param[(byte)6], BaseController.GameSide.Player);
+                    player.MultiMove((TouchType)(int)param[(byte)2], new Point((int)param[(byte)3], (int)param[(byte)4]));
                 }
                 break;
+            }
             case MultiBattleEventCode.MoveAfterOepnSkill:
-                if (Player(I(1)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                player = battle != null ? GetMultiPlayerController(fromNo) : null;
+                if (player != null)
                 {
-                    SyncSenderPosition(I(1), F(5), F(6), BattleSide.Player);
-                    player.MultiMoveAfterOpenSkill((TouchType)I(2), P(3, 4));
+                    SyncSenderPosition(fromNo, (float)param[(byte)5], (float)param[(byte)6], BattleSide.Player);
+                    player.MultiMoveAfterOpenSkill((TouchType)(int)param[(byte)2], new Point((int)param[(byte)3], (int)param[(byte)4]));
                 }
                 break;
+            }
             case MultiBattleEventCode.EnemyTapForMove:
-                if (Enemy(I(1)) != null)
+            {
+                int enemyNo = (int)param[(byte)1];
+                enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                if (enemy != null)
                 {
-                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Enemy);
-                    enemy.MultiMove((TouchType)I(2), P(3, 4));
+                    SyncSenderGridPosition(enemyNo, (float)param[(byte)5], (float)param[(byte)6], BaseController.GameSide.Enemy);
+                    enemy.MultiMove((TouchType)(int)param[(byte)2], new Point((int)param[(byte)3], (int)param[(byte)4]));
                 }
                 break;
+            }
             case MultiBattleEventCode.GoBackWard:
-                if (Player(I(1)) != null)
-                    player.MultiGoBackWord(P(2, 3));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiGoBackWord(new Point((int)param[(byte)2], (int)param[(byte)3]));
                 break;
             case MultiBattleEventCode.EnemyGoBackWard:
-                if (Enemy(I(1)) != null)
-                    enemy.MultiGoBackWord(P(2, 3));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)1]) : null;
+                if (enemy != null)
+                    enemy.MultiGoBackWord(new Point((int)param[(byte)2], (int)param[(byte)3]));
                 break;
             case MultiBattleEventCode.TrailEnemy:
-                if (Player(I(1)) != null)
-                    player.MultiTrailEnemy(P(3, 4), I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiTrailEnemy(new Point((int)param[(byte)3], (int)param[(byte)4]), (int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.UpdateTrailTarget:
-                if (Player(I(1)) != null)
-                    player.MultiUpdateTrailTarget(P(2, 3));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiUpdateTrailTarget(new Point((int)param[(byte)2], (int)param[(byte)3]));
                 break;
             case MultiBattleEventCode.WaitStartTrail:
-                if (Player(I(1)) != null)
-                    player.MultiWaitStartTrail(P(2, 3));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiWaitStartTrail(new Point((int)param[(byte)2], (int)param[(byte)3]));
                 break;
             case MultiBattleEventCode.StayToAll:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiChangeStateToIdle();
                 break;
             case MultiBattleEventCode.MoveToCenterForStayToAll:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiChangeStateToMoveToCenterForStay();
                 break;
             case MultiBattleEventCode.Dead:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiDead();
                 break;
 
             // Summons: the master hands a player's summon on to all.
             case MultiBattleEventCode.SummonToMaster:
-                SendSummonEventToAll(I(1));
+                SendSummonEventToAll((int)param[(byte)1]);
                 break;
             case MultiBattleEventCode.SummonToAll:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiSummonUnit();
                 break;
             case MultiBattleEventCode.SummonToOthers:
-                if (Player(I(2)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)2]) : null;
+                if (player != null)
                     player.MultiSummonUnit();
                 break;
             case MultiBattleEventCode.EnemySummonToAll:
             case MultiBattleEventCode.EnemySummonToOthers:
-                if (Enemy(I(2)) != null)
-                    enemy.MultiRunSummon(I(3));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.MultiRunSummon((int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.PlayerSummonCompleteToOthers:
-                if (Player(I(1)) != null)
-                    player.GetIndividualUnitManager().MultiSummonComplete(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.GetIndividualUnitManager().MultiSummonComplete((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.EnemySummonCompleteToOthers:
-                if (Enemy(I(1)) != null)
-                    enemy.GetIndividualUnitManager().MultiSummonComplete(I(2));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)1]) : null;
+                if (enemy != null)
+                    enemy.GetIndividualUnitManager().MultiSummonComplete((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.PlayerUnitDeadToMaster:
-                SendPlayerUnitDeadEventToOthers(I(1), S(2));
-                if (Player(I(1)) != null)
-                    player.GetIndividualUnitManager().MultiDieUnit(S(2));
-                break;
+                SendPlayerUnitDeadEventToOthers((int)param[(byte)1], (string)param[(byte)2]);
+                goto case MultiBattleEventCode.PlayerUnitDeadToOthers;
             case MultiBattleEventCode.PlayerUnitDeadToOthers:
-                if (Player(I(1)) != null)
-                    player.GetIndividualUnitManager().MultiDieUnit(S(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.GetIndividualUnitManager().MultiDieUnit((string)param[(byte)2]);
                 break;
             case MultiBattleEventCode.EnemyUnitDeadToMaster:
-                SendEnemyUnitDeadEventToOthers(I(1), S(2));
-                if (Enemy(I(1)) != null)
-                    enemy.GetIndividualUnitManager().MultiDieUnit(S(2));
-                break;
+                SendEnemyUnitDeadEventToOthers((int)param[(byte)1], (string)param[(byte)2]);
+                goto case MultiBattleEventCode.EnemyUnitDeadToOthers;
             case MultiBattleEventCode.EnemyUnitDeadToOthers:
-                if (Enemy(I(1)) != null)
-                    enemy.GetIndividualUnitManager().MultiDieUnit(S(2));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)1]) : null;
+                if (enemy != null)
+                    enemy.GetIndividualUnitManager().MultiDieUnit((string)param[(byte)2]);
                 break;
 
             // Players' attacks: a guest asks the master, which hands the attack on to all.
             case MultiBattleEventCode.AttackEnemyCastleToMaster:
-                SendAttackEnemyCastleEventToAll(I(1), F(2), F(3));
+                SendAttackEnemyCastleEventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3]);
                 break;
             case MultiBattleEventCode.AttackEnemyCastleToAll:
             case MultiBattleEventCode.AttackEnemyCastleToOthers:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiRunAttackCastle();
                 break;
             case MultiBattleEventCode.SwapStatusToAttackEnemyCastleToAll:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiSwapStatusToAttackEnemyCastle();
                 break;
             case MultiBattleEventCode.AttackEnemyHeartMachineToMaster:
-                SendAttackEnemyHeartMachineEventToAll(I(1), I(2), F(3), F(4));
+                SendAttackEnemyHeartMachineEventToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.AttackEnemyHeartMachineToAll:
             case MultiBattleEventCode.AttackEnemyHeartMachineToOthers:
-                if (Player(I(1)) != null)
-                    player.MultiRunAttackHeartMachine(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiRunAttackHeartMachine((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.SwapStatusToAttackEnemyHeartMachineToMaster:
-                SendSwapStatusToAttackEnemyHeartMachineToAll(I(1), I(2), F(3), F(4));
+                SendSwapStatusToAttackEnemyHeartMachineToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.SwapStatusToAttackEnemyHeartMachineToAll:
-                if (Player(I(1)) != null)
-                    player.MultiSwapStatusToAttackEnemyHeartMachine(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiSwapStatusToAttackEnemyHeartMachine((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.AttackEnemyToMaster:
-                SendAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                SendAttackEnemyEventToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.AttackEnemyToAll:
             case MultiBattleEventCode.AttackEnemyToOthers:
-                if (Player(I(1)) != null)
-                    player.MultiRunAttackEnemy(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiRunAttackEnemy((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.SwapStatusToAttackEnemyToMaster:
-                SendSwapStatusToAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                SendSwapStatusToAttackEnemyEventToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.SwapStatusToAttackEnemyToAll:
-                if (Player(I(1)) != null)
-                    player.MultiSwapStatusToAttackEnemy(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiSwapStatusToAttackEnemy((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.CounterAttackEnemyToMaster:
-                SendCounterAttackEnemyEventToAll(I(1), I(2), F(3), F(4));
+                SendCounterAttackEnemyEventToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.CounterAttackEnemyToAll:
-                if (Player(I(1)) != null)
-                    player.MultiCounterAttackEnemy(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiCounterAttackEnemy((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.EnemyTap02ToMaster:
-                SendEnemyTap02EventToAll(I(1), I(2), F(3), F(4), (BattleSide)I(5));
+                SendEnemyTap02EventToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (BattleSide)(int)param[(byte)5]);
                 break;
             case MultiBattleEventCode.EnemyTap02ToAll:
-                if (Player(I(1)) != null)
-                    player.MultiChangeStateToAttackEnemy(I(2));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiChangeStateToAttackEnemy((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.EnemyCastleTap02ToMaster:
-                SendEnemyCastleTap02EventToAll(I(1), F(2), F(3), (BattleSide)I(4));
+                SendEnemyCastleTap02EventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (BattleSide)(int)param[(byte)4]);
                 break;
             case MultiBattleEventCode.EnemyCastleTap02ToAll:
-                if (Player(I(1)) != null)
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                     player.MultiTapEnemyCastle();
                 break;
             case MultiBattleEventCode.TapHeartMachine02ToMaster:
-                SendTapHeartMachineEvent02EventToAll(I(1), F(2), F(3), I(4), (BattleSide)I(5));
+                SendTapHeartMachineEvent02EventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (int)param[(byte)4], (BattleSide)(int)param[(byte)5]);
                 break;
             case MultiBattleEventCode.TapHeartMachine02ToAll:
-                if (Player(I(1)) != null)
-                    player.MultiTapHeartMachine(I(4));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiTapHeartMachine((int)param[(byte)4]);
                 break;
             case MultiBattleEventCode.StrayHeartTap01ToMaster:
-                SendStrayHeartTap01EventToAll(I(1), (TouchType)I(2), I(3), I(4), F(5), F(6), (BattleSide)I(7));
+                SendStrayHeartTap01EventToAll((int)param[(byte)1], (TouchType)(int)param[(byte)2], (int)param[(byte)3], (int)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (BattleSide)(int)param[(byte)7]);
                 break;
             case MultiBattleEventCode.StrayHeartTap01ToAll:
             case MultiBattleEventCode.StrayHeartTap01ToOthers:
-                if (Player(I(1)) != null)
-                    player.MultiTapStrayHeart(P(3, 4), Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>().GetGridConverter().ConvertGridPosition(new Vector3(F(5), 0f, F(6))), (TouchType)I(2));
+            {
+                Point strayHeart = new Point((int)param[(byte)3], (int)param[(byte)4]);
+                Vector3 position = new Vector3((float)param[(byte)5], 0f, (float)param[(byte)6]);
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiTapStrayHeart(strayHeart, Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>().GetGridConverter().ConvertGridPosition(position), (TouchType)(int)param[(byte)2]);
                 break;
+            }
             case MultiBattleEventCode.BuildStrayHeartToMaster:
-                SendBuildStrayHeartEventToOthers(I(1), (TouchType)I(2), I(3), I(4), F(5), F(6));
+                SendBuildStrayHeartEventToOthers((int)param[(byte)1], (TouchType)(int)param[(byte)2], (int)param[(byte)3], (int)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6]);
                 break;
             case MultiBattleEventCode.PauseBuildHeartToMaster:
-                SendPauseBuildHeartEventToOthers(I(1), I(2));
-                if (Player(I(1)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                SendPauseBuildHeartEventToOthers(fromNo, (int)param[(byte)2]);
+                player = battle != null ? GetMultiPlayerController(fromNo) : null;
+                if (player != null)
                     player.MultiPauseBuildHeartMachine();
                 break;
+            }
             case MultiBattleEventCode.PauseBuildHeartToOthers:
-                if ((BattleSide)I(2) == BattleSide.Enemys ? Enemy(I(1)) != null : Player(I(1)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                if (battle == null)
+                    break;
+                if ((BattleSide)(int)param[(byte)2] == BattleSide.Enemys)
                 {
+                    enemy = GetMultiEnemyController(fromNo);
                     if (enemy != null)
                         enemy.MultiPauseBuildHeartMachine();
-                    else
+                }
+                else
+                {
+                    player = GetMultiPlayerController(fromNo);
+                    if (player != null)
                         player.MultiPauseBuildHeartMachine();
                 }
                 break;
+            }
             case MultiBattleEventCode.PlayerReviveToMaster:
-                SendPlayerReviveEventToAll(senderId, I(1), I(2), I(3));
+                SendPlayerReviveEventToAll(senderId, (int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.PlayerReviveToAll:
-                if (battle != null && GetDeadMultiPlayerController(I(2)) != null)
-                    GetDeadMultiPlayerController(I(2)).MultiRevive(P(3, 4));
+            {
+                int fromNo = (int)param[(byte)2];
+                if (battle != null && GetDeadMultiPlayerController(fromNo) != null)
+                    GetDeadMultiPlayerController(fromNo).MultiRevive(new Point((int)param[(byte)3], (int)param[(byte)4]));
                 break;
+            }
 
             // Strategy-skill effects: a guest's effect goes to the master, which hands it on to all, and each applies it.
             case MultiBattleEventCode.DirectDamageEnemyToMaster:
-                SendDirectDamageEnemyEventToAll(I(1), S(2), I(3), S(4), S(5));
+                SendDirectDamageEnemyEventToAll((int)param[(byte)1], (string)param[(byte)2], (int)param[(byte)3], (string)param[(byte)4], (string)param[(byte)5]);
                 break;
             case MultiBattleEventCode.DirectDamageEnemyToAll:
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+            {
+                int fromNo = (int)param[(byte)1];
+                int damage = (int)param[(byte)3];
+                foreach (int enemyNo in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    if (Enemy(no) != null && !enemy.isDead() && enemy.DirectDamage(I(3), I(1)) && IsMeMasterClient())
+                    enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                    if (enemy != null && !enemy.isDead() && enemy.DirectDamage(damage, fromNo) && IsMeMasterClient())
                     {
                         enemy.MultiDie();
-                        SendDeadEnemyEventToOthers(no);
+                        SendDeadEnemyEventToOthers(enemyNo);
                     }
                 }
-                PlaySkillSe(S(5));
+                PlaySkillSe((string)param[(byte)5]);
                 break;
+            }
             case MultiBattleEventCode.DirectDamagePlayerToMaster:
-                SendDirectDamagePlayerEventToAll(I(1), S(2), I(3), S(4), S(5));
+                SendDirectDamagePlayerEventToAll((int)param[(byte)1], (string)param[(byte)2], (int)param[(byte)3], (string)param[(byte)4], (string)param[(byte)5]);
                 break;
             case MultiBattleEventCode.DirectDamagePlayerToAll:
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+            {
+                int fromNo = (int)param[(byte)1];
+                int damage = (int)param[(byte)3];
+                foreach (int playerNo in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    if (Player(no) != null && !player.isDead())
-                        player.DirectDamage(I(1), I(3));
+                    player = battle != null ? GetMultiPlayerController(playerNo) : null;
+                    if (player != null && !player.isDead())
+                        player.DirectDamage(fromNo, damage);
                 }
-                PlaySkillSe(S(5));
+                PlaySkillSe((string)param[(byte)5]);
                 break;
+            }
             case MultiBattleEventCode.PlayerHpRecoveryToMaster:
-                SendPlayerHpRecoveryToAll(I(1), S(2), I(3), F(4), F(5), S(6), S(7));
+                SendPlayerHpRecoveryToAll((int)param[(byte)1], (string)param[(byte)2], (int)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (string)param[(byte)6], (string)param[(byte)7]);
                 break;
             case MultiBattleEventCode.PlayerHpRecoveryToAll:
                 if (battle != null)
-                    battle.Get<PlayerManager>().MultiPlusTargetHp(S(2), I(3));
-                PlaySkillSe(S(7));
+                    battle.Get<PlayerManager>().MultiPlusTargetHp((string)param[(byte)2], (int)param[(byte)3]);
+                PlaySkillSe((string)param[(byte)7]);
                 break;
             case MultiBattleEventCode.EnemyHpRecoveryToMaster:
-                SendEnemyHpRecoveryToAll(I(1), S(2), I(3), F(4), F(5), S(6), S(7));
+                SendEnemyHpRecoveryToAll((int)param[(byte)1], (string)param[(byte)2], (int)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (string)param[(byte)6], (string)param[(byte)7]);
                 break;
             case MultiBattleEventCode.EnemyHpRecoveryToAll:
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+            {
+                int recovery = (int)param[(byte)3];
+                foreach (int enemyNo in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    if (Enemy(no) != null)
-                        battle.Get<EnemyManager>().MultiPlusHp(no, I(3));
+                    enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                    if (enemy != null)
+                        battle.Get<EnemyManager>().MultiPlusHp(enemyNo, recovery);
                 }
-                PlaySkillSe(S(7));
+                PlaySkillSe((string)param[(byte)7]);
                 break;
+            }
             case MultiBattleEventCode.BuffPlayerPowerUpToMaster:
-                SendBuffPlayerPowerUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendBuffPlayerPowerUpToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.BuffPlayerRunSpeedUpToMaster:
-                SendBuffPlayerRunSpeedUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendBuffPlayerRunSpeedUpToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.BuffPlayerDefenseUpToMaster:
-                SendBuffPlayerDefenseUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendBuffPlayerDefenseUpToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.BuffPlayerSummonSpeedUpToMaster:
-                SendBuffPlayerSummonSpeedUpToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendBuffPlayerSummonSpeedUpToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.DebuffEnemyPowerDownToMaster:
-                SendDebuffEnemyPowerDownToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendDebuffEnemyPowerDownToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.DebuffEnemyRunSpeedDownToMaster:
-                SendDebuffEnemyRunSpeedDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendDebuffEnemyRunSpeedDownEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.DebuffEnemyDefenseDownToMaster:
-                SendDebuffEnemyDefenseDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendDebuffEnemyDefenseDownEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.DebuffEnemySummonSpeedDownToMaster:
-                SendDebuffEnemySummonSpeedDownEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendDebuffEnemySummonSpeedDownEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.RemovePlayerDebuffToMaster:
-                SendRemovePlayerDebuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendRemovePlayerDebuffToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.RemoveEnemyDebuffToMaster:
-                SendRemoveEnemyDebuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendRemoveEnemyDebuffToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.RemovePlayerBuffToMaster:
-                SendRemovePlayerBuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendRemovePlayerBuffToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.RemoveEnemyBuffToMaster:
-                SendRemoveEnemyBuffToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendRemoveEnemyBuffToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.BuffPlayerInvincibleToMaster:
-                SendPlayerInvincibleEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendPlayerInvincibleEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.PoisonEnemyToMaster:
-                SendPoisonEnemyEventToAll(I(1), S(2), I(3), F(4), F(5), F(6), S(7), S(8));
+                SendPoisonEnemyEventToAll((int)param[(byte)1], (string)param[(byte)2], (int)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             // Each live target takes the (converted) rate, poison or guard for the time, as the single battle sets it.
             case MultiBattleEventCode.BuffPlayerPowerUpToAll:
-            case MultiBattleEventCode.BuffEnemyPowerUpToAll:
-            case MultiBattleEventCode.DebuffEnemyPowerDownToAll:
             case MultiBattleEventCode.DebuffPlayerPowerDownToAll:
             case MultiBattleEventCode.BuffPlayerRunSpeedUpToAll:
-            case MultiBattleEventCode.BuffEnemyRunSpeedUpToAll:
-            case MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll:
             case MultiBattleEventCode.DebuffPlayerRunSpeedDownToAll:
             case MultiBattleEventCode.BuffPlayerDefenseUpToAll:
-            case MultiBattleEventCode.BuffEnemyDefenseUpToAll:
-            case MultiBattleEventCode.DebuffEnemyDefenseDownToAll:
             case MultiBattleEventCode.DebuffPlayerDefenseDownToAll:
             case MultiBattleEventCode.BuffPlayerSummonSpeedUpToAll:
-            case MultiBattleEventCode.BuffEnemySummonSpeedUpToAll:
-            case MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll:
             case MultiBattleEventCode.DebuffPlayerSummonSpeedDownToAll:
             case MultiBattleEventCode.BuffPlayerInvincibleToAll:
-            case MultiBattleEventCode.BuffEnemyInvincibleToAll:
-            case MultiBattleEventCode.PoisonEnemyToAll:
             case MultiBattleEventCode.PoisonPlayerToAll:
             case MultiBattleEventCode.RemovePlayerDebuffToAll:
-            case MultiBattleEventCode.RemoveEnemyDebuffToAll:
             case MultiBattleEventCode.RemovePlayerBuffToAll:
-            case MultiBattleEventCode.RemoveEnemyBuffToAll:
-            {
-                string effect = code.ToString();
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                foreach (int playerNo in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    BaseController target = effect.Contains("Enemy") ? (BaseController)Enemy(no) : Player(no);
-                    if (target == null || target.isDead())
-                        continue;
-                    if (effect.StartsWith("Remove"))
-                    {
-                        if (effect.EndsWith("DebuffToAll"))
-                            target.DeactivateBadEffect();
-                        else
-                            target.DeactivateGoodEffect();
-                    }
-                    else if (effect.Contains("Power"))
-                    {
-                        target.SetSkillPowerRate(F(3));
-                        target.SetSkillPowerTime(F(4));
-                        target.SetSkillPowerTimer(0);
-                    }
-                    else if (effect.Contains("RunSpeed"))
-                    {
-                        target.SetSkillRunSpeedRate(F(3));
-                        target.SetSkillRunSpeedTime(F(4));
-                        target.SetSkillRunSpeedTimer(0);
-                    }
-                    else if (effect.Contains("Defense"))
-                    {
-                        target.SetSkillDefenseRate(F(3));
-                        target.SetSkillDefenseTime(F(4));
-                        target.SetSkillDefenseTimer(0);
-                    }
-                    else if (effect.Contains("SummonSpeed"))
-                    {
-                        target.SetSkillSummonSpeedRate(F(3));
-                        target.SetSkillSummonSpeedTime(F(4));
-                        target.SetSkillSummonSpeedTimer(0);
-                    }
-                    else if (effect.Contains("Invincible"))
-                    {
-                        target.SetInvincible(true);
-                        target.SetInvincibleTime(F(4));
-                        target.SetInvincibleTimer(0);
-                    }
-                    else
-                    {
-                        target.SetPoisonDamage(I(3));
-                        target.SetPoisonTime(F(4));
-                        target.SetPoisonTimer(0.01f);
-                    }
+                    player = battle != null ? GetMultiPlayerController(playerNo) : null;
+                    if (player != null && !player.isDead())
+                        SetSkillEffect(player, code, param);
                 }
-                PlaySkillSe(S(8));
+                PlaySkillSe((string)param[(byte)8]);
                 break;
-            }
+            case MultiBattleEventCode.BuffEnemyPowerUpToAll:
+            case MultiBattleEventCode.DebuffEnemyPowerDownToAll:
+            case MultiBattleEventCode.BuffEnemyRunSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll:
+            case MultiBattleEventCode.BuffEnemyDefenseUpToAll:
+            case MultiBattleEventCode.DebuffEnemyDefenseDownToAll:
+            case MultiBattleEventCode.BuffEnemySummonSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll:
+            case MultiBattleEventCode.BuffEnemyInvincibleToAll:
+            case MultiBattleEventCode.PoisonEnemyToAll:
+            case MultiBattleEventCode.RemoveEnemyDebuffToAll:
+            case MultiBattleEventCode.RemoveEnemyBuffToAll:
+                foreach (int enemyNo in SplitIds((string)param[(byte)2]).Select(int.Parse))
+                {
+                    enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                    if (enemy != null && !enemy.isDead())
+                        SetSkillEffect(enemy, code, param);
+                }
+                PlaySkillSe((string)param[(byte)8]);
+                break;
             case MultiBattleEventCode.DirectDamagePlayerCastleToMaster:
-                SendPlayerCastleDirectDamageEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                SendPlayerCastleDirectDamageEventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (string)param[(byte)5], (string)param[(byte)6]);
                 break;
             case MultiBattleEventCode.DirectDamageEnemyCastleToMaster:
-                SendEnemyCastleDirectDamageEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                SendEnemyCastleDirectDamageEventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (string)param[(byte)5], (string)param[(byte)6]);
                 break;
             case MultiBattleEventCode.DirectRecoveryPlayerCastleToMaster:
-                SendPlayerCastleDirectRecoveryEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                SendPlayerCastleDirectRecoveryEventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (string)param[(byte)5], (string)param[(byte)6]);
                 break;
             case MultiBattleEventCode.DirectRecoveryEnemyCastleToMaster:
-                SendEnemyCastleDirectRecoveryEventToAll(I(1), F(2), F(3), F(4), S(5), S(6));
+                SendEnemyCastleDirectRecoveryEventToAll((int)param[(byte)1], (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (string)param[(byte)5], (string)param[(byte)6]);
                 break;
             case MultiBattleEventCode.DirectDamagePlayerCastleToAll:
             case MultiBattleEventCode.DirectDamageEnemyCastleToAll:
             case MultiBattleEventCode.DirectRecoveryPlayerCastleToAll:
             case MultiBattleEventCode.DirectRecoveryEnemyCastleToAll:
             {
-                BattleSide side = code.ToString().Contains("Enemy") ? BattleSide.Enemys : BattleSide.Player;
+                int value = (int)(float)param[(byte)2];
+                BattleSide side = BattleSide.Player;
+                if (code == MultiBattleEventCode.DirectDamageEnemyCastleToAll || code == MultiBattleEventCode.DirectRecoveryEnemyCastleToAll)
+                    side = BattleSide.Enemys;
                 if (battle == null || battle.Get<CastleManager>().GetCastleParameter(side).GetCurrentHp() <= 0)
                     break;
-                if (code.ToString().Contains("Damage"))
-                    battle.Get<CastleManager>().GetCastleController(side).Damage((int)F(2));
+                if (code == MultiBattleEventCode.DirectDamagePlayerCastleToAll || code == MultiBattleEventCode.DirectDamageEnemyCastleToAll)
+                    battle.Get<CastleManager>().GetCastleController(side).Damage(value);
                 else
-                    battle.Get<CastleManager>().GetCastleController(side).Recovery((int)F(2));
-                PlaySkillSe(S(6));
+                    battle.Get<CastleManager>().GetCastleController(side).Recovery(value);
+                PlaySkillSe((string)param[(byte)6]);
                 break;
             }
             case MultiBattleEventCode.ChangePlayerHeartToMaster:
-                SendChangePlayerHeartEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendChangePlayerHeartEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.ChangeEnemyHeartToMaster:
-                SendChangeEnemyHeartEventToAll(I(1), S(2), F(3), F(4), F(5), F(6), S(7), S(8));
+                SendChangeEnemyHeartEventToAll((int)param[(byte)1], (string)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (float)param[(byte)6], (string)param[(byte)7], (string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.ChangePlayerHeartToAll:
                 if (battle != null)
-                    battle.Get<PlayerHeartManager>().PlusHeart((int)F(3));
-                PlaySkillSe(S(8));
+                    battle.Get<PlayerHeartManager>().PlusHeart((int)(float)param[(byte)3]);
+                PlaySkillSe((string)param[(byte)8]);
                 break;
             case MultiBattleEventCode.ChangeEnemyHeartToAll:
                 if (battle != null)
-                    battle.Get<EnemyHeartManager>().PlusHeart((int)F(3));
-                PlaySkillSe(S(8));
+                    battle.Get<EnemyHeartManager>().PlusHeart((int)(float)param[(byte)3]);
+                PlaySkillSe((string)param[(byte)8]);
                 break;
             // A heart machines' output change for the time: the ...ToMaster form names no target, so none is handed on.
             case MultiBattleEventCode.ChangePlayerHeartIncreaseToMaster:
-                SendChangePlayerHeartIncreaseEventToAll(I(1), string.Empty, F(2), F(3), F(4), F(5), S(6), S(7));
+                SendChangePlayerHeartIncreaseEventToAll((int)param[(byte)1], string.Empty, (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (string)param[(byte)6], (string)param[(byte)7]);
                 break;
             case MultiBattleEventCode.ChangeEnemyHeartIncreaseToMaster:
-                SendChangeEnemyHeartIncreaseEventToAll(I(1), string.Empty, F(2), F(3), F(4), F(5), S(6), S(7));
+                SendChangeEnemyHeartIncreaseEventToAll((int)param[(byte)1], string.Empty, (float)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4], (float)param[(byte)5], (string)param[(byte)6], (string)param[(byte)7]);
                 break;
             case MultiBattleEventCode.ChangePlayerHeartIncreaseToAll:
             case MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll:
+            {
+                float increaseRate = (float)param[(byte)3];
+                float increaseTime = (float)param[(byte)4];
                 if (battle == null)
                     break;
-                foreach (HeartMachineController machine in HeartMachines(code == MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll ? BattleSide.Enemys : BattleSide.Player).GetHeartMachineChontrollers().Values)
+                BattleSide side = code == MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll ? BattleSide.Enemys : BattleSide.Player;
+                foreach (HeartMachineController machine in HeartMachines(side).GetHeartMachineChontrollers().Values)
                 {
-                    machine.PandoraHeartIncreaseRate = F(3);
-                    machine.PandoraHeartIncreaseTime = F(4);
+                    machine.PandoraHeartIncreaseRate = increaseRate;
+                    machine.PandoraHeartIncreaseTime = increaseTime;
                     machine.PandoraHeartIncreaseTimer = 0;
                 }
-                PlaySkillSe(S(8));
+                PlaySkillSe((string)param[(byte)8]);
                 break;
+            }
             // Units: the owner of a player's units (the master, of the enemies') hits or heals as many as named, then hands
             // on which, for each character.
             case MultiBattleEventCode.PlayerUnitDirectDamageToTarget:
@@ -1128,27 +1166,36 @@ public partial class PhotonManager
             case MultiBattleEventCode.EnemyUnitDirectDamageToMaster:
             case MultiBattleEventCode.EnemyUnitHealToMaster:
             {
+                int fromNo = (int)param[(byte)1];
+                int targetNum = (int)param[(byte)3];
+                float value = (float)param[(byte)4];
+                float posX = (float)param[(byte)5];
+                float posZ = (float)param[(byte)6];
+                string skillName = (string)param[(byte)7];
+                string seName = (string)param[(byte)8];
                 bool onEnemy = code == MultiBattleEventCode.EnemyUnitDirectDamageToMaster || code == MultiBattleEventCode.EnemyUnitHealToMaster;
                 bool heal = code == MultiBattleEventCode.PlayerUnitHealToTarget || code == MultiBattleEventCode.EnemyUnitHealToMaster;
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                foreach (int no in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    BaseController owner = onEnemy ? (BaseController)Enemy(no) : Player(no);
+                    BaseController owner = null;
+                    if (battle != null)
+                        owner = onEnemy ? (BaseController)GetMultiEnemyController(no) : GetMultiPlayerController(no);
                     if (owner == null || owner.isDead())
                         continue;
                     IndividualUnitManager units = owner.GetIndividualUnitManager();
-                    string ids = string.Join(",", (heal ? units.HealHp(I(3), (int)F(4)).unitHealDict : units.ProcessDamage(I(3), (int)F(4)).unitDamageDict).Select(u => u.Key));
+                    string ids = string.Join(",", (heal ? units.HealHp(targetNum, (int)value).unitHealDict : units.ProcessDamage(targetNum, (int)value).unitDamageDict).Select(unit => unit.Key));
                     if (!heal)
                         units.SendUnitDeadEvent();
                     if (code == MultiBattleEventCode.PlayerUnitDirectDamageToTarget)
-                        SendPlayerUnitDiretDamageEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                        SendPlayerUnitDiretDamageEventToOthers(fromNo, no.ToString(), ids, value, posX, posZ, skillName, seName);
                     else if (code == MultiBattleEventCode.PlayerUnitHealToTarget)
-                        SendPlayerUnitHealEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                        SendPlayerUnitHealEventToOthers(fromNo, no.ToString(), ids, value, posX, posZ, skillName, seName);
                     else if (heal)
-                        SendEnemyUnitHealEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                        SendEnemyUnitHealEventToOthers(fromNo, no.ToString(), ids, value, posX, posZ, skillName, seName);
                     else
-                        SendEnemyUnitDiretDamageEventToOthers(I(1), no.ToString(), ids, F(4), F(5), F(6), S(7), S(8));
+                        SendEnemyUnitDiretDamageEventToOthers(fromNo, no.ToString(), ids, value, posX, posZ, skillName, seName);
                 }
-                PlaySkillSe(S(8));
+                PlaySkillSe(seName);
                 break;
             }
             case MultiBattleEventCode.PlayerUnitDirectDamageToOthers:
@@ -1156,10 +1203,14 @@ public partial class PhotonManager
             case MultiBattleEventCode.EnemyUnitDirectDamageToOthers:
             case MultiBattleEventCode.EnemyUnitHealToOthers:
             {
-                Dictionary<int, int> hit = SplitIds(S(3)).ToDictionary(int.Parse, u => (int)F(4));
-                foreach (int no in SplitIds(S(2)).Select(int.Parse))
+                bool onEnemy = code == MultiBattleEventCode.EnemyUnitDirectDamageToOthers || code == MultiBattleEventCode.EnemyUnitHealToOthers;
+                int value = (int)(float)param[(byte)4];
+                Dictionary<int, int> hit = SplitIds((string)param[(byte)3]).ToDictionary(int.Parse, unitId => value);
+                foreach (int no in SplitIds((string)param[(byte)2]).Select(int.Parse))
                 {
-                    BaseController owner = code.ToString().StartsWith("Enemy") ? (BaseController)Enemy(no) : Player(no);
+                    BaseController owner = null;
+                    if (battle != null)
+                        owner = onEnemy ? (BaseController)GetMultiEnemyController(no) : GetMultiPlayerController(no);
                     if (owner == null)
                         continue;
                     if (code == MultiBattleEventCode.PlayerUnitHealToOthers || code == MultiBattleEventCode.EnemyUnitHealToOthers)
@@ -1167,82 +1218,103 @@ public partial class PhotonManager
                     else
                         owner.GetIndividualUnitManager().MultiProcessDamage(hit);
                 }
-                PlaySkillSe(S(8));
+                PlaySkillSe((string)param[(byte)8]);
                 break;
             }
             case MultiBattleEventCode.OpenSkillEnemyToAll:
-                if (Enemy(I(1)) != null)
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)1]) : null;
+                if (enemy != null)
                     enemy.MultiOpenSkill();
                 break;
 
             // Enemies, which the master moves.
             case MultiBattleEventCode.DeadEnemyToAll:
             case MultiBattleEventCode.DeadEnemyToOthers:
-                if (Enemy(I(1)) != null)
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)1]) : null;
+                if (enemy != null)
                     enemy.MultiDie();
                 break;
             case MultiBattleEventCode.EnemyReviveToAll:
             case MultiBattleEventCode.EnemyReviveToOthers:
-                if (battle != null && GetDeadMultiEnemyController(I(2)) != null)
-                    GetDeadMultiEnemyController(I(2)).MultiRevive(P(3, 4));
+            {
+                int enemyNo = (int)param[(byte)2];
+                if (battle != null && GetDeadMultiEnemyController(enemyNo) != null)
+                    GetDeadMultiEnemyController(enemyNo).MultiRevive(new Point((int)param[(byte)3], (int)param[(byte)4]));
                 break;
+            }
             case MultiBattleEventCode.HeartMachineBuildCompleteToMaster:
-                SendHeartMachineBuildCompleteEventToOthers(I(1), I(2), I(3));
+                SendHeartMachineBuildCompleteEventToOthers((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 goto case MultiBattleEventCode.HeartMachineBuildCompleteToOthers;
             case MultiBattleEventCode.HeartMachineBuildCompleteToOthers:
                 if (battle != null)
-                    HeartMachines((BattleSide)I(3)).GetHeartMachineController(I(2)).MultiBuildComplete();
+                    HeartMachines((BattleSide)(int)param[(byte)3]).GetHeartMachineController((int)param[(byte)2]).MultiBuildComplete();
                 break;
             case MultiBattleEventCode.HeartMachineDestroyToMaster:
-                SendHeartMachineDestroyEventToOthers(I(1), I(2), I(3));
+                SendHeartMachineDestroyEventToOthers((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 goto case MultiBattleEventCode.HeartMachineDestroyToOthers;
             case MultiBattleEventCode.HeartMachineDestroyToOthers:
                 if (battle != null)
-                    HeartMachines((BattleSide)I(3)).GetHeartMachineController(I(2)).MultiDestroy();
+                    HeartMachines((BattleSide)(int)param[(byte)3]).GetHeartMachineController((int)param[(byte)2]).MultiDestroy();
                 break;
 
             // Enemies' moves and attacks, which the master decides: the others follow from the enemy's place there.
             case MultiBattleEventCode.TrailPlayerToOthers:
-                if (Enemy(I(2)) != null)
+            {
+                int enemyNo = (int)param[(byte)2];
+                enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                if (enemy != null)
                 {
-                    SyncSenderGridPosition(I(2), F(6), F(7), BaseController.GameSide.Enemy);
-                    enemy.DoMoveToTargetPlayerCharacter(I(3), P(4, 5), true);
+                    SyncSenderGridPosition(enemyNo, (float)param[(byte)6], (float)param[(byte)7], BaseController.GameSide.Enemy);
+                    enemy.DoMoveToTargetPlayerCharacter((int)param[(byte)3], new Point((int)param[(byte)4], (int)param[(byte)5]), true);
                 }
                 break;
+            }
             case MultiBattleEventCode.MoveToStrayHeartToOthers:
             case MultiBattleEventCode.MoveToPlayerCastleToOthers:
             case MultiBattleEventCode.MoveToPlayerHeartMachineToOthers:
             case MultiBattleEventCode.EnemyMoveToTargetPatrolPointToOthers:
             case MultiBattleEventCode.EnemyMoveToTargetStartGridToOthers:
             case MultiBattleEventCode.EnemyMoveToTargetCharacterForDefenceToOthers:
-                if (Enemy(I(2)) != null)
+            {
+                int enemyNo = (int)param[(byte)2];
+                enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                if (enemy != null)
                 {
-                    SyncSenderGridPosition(I(2), F(5), F(6), BaseController.GameSide.Enemy);
-                    enemy.DoMoveToTarget(P(3, 4), true);
+                    SyncSenderGridPosition(enemyNo, (float)param[(byte)5], (float)param[(byte)6], BaseController.GameSide.Enemy);
+                    enemy.DoMoveToTarget(new Point((int)param[(byte)3], (int)param[(byte)4]), true);
                 }
                 break;
+            }
             case MultiBattleEventCode.AttackPlayerToOthers:
-                if (Enemy(I(2)) != null)
-                    enemy.DoAttackTargetPlayerCharacter(I(3));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.DoAttackTargetPlayerCharacter((int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.AttackPlayerCastleToOthers:
-                if (Enemy(I(2)) != null)
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
                     enemy.DoAttackTargetPlayerCastle();
                 break;
             case MultiBattleEventCode.AttackPlayerHeartMachineToOthers:
-                if (Enemy(I(2)) != null)
-                    enemy.DoAttackTargetPlayerHeartMachine(I(3));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.DoAttackTargetPlayerHeartMachine((int)param[(byte)3]);
                 break;
             // The master alone keeps the enemies' hearts (HeartMachineController.GainHeart) and has paid for the build.
             case MultiBattleEventCode.EnemyBuildStrayHeartToOthers:
-                if (Enemy(I(1)) != null)
+            {
+                int enemyNo = (int)param[(byte)1];
+                enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                if (enemy != null)
                 {
-                    SyncSenderGridPosition(I(1), F(5), F(6), BaseController.GameSide.Enemy);
-                    enemy.DoBuildTargetHeart(P(3, 4), true);
+                    SyncSenderGridPosition(enemyNo, (float)param[(byte)5], (float)param[(byte)6], BaseController.GameSide.Enemy);
+                    enemy.DoBuildTargetHeart(new Point((int)param[(byte)3], (int)param[(byte)4]), true);
                 }
                 break;
+            }
             case MultiBattleEventCode.EnemyStateToIdleFromSyncWaitToOthers:
-                if (Enemy(I(2)) != null)
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
                     enemy.ChangeStateToIdleFromSyncWait();
                 break;
 
@@ -1250,185 +1322,232 @@ public partial class PhotonManager
             // on to the others and ends an enemy it kills; the enemies' hits on the players' side come from the master.
             case MultiBattleEventCode.DamageEnemyToMaster:
             case MultiBattleEventCode.UnitDamageEnemyToMaster:
-                if (Enemy(I(2)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                int enemyNo = (int)param[(byte)2];
+                enemy = battle != null ? GetMultiEnemyController(enemyNo) : null;
+                if (enemy == null)
+                    break;
+                BaseController.DamageInfoBean bean = DamageBean(fromNo, (int)param[(byte)3], (string)param[(byte)4], (string)param[(byte)5]);
+                if (code == MultiBattleEventCode.DamageEnemyToMaster)
+                    SendDamageEnemyEventToOthers(fromNo, enemyNo, bean);
+                else
+                    SendUnitDamageEnemyEventToOthers(fromNo, enemyNo, bean);
+                if (enemy.MultiDamageProc(bean))
                 {
-                    BaseController.DamageInfoBean bean = DamageBean(I(1), I(3), S(4), S(5));
-                    if (code == MultiBattleEventCode.DamageEnemyToMaster)
-                        SendDamageEnemyEventToOthers(I(1), I(2), bean);
-                    else
-                        SendUnitDamageEnemyEventToOthers(I(1), I(2), bean);
-                    if (enemy.MultiDamageProc(bean))
-                    {
-                        enemy.MultiDie();
-                        SendDeadEnemyEventToOthers(I(2));
-                    }
+                    enemy.MultiDie();
+                    SendDeadEnemyEventToOthers(enemyNo);
                 }
                 break;
+            }
             case MultiBattleEventCode.DamageEnemyToOthers:
             case MultiBattleEventCode.UnitDamageEnemyToOthers:
-                if (Enemy(I(2)) != null)
-                    enemy.MultiDamageProc(DamageBean(I(1), I(3), S(4), S(5)));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.MultiDamageProc(DamageBean((int)param[(byte)1], (int)param[(byte)3], (string)param[(byte)4], (string)param[(byte)5]));
                 break;
             case MultiBattleEventCode.GetDamageMod:
-                if (Player(I(1)) != null)
+            {
+                int characterDamage = (int)param[(byte)3];
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
                 {
-                    player.MultiUnitDamage(DamageBean(I(2), I(3), S(4), S(5)).UnitDamage);
-                    player.MultiCharaDamage(I(3));
+                    player.MultiUnitDamage(DamageBean((int)param[(byte)2], characterDamage, (string)param[(byte)4], (string)param[(byte)5]).UnitDamage);
+                    player.MultiCharaDamage(characterDamage);
                 }
                 break;
+            }
             case MultiBattleEventCode.DamageEnemyCastleToMaster:
-                SendDamageEnemyCastleEventToOthers(I(1), I(2));
+                SendDamageEnemyCastleEventToOthers((int)param[(byte)1], (int)param[(byte)2]);
                 goto case MultiBattleEventCode.DamageEnemyCastleToOthers;
             case MultiBattleEventCode.UnitDamageEnemyCastleToMaster:
-                SendUnitDamageEnemyCastleEventToOthers(I(1), I(2));
+                SendUnitDamageEnemyCastleEventToOthers((int)param[(byte)1], (int)param[(byte)2]);
                 goto case MultiBattleEventCode.DamageEnemyCastleToOthers;
             case MultiBattleEventCode.DamageEnemyCastleToOthers:
             case MultiBattleEventCode.UnitDamageEnemyCastleToOthers:
                 if (battle != null)
-                    battle.Get<CastleManager>().GetCastleController(BattleSide.Enemys).Damage(I(2));
+                    battle.Get<CastleManager>().GetCastleController(BattleSide.Enemys).Damage((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.DamagePlayerCastleToAll:
-                if (Enemy(I(2)) != null)
-                    enemy.MultiPlayerCastleDamage(I(3));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.MultiPlayerCastleDamage((int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.UnitDamagePlayerCastleToMaster:
-                SendUnitDamagePlayerCastleEventToAll(I(1), I(2));
+                SendUnitDamagePlayerCastleEventToAll((int)param[(byte)1], (int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.UnitDamagePlayerCastleToAll:
                 if (battle != null)
-                    battle.Get<CastleManager>().GetCastleController(BattleSide.Player).Damage(I(2));
+                    battle.Get<CastleManager>().GetCastleController(BattleSide.Player).Damage((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.DamageEnemyHeartMachineToMaster:
-                SendDamageEnemyHeartMachineEventToOthers(I(1), I(2), I(3));
+                SendDamageEnemyHeartMachineEventToOthers((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 goto case MultiBattleEventCode.DamageEnemyHeartMachineToOthers;
             case MultiBattleEventCode.UnitDamageEnemyHeartMachineToMaster:
-                SendUnitDamageEnemyHeartMachineEventToOthers(I(1), I(2), I(3));
+                SendUnitDamageEnemyHeartMachineEventToOthers((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 goto case MultiBattleEventCode.DamageEnemyHeartMachineToOthers;
             case MultiBattleEventCode.DamageEnemyHeartMachineToOthers:
             case MultiBattleEventCode.UnitDamageEnemyHeartMachineToOthers:
-                if (battle != null && HeartMachines(BattleSide.Enemys).GetHeartMachineController(I(2)) != null)
-                    HeartMachines(BattleSide.Enemys).GetHeartMachineController(I(2)).Damage(I(3), I(1));
+            {
+                int heartId = (int)param[(byte)2];
+                if (battle != null && HeartMachines(BattleSide.Enemys).GetHeartMachineController(heartId) != null)
+                    HeartMachines(BattleSide.Enemys).GetHeartMachineController(heartId).Damage((int)param[(byte)3], (int)param[(byte)1]);
                 break;
+            }
             case MultiBattleEventCode.DamagePlayerHeartMachineToMaster:
-                SendDamagePlayerHeartMachineEventToAll(I(1), I(2), I(3), I(4));
+                SendDamagePlayerHeartMachineEventToAll((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3], (int)param[(byte)4]);
                 break;
             case MultiBattleEventCode.DamagePlayerHeartMachineToAll:
-                if (Enemy(I(2)) != null)
-                    enemy.MultiPlayerHeartMachineDamage(I(3), I(4));
+                enemy = battle != null ? GetMultiEnemyController((int)param[(byte)2]) : null;
+                if (enemy != null)
+                    enemy.MultiPlayerHeartMachineDamage((int)param[(byte)3], (int)param[(byte)4]);
                 break;
             case MultiBattleEventCode.UnitDamagePlayerHeartMachineToMaster:
-                SendUnitDamagePlayerHeartMachineEventToAll(I(1), I(2), I(3));
+                SendUnitDamagePlayerHeartMachineEventToAll((int)param[(byte)1], (int)param[(byte)2], (int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.UnitDamagePlayerHeartMachineToAll:
-                if (battle != null && HeartMachines(BattleSide.Player).GetHeartMachineController(I(2)) != null)
-                    HeartMachines(BattleSide.Player).GetHeartMachineController(I(2)).Damage(I(3), I(1));
+            {
+                int heartId = (int)param[(byte)2];
+                if (battle != null && HeartMachines(BattleSide.Player).GetHeartMachineController(heartId) != null)
+                    HeartMachines(BattleSide.Player).GetHeartMachineController(heartId).Damage((int)param[(byte)3], (int)param[(byte)1]);
                 break;
+            }
 
             // Hearts and messages.
             case MultiBattleEventCode.GainPlayerHeartToMaster:
-                SendGainPlayerHeartEventToOthers(I(1), I(2));
+                SendGainPlayerHeartEventToOthers((int)param[(byte)1], (int)param[(byte)2]);
                 goto case MultiBattleEventCode.GainPlayerHeartToOthers;
             case MultiBattleEventCode.GainPlayerHeartToOthers:
                 if (battle != null)
-                    battle.Get<PlayerHeartManager>().PlusHeart(I(2));
+                    battle.Get<PlayerHeartManager>().PlusHeart((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.OpenSkillToAll:
-                if (Player(I(1)) != null)
-                    player.MultiOpenSkill(SplitIds(S(2)).Select(int.Parse).ToList(), (SkillTarget)I(3));
+                player = battle != null ? GetMultiPlayerController((int)param[(byte)1]) : null;
+                if (player != null)
+                    player.MultiOpenSkill(SplitIds((string)param[(byte)2]).Select(int.Parse).ToList(), (SkillTarget)(int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.SyncHeartNumToAll:
             case MultiBattleEventCode.SyncHeartNumToOthers:
                 if (battle != null)
-                    UpdatePlayerHeartNum(senderId, I(1));
+                    UpdatePlayerHeartNum(senderId, (int)param[(byte)1]);
                 break;
             case MultiBattleEventCode.StrategyMessage:
                 if (battle != null)
-                    battle.Get<MultiBattleMessageManager>().AddStrategyMessage(I(1), I(2), false);
+                    battle.Get<MultiBattleMessageManager>().AddStrategyMessage((int)param[(byte)1], (int)param[(byte)2], false);
                 break;
 
             // Heart gifts (target, sender, hearts), Pandora boxes, heart gains and the summon count: the master moves a gift
             // (the sender pays, the target gains and sends back what it cannot hold) and lets a box open once at a time.
             case MultiBattleEventCode.SendHeartToMaster:
-                SendSendHeartToAll(I(1), I(2), I(3));
-                SendReceiveHeartToAll(I(1), I(2), I(3));
+            {
+                int target = (int)param[(byte)1];
+                int sender = (int)param[(byte)2];
+                int heart = (int)param[(byte)3];
+                SendSendHeartToAll(target, sender, heart);
+                SendReceiveHeartToAll(target, sender, heart);
                 break;
+            }
             case MultiBattleEventCode.SendBackPlusHeartToMaster:
-                SendReceiveHeartToAll(I(2), I(1), I(3));
+                SendReceiveHeartToAll((int)param[(byte)2], (int)param[(byte)1], (int)param[(byte)3]);
                 break;
             case MultiBattleEventCode.SendHeartToAll:
-                if (battle != null && I(2) == GetID())
+            {
+                int sender = (int)param[(byte)2];
+                int heart = (int)param[(byte)3];
+                if (battle != null && sender == GetID())
                 {
                     m_SendingHeart = false;
-                    battle.Get<PlayerHeartManager>().MinusHeart(I(3));
+                    battle.Get<PlayerHeartManager>().MinusHeart(heart);
                 }
                 else if (battle != null)
-                    UpdatePlayerHeartNum(I(2), GetPlayerHeartNum(I(2)) - I(3), true);
+                    UpdatePlayerHeartNum(sender, GetPlayerHeartNum(sender) - heart, true);
                 break;
+            }
             case MultiBattleEventCode.ReceiveHeartToAll:
-                if (battle != null && I(1) == GetID())
+            {
+                int target = (int)param[(byte)1];
+                int sender = (int)param[(byte)2];
+                int heart = (int)param[(byte)3];
+                if (battle != null && target == GetID())
                 {
                     PlayerHeartManager hearts = battle.Get<PlayerHeartManager>();
                     int room = hearts.GetMaxHeart() - hearts.GetCurrentHeart();
-                    hearts.PlusHeart(I(3));
+                    hearts.PlusHeart(heart);
                     ShakeMyHeartIcon(true);
-                    if (I(3) > room)
-                        SendBackPlusHeartEventToMaster(I(1), I(2), I(3) - room);
+                    if (heart > room)
+                        SendBackPlusHeartEventToMaster(target, sender, heart - room);
                 }
                 else if (battle != null)
-                    UpdatePlayerHeartNum(I(1), GetPlayerHeartNum(I(1)) + I(3), true);
+                    UpdatePlayerHeartNum(target, GetPlayerHeartNum(target) + heart, true);
                 break;
+            }
             case MultiBattleEventCode.OpenPandoraBoxToMaster:
-                if (battle != null && battle.Get<PandoraBoxManager>().IsExists(I(2)) && battle.Get<PandoraBoxManager>().IsCanOpen(I(2)))
-                    SendOpenPandoraBoxEventToAll(I(1), I(2), battle.Get<PandoraBoxManager>().GetPandoraBoxExpectedGrade(I(2)), F(3), F(4));
+            {
+                int index = (int)param[(byte)2];
+                if (battle != null && battle.Get<PandoraBoxManager>().IsExists(index) && battle.Get<PandoraBoxManager>().IsCanOpen(index))
+                    SendOpenPandoraBoxEventToAll((int)param[(byte)1], index, battle.Get<PandoraBoxManager>().GetPandoraBoxExpectedGrade(index), (float)param[(byte)3], (float)param[(byte)4]);
                 break;
+            }
             case MultiBattleEventCode.OpenPandoraBoxToAll:
-                if (Player(I(1)) != null)
+            {
+                int fromNo = (int)param[(byte)1];
+                player = battle != null ? GetMultiPlayerController(fromNo) : null;
+                if (player != null)
                 {
-                    SyncSenderGridPosition(I(1), F(4), F(5), BaseController.GameSide.Player);
-                    player.MultiOpenPandoraBox(I(1), I(2), I(3));
+                    SyncSenderGridPosition(fromNo, (float)param[(byte)4], (float)param[(byte)5], BaseController.GameSide.Player);
+                    player.MultiOpenPandoraBox(fromNo, (int)param[(byte)2], (int)param[(byte)3]);
                 }
                 break;
+            }
             case MultiBattleEventCode.CancelOpenPandoraBoxToMaster:
-                SendCancelOpenPandoraBoxToAll(I(1), I(2), F(3), F(4));
+                SendCancelOpenPandoraBoxToAll((int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.CancelOpenPandoraBoxToMasterForOther:
-                SendCancelOpenPandoraBoxToTarget(GetPlayerIdExceptArg(senderId), I(1), I(2), F(3), F(4));
+                SendCancelOpenPandoraBoxToTarget(GetPlayerIdExceptArg(senderId), (int)param[(byte)1], (int)param[(byte)2], (float)param[(byte)3], (float)param[(byte)4]);
                 break;
             case MultiBattleEventCode.CancelOpenPandoraBoxToAll:
             case MultiBattleEventCode.CancelOpenPandoraBoxToTarget:
-                if (Player(I(1)) != null)
-                    player.MultiCancelOpenPandoraBox(I(2));
-                else if (battle != null && GetDeadMultiPlayerController(I(1)) != null)
-                    GetDeadMultiPlayerController(I(1)).MultiCancelOpenPandoraBoxAfterDie(I(2));
+            {
+                int fromNo = (int)param[(byte)1];
+                int index = (int)param[(byte)2];
+                player = battle != null ? GetMultiPlayerController(fromNo) : null;
+                if (player != null)
+                    player.MultiCancelOpenPandoraBox(index);
+                else if (battle != null && GetDeadMultiPlayerController(fromNo) != null)
+                    GetDeadMultiPlayerController(fromNo).MultiCancelOpenPandoraBoxAfterDie(index);
                 break;
+            }
             case MultiBattleEventCode.CompleteMakePandoraBoxToMaster:
                 completeMakePandoraPlayers[senderId] = true;
                 break;
             case MultiBattleEventCode.GainPlayerHeartToAll:
-                PlusLocalPlayerHeart(I(1));
+                PlusLocalPlayerHeart((int)param[(byte)1]);
                 break;
             case MultiBattleEventCode.GainEnemyHeartToAll:
                 if (battle != null)
-                    battle.Get<EnemyHeartManager>().PlusHeart(I(1));
+                    battle.Get<EnemyHeartManager>().PlusHeart((int)param[(byte)1]);
                 break;
             case MultiBattleEventCode.GainEnemyHeartToOthers:
                 if (battle != null)
-                    battle.Get<EnemyHeartManager>().PlusHeart(I(2));
+                    battle.Get<EnemyHeartManager>().PlusHeart((int)param[(byte)2]);
                 break;
             case MultiBattleEventCode.SyncSummonNum:
                 if (battle != null && ScreenBattle != null)
-                    ScreenBattle.UpdateUnitNum(I(2));
+                    ScreenBattle.UpdateUnitNum((int)param[(byte)2]);
                 break;
 
             // The end: the master decides it and tells the others.
             case MultiBattleEventCode.FinishCastleToOthers:
+            {
+                BattleSide side = (BattleSide)(int)param[(byte)1];
                 if (battle != null)
-                    battle.Get<CastleManager>().GetCastleController((BattleSide)I(1)).ProcFinish((BattleSide)I(1), F(2));
+                    battle.Get<CastleManager>().GetCastleController(side).ProcFinish(side, (float)param[(byte)2]);
                 break;
+            }
             case MultiBattleEventCode.CheckmateWinToAll:
                 if (battle != null)
                 {
-                    StaticGameVarbs.SetClearTime(F(1));
+                    StaticGameVarbs.SetClearTime((float)param[(byte)1]);
                     battle.Get<EnemyManager>().MultiLoseProc();
                 }
                 break;
@@ -1453,10 +1572,10 @@ public partial class PhotonManager
 
             // The PvP server's messages (it is the master, actor 0): the battle's data, the result, the rematch choices, errors.
             case MultiBattleEventCode.BeginBattleParameter:
-                PvP.StaticStatus.ResponderFromPhotonServer(S(1));
+                PvP.StaticStatus.ResponderFromPhotonServer((string)param[(byte)1]);
                 break;
             case MultiBattleEventCode.PvpGameResult:
-                PvP.StaticStatus.ResultDataParser(S(1));
+                PvP.StaticStatus.ResultDataParser((string)param[(byte)1]);
                 break;
             case MultiBattleEventCode.PvpRematchSelected:
                 PvP.StaticStatus.ResponderRematchInfo(param);
@@ -1464,11 +1583,71 @@ public partial class PhotonManager
             case MultiBattleEventCode.ServerError:
             case MultiBattleEventCode.ServerApiError:
                 if (battle != null)
-                    battle.AnnouncePvPServerError(S(1));
+                    battle.AnnouncePvPServerError((string)param[(byte)1]);
                 else
                     PvP.StaticStatus.ResponderFromPhotonServer(null);
                 break;
             default:
+                break;
+        }
+    }
+
+    // A strategy skill's effect on a live target ({fromNo, targets, rate or poison damage, time, ...}).
+    private void SetSkillEffect(BaseController target, MultiBattleEventCode code, Hashtable param)
+    {
+        switch (code)
+        {
+            case MultiBattleEventCode.BuffPlayerPowerUpToAll:
+            case MultiBattleEventCode.BuffEnemyPowerUpToAll:
+            case MultiBattleEventCode.DebuffEnemyPowerDownToAll:
+            case MultiBattleEventCode.DebuffPlayerPowerDownToAll:
+                target.SetSkillPowerRate((float)param[(byte)3]);
+                target.SetSkillPowerTime((float)param[(byte)4]);
+                target.SetSkillPowerTimer(0);
+                break;
+            case MultiBattleEventCode.BuffPlayerRunSpeedUpToAll:
+            case MultiBattleEventCode.BuffEnemyRunSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll:
+            case MultiBattleEventCode.DebuffPlayerRunSpeedDownToAll:
+                target.SetSkillRunSpeedRate((float)param[(byte)3]);
+                target.SetSkillRunSpeedTime((float)param[(byte)4]);
+                target.SetSkillRunSpeedTimer(0);
+                break;
+            case MultiBattleEventCode.BuffPlayerDefenseUpToAll:
+            case MultiBattleEventCode.BuffEnemyDefenseUpToAll:
+            case MultiBattleEventCode.DebuffEnemyDefenseDownToAll:
+            case MultiBattleEventCode.DebuffPlayerDefenseDownToAll:
+                target.SetSkillDefenseRate((float)param[(byte)3]);
+                target.SetSkillDefenseTime((float)param[(byte)4]);
+                target.SetSkillDefenseTimer(0);
+                break;
+            case MultiBattleEventCode.BuffPlayerSummonSpeedUpToAll:
+            case MultiBattleEventCode.BuffEnemySummonSpeedUpToAll:
+            case MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll:
+            case MultiBattleEventCode.DebuffPlayerSummonSpeedDownToAll:
+                target.SetSkillSummonSpeedRate((float)param[(byte)3]);
+                target.SetSkillSummonSpeedTime((float)param[(byte)4]);
+                target.SetSkillSummonSpeedTimer(0);
+                break;
+            case MultiBattleEventCode.BuffPlayerInvincibleToAll:
+            case MultiBattleEventCode.BuffEnemyInvincibleToAll:
+                target.SetInvincible(true);
+                target.SetInvincibleTime((float)param[(byte)4]);
+                target.SetInvincibleTimer(0);
+                break;
+            case MultiBattleEventCode.PoisonEnemyToAll:
+            case MultiBattleEventCode.PoisonPlayerToAll:
+                target.SetPoisonDamage((int)param[(byte)3]);
+                target.SetPoisonTime((float)param[(byte)4]);
+                target.SetPoisonTimer(0.01f);
+                break;
+            case MultiBattleEventCode.RemovePlayerDebuffToAll:
+            case MultiBattleEventCode.RemoveEnemyDebuffToAll:
+                target.DeactivateBadEffect();
+                break;
+            case MultiBattleEventCode.RemovePlayerBuffToAll:
+            case MultiBattleEventCode.RemoveEnemyBuffToAll:
+                target.DeactivateGoodEffect();
                 break;
         }
     }

@@ -352,7 +352,10 @@ public partial class PhotonManager
 			data.Add((byte)(i + 2) , param[i]);
 		}
 		// In PvP an event ends with its sender's side, its own units being Player; the receiver's flip reads it.
-		if (m_ManagePlayType == PlayType.MultiPvp) data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
+		if (m_ManagePlayType == PlayType.MultiPvp)
+		{
+			data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
+		}
 
 		//使用者決定
 		RaiseEventOptions options = new RaiseEventOptions();
@@ -378,7 +381,10 @@ public partial class PhotonManager
 		{
 			data.Add((byte)(i + 2), param[i]);
 		}
-		if (m_ManagePlayType == PlayType.MultiPvp) data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
+		if (m_ManagePlayType == PlayType.MultiPvp)
+		{
+			data.Add((byte)(param.Length + 2), (int)BattleSide.Player);
+		}
 
 		//使用者決定
 		RaiseEventOptions options = new RaiseEventOptions();

@@ -49,7 +49,6 @@ public static class PhotonServer
 		// PvP: the server is the master (actor 0); the battle's players and state.
 		public bool Pvp;
 		public HashSet<int> Ready = new HashSet<int>();
-		public Dictionary<int, int> Rematch = new Dictionary<int, int>();
 		public JsonObject Battle;	// the begin parameters of the battle under way (host/guest user and Photon ids, match type)
 		public bool Ended;
 	}
@@ -362,15 +361,6 @@ public static class PhotonServer
 			PvpResult(room, room.Players.First(p => p != peer).Actor, peer.Actor, LoseGiveUp);
 			return;
 		}
-		if (judged == GameEndToAll)
-		{
-			// A player's castle has fallen (GameEndToAll, {the fallen castle's side as the sender sees it}): the server
-			// judges it, the castle's owner loses.
-			int other = room.Players.First(p => p != peer).Actor;
-			bool ownFell = (int)Table(msg["content"].AsObject())[2]["v"] == SidePlayer;
-			PvpResult(room, ownFell ? other : peer.Actor, ownFell ? peer.Actor : other, LoseCastleDestroy);
-			return;
-		}
 		foreach (Peer p in room.Players)
 		{
 			bool send;
@@ -403,15 +393,13 @@ public static class PhotonServer
 	// (FinishInitializeToMaster, 32); PlayPvPBattleStart (244) once every player's opening camera has ended
 	// (FinishPlayStartCamera, 243); for BeginBattleParameter (10001, {fromNo, the game's begin parameters as JSON}) the
 	// game server's beginPvpBattlePlay reply as JSON, under the same code; the result (PvpGameResult, 10008) as JSON once
-	// a player has left the battle; each player's rematch choice (PvpGameResult from a player) to the others as
-	// PvpRematchSelected (10012, {fromNo, choice}), and a new battle once both chose a rematch; ServerError (10009, the
-	// message) when the game server does not answer. A player's give-up (SendGiveUpToOthers, 110) and a fallen castle
-	// (GameEndToAll, 69) are not handed on: the server answers the result. The players' other events to the master go on
-	// as the master hands them on (Relays).
+	// a player has left the battle; ServerError (10009, the message) when the game server does not answer. A player's
+	// give-up (SendGiveUpToOthers, 110) is not handed on: the server answers the result. The players' other events to the
+	// master go on as the master hands them on (Relays); a rematch choice (PvpGameResult from a player) goes nowhere.
 	const int GameStart = 34, FinishInitializeToMaster = 32, BeginBattleParameter = 10001, PvpGameResult = 10008,
-		PvpRematchSelected = 10012, ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198,
-		SendGiveUpToOthers = 110, FinishPlayStartCamera = 243, PlayPvPBattleStart = 244, GameEndToAll = 69;
-	const int RematchChosen = 2, LoseGiveUp = 1, LoseDisconnect = 2, LoseCastleDestroy = 3, SidePlayer = 0;
+		ServerError = 10009, ProvideJoinUserToMaster = 197, ProvideJoinUserToOthers = 198,
+		SendGiveUpToOthers = 110, FinishPlayStartCamera = 243, PlayPvPBattleStart = 244;
+	const int LoseGiveUp = 1, LoseDisconnect = 2;
 
 	static Dictionary<int, JsonNode> Table(JsonObject content)
 	{
@@ -456,15 +444,6 @@ public static class PhotonServer
 			case BeginBattleParameter:
 				room.Battle = JsonNode.Parse((string)table[3]["v"]).AsObject();
 				PvpBegin(room);
-				break;
-			case PvpGameResult:
-				room.Rematch[peer.Actor] = (int)table[3]["v"];
-				PvpSend(room, PvpRematchSelected, Typed("i", (int)table[2]["v"]), Typed("i", (int)table[3]["v"]));
-				if (room.Players.Count > 1 && room.Players.All(p => room.Rematch.GetValueOrDefault(p.Actor) == RematchChosen))
-				{
-					room.Rematch.Clear();
-					PvpBegin(room);
-				}
 				break;
 			default:
 				int[] relay;
