@@ -208,7 +208,7 @@ public class MapAllUI : MonoBehaviour
 			// ライン解放演出を行っていない時はlocked状態のボタンのイメージを変える
 			if (!MapHisList[ageIndex].StagePointList[stageIndex].IsEnableAnimation)
 			{
-				MapHisList[ageIndex].SetStageBtnEnable(true, stageIndex, string.Empty, "qs_plate1");
+				MapHisList[ageIndex].SetStageBtnEnable(true, stageIndex, MapHisList[ageIndex].StagePointList[stageIndex].Label.Text, "qs_plate1");
 			}
 		}
 	}

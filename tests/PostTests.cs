@@ -61,6 +61,9 @@ public class PostTests
 			Assert.DoesNotContain("TitleText", Lists(again));
 			string page = Play.TapUntil("ReceiveOFFAll", s => Lists(s).Contains("MailTabOFFAll"), 300);
 			Assert.Equal(2, Count(Lists(page), "TitleText"));
+			// Its rows are filled while the history is still hidden: their texts show.
+			Assert.Contains("TitleText \"Starter gold\"", Lists(page));
+			Assert.DoesNotContain("ItenName_Number \"\"", Lists(page));
 			string history = Play.TapUntil("PrevButton", s => Count(Lists(s), "TitleText") == 3, 300);
 			Assert.Equal(3, Count(Lists(history), "TitleText"));
 			Assert.Contains("TitleText \"Welcome\"", Lists(history));

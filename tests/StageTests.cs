@@ -33,8 +33,10 @@ public class StageTests
 			Assert.Equal(QuestAllUI.PopupState.Open, quests.NowPopupState);
 
 			// Close the quest list, then tap the stage on the map: its quests come again and the list opens.
-			Play.TapUntil("Close", s => quests.NowPopupState == QuestAllUI.PopupState.Close && Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver, 300);
+			string closed = Play.TapUntil("Close", s => quests.NowPopupState == QuestAllUI.PopupState.Close && Toolbox.Get<GarbezaScreenManager>().IsEnableEventReciver, 300);
 			Assert.Equal(QuestAllUI.PopupState.Close, quests.NowPopupState);
+			// The stage on the map keeps its name.
+			Assert.Contains("Stage_1 [button]\n                  Root\n                    Sprite \"\"\n                    Label \"Old Town\"", closed);
 			string again = Play.TapUntil("Stage_1", s => quests.NowPopupState == QuestAllUI.PopupState.Open, 600);
 			Assert.Equal(QuestAllUI.PopupState.Open, quests.NowPopupState);
 			Assert.Contains("Title \"Arrival\"", again);
