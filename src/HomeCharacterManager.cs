@@ -52,8 +52,18 @@ public class HomeCharacterManager : MonoBehaviour
 		pair.Characters.Add(character);
 	}
 
+	/// <summary>
+	/// The home is left: each registered controller comes off its model, which stays in the character cache.
+	/// </summary>
 	public void Remove()
 	{
+		foreach (Pair pair in m_pairs.Values)
+		{
+			foreach (HomeCharacterController character in pair.Characters)
+			{
+				Destroy(character);
+			}
+		}
 		m_pairs.Clear();
 	}
 
