@@ -41,6 +41,24 @@ public class BattleTests
 		return battle;
 	}
 
+	// Runs path and asserts that the game logged no exception meanwhile (the engine logs each on standard error, a line).
+	internal static void NoExceptionLogged(System.Action path)
+	{
+		TextWriter error = System.Console.Error;
+		StringWriter log = new StringWriter();
+		System.Console.SetError(log);
+		try
+		{
+			path();
+		}
+		finally
+		{
+			System.Console.SetError(error);
+			error.Write(log.ToString());
+		}
+		Assert.DoesNotContain(log.ToString().Split('\n'), line => line.StartsWith("[Exception]"));
+	}
+
 	// A touch on the map where the camera shows that ground.
 	internal static void TouchGround(float x, float z)
 	{
@@ -101,7 +119,7 @@ public class BattleTests
 	[Fact]
 	public void AHeartBuildAndASkillTakeEffectAndTheEnemyActs()
 	{
-		Play.InTempDir("battleskill", dir =>
+		Play.InTempDir("battleskill", dir => NoExceptionLogged(() =>
 		{
 			SceneSingleBattle battle = ToBattle(dir);
 			PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
@@ -140,13 +158,13 @@ public class BattleTests
 			Play.StepUntil(s => first.GetStatus() != BaseStatus.OpenSkill, 300, 10);
 			Assert.Equal(BaseStatus.Idle, first.GetStatus());
 			Assert.All(targets, e => Assert.True(e.isDead()));
-		});
+		}));
 	}
 
 	[Fact]
 	public void ALongPressNextToThePandoraBoxOpensItAndItsGradesEffectTakesHold()
 	{
-		Play.InTempDir("battlebox", dir =>
+		Play.InTempDir("battlebox", dir => NoExceptionLogged(() =>
 		{
 			SceneSingleBattle battle = ToBattle(dir);
 			PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
@@ -161,7 +179,7 @@ public class BattleTests
 			Play.StepUntil(s => !battle.Get<PandoraBoxManager>().IsExists(1), 900, 10);
 			Assert.False(battle.Get<PandoraBoxManager>().IsExists(1));
 			Assert.Equal(1.5f, battle.Get<PlayerManager>().GetPlayerController(2).PandoraAttackRate);
-		});
+		}));
 	}
 }
 

@@ -229,9 +229,14 @@ public class MultiTests
 		{
 			EnemyController[] targets = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.ToArray();
 			Assert.NotEmpty(targets);
-			Assert.StartsWith("dragged", guest.Run("drag 100 100 100 300 Character_03/CharaBase/CharIconAll/CharIcon"));
-			guest.Until(s => targets.All(e => e.isDead()), 600);
+			BattleTests.NoExceptionLogged(() =>
+			{
+				Assert.StartsWith("dragged", guest.Run("drag 100 100 100 300 Character_03/CharaBase/CharIconAll/CharIcon"));
+				guest.Until(s => targets.All(e => e.isDead()), 600);
+			});
 			Assert.All(targets, e => Assert.True(e.isDead()));
+			// Nor on the guest's side, from its start through its battle's load and its skill.
+			Assert.DoesNotContain("[Exception]", guest.Errors);
 		});
 	}
 
