@@ -419,6 +419,8 @@ public class MultiTests
 			process.BeginErrorReadLine();
 		}
 
+		public string Errors { get { lock (errors) { return errors.ToString(); } } }
+
 		// Sends one command and returns its answer.
 		public string Run(string command)
 		{
