@@ -172,10 +172,10 @@ public abstract class BaseStatus
 		public const int ENEMY_ATTACK_MULTI				= Status.MyChAttackChBottomSlim;
 		public const int AUTO_ATTACK					= Status.EnemyChAttackChTopSlim;
 		public const int AUTO_ATTACK_MULTI				= Status.EnemyChAttackChBottomSlim;
-		public const int ENEMY_CASTLE_ATTACK			= Status.MyChAttackCsTopSlim;
-		public const int ENEMY_CASTLE_ATTACK_MULTI		= Status.MyChAttackCsBottomSlim;
-		public const int PLAYER_CASTLE_ATTACK			= Status.EnemyChAttackCsTopSlim;
-		public const int PLAYER_CASTLE_ATTACK_MULTI		= Status.EnemyChAttackCsBottomSlim;
+		public const int PLAYER_CASTLE_ATTACK			= Status.MyChAttackCsTopSlim;
+		public const int PLAYER_CASTLE_ATTACK_MULTI		= Status.MyChAttackCsBottomSlim;
+		public const int ENEMY_CASTLE_ATTACK			= Status.EnemyChAttackCsTopSlim;
+		public const int ENEMY_CASTLE_ATTACK_MULTI		= Status.EnemyChAttackCsBottomSlim;
 		public const int PLAYER_HEART_MACHINE_ATTACK	= Status.MyChAttackHmTopSlim;
 		public const int PLAYER_HEART_MACHINE_ATTACK_MULTI = Status.MyChAttackHmBottomSlim;
 		public const int ENEMY_HEART_MACHINE_ATTACK		= Status.EnemyChAttackHmTopSlim;
