@@ -9,12 +9,19 @@ using Xunit;
 public class BattleTests
 {
 	// From the home (after atHome's steps there) to Market Street's party screen, the first character picked and confirmed,
-	// the first helper, and the last confirmation's Decision; returns the battle once it has started (its opening camera move).
-	internal static SceneSingleBattle ToBattle(string dir, System.Action atHome = null)
+	// the first helper, and the last confirmation's Decision; returns the battle once it has started (its opening camera move)
+	// and its lessons, if any, have played (their stories added to lessons).
+	internal static SceneSingleBattle ToBattle(string dir, System.Action atHome = null, List<string> lessons = null)
 	{
 		Play.AtHome(dir, AgeType.Present);
 		atHome?.Invoke();
 		Play.Tap("SelectStage");
+		return FromStageSelect(lessons);
+	}
+
+	// From the stage select on, as ToBattle.
+	internal static SceneSingleBattle FromStageSelect(List<string> lessons = null)
+	{
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
 			&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
 		Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
@@ -36,7 +43,18 @@ public class BattleTests
 		Play.TapUntil("PlayerAll/Decision", s => s.StartsWith("scene SceneSingleBattle  screen ScreenBattle"), 3000);
 		SceneSingleBattle battle = Toolbox.Get<SceneManager>().CurrentScene as SceneSingleBattle;
 		Assert.NotNull(battle);
-		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
+		// A returning player's first battles hold their lessons (the server's tutorial states), each a story that pauses the
+		// fight once it has started.
+		for (int i = 0; i < 3900 && (StaticGameVarbs.isTutorialAbility || StaticGameVarbs.isTutorialPandoraBox
+			|| StaticGameVarbs.isTutorialSight || battle.GetGameState() != GameStatus.Battle); i++)
+		{
+			Player.Step(1);
+			if (battle.GetGameState() == GameStatus.ConversationEvent && lessons != null
+				&& (lessons.Count == 0 || lessons[lessons.Count - 1] != StoryEventManager.PlayStoryID))
+			{
+				lessons.Add(StoryEventManager.PlayStoryID);
+			}
+		}
 		Assert.Equal(GameStatus.Battle, battle.GetGameState());
 		return battle;
 	}
@@ -49,11 +67,15 @@ public class BattleTests
 	}
 
 	[Fact]
-	public void ThePartyAndAHelperGoToBattleWhereATouchMovesASummonTakesEffectAndLeftMidWayItResumesAndIsGivenUp()
+	public void ThePartyAndAHelperGoToBattleWhereItsLessonsPlayATouchMovesASummonTakesEffectAndLeftMidWayItResumesAndIsGivenUp()
 	{
 		Play.InTempDir("battle", dir =>
 		{
-			SceneSingleBattle battle = ToBattle(dir);
+			// The player's first battle holds the ability lesson and, its quest having a box list, the Pandora box's: each
+			// story plays to its end, then the fight goes on.
+			List<string> lessons = new List<string>();
+			SceneSingleBattle battle = ToBattle(dir, null, lessons);
+			Assert.Equal(new[] { "story_tutorial05B_Past_01", "story_tutorial06B_Past_01", "story_tutorial06B_Past_02" }, lessons);
 			// The server charged the quest's stamina and keeps the battle; the player's side is the party and the helper.
 			System.Text.Json.JsonElement user = Play.ServerUser(dir, PlayerPreference.WoSID);
 			Assert.Equal(StaticGameVarbs.InBattleToken, user.GetProperty("Battle").GetProperty("Token").GetString());
@@ -95,11 +117,16 @@ public class BattleTests
 			Assert.Equal(System.Text.Json.JsonValueKind.Null, user.GetProperty("Battle").ValueKind);
 			Assert.Equal(1, user.GetProperty("SoloBattles").GetInt32());
 			Assert.DoesNotContain(20102, user.GetProperty("ClearedQuests").EnumerateArray().Select(e => e.GetInt32()));
+
+			// The next battle holds no lesson: the server gives each once.
+			lessons.Clear();
+			FromStageSelect(lessons);
+			Assert.Empty(lessons);
 		});
 	}
 
 	[Fact]
-	public void AHeartBuildAndASkillTakeEffectAndTheEnemyActs()
+	public void AHeartBuildASkillAndAUnitsHitsOnTheEnemyCastleTakeEffectAndTheEnemyActs()
 	{
 		Play.InTempDir("battleskill", dir =>
 		{
@@ -140,6 +167,20 @@ public class BattleTests
 			Play.StepUntil(s => first.GetStatus() != BaseStatus.OpenSkill, 300, 10);
 			Assert.Equal(BaseStatus.Idle, first.GetStatus());
 			Assert.All(targets, e => Assert.True(e.isDead()));
+
+			// A summoned unit goes with its character to the enemy castle and hits it as the player's unit (its leader among
+			// the player's, none among the fallen enemies): the castle (100 HP, about 60 a hit of the character's) falls at
+			// the unit's hit, well within the second before the character's next (the castle's HP as the game keeps it: the
+			// screen's EnemyNum counts down to it).
+			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
+			Assert.Equal(1, first.GetIndividualUnitManager().unitNum);
+			Vector3 castle = battle.Get<CastleManager>().GetCastlePosition(BattleSide.Enemys);
+			TouchGround(castle.x, castle.z);
+			CastleParameter theirs = battle.Get<CastleManager>().GetCastleParameter(BattleSide.Enemys);
+			Play.StepUntil(s => theirs.GetCurrentHp() < theirs.GetMaxHp(), 900, 1);
+			Assert.InRange(theirs.GetCurrentHp(), 1, theirs.GetMaxHp() - 1);
+			Play.StepUntil(s => theirs.GetCurrentHp() == 0, 20, 1);
+			Assert.Equal(0, theirs.GetCurrentHp());
 		});
 	}
 

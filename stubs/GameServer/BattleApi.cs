@@ -112,6 +112,7 @@ namespace GameServer
 			battle.Token = users.NewToken();
 			u.Battle = battle;
 			Dictionary<string, object> p = BattleReply(u, battle);
+			if (!tutorial && battle.PlayType == 0) p["tutorial"] = Lessons(u, b);
 			p["stamina"] = new Dictionary<string, object> { { "nowStamina", (long)u.Stamina }, { "maxStamina", (long)MaxStamina(u) },
 				{ "recoverStaminaSec", (long)recoverSec }, { "recoverPerSec", MasterData.Long(config["recoverPerSec"], 180) }, { "recoverPerStamina", 1L } };
 			Section(reply, "beginBattlePlay", p);
@@ -177,6 +178,22 @@ namespace GameServer
 				{ "enemy", new Dictionary<string, object> { { "castle", enemy["castle"] }, { "heart", b["heart"] }, { "characters", enemies } } } };
 			p["tutorial"] = b["tutorial"];		// read for every battle: its states are 0 outside the tutorial battles
 			return p;
+		}
+
+		// A single battle's in-battle lessons (the game sends none as seen): each once a user, in its first battle whose quest
+		// has the feature (ability: any; pandora: a box list; sight: sight 1), kept in the user.
+		static Dictionary<string, object> Lessons(User u, Dictionary<string, object> b)
+		{
+			Dictionary<string, object> t = new Dictionary<string, object>(MasterData.Dict(b["tutorial"]));
+			bool[] has = { true, MasterData.List(b.GetValueOrDefault("pandorasBox")).Count > 0, MasterData.Long(b["sight"]) != 0 };
+			string[] names = { "ability", "pandora", "sight" };
+			for (int i = 0; i < names.Length; i++)
+			{
+				bool give = has[i] && !u.Lessons.Contains(names[i]);
+				if (give) u.Lessons.Add(names[i]);
+				t[names[i]] = give ? 1L : 0L;
+			}
+			return t;
 		}
 
 		// The battle's Pandora boxes (one a grade, from 1) keyed "0", "1", ... as the game reads the list.

@@ -71,6 +71,7 @@ namespace GameServer
 		public string DeviceMoveCode { get; set; } = "";		// the issued transfer code and its date (MenuApi.cs)
 		public string DeviceMoveDate { get; set; } = "";
 		public SavedBattle Battle { get; set; }		// the battle begun and not yet ended (BattleApi.cs)
+		public List<string> Lessons { get; set; } = new List<string>();		// the in-battle lessons given: ability, pandora, sight (BattleApi.cs)
 		public Dictionary<string, int> CharaExp { get; set; } = new Dictionary<string, int>();		// character Id -> its experience from battles
 		public string PushToken { get; set; } = "";		// the device's push registration id (MenuApi.cs)
 		public int ChanceTimeRight { get; set; }		// 1 while the user holds a chance time (ChanceTimeApi.cs)
