@@ -40,8 +40,10 @@ public class PvpTests
 			Assert.Equal(BattleSide.Enemys, PvP.StaticStatus.ResultData.WinSide);
 			Assert.Equal(20, PvP.StaticStatus.ResultData.UserBPDict.Values.Sum(bp => bp.NewBp - bp.OldBp));
 
-			// The winner has declined the rematch: the loser taps through its result and goes home.
+			// The winner has declined the rematch: the loser taps through its result and goes home; the winner through its
+			// result and its like window.
 			LoserGoesHome();
+			WinnerGoesHome(guest);
 		});
 	}
 
@@ -197,10 +199,36 @@ public class PvpTests
 		string home = Player.Screen();
 		for (int i = 0; i < 10 && !home.StartsWith(Play.Home); i++)
 		{
-			Player.Tap("PvPBattleResultAllUI/InputShield");
+			TapResult(Player.Tap);
 			home = Play.StepUntil(Play.Home, 60);
 		}
 		Assert.StartsWith(Play.Home, home);
+	}
+
+	// The winner (the guest) closes the give-up's notice, taps through its result to its like window, likes the loser and
+	// confirms: it goes home.
+	static void WinnerGoesHome(MultiTests.Guest guest)
+	{
+		Assert.StartsWith("tapped", guest.Tap("SingleBtnAll/Btn_1", 300));
+		string liked = "";
+		for (int i = 0; i < 10 && !liked.StartsWith("tapped"); i++)
+		{
+			TapResult(name => guest.Run("tap " + name));
+			guest.Run("step 60");
+			liked = guest.Run("tap NiceWindowAll/CharaAll/Chara_1");
+		}
+		Assert.StartsWith("tapped", liked);
+		Assert.StartsWith("tapped", guest.Tap("NiceWindowAll/ConfirmButton", 300));
+		Assert.StartsWith(Play.Home, guest.Until(Play.Home, 1200));
+	}
+
+	// A tap on the result: its shield takes the first (the points' animation's skip), the result's own input the next.
+	static void TapResult(System.Func<string, string> tap)
+	{
+		if (!tap("PvPBattleResultAllUI/InputShield").StartsWith("tapped"))
+		{
+			tap("NormalResultUI/InputShield");
+		}
 	}
 
 	static void GuestToMatching(MultiTests.Guest guest)
