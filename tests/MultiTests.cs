@@ -178,7 +178,8 @@ public class MultiTests
 
 	// Heart gifts: the host taps the heart button on the guest's character, twice; each time the master moves a gift's five
 	// hearts, the host's count drops and the guest's rises, and each screen shows the other's count as its own screen
-	// does. Both sides gain the same hearts meanwhile, so the gifts show in the difference of the two counts.
+	// does. Both sides gain the same hearts meanwhile, so the gifts show in the difference of the two counts. Then the
+	// host gives up from the exit menu, and each goes where the game sends it.
 	[Fact]
 	public void CoopHeartButtonSendsHeartsToTheOtherPlayer()
 	{
@@ -206,6 +207,16 @@ public class MultiTests
 			// The first gift's answer has freed the sender for the next.
 			Play.Tap("Character_03/CharaBase/MultiHeartAll/MultiHeart");
 			Assert.True(moved(20));
+
+			// The master gives up from the exit menu: it ends its battle on the server (battleLose) and leaves for the
+			// stage select; the guest, its master gone, gets the disconnect dialog, whose OK takes it home.
+			DateTime newDay = DateTime.Parse(PlayerPreference.NextLoginBonusDate);
+			Play.TapUntil("ExitAll/Exit", s => s.Contains("Text \"txt_continue_009\""), 300);
+			Play.Tap("DoubleBtnAll/Btn_2");
+			Assert.Contains("Text \"txt_common_multi_003\"", guest.Until(s => s.Contains("Text \"txt_common_multi_003\"") && AtHostsEnd(newDay), 900));
+			Assert.True(AtHostsEnd(newDay), Player.Screen());
+			Assert.StartsWith("tapped", guest.Tap("SingleBtnAll/Btn_1", 300));
+			Assert.StartsWith(Play.Home, guest.Until(Play.Home, 900));
 		});
 	}
 
