@@ -20,13 +20,13 @@ public class BattleTests
 		return FromStageSelect(lessons);
 	}
 
-	// From the stage select on, as ToBattle.
-	internal static SceneSingleBattle FromStageSelect(List<string> lessons = null)
+	// From the stage select on, as ToBattle (on Market Street, or the quest of that button).
+	internal static SceneSingleBattle FromStageSelect(List<string> lessons = null, string quest = "Quest_01")
 	{
 		Play.StepUntil(s => s.Contains("Title \"Arrival\"") && Object.FindObjectOfType<QuestAllUI>() != null
 			&& Object.FindObjectOfType<QuestAllUI>().NowPopupState == QuestAllUI.PopupState.Open, 3000);
 		Play.TapUntil("Quest_00/MenuBtn", s => s.Contains("Title \"Market Street\""), 3000);
-		Play.TapUntil("Quest_01/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200);
+		Play.TapUntil(quest + "/MenuBtn", s => s.Contains("SoloMultiMessegeBox"), 1200);
 		Play.TapUntil("Mode/Single", s => s.StartsWith("scene SceneSingleSelectCharacter  screen ScreenSingleSelectCharacter") && s.Contains("Chara_01"), 3000);
 		Play.Tap("Chara_01/Chara");
 		// Confirm turns on once every character's models have loaded.

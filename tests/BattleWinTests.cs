@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using System.Text.Json;
 using Xunit;
 
@@ -42,7 +44,7 @@ public class BattleWinTests
 	}
 
 	[Fact]
-	public void DestroyingTheEnemyCastleWinsTheResultShowsRankDropsAndExpAndNextGoesToTheStageSelect()
+	public void DestroyingTheEnemyCastleWinsTheResultShowsRankDropsAndExpAndNextGoesToTheStageSelectWhereTheNextQuestPlaysTheSightLesson()
 	{
 		Play.InTempDir("battlewin", dir =>
 		{
@@ -85,6 +87,23 @@ public class BattleWinTests
 			Assert.Equal(120, user.GetProperty("Exp").GetInt32());
 			Assert.Equal(2, user.GetProperty("Level").GetInt32());
 			Assert.Equal(items + 1, user.GetProperty("Items").GetArrayLength());
+
+			// The next quest, The Old Wall, is the first with sight (its fog of war): its battle plays the sight lesson
+			// alone, to its end, then the fight goes on: a touch moves the first character, the enemies move out.
+			BattleTests.NoExceptionLogged(() =>
+			{
+				List<string> lessons = new List<string>();
+				battle = BattleTests.FromStageSelect(lessons, "Quest_02");
+				Assert.Equal(new[] { "story_tutorial07B_Past_01" }, lessons);
+				Assert.True(StaticGameVarbs.BattleInObjects.Quest.SightEnabled);
+				PlayerController first = battle.Get<PlayerManager>().GetPlayerController(1);
+				BattleTests.TouchGround(6.5f, -5.5f);
+				Play.StepUntil(s => first.transform.position.x > 6f && first.GetStatus() == BaseStatus.Idle, 300, 10);
+				Assert.Equal(new UnityEngine.Vector3(6.5f, 1.6f, -5.5f).ToString(), first.transform.position.ToString());
+				EnemyController[] enemies = battle.Get<EnemyManager>().GetEnemyControllerDictionary().Values.ToArray();
+				Play.StepUntil(s => enemies.All(e => e.transform.position.x < 18f), 300, 10);
+				Assert.All(enemies, e => Assert.True(e.transform.position.x < 18f));
+			});
 		});
 	}
 
