@@ -514,7 +514,6 @@ public static class PhotonServer
 
 	static void PvpBegin(Room room)
 	{
-		room.Ended = false;
 		string reply = GameServer("beginPvpBattlePlay", room.Battle.ToJsonString());
 		if (reply == null)
 		{
