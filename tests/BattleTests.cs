@@ -308,18 +308,24 @@ public class TutorialBattleTests
 		}
 	}
 
-	// Plays the tutorial battle on screen by its guides to its win, and goes on from the win (to the scene named).
-	static void PlayLesson(string next = "scene SceneTutorial  screen ScreenTutorial")
+	// Plays the tutorial battle on screen by its guides to its win, each new guide read for pause frames before it is
+	// followed, and goes on from the win (to the scene named).
+	static void PlayLesson(string next = "scene SceneTutorial  screen ScreenTutorial", int pause = 0)
 	{
 		SceneTutorialBattleBase battle = Toolbox.Get<SceneManager>().CurrentScene as SceneTutorialBattleBase;
 		Play.StepUntil(s => battle.GetGameState() == GameStatus.Battle, 3000);
-		string last = null;
+		string last = null, read = null;
 		// Between the guides the lesson's stories play (ConversationEvent).
-		for (int f = 0, same = 0; f < 9000 && (battle.GetGameState() == GameStatus.Battle || battle.GetGameState() == GameStatus.ConversationEvent);
+		for (int f = 0, same = 0, shown = 0; f < 9000 && (battle.GetGameState() == GameStatus.Battle || battle.GetGameState() == GameStatus.ConversationEvent);
 			f += 30, Player.Step(30))
 		{
 			string guide = Guide(Player.Screen());
-			if (battle.GetGameState() == GameStatus.Battle && (guide != last || ++same == 10))
+			if (guide != read)
+			{
+				read = guide;
+				shown = f;
+			}
+			if (battle.GetGameState() == GameStatus.Battle && f - shown >= pause && (guide != last || ++same == 10))
 			{
 				FollowGuide(battle, guide, guide == last);
 				last = guide;
@@ -333,7 +339,7 @@ public class TutorialBattleTests
 	[Fact]
 	public void AFirstLaunchThatDoesNotSkipPlaysTheFourTutorialBattlesToTheEraChoice()
 	{
-		Play.InTempDir("tutorialbattle", dir =>
+		Play.InTempDir("tutorialbattle", dir => BattleTests.NoExceptionLogged(() =>
 		{
 			Play.AtTitle(dir);
 			Player.Step(60);
@@ -355,17 +361,18 @@ public class TutorialBattleTests
 			Assert.Equal(Tutorial.Progress.BattleHeartMachine, PlayerPreference.TutorialProgress);
 
 			// The second to fourth: heart machines, two characters with skills and orders, units of another kind; the last
-			// win ends the tutorial's battles (its closing story) on the era choice.
+			// win ends the tutorial's battles (its closing story) on the era choice. The fourth's guides are each read for three
+			// seconds first, while its second enemy waits where the last guide sends the second character and its units.
 			for (int lesson = 2; lesson <= 4; lesson++)
 			{
 				Player.Step(100);
 				Play.TapUntil("WindowAll/RightButton", s => s.StartsWith("scene SceneTutorialBattle  screen ScreenBattle"), 3000);
 				Assert.Equal(GameConst.BattleTutorial1 + lesson - 1, StaticGameVarbs.BattleInObjects.Quest.Id);
-				PlayLesson();
+				PlayLesson(pause: lesson == 4 ? 90 : 0);
 			}
 			Assert.StartsWith("scene SceneSelectAge", Play.StepUntil("scene SceneSelectAge", 1500));
 			Assert.Equal(Tutorial.Progress.SelectAge, PlayerPreference.TutorialProgress);
-		});
+		}));
 	}
 
 	[Fact]
