@@ -253,10 +253,12 @@ public class AgeStageListUI : MonoBehaviour
 			// ボタンのアニメーションが終わった
 			StagePointList[i].FinishCallback = (callbtn) =>
 			{
-				// Input stays disabled if no stage is selected, because this return skips
-				// re-enabling the receiver.
+				// If no stage is selected, input is re-enabled and nothing else is done.
 				if (StaticGameVarbs.SelectStageData == null)
+				{
+					Toolbox.Get<GarbezaScreenManager>().SetEventReceiver(true);
 					return;
+				}
 
 				// ボタンを拡大させる処置が不許可の場合は
 				// 何もせずにアニメーションを終了させる
