@@ -66,8 +66,8 @@ public class AnimationController : MonoBehaviour
 	public bool IsPlaying
     {
         // A looping clip still counts as playing after its length has passed, as long as it is not
-        // paused.
-        get { return NowTime < MaxTime || (!IsPaused && IsLoop); }
+        // paused or stopped.
+        get { return NowTime < MaxTime || (NowTime != float.MaxValue && !IsPaused && IsLoop); }
     }
 	/// <summary>
     /// アニメーションがポーズ中か取得する
