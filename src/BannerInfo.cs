@@ -134,9 +134,8 @@ public class BannerInfo
 
     public static List<BannerData> BannerDataList(BannerType type)
     {
-        // Before any Parse call the dictionary is still null, so this throws rather than returning
-        // null.
-        if (m_DataDict.ContainsKey(type))
+        // Before any Parse call the dictionary is still null, so this returns null.
+        if (m_DataDict != null && m_DataDict.ContainsKey(type))
         {
             List<BannerData> bannerData = m_DataDict[type];
             return bannerData;
