@@ -1748,7 +1748,7 @@ public abstract class BaseController : MonoBehaviour
         {
             BattleConsole.LogWarning("## GetObjectiveIndexList() Start sIdx:" + sIdx + " gIdx:" + gIdx, true);
             List<short> indexList = gridMap.GetShortSearch().GetObjectiveIndexList((short)sIdx, (short)gIdx);
-            BattleConsole.LogWarning("## GetObjectiveIndexList() End indexList.Count:" + indexList.Count, true);
+            BattleConsole.LogWarning("## GetObjectiveIndexList() End indexList.Count:" + (indexList != null ? indexList.Count : 0), true);
 
             // When no route is found, nodeList is left as it was, so a previous route stays in
             // effect.
@@ -2795,7 +2795,7 @@ public abstract class BaseController : MonoBehaviour
                 {
                     Point unitGrid = gridConverter.ConvertGridPosition(uc.transform.position);
                     List<Point> unitRoute = uc.MakeComplianceRoute(unitGrid, routeList, goal);
-                    uc.MoveTo(transform.position, unitGrid, unitRoute, touchType);
+                    uc.MoveTo(unit.transform.position, unitGrid, unitRoute, touchType);
                 }
             }
             else
