@@ -67,10 +67,15 @@ public class BattleOrderManager : MonoBehaviour
     {
         Dictionary<int, PlayerController> pdic = playerManager.GetPlayerControllerDictionary();
 
+        int playerNo = playerManager.GetCurrentPlayerNo();
+
         // 操作キャラを除く全キャラを対象
         foreach (var item in pdic)
         {
-            item.Value.OrderTapProc(touch, input);
+            if (playerNo != item.Key)
+            {
+                item.Value.OrderTapProc(touch, input);
+            }
         }
     }
 
