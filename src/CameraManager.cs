@@ -73,6 +73,11 @@ public class CameraManager : MonoBehaviour
         }
 	}
 
+	private void OnDestroy()
+	{
+		IT_Gesture.onPinchE -= CameraViewControl;
+	}
+
 	public Vector3 GetCameraPosition()
 	{
 		return mainCameraObject.transform.position;
