@@ -415,8 +415,11 @@ public class CastleController : BaseController
         if (isStartPartiallyCoroutine == true)
         {
             // 変化演出中なら止める
-            changeStatusCoroutine = ChangeCastleStatusPartiallyCoroutine();
-            StopCoroutine(changeStatusCoroutine);
+            if (changeStatusCoroutine != null)
+            {
+                StopCoroutine(changeStatusCoroutine);
+                changeStatusCoroutine = null;
+            }
             isStartPartiallyCoroutine = false;
         }
 
@@ -470,8 +473,11 @@ public class CastleController : BaseController
         isStartFullCoroutine = true;
         if (isStartPartiallyCoroutine == true)
         {
-            changeStatusCoroutine = ChangeCastleStatusPartiallyCoroutine();
-            StopCoroutine(changeStatusCoroutine);
+            if (changeStatusCoroutine != null)
+            {
+                StopCoroutine(changeStatusCoroutine);
+                changeStatusCoroutine = null;
+            }
             isStartPartiallyCoroutine = false;   
         }
 
@@ -527,7 +533,8 @@ public class CastleController : BaseController
         castleManager.DetachNormalEffect(myParameter.side);
         effectManager.StartEffect("eff_1107_0", GetAdjustedPosition(transform.position), true);
         PlaySe("Play_se_0718");
-        StartCoroutine(ChangeCastleStatusPartiallyCoroutine());
+        changeStatusCoroutine = ChangeCastleStatusPartiallyCoroutine();
+        StartCoroutine(changeStatusCoroutine);
 
         if (myParameter.side == BattleSide.Player)
         {
