@@ -71,12 +71,11 @@ public class CastleResourceData
 		if(StaticGameVarbs.CastleResource != null){
 			StaticGameVarbs.CastleResource.DestroyResource();
 		}
-		// This checks and destroys the character holder, not the castle holder, and clears
-		// CastleResource only when that holder exists.
-		if (CharaResourceData.CacheGameObj == null) {
+		// CastleResource is cleared, then the castle holder is destroyed if it exists.
+		StaticGameVarbs.CastleResource = null;
+		if (CacheGameObj == null) {
 			return;
 		}
-		UnityEngine.Object.Destroy(CharaResourceData.CacheGameObj);
-		StaticGameVarbs.CastleResource = null;
+		UnityEngine.Object.Destroy(CacheGameObj);
 	}
 }
