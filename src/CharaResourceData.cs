@@ -68,13 +68,12 @@ public class CharaResourceData
 		// worldPositionStays is false so local transform values are kept as they were.
 		Model.Body.transform.SetParent(CacheGameObj.transform, false);
 
-		// The early returns make the order matter: a missing shadow also skips moving the unit
-		// model, which is then left in the old scene.
-		if(ShadowModel == null){
-			return;
+		// The shadow and unit models are each moved only when present; a missing shadow does
+		// not stop the unit model from being moved.
+		if(ShadowModel != null){
+			ShadowModel.SetActive(false);
+			ShadowModel.transform.SetParent(CacheGameObj.transform, false);
 		}
-		ShadowModel.SetActive(false);
-		ShadowModel.transform.SetParent(CacheGameObj.transform, false);
 
 		if(UnitModel == null){
 			return;
@@ -411,7 +410,7 @@ public class CharaResourceData
 		HashSet<string> bundleNameList = new HashSet<string>();
 		int[] ids = StaticGameVarbs.CharacterResourceDict.Keys.ToArray<int>(); 
 		for (int i = 0; i < ids.Length; i++) {
-			if(StaticGameVarbs.CharacterResourceDict[ids[i]].UnitModel == null){
+			if(StaticGameVarbs.CharacterResourceDict[ids[i]] == null || StaticGameVarbs.CharacterResourceDict[ids[i]].UnitModel == null){
 				continue;
 			}
 			UnitData.SIZE size = ModelStaticData.GetUnitSize(StaticGameVarbs.CharacterResourceDict[ids[i]].UnitModel.name);
@@ -450,6 +449,7 @@ public class CharaResourceData
 			Dictionary<string, int> charaBundleNames = null;
 			string[] charaBundles = null;
 			if (!StaticGameVarbs.CharacterResourceDict.ContainsKey(status.Chara.Id) ||  
+				StaticGameVarbs.CharacterResourceDict[status.Chara.Id] == null ||
 				!StaticGameVarbs.CharacterResourceDict[status.Chara.Id].CloneCharaResourceCheck(status.Chara.ModelId, status.Costume.ModelId, status.Weapon.ModelId)) {
 				continue;
 			}
@@ -468,6 +468,7 @@ public class CharaResourceData
 			Dictionary<string, int> charaBundleNames = null;
 			string[] charaBundles = null;
 			if (StaticGameVarbs.CharacterResourceDict.ContainsKey(status.Chara.Id) &&  
+				StaticGameVarbs.CharacterResourceDict[status.Chara.Id] != null &&
 				StaticGameVarbs.CharacterResourceDict[status.Chara.Id].CloneCharaResourceCheck(status.Chara.ModelId, status.Costume.ModelId, status.Weapon.ModelId)) {
 				//既にロード済みモデルを使用している
 				continue;
@@ -499,6 +500,7 @@ public class CharaResourceData
 			Dictionary<string, int> charaBundleNames = null;
 			string[] charaBundles = null;
 			if (!StaticGameVarbs.CharacterResourceDict.ContainsKey(status.Chara.Id) ||  
+				StaticGameVarbs.CharacterResourceDict[status.Chara.Id] == null ||
 				!StaticGameVarbs.CharacterResourceDict[status.Chara.Id].CloneCharaResourceCheck(status.Chara.ModelId, status.Costume.ModelId, status.Weapon.ModelId)) {
 				continue;
 			}
@@ -518,6 +520,7 @@ public class CharaResourceData
 			Dictionary<string, int> charaBundleNames = null;
 			string[] charaBundles = null;
 			if (StaticGameVarbs.CharacterResourceDict.ContainsKey(status.Chara.Id) &&  
+				StaticGameVarbs.CharacterResourceDict[status.Chara.Id] != null &&
 				StaticGameVarbs.CharacterResourceDict[status.Chara.Id].CloneCharaResourceCheck(status.Chara.ModelId, status.Costume.ModelId, status.Weapon.ModelId)) {
 				//既にロード済みモデルを使用している
 				continue;
