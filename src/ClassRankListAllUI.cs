@@ -104,6 +104,7 @@ public class ClassRankListAllUI : MonoBehaviour
 			}
 		}
 		ClassRankDispDataList = new List<ClassRankPartsUI>();
+		ClassRankDataList.Clear();
 		// Keys are reversed as stored and only those not above BattleRankMax are shown.
 		int[] array = classRankDataDict.Keys.ToArray();
 		Array.Reverse(array);
