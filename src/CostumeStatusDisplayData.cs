@@ -51,7 +51,7 @@ public class CostumeStatusDisplayData
       case "Ability":
         if (!Utility.FindChildAndComponentNullCheck<GarbezaUIText>(child.gameObject, "Name", out AbilityName)
           || !Utility.FindChildAndComponentNullCheck<UITexture>(child.gameObject, "Icon", out AbilityIcon)
-          || Utility.FindChildNullCheck(child.transform, "BlankAll", out AbilityBlankAll))
+          || !Utility.FindChildNullCheck(child.transform, "BlankAll", out AbilityBlankAll))
           return;
         continue;
       case "ItemRarityUI":
