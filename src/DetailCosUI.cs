@@ -166,13 +166,14 @@ public class DetailCosUI : MonoBehaviour
 		if( !Utility.FindChildNullCheck( gameObject.transform, "IconPosition", out buf) ){return;}
 		// If no icon exists under IconPosition one is created there; otherwise the existing one is
 		// reused.
-		if( !Utility.FindChildNullCheckThrough( gameObject.transform, "IconPosition/CostumeIconUI", out buf))
+		GameObject iconBuf = null;
+		if( !Utility.FindChildNullCheckThrough( gameObject.transform, "IconPosition/CostumeIconUI", out iconBuf))
 		{
 			m_iconUIAll = CostumeIconUI.CreateUI( buf, BaseIconUI.ICON_TYPE.L );
 		}
 		else
 		{
-			if( !Utility.ComponentNullCheck<CostumeIconUI>( buf, out m_iconUIAll ) ){return;}
+			if( !Utility.ComponentNullCheck<CostumeIconUI>( iconBuf, out m_iconUIAll ) ){return;}
 		}
 	}
 	
@@ -285,12 +286,19 @@ public class DetailCosUI : MonoBehaviour
 			{
 				// 取得したアイコンの情報を元にキャッシュされたアイコンをセットする
 				m_abilityIcon.mainTexture = IconCacheLoader.AllCacheDict[data.Ability.IconName];
-				// Blank ability placeholder shows only when the ability has no icon name.
+				// Blank ability placeholder shows when there is no ability or it has no icon name.
 				m_blankAbilityObj.SetActive( false );
 			} else {
 				m_blankAbilityObj.SetActive( true );
 			}
 			m_abilityText.Text = data.Ability.Detail;
+		}
+		else
+		{
+			m_abilityName.Text = string.Empty;
+			m_abilityIcon.mainTexture = null;
+			m_abilityText.Text = string.Empty;
+			m_blankAbilityObj.SetActive( true );
 		}
 		
 		//表示モードが結果画面の場合は強化ボタンは置かない
