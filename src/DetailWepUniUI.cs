@@ -239,14 +239,15 @@ public class DetailWepUniUI : MonoBehaviour
         if (ret == false) return;
 
         // すでに生成されていたら再生成しない
-        ret = Utility.FindChildNullCheckThrough(gameObject.transform, "IconPosition/WeaponIcon", out obj);
+        GameObject iconObj = null;
+        ret = Utility.FindChildNullCheckThrough(gameObject.transform, "IconPosition/WeaponIcon", out iconObj);
         if (ret == false)
         {
             m_iconUIAll = WeaponIconUI.CreateUI(obj, BaseIconUI.ICON_TYPE.L/*大きめのアイコン表示*/);
         }
         else
         {
-            ret = Utility.ComponentNullCheck<WeaponIconUI>(obj, out m_iconUIAll);
+            ret = Utility.ComponentNullCheck<WeaponIconUI>(iconObj, out m_iconUIAll);
             if (ret == false) return;
         }
     } // InitIcon()
