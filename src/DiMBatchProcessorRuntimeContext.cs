@@ -29,6 +29,7 @@ public class WWWImageLoader : MonoBehaviour
     private Coroutine m_LoaderCoroutine;
     private int m_loadCount;
     private int m_loadLength;
+    private bool m_loadFailed;
     private UITexture[] m_textureList; // 開放しないとダメ
     private System.Action<bool> m_finishCallback;
 
@@ -103,6 +104,7 @@ public class WWWImageLoader : MonoBehaviour
 
         m_loadCount = 0;
         m_loadLength = 0;
+        m_loadFailed = false;
 
         m_finishCallback = finishCallback;
 
@@ -128,7 +130,7 @@ public class WWWImageLoader : MonoBehaviour
                     // A temporary UITexture is needed only as a target for ImageWWWStart; these
                     // are destroyed once all loads finish.
                     m_textureList[i] = gameObject.AddComponent<UITexture>();
-                    StartCoroutine(ImageWWWStart(urls[i], i, LoadCount, LoadCount));
+                    StartCoroutine(ImageWWWStart(urls[i], i, LoadCount, () => { m_loadFailed = true; LoadCount(); }));
                 }
             }
         }
@@ -162,7 +164,7 @@ public class WWWImageLoader : MonoBehaviour
 
             if (m_finishCallback != null)
             {
-                m_finishCallback(true);
+                m_finishCallback(!m_loadFailed);
             }
         }
     }
@@ -187,7 +189,14 @@ public class WWWImageLoader : MonoBehaviour
         WWW www = new WWW(url);
 
         //  Timeout監視用のコルーチン開始.
-        yield return StartCoroutine(CheckTimeout(www, isDisposed, errorCallback));
+        yield return StartCoroutine(CheckTimeout(www, isDisposed, () => { isDisposed = true; if (errorCallback != null) { errorCallback(); } }));
+
+        if (isDisposed)
+        {
+            m_LoaderCoroutine = null;
+
+            yield break; // 中断
+        }
 
         if (string.IsNullOrEmpty(www.error) == false)
         {
@@ -208,7 +217,9 @@ public class WWWImageLoader : MonoBehaviour
 
             // The texture is copied at the downloaded image's size in ARGB32 without mipmaps, then
             // stored in the shared cache, so later requests for this URL skip the download.
-            m_textureList[index].mainTexture = new Texture2D(www.texture.width, www.texture.height, TextureFormat.ARGB32, false);
+            Texture2D downloaded = www.texture;
+            m_textureList[index].mainTexture = new Texture2D(downloaded.width, downloaded.height, TextureFormat.ARGB32, false);
+            Destroy(downloaded);
             www.LoadImageIntoTexture(m_textureList[index].mainTexture as Texture2D);
 
             StaticImageLoaderCache.Tex[url] = m_textureList[index].mainTexture as Texture2D;
