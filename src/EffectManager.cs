@@ -8,11 +8,11 @@ public class EffectManager : IToolboxSingleton
     public class InitData
     {
         /// <summary>
-        /// Four characters after "eff_", then an optional "_l" group; names like "eff_0101_0" match
-        /// without the group, so only names carrying "_l" right after the four-character code are
-        /// treated as looping.
+        /// Four characters after "eff_", then "_" and a variant character, then an optional "_l"
+        /// group; names like "eff_0101_0" match without the group, so only names carrying "_l"
+        /// right after the variant are treated as looping.
         /// </summary>
-        private const string EFFECT_RGXP="eff_....(_l)?";
+        private const string EFFECT_RGXP="eff_...._.(_l)?";
 
         public InitData( string a_name , int a_num )
         {
