@@ -922,9 +922,9 @@ public abstract class EnemyController : BaseController
         ChangeStateCommonProc();
 
         //playerのタッチ判定を取得する
-        bool isTouched = playerInput.IsTouched();
+        bool isTouched = playerInput != null && playerInput.IsTouched();
         // 入力を取得する(今回はシングルタップしか取らない)
-        TouchType touchType = playerInput.GetTouchType();
+        TouchType touchType = playerInput != null ? playerInput.GetTouchType() : TouchType.None;
         // AIが自動で移動するのでユーザーの移動指示は無効とする
         isTouched = false;
 
