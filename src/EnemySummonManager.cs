@@ -33,6 +33,7 @@ public abstract class EnemySummonManager : MonoBehaviour
 		// Waits frame by frame until the stage manager exists before reading stage info.
 		while( stageManager == null ) {
 			yield return 0;
+			stageManager = Toolbox.Get<SceneManager>().CurrentScene.Get<StageManager>();
 		}
 
 		//StageInfo setting
