@@ -432,10 +432,10 @@ public static class EnhancementMaster
 	private static float BalanceGrowthFormulaCalc(int maxLv, int nowLv, int maxParam, int baseParam)
 	{
 		Console.LogWarning(string.Format("{0}: maxLv={1}, nowLv={2}, maxParam={3}, baseParam={4}", "Balance", maxLv, nowLv, maxParam, baseParam));
-		// All of these are ints, so the per-level step is truncated before it is multiplied. For
-		// example, (150 - 100) / (10 - 1) = 5, not 5.56, so level 10 gives 145, not 150. maxLv of
+		// The per-level step is computed in float, so it is not truncated before it is multiplied.
+		// For example, (150 - 100) / (10 - 1) = 5.56, so level 10 gives 150. maxLv of
 		// 1 divides by zero.
-		float outParam = (maxParam - baseParam) / (maxLv - 1) * (nowLv - 1) + baseParam;
+		float outParam = (float)(maxParam - baseParam) / (maxLv - 1) * (nowLv - 1) + baseParam;
 		Console.LogWarning(string.Format("{0}: outParam = {1}", "Balance", outParam));
 
 		return outParam;
