@@ -48,12 +48,12 @@ public static class EventInfo
 	// 取得
 	public static void CreateEventInfo(JsonNode jsonParams)
 	{
-		// When the list is null the method returns early and the previous m_List is kept, not
-		// reset.
+		// When the list is null the method clears m_List and returns early.
 		if (jsonParams["list"].Get<object>() == null)
 		{
 			// 開催しているｲﾍﾞﾝﾄはなし
 			// 処理を中断する
+			m_List = null;
 			return;
 		}
 		m_List = new List<EventBaseData>();
@@ -232,8 +232,11 @@ public static class EventInfo
 				// ｲﾍﾞﾝﾄのｸｴｽﾄ情報を取得する
 				for (int j = 0; j < (int)QuestDifficulty.MAX; j++)
 				{
-					// Every difficulty key up to MAX must exist, or this throws; a difficulty
-					// skipped during parsing causes exactly that.
+					// A difficulty skipped during parsing has no key and is passed over.
+					if (!m_List[i].Quest.ContainsKey((QuestDifficulty)j))
+					{
+						continue;
+					}
 					int questMax = m_List[i].Quest[(QuestDifficulty)j].Count;
 					for (int k = 0; k < questMax; k++)
 					{
@@ -263,7 +266,11 @@ public static class EventInfo
 			return null;
 		}
 
-		List<QuestData> questList = GetList()[index].Quest[difficulty];
+		List<QuestData> questList;
+		if (!GetList()[index].Quest.TryGetValue(difficulty, out questList))
+		{
+			return bundleList;
+		}
 		for (int i = 0; i < questList.Count; i++)
 		{
 			// 報酬ｱｲﾃﾑ
