@@ -57,6 +57,7 @@ public class EventListTitleAllUI : MonoBehaviour {
 		{
 			// Without animation the bar snaps to the tween's start point and the factor is reset
 			// to 0, so a later PlayForward starts from the closed end.
+			TwPos.enabled = false;
 			gameObject.transform.localPosition = TwPos.from;
 			m_popupState = PopupState.Close;
 			TwPos.tweenFactor = 0.0f;
@@ -96,6 +97,7 @@ public class EventListTitleAllUI : MonoBehaviour {
 		if( IsAnimation == false )
 		{
 			// Snapping open sets the factor to 1 so a later PlayReverse starts from the open end.
+			TwPos.enabled = false;
 			gameObject.transform.localPosition = TwPos.to;
 			m_popupState = PopupState.Open;
 			TwPos.tweenFactor = 1.0f;
