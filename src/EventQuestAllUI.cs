@@ -363,13 +363,14 @@ public class EventQuestAllUI : MonoBehaviour
 
         if( questList == null || questList.Count == 0 )
         {
-            // An empty or null list destroys every menu and stores that list, so later loops over
-            // m_menuNum must not index into it.
+            // An empty or null list destroys every menu, stores that list and sets m_menuNum to 0,
+            // so later loops over m_menuNum do not index into it.
             for(int i = 0; i < m_menuNum; ++i)
             {
                 DestroyScrollView ( i );
             }
             m_QuestDataList = questList;
+            m_menuNum = 0;
             return;
         }
 
@@ -608,6 +609,14 @@ public class EventQuestAllUI : MonoBehaviour
             // index stays -1.
             if(questId != m_QuestDataList[i].Id)continue;
             m_openQuestIndex = i;
+        }
+        // 見つからなければフォーカスせず入力を戻す
+        if ( m_openQuestIndex < 0 )
+        {
+            OpenQuestId = 0;
+            FlashFlag = false;
+            Toolbox.Get<GarbezaScreenManager>().SetEventReceiver( true );
+            return;
         }
         
         for (int i = 0; i < QuestDisplayDict.Count; ++i)
