@@ -41,9 +41,14 @@ public class EvolutionItemListUI : MonoBehaviour
     private bool m_isCanInitialize;
 
     /// <summary>
+    /// 進化後アイテムを非表示にしたか
+    /// </summary>
+    private bool m_isAfterItemOff;
+
+    /// <summary>
     /// 停止判定プロパティ.
     /// </summary>
-    public bool IsStable { get { return m_beforeItemUI.IsStable && m_afterItemUI.IsStable; } }
+    public bool IsStable { get { return m_beforeItemUI.IsStable && (m_isAfterItemOff || m_afterItemUI.IsStable); } }
 
     /// <summary>
     /// Awake
@@ -120,6 +125,7 @@ public class EvolutionItemListUI : MonoBehaviour
 
                     // Without an evolution result, the after panel is blanked and not filled from
                     // the selected item.
+                    m_isAfterItemOff = StaticGameVarbs.EvolutionItem == null;
                     if (StaticGameVarbs.EvolutionItem != null)
                     {
                         m_afterItemUI.Initialize(StaticGameVarbs.EvolutionItem, StaticGameVarbs.SelectItem);
@@ -144,6 +150,7 @@ public class EvolutionItemListUI : MonoBehaviour
                     // ItemData is passed as the before item to colour the level text.
                     m_beforeItemUI.Initialize(StaticGameVarbs.SelectItem.Weapon);
 
+                    m_isAfterItemOff = StaticGameVarbs.EvolutionItem == null;
                     if (StaticGameVarbs.EvolutionItem != null)
                     {
                         m_afterItemUI.Initialize(StaticGameVarbs.EvolutionItem.Weapon, StaticGameVarbs.SelectItem);
