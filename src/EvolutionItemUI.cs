@@ -42,6 +42,11 @@ public class EvolutionItemUI : MonoBehaviour
     private CharacterAnimationPlayer m_modelPlayer;
 
     /// <summary>
+    /// 生成したモデル一覧
+    /// </summary>
+    private List<GameObject> m_createdModels = new List<GameObject>();
+
+    /// <summary>
     /// 初期化可能か
     /// </summary>
     private bool m_isCanInitialize;
@@ -143,6 +148,21 @@ public class EvolutionItemUI : MonoBehaviour
     }
 
     /// <summary>
+    /// 生成済みモデルを削除します
+    /// </summary>
+    private void DestroyCreatedModels()
+    {
+        foreach (GameObject model in m_createdModels)
+        {
+            if (model != null)
+            {
+                Destroy(model);
+            }
+        }
+        m_createdModels.Clear();
+    }
+
+    /// <summary>
     /// 武器の情報表示の初期化処理
     /// </summary>
     /// <param name="weaponData">表示させたい武器データ</param>
@@ -202,7 +222,9 @@ public class EvolutionItemUI : MonoBehaviour
         (AssetBundle[] bundles) =>
         {
             WeaponModelRegulation.ModelType modelType = WeaponModelRegulation.ConvertWeaponTypeToModelType(weaponData.WeaponType);
+            DestroyCreatedModels();
             GameObject wobj = Creator.CreateWeapon(bundleList[0]);
+            m_createdModels.Add(wobj);
             // Each model is attached under the base point for its model type, and the arrow under
             // the Arrow point.
             GarbezaUIUtility.SetChild(wobj, m_weaponModelParent.GetModelBasePoint(modelType));
@@ -211,6 +233,7 @@ public class EvolutionItemUI : MonoBehaviour
             if (weaponData.WeaponType == WeaponType.Bow)
             {
                 wobj = Creator.CreateWeapon(bundleList[1]);
+                m_createdModels.Add(wobj);
                 GarbezaUIUtility.SetChild(wobj, m_weaponModelParent.GetModelBasePoint(WeaponModelRegulation.ModelType.Arrow));
                 wmp = Utility.SetComponent<WeaponModelPositionAdjustment>(wobj);
                 wmp.AdjustmentCenterPosition();
@@ -305,8 +328,10 @@ public class EvolutionItemUI : MonoBehaviour
             (AssetBundle[] bundles) =>
             {
                 // 着せ替え衣装モデルの生成
+                DestroyCreatedModels();
                 ModelBean modelBean = Creator.CreateCharacterNonController(headId, itemData.ModelId, string.Empty, IdleAnimType.Ex);
                 GameObject obj = modelBean.Body;
+                m_createdModels.Add(obj);
                 GarbezaUIUtility.SetChild(obj, m_costumeModelParent);
                 m_modelPlayer = new CharacterAnimationPlayer(modelBean);
                 m_modelPlayer.Play(AnimationType.ExIdle);
