@@ -281,6 +281,7 @@ public class GarbezaAssetBundleGroup
 		// example, 3 started handles give 1+3=4, then 3 after the loop, and each callback
 		// subtracts 1.
 		m_referenceCounter = 1;
+		Error = null;
 
 		// １つ多くカウント
 		DownloadCounter = 1;
