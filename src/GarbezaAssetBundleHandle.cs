@@ -386,6 +386,9 @@ public class GarbezaAssetBundleHandle
 							Toolbox.Get<MessageBoxManager>().SetActive( "バンドルエラー", message, null, null );
 
 							GarbezaAssetBundleConsole.LogError(Error);
+							m_isRetry = false;
+							m_phase = PhaseError;
+							m_phase.Invoke();
 							break;
 						}
 
