@@ -25,6 +25,7 @@ public class GarbezaAssetManager : IToolboxSingleton
 	const string DefaultResourceServerURL = "http://resource.example/crystal/resource/workspace/";
 
 	bool m_isDictionaryInitialized;
+	bool m_isReloadPending;	// 失敗したリロードは次の成功時に終了させる
 	string m_resourceServerURL = DefaultResourceServerURL;
 	GarbezaAssetBundleDictionary m_dictionary = new GarbezaAssetBundleDictionary();
 	BundleIndexList m_indexList = new BundleIndexList();
@@ -169,7 +170,8 @@ public class GarbezaAssetManager : IToolboxSingleton
 
 	IEnumerator DownloadIndexCoroutine(GarbezaAssetManagerRequest request, Action callback, Action<string> errorCallback)
 	{
-		bool isReload = m_isDictionaryInitialized;
+		bool isReload = m_isDictionaryInitialized || m_isReloadPending;
+		m_isReloadPending = false;
 		if (m_isDictionaryInitialized)
 		{
 			m_isDictionaryInitialized = false;
@@ -207,6 +209,9 @@ public class GarbezaAssetManager : IToolboxSingleton
 				}
 
 				File.Delete(bufferPath);
+				m_isReloadPending = isReload;
+				request.m_error = errText;
+				request.m_isDone = true;
 				yield break;
 			}
 		}
