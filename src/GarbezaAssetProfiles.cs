@@ -63,6 +63,7 @@ public class GarbezaAssetProfiles
 		yield return www;
 		if (www.error != null) {
 			GarbezaAssetBundleConsole.LogError(www.error);
+			yield break;
 		}
 		m_profiles.Add(profile, www.text);
 		GarbezaAssetBundleConsole.LogWarning("PROFILE: " + profile + "\n" + www.text);
