@@ -756,9 +756,8 @@ public class GarbezaUIButton : MonoBehaviour {
 
 		if (m_label != null) {
 			if (flg) {
-				// The label text takes the button color, not FontColor, so enabling with a color
-				// change overwrites the configured font color.
-				m_label.TextColor	= m_color;
+				// The label text returns to the configured font color when enabled.
+				m_label.TextColor	= m_fontColor;
 			} else {
 				m_label.TextColor	= m_disableColor;
 			}
