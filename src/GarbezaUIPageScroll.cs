@@ -260,12 +260,12 @@ public class GarbezaUIPageScroll : IGarbezaUIScroll
 		{
 			// Keeps content within the first and last pages: for 5 pages of 640, x stays in
 			// [-2560, 0].
-			Position = Mathf.Clamp( Position, -m_pageSize * (m_pageNum - 1), 0f );
+			Position = Mathf.Clamp( Position, -m_pageSize * Mathf.Max( m_pageNum - 1, 0 ), 0f );
 			pivot.x = Position;
 		}
 		else
 		{
-			Position = Mathf.Clamp( Position, 0f, m_pageSize * (m_pageNum - 1) );
+			Position = Mathf.Clamp( Position, 0f, m_pageSize * Mathf.Max( m_pageNum - 1, 0 ) );
 			pivot.y = Position;
 		}
 		transform.localPosition = pivot;
