@@ -271,10 +271,12 @@ public class GarbezaUIRingScroll : IGarbezaUIScroll {
 
 		this.m_parts.Add(part);
 		
-		// A null slot still gets no angle yet, because CalcPartsRadian is skipped; m_partsRadian
-		// then has one entry fewer than m_parts until the next recalculation.
-		if(part == null)
+		// A null slot still gets its angle, so m_partsRadian keeps one entry per entry of m_parts.
+		if(part == null) {
+			CalcPartsRadian();
+			this.m_isUpdateParts = true;
 			return true;
+		}
 
 		GarbezaUIUtility.SetChild(part, gameObject);
 		CalcPartsRadian();
