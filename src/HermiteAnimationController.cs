@@ -39,7 +39,7 @@ public class HermiteAnimationController : MonoBehaviour
 	/// <summary>
 	/// 再生中かの判定
 	/// </summary>
-	public bool IsPlaying { get { return ( NowTime < EndTime || !IsPaused ); } }
+	public bool IsPlaying { get { return ( NowTime < EndTime && !IsPaused ); } }
 	/// <summary>
 	/// ポーズ中かの判定
 	/// </summary>
