@@ -241,7 +241,7 @@ public static class IconCacheLoader
     /// </summary>
     public static Dictionary<string, int> RemoveIconLoadBundleNames(Dictionary<string, int> bundleNames)
     {
-        if (bundleNames == null || bundleNames.Count == 0) return bundleNames;
+        if (bundleNames == null || bundleNames.Count == 0 || AllCacheDict == null) return bundleNames;
         foreach (string key in AllCacheDict.Keys.ToArray())
         {
             if (bundleNames.ContainsKey(key))
@@ -280,15 +280,13 @@ public static class IconCacheLoader
         {
             Console.LogError("Not ItemIcon Texture. error=" + error, true);
 
-            // The count advances before the dummy is stored. If this is the last load, the finish
-            // callback runs before that entry exists.
-            OnCounter();
+            // The count advances after the dummy is stored, so the finish callback sees that entry.
             Texture2D dummyOriginalTex = Resources.Load("PreIn/Dummy/Dummy") as Texture2D;
             if (dummyOriginalTex == null)
             {
                 Console.LogError("DummyOriginalTex error", true);
             }
-            // A copy of the Resources dummy is cached under the error value. The original is then
+            // A copy of the Resources dummy is cached under the icon name. The original is then
             // unloaded, since only the copy is kept.
             Texture2D dummyTex = GameObject.Instantiate(dummyOriginalTex) as Texture2D;
             if (dummyOriginalTex != null)
@@ -297,9 +295,11 @@ public static class IconCacheLoader
                 dummyOriginalTex = null;
             }
             dummyTex.name = error;
-            AllCacheDict[error] = dummyTex;
+            AllCacheDict[name] = dummyTex;
 
             ABManager.Release(error);
+
+            OnCounter();
         }
         , ".bndl");
     }
