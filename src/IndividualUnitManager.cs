@@ -811,7 +811,7 @@ public class IndividualUnitManager : MonoBehaviour{
 		int killedUnitCount = 0;
 		foreach( KeyValuePair<UnitController, GameObject> pair in m_units.Values ){
 			if( killedUnitCount >= a_num  ) break;
-			if( !pair.Value.activeSelf ) continue;
+			if( !pair.Key.gameObject.activeSelf ) continue;
 			if ( pair.Key.ChangeStateToDead() ){
 				killedUnitCount++;
 			}
