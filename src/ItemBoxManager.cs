@@ -56,8 +56,9 @@ public class ItemBoxManager : MonoBehaviour
         if(typeId == 0) return 0;
 
         string tmpStr = typeId.ToString();
-        // Drop type is the second decimal digit, e.g. 1234 gives 2; a nonzero single-digit typeId
-        // makes Substring throw.
+        if(tmpStr.Length < 2) return 0;
+        // Drop type is the second decimal digit, e.g. 1234 gives 2; a single-digit typeId
+        // gives 0.
         int dropType = int.Parse(tmpStr.Substring(1,1));
         return dropType;
     }
