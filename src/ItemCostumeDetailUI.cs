@@ -39,6 +39,8 @@ public class ItemCostumeDetailUI : ItemDetailBaseUI
 
     private GameObject m_goIndicatorParent;
 
+    private int m_modelLoadId;
+
     /// <summary>
     /// Per-frame action run from Update; null means nothing is animating. ChangeModel clears it and
     /// sets the rotation only after the model has loaded.
@@ -377,6 +379,7 @@ public class ItemCostumeDetailUI : ItemDetailBaseUI
         }
         State = null;
         SetEvoButtonEnable(false);
+        var loadId = ++m_modelLoadId;
 
         var headId = string.Empty;
         // When an unequipped item is shown on the costume-change list, the head comes from the
@@ -432,6 +435,13 @@ public class ItemCostumeDetailUI : ItemDetailBaseUI
                     Destroy(goIndicator);
                 }
 
+                // A newer model load has started since this one, so build nothing.
+                if (loadId != m_modelLoadId)
+                {
+                    Toolbox.Get<AssetBundleManager>().Release(bundleList.ToArray());
+                    return;
+                }
+
                 var bean = Creator.CreateCharacterNonController(headId, modelId, "", IdleAnimType.Ex);
                 var model = bean.Body;
 
@@ -464,6 +474,15 @@ public class ItemCostumeDetailUI : ItemDetailBaseUI
             () =>
             {
                 Console.LogError("Error Costume Model Load");
+                if (goIndicator != null)
+                {
+                    goIndicator.transform.parent = null;
+                    Destroy(goIndicator);
+                }
+                if (m_modelParent != null && loadId == m_modelLoadId && IsEvolution() == true)
+                {
+                    SetEvoButtonEnable(true);
+                }
             },
             ".bndl"
         );
