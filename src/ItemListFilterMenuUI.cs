@@ -114,7 +114,6 @@ private void Awake()
 			{
 				UpdateFilterButtonSelectState( FilterCategory.Hammer );
 				UpdateAllWeaponButtonText();
-				ScreenManager.SetEventReceiver( true );
 			};
 			break;
 		case "BowButton":
