@@ -275,9 +275,9 @@ public class ItemListScrollManager : MonoBehaviour
 			m_gridUI.Reposition();
 			m_scrollView.ResetPosition();
 
-			// Anchor rows beyond the new row count are removed. RemoveAt shifts the list while i
-			// still advances, so the loop removes only every other surplus anchor.
-			for (int i = 0; i < m_scrollPointObj.Count; i++)
+			// Anchor rows beyond the new row count are removed, walking from the end so RemoveAt
+			// does not shift entries still to be checked.
+			for (int i = m_scrollPointObj.Count - 1; i >= 0; i--)
 			{
 				if (i >= m_listNum)
 				{
@@ -338,8 +338,8 @@ public class ItemListScrollManager : MonoBehaviour
 						uiGrid.Reposition();
 						m_gridUI.Reposition();
 						m_scrollView.ResetPosition();
-						// Recomputes the equip map and, in the picture-book list, adds to
-						// CarriedNum again.
+						// Recomputes the equip map and, in the picture-book list, the
+						// CarriedNum count.
 						InitItemList();
 						return;
 					}
@@ -566,6 +566,7 @@ public class ItemListScrollManager : MonoBehaviour
 	{
 		m_charaEquipCarryIdList[ItemType.Weapon] = new Dictionary<int, int>();
 		m_charaEquipCarryIdList[ItemType.Costume] = new Dictionary<int, int>();
+		this.CarriedNum = 0;
 
 		ItemType [] typeA = m_carryItems.Keys.ToArray();
 		for (int i = 0; i < typeA.Length; i++)
@@ -607,8 +608,7 @@ public class ItemListScrollManager : MonoBehaviour
 					case ItemListType.PictureBook:
 						if (Idata.LibraryState == ItemLibraryState.Carried)
 						{
-							// CarriedNum is reset only when the item dictionary is first set, so
-							// each further call adds to it again.
+							// CarriedNum is reset at the start of each call, so it is recounted.
 							this.CarriedNum++;
 						}
 						break;
