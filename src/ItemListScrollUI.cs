@@ -164,9 +164,9 @@ public class ItemListScrollUI : MonoBehaviour
                 m_listStartPoint = m_listNum - m_numListMax;
             }
 
-            // A negative start means the list has fewer rows than drums, so no recycling is needed
-            // and every icon is refreshed in place.
-            if(m_listStartPoint < 0)
+            // With fewer rows than drums (the start then truncates to 0 or goes negative) no
+            // recycling is needed and every icon is refreshed in place.
+            if(m_listStartPoint < 0 || m_listNum < m_numListMax)
             {
                 ScrollUpdate();
                 return;
@@ -516,8 +516,8 @@ public class ItemListScrollUI : MonoBehaviour
                 Ddata.WeaponUi.SetWeaponData(Idata.Weapon, Idata.Unit);
                 if(m_detailFlag)
                 {
-                    // When m_detailFlag is false no click callback is set here, yet the press
-                    // callback below still calls it on release.
+                    // When m_detailFlag is false no click callback is set here, and the press
+                    // callback below skips it on release.
                     Ddata.WeaponUi.InputUI.ClickCallback = (inp) =>
                     {
                         ShowPopUpStatus(inp.transform.parent.name); 
@@ -529,7 +529,7 @@ public class ItemListScrollUI : MonoBehaviour
                     {
                         ScreenManager.SetEventReceiver(false);
                     }
-                    else if(!inp.IsLongTap && !inp.IsDrop)
+                    else if(!inp.IsLongTap && !inp.IsDrop && Ddata.WeaponUi.InputUI.ClickCallback != null)
                     {
                         Ddata.WeaponUi.InputUI.ClickCallback(inp);
                     }
