@@ -44,6 +44,8 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 	private UnitParticleController		m_particleController		= null;
 	private GameObject					m_goWeaponIndicatorParent	= null;
 	private GameObject					m_goUnitIndicatorParent		= null;
+	private int							m_weaponLoadCount			= 0;
+	private int							m_unitLoadCount				= 0;
 
 
 
@@ -467,6 +469,7 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 		}
 
 		WeaponState = null;	// 回転処理停止
+		int loadCount = ++m_weaponLoadCount;
 
 		// 進化ボタン非表示
 		SetEvoButtonEnable( false);
@@ -503,6 +506,13 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 					goIndicator.transform.parent = null;
 
 					GameObject.Destroy( goIndicator);
+				}
+
+				// A newer weapon load was started; drop this result.
+				if( loadCount != m_weaponLoadCount)
+				{
+					Toolbox.Get<AssetBundleManager>().Release( bundleList.ToArray());
+					return;
 				}
 
 				// アセットバンドルからロードしたオブジェクトを生成して、表示する。
@@ -596,6 +606,7 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 		}
 
 		UnitState = null;	// 回転処理停止
+		int loadCount = ++m_unitLoadCount;
 
 		// ロードするassetbundleの名前のListを作成する。
 		List<string> bundleList = new List<string>(Creator.GetUnitBundleNames( BattleSide.Player, modelId, true, false).Keys);
@@ -620,6 +631,13 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 					goIndicator.transform.parent = null;
 					
 					GameObject.Destroy( goIndicator);
+				}
+
+				// A newer unit load was started; drop this result.
+				if( loadCount != m_unitLoadCount)
+				{
+					Toolbox.Get<AssetBundleManager>().Release( bundleList.ToArray());
+					return;
 				}
 
 				// アセットバンドルからロードしたオブジェクトを生成して、表示する。
