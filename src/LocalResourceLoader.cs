@@ -38,8 +38,8 @@ public class LocalResourceLoader : MonoBehaviour {
 	const string PATH_UNIT_ANIMATION = "Character/Animation/";
 
 	/// <summary>
-	/// Keyed by name only and shared by Animation and Unit_Anim, so the same name under both types
-	/// returns whichever was loaded first. Start must run before any animation load, or this is
+	/// Shared by Animation and Unit_Anim; Animation entries are keyed by name and Unit_Anim entries
+	/// by their full path, so the two types stay apart. Start must run before any animation load, or this is
 	/// still null.
 	/// </summary>
 	private Dictionary<string, Object> animCache;
@@ -152,9 +152,9 @@ public class LocalResourceLoader : MonoBehaviour {
 	/// </summary>
 	private Object LoadUnitAnimation(string name, Vector3 vector, Quaternion identity)
 	{
-		if (animCache.ContainsKey(name))
+		if (animCache.ContainsKey(PATH_UNIT_ANIMATION + name))
 		{
-			return animCache[name];
+			return animCache[PATH_UNIT_ANIMATION + name];
 		}
 		
 		Object _player = null;
@@ -165,7 +165,7 @@ public class LocalResourceLoader : MonoBehaviour {
 		if (_resource != null)
 		{
 			_player = Instantiate(_resource, vector, identity);
-			animCache[name] = _player;
+			animCache[PATH_UNIT_ANIMATION + name] = _player;
 		}
 		
 		return _player;
