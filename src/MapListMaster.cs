@@ -103,9 +103,12 @@ public static class MapListMaster
 		if (m_CacheData.Count < 1)
 			return null;
 
-		// A missing id is logged, but the indexer below still throws KeyNotFoundException.
+		// A missing id is logged and gives null.
 		if (!m_CacheData.ContainsKey(mapId))
+		{
 			Console.LogError("MapListMaster: Map Not Found. ID:" + mapId);
+			return null;
+		}
 
 		return new MapData(m_CacheData[mapId]);
 	}
