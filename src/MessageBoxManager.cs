@@ -44,6 +44,8 @@ public class MessageBoxManager : IToolboxSingleton {
 
     TweenScale m_tweenScale = null;
 
+    Coroutine m_autoCloseCoroutine = null;
+
     /// <summary>
     /// システムテキスト
     /// </summary>
@@ -258,6 +260,11 @@ public class MessageBoxManager : IToolboxSingleton {
         CloseCompetedCallback = closedCallback;
         IsButtonPushClose = fButtonSendClose;
 
+        if (m_autoCloseCoroutine != null) {
+            StopCoroutine(m_autoCloseCoroutine);
+            m_autoCloseCoroutine = null;
+        }
+
         if (m_msgData == null) {
             Console.LogError("MsgData Null Error", true);
         }
@@ -405,7 +412,8 @@ public class MessageBoxManager : IToolboxSingleton {
         if (m_msgData.IsAutoClose) {
             // The lambda reads CloseCompetedCallback when the timer fires, so whichever callback
             // the last InitMsg stored is the one used.
-            StartCoroutine(DelayClose(m_msgData.AutoCloseSec, () => {
+            m_autoCloseCoroutine = StartCoroutine(DelayClose(m_msgData.AutoCloseSec, () => {
+                m_autoCloseCoroutine = null;
                 Close(CloseCompetedCallback);
             }));
         } else {
