@@ -95,9 +95,9 @@ public class ModelBean
 		if( weapon_r != null )
 		{
 			weaponName = weapon_r.name;
-			// activeInHierarchy is also false under an inactive parent, so SetActive may be called
-			// even when the object's own flag already matches.
-			if( weapon_r.activeInHierarchy != tf )
+			// activeSelf is the object's own flag, so SetActive is called only when that flag
+			// differs, even under an inactive parent.
+			if( weapon_r.activeSelf != tf )
 			{
 				weapon_r.SetActive( tf );
 			}
@@ -105,7 +105,7 @@ public class ModelBean
 		
 		if( weapon_l != null )
 		{
-			if( weapon_l.activeInHierarchy != tf )
+			if( weapon_l.activeSelf != tf )
 			{
 				weapon_l.SetActive( tf );
 			}
