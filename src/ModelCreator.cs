@@ -393,7 +393,7 @@ public class ModelCreator : IToolboxSingleton
 		AddEnemyBasicComponent(model.Body, aiType);
 		ChangeToAlwaysAnimation(model.Body);
 		ChangeToAlwaysAnimation(model.Head);
-		AttachWeapon(model, weaponId, true);
+		if(type != WeaponType.None) AttachWeapon(model, weaponId, true);
 		
 		return model;
 	}
@@ -405,7 +405,7 @@ public class ModelCreator : IToolboxSingleton
 		AddMultiEnemyBasicComponent(model.Body, aiType);
 		ChangeToAlwaysAnimation(model.Body);
 		ChangeToAlwaysAnimation(model.Head);
-		AttachWeapon(model, weaponId, true);
+		if(type != WeaponType.None) AttachWeapon(model, weaponId, true);
 		
 		return model;
 	}
@@ -573,7 +573,7 @@ public class ModelCreator : IToolboxSingleton
 				continue;
 			}
 
-			if(dic[dicArray[i]].Model.Head.name == headNo && dic[dicArray[i]].Model.WeaponR.name == weaponId && dic[dicArray[i]].Model.Body.name == bodyNo)
+			if(dic[dicArray[i]].Model.Head.name == headNo && dic[dicArray[i]].Model.WeaponR != null && dic[dicArray[i]].Model.WeaponR.name == weaponId && dic[dicArray[i]].Model.Body.name == bodyNo)
 			{
 				return true;
 			}
@@ -1996,6 +1996,7 @@ public class ModelCreator : IToolboxSingleton
 	public GameObject CreateHeartModel(string uname, int id, Transform a_scene)
 	{
 		GameObject heart = null;
+		bool isReused = false;
 		// Heart cache key, e.g. id 3 gives 103.
 		int cacheID = id + 100;
 		if(fAssetBundleItemEnabled)
@@ -2015,6 +2016,7 @@ public class ModelCreator : IToolboxSingleton
 					heartObjCache[cacheID].SetActive(true);
 				}
 				heart = heartObjCache[cacheID];
+				isReused = true;
 			}
 			
 			if(heart == null)
@@ -2044,7 +2046,7 @@ public class ModelCreator : IToolboxSingleton
 		}
 
 		//影の追加
-		AddShadow(heart,false);
+		if(!isReused) AddShadow(heart,false);
 		//一度作ったら再利用をするのでキャッシュに登録して再利用
 		if(heartObjCache != null)
 		{
