@@ -1297,7 +1297,7 @@ public class MultiBattleBaseController
 			Point p = heart.Value;
 			foreach (Point point in this.aroundGridList) {
 				if (p == point) {
-					if (!CanReachAttack(grid, p, rangeType)) { return -1; }
+					if (!CanReachAttack(grid, p, rangeType)) { continue; }
 					int ret = CheckFireLineIsCrossWall(range, rangeType, heart.Key, grid, p);
 					if ( ret > -1 ) {
 						return ret;
@@ -1389,11 +1389,14 @@ public class MultiBattleBaseController
 		Dictionary<int, Vector3> dicCharactor = GetCharacterManager(battleSide).GetCharacterPosition();
 		foreach (KeyValuePair<int, Vector3> character in dicCharactor) {
 			// A near weapon with a range of 2 or more returns a target only when some wall does
-			// not cross the line. With no walls listed, no target is returned from this branch.
+			// not cross the line. With no walls listed, the target is returned at once.
 			if(PhysicCalculator.Instance.IsInCircleRange(character.Value, myPosition, range * 1 * this.circleRangeComp)) {
 				// 攻撃タイプが近接、かつレンジが1より大きい場合
 				if (rangeType == WeaponParameter.RangeType.Near && range >= 2) {
 					// 射線上に敵以外の障害物（壁）が無いか
+					if (this.gridMap.WallGridList.Count == 0) {
+						return character.Key;
+					}
 					foreach (Grid wallGrid in this.gridMap.WallGridList) {
 						Point start = this.gridConverter.ConvertGridPosition(myPosition);
 						Point goal = this.gridConverter.ConvertGridPosition(character.Value);
@@ -1507,9 +1510,9 @@ public class MultiBattleBaseController
 				List<int> indivIndexList = indivUnitManager.GetActiveIndexList();
 				foreach (int unitIndex in indivIndexList)
 				{
-					// Members are looked up through this controller's own indivUnitManager, using
-					// indices taken from the other controller's list.
-					MultiBattleUnitController cont = this.indivUnitManager.GetUnitController(unitIndex);
+					// Members are looked up through the other controller's indivUnitManager, using
+					// indices taken from that controller's list.
+					MultiBattleUnitController cont = indivUnitManager.GetUnitController(unitIndex);
 					BaseParameter unitParam = cont.GetBaseParam();
 					list.Add(unitParam.GetGridPosition());
 				}
@@ -1528,7 +1531,7 @@ public class MultiBattleBaseController
 				List<int> indivIndexList = indivUnitManager.GetActiveIndexList();
 				foreach (int unitIndex in indivIndexList)
 				{
-					MultiBattleUnitController cont = this.indivUnitManager.GetUnitController(unitIndex);
+					MultiBattleUnitController cont = indivUnitManager.GetUnitController(unitIndex);
 					BaseParameter unitParam = cont.GetBaseParam();
 					list.Add(unitParam.GetGridPosition());
 				}
@@ -2440,14 +2443,14 @@ public class MultiBattleBaseController
 				            indNewRouteList, touchType, null, null);
 			} else {
 				// In idle-only mode, only members in status 1 are re-sent. Those moves start from
-				// the leader's position, not the member's.
+				// the member's own position.
 				if (cont.GetStatus() != 1) {
 					continue;
 				}
 				Point anchorSpot = gridConverter.ConvertGridPosition(cont.position);
 				List<Point> indNewRouteList = cont.MakeComplianceRoute(anchorSpot, routeList, key);
 
-				cont.MoveTo(position,
+				cont.MoveTo(cont.position,
 				            anchorSpot,
 				            indNewRouteList, touchType, null, null);
 			}
