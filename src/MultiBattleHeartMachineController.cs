@@ -137,7 +137,7 @@ public class MultiBattleHeartMachineController : MultiBattleBaseController
             // The checker moves only when a step is paid, so leftover time below one interval
             // carries over to the next call.
             m_IntervalChecker = m_BuildingTimer;
-            float ratio = diffTime / intervalSec;
+            float ratio = intervalSec > 0f ? diffTime / intervalSec : 100f;
             int recoveryValue = Mathf.RoundToInt(recoveryStep * ratio);
             Recovery(recoveryValue);
         }
