@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Globalization;
 using UnityEngine;
 using MiniJSON;
 using JsonFx.Json;
@@ -68,15 +69,15 @@ public static class MultiBattleSharedLogic
 		battleData.Map.PandoraBoxModelId         = "obj3020";
 
 		float f1, f2, f3;
-		if( float.TryParse(Params["map"]["startCoordinate"]["x"].Get<string>(), out f1) &&
-		    float.TryParse(Params["map"]["startCoordinate"]["y"].Get<string>(), out f2) &&
-		    float.TryParse(Params["map"]["startCoordinate"]["z"].Get<string>(), out f3) )
+		if( float.TryParse(Params["map"]["startCoordinate"]["x"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f1) &&
+		    float.TryParse(Params["map"]["startCoordinate"]["y"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f2) &&
+		    float.TryParse(Params["map"]["startCoordinate"]["z"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f3) )
 		{
 			battleData.Map.StartCoordinate           = new Vector3( f1, f2, f3 );
 		}
-		if( float.TryParse(Params["map"]["endCoordinate"]["x"].Get<string>(), out f1) &&
-		    float.TryParse(Params["map"]["endCoordinate"]["y"].Get<string>(), out f2) &&
-		    float.TryParse(Params["map"]["endCoordinate"]["z"].Get<string>(), out f3) )
+		if( float.TryParse(Params["map"]["endCoordinate"]["x"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f1) &&
+		    float.TryParse(Params["map"]["endCoordinate"]["y"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f2) &&
+		    float.TryParse(Params["map"]["endCoordinate"]["z"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f3) )
 		{
 			battleData.Map.EndCoordinate = new Vector3( f1, f2, f3 );
 		}
@@ -102,11 +103,11 @@ public static class MultiBattleSharedLogic
 			pandoraData.CharaCount = (int)Params["pandorasBox"]["list"][index]["charaCount"].Get<long>();
 			pandoraData.UnitCount = (int)Params["pandorasBox"]["list"][index]["unitCount"].Get<long>();
 			pandoraData.Result    = (int)Params["pandorasBox"]["list"][index]["result"].Get<long>();
-			if (float.TryParse(Params["pandorasBox"]["list"][index]["power"].Get<string>(), out f1))
+			if (float.TryParse(Params["pandorasBox"]["list"][index]["power"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f1))
 			{
 				pandoraData.Power = f1;
 			}
-			if (float.TryParse(Params["pandorasBox"]["list"][index]["duration"].Get<string>(), out f2))
+			if (float.TryParse(Params["pandorasBox"]["list"][index]["duration"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f2))
 			{
 				pandoraData.Duration = f2;
 			}
@@ -149,11 +150,11 @@ public static class MultiBattleSharedLogic
 			bsio.Castle.Level						= (int)castleNode["lv"].Get<long>();
 			bsio.Castle.MaxHp						= (int)castleNode["hp"].Get<long>();
 			bsio.Castle.Defense						= (int)castleNode["def"].Get<long>();
-			if (float.TryParse(castleNode["posX"].Get<string>(), out f1))
+			if (float.TryParse(castleNode["posX"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f1))
 			{
 				bsio.Castle.PosX = f1;
 			}
-			if (float.TryParse(castleNode["posY"].Get<string>(), out f2))
+			if (float.TryParse(castleNode["posY"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f2))
 			{
 				bsio.Castle.PosY = f2;
 			}
@@ -280,7 +281,7 @@ public static class MultiBattleSharedLogic
 						float power;
 						// Entries that fail to parse are dropped, so PowerList may be shorter than
 						// TargetSizeList.
-						if( float.TryParse(powerList[index].Get<string>(), out power))
+						if( float.TryParse(powerList[index].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out power))
 						{
 							charaStatusData.Weapon.SpAtk.PowerList.Add(power);
 						}
@@ -296,7 +297,7 @@ public static class MultiBattleSharedLogic
 				charaStatusData.Unit.Defense                      = (int)characterNode[charaIndex]["unit"]["def"].Get<long>();
 				charaStatusData.Unit.Hp                           = (int)characterNode[charaIndex]["unit"]["hp"].Get<long>();
 				charaStatusData.Unit.RunSpeed                     = (int)characterNode[charaIndex]["unit"]["speed"].Get<long>() * 0.1f;
-				if (float.TryParse(characterNode[charaIndex]["unit"]["atkSpeedRate"].Get<string>(), out f1))
+				if (float.TryParse(characterNode[charaIndex]["unit"]["atkSpeedRate"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out f1))
 				{
 					charaStatusData.Unit.AttackSpeedRate = f1;
 				}
@@ -323,7 +324,7 @@ public static class MultiBattleSharedLogic
 						float unitPower;
 						// A power that fails to parse is skipped while its size is still added, so
 						// PowerList and TargetList can fall out of step.
-						if( float.TryParse(unitAtkPowerList[index].Get<string>(), out unitPower ))
+						if( float.TryParse(unitAtkPowerList[index].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out unitPower ))
 						{
 							charaStatusData.Unit.CompatibilityAttack.PowerList.Add( unitPower );
 						}
@@ -343,7 +344,7 @@ public static class MultiBattleSharedLogic
 					for( int index = 0; index < unitDefListCount; ++index )
 					{
 						float unitPower;
-						if( float.TryParse(unitDefPowerList[index].Get<string>(), out unitPower))
+						if( float.TryParse(unitDefPowerList[index].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out unitPower))
 						{
 							charaStatusData.Unit.CompatibilityDefense.PowerList.Add( unitPower );
 						}
@@ -368,7 +369,7 @@ public static class MultiBattleSharedLogic
 				charaStatusData.Costume.Ability.Side                  = (int)characterNode[charaIndex]["costume"]["ability"]["side"].Get<long>();
 				charaStatusData.Costume.Ability.Range                 = (int)characterNode[charaIndex]["costume"]["ability"]["range"].Get<long>();
 				charaStatusData.Costume.Ability.Trigger               = (int)characterNode[charaIndex]["costume"]["ability"]["trigger"].Get<long>();
-				if( float.TryParse(characterNode[charaIndex]["costume"]["ability"]["power"].Get<string>() , out f1 ))
+				if( float.TryParse(characterNode[charaIndex]["costume"]["ability"]["power"].Get<string>() , NumberStyles.Float, CultureInfo.InvariantCulture, out f1 ))
 				{
 					charaStatusData.Costume.Ability.Power				    = f1;
 				}
