@@ -30,6 +30,7 @@ public class MultiBattleStageManager
 	public void Init(BattleData battleData, BattleMode battleMode, Func<string, JsonNode> makeGridJson, Func<string, string> loadRouteAsset)
 	{
 		StageInfo battleStage = MultiBattleSharedLogic.MakeBattleStage(battleData, battleMode, makeGridJson);
+		this.stageInfo = battleStage;
 		this.gridMap = new MultiBattleMapInfo(battleData, battleStage, loadRouteAsset);
 		this.gridConverter = new GridConverter();
 	}
