@@ -949,7 +949,7 @@ public class MultiEnemyController : EnemyController
 
     override protected void RunMoveToCenterForStay()
     {
-        photonManager.SendEnemyMoveToCenterForStayToAll(photonManager.GetID(), transform.position.x, transform.position.y);
+        photonManager.SendEnemyMoveToCenterForStayToAll(photonManager.GetID(), transform.position.x, transform.position.z);
     }
 
     /**
