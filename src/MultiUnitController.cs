@@ -176,7 +176,7 @@ public class MultiUnitController : UnitController {
 			// The range type used for the distance bonus comes from the parent's weapon, not from
 			// the unit. The bonus itself is measured from the unit's own grid position.
 			var weaponParameter = playerManager.GetPlayerWeapon(unitManager.parentId);
-			if(enemyController != null && enemyParameter != null && weaponParameter != null &&
+			if(enemyController != null && enemyParameter != null && weaponParameter != null && IsParentMyChara() == true &&
 					enemyController.isDead() == false && BaseStatus.IsOpeningSkill(enemyController.GetStatus()) == false) {
 				var targetSize = enemyController.GetIndividualUnitManager().unitData.Size;
 				//	距離によるダメージ補正
