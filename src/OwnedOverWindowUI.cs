@@ -93,8 +93,9 @@ public class OwnedOverWindowUI : MonoBehaviour
             //ボタンの押下時コールバックの設定
             BoxExtensionBtn.ClickCallback = (GarbezaUIButton button) =>
             {
-                // Input is turned off on press; it comes back on only after Close in the extension
-                // path or in SceneChange for the server paths.
+                // Input is turned off on press; it comes back on after Close in the extension
+                // path, before the limit message at the warehouse maximum, or in SceneChange for
+                // the server paths.
                 ScreenManager.SetEventReceiver(false);
             };
 
@@ -253,6 +254,9 @@ public class OwnedOverWindowUI : MonoBehaviour
         if (StaticGameVarbs.PlayerUserStatus.CarryItemMax >= StaticGameVarbs.ServiceStatus.WarehouseMax)
         {
             string[] btnArray = { SystemText.GetText("txt_sys_0001") };
+
+            // 入力受付を戻す
+            ScreenManager.SetEventReceiver(true);
 
             // 拡張上限のメッセージ表示
             MessageBoxManager manager = Toolbox.Get<MessageBoxManager>();
