@@ -240,9 +240,8 @@ public class PandoraBoxController : BaseController
 				// playing, so they line up with it.
 				if (IsPlayingOpenAnim()) {
 					currentState = PandoraBoxState.EffectWait;
-					// This looks up the bone by scene path with GameObject.Find rather than under
-					// this box, so with several boxes it can return another box's bone.
-					GameObject bone = GameObject.Find("reference/root/open");
+					// This looks up the bone under this box, so each box uses its own bone.
+					GameObject bone = gameObject.transform.Find("reference/root/open").gameObject;
 					effectManager.StopEffect("eff_1206_0_l");
 					effectManager.StartEffect(GetOpenedEffect(),
 											  bone.transform,
@@ -253,7 +252,7 @@ public class PandoraBoxController : BaseController
 			case PandoraBoxState.FakeOpened:
 				if (IsPlayingOpenAnim()) {
 					currentState = PandoraBoxState.FakeEffectWait;
-					GameObject bone = GameObject.Find("reference/root/open");
+					GameObject bone = gameObject.transform.Find("reference/root/open").gameObject;
 					effectManager.StopEffect("eff_1206_0_l");
 					effectManager.StartEffect(GetOpenedEffect(),
 						bone.transform,
