@@ -3245,10 +3245,10 @@ public class PandoraBoxManager : MonoBehaviour {
 			EnemyController setController = Toolbox.Get<SceneManager>().CurrentScene.Get<EnemyManager>().GetEnemyController(targetNo);
 			if (setController != null && !setController.isDead()) {
 				float realRate = ConvertSkillRate (rate);
-				// This attack down method writes the summon speed fields, not an attack field.
-				setController.SetSkillSummonSpeedRate(realRate);
-				setController.SetSkillSummonSpeedTime(time);
-				setController.SetSkillSummonSpeedTimer(0);
+				// This attack down method writes the attack power fields.
+				setController.SetSkillPowerRate(realRate);
+				setController.SetSkillPowerTime(time);
+				setController.SetSkillPowerTimer(0);
 				setController.StartEffectSkillTarget (effectName);
 				isPlayEffect = true;
 			}
