@@ -124,6 +124,7 @@ public class ParticleController : MonoBehaviour
 				}
 			}
 
+			if (UpdateState == null) m_time = m_lifeTime;
 			if (InitializedCallback != null)
 			{
 				InitializedCallback();
@@ -181,6 +182,7 @@ public class ParticleController : MonoBehaviour
 		UpdateState = delegate ()
 		{
 			// The delay counts down in scaled time: delay 1 at Speed 2 starts after 0.5 s.
+			if (IsPaused) return;
 			delay -= Time.deltaTime * Speed;
 			
 			if (delay <= 0f)
