@@ -933,7 +933,7 @@ public static class PlayerPreference
 		m_enableNewAgeChangePopUp = PlayerPrefs.GetInt(kEnableNewAgeChangePopUp, 0);
 		m_MissionNotReceicedCnt		= PlayerPrefs.GetInt(kMissionNotReceicedCnt, 0);
 		m_NextLoginBonusDate = PlayerPrefs.GetString(kNextLoginBonusDate);
-		m_LastUpdateNewsTime = PlayerPrefs.GetString(kLastUpdateNewsTime);
+		m_LastUpdateNewsTime = PlayerPrefs.GetString(kLastUpdateNewsTime, "2016/07/11 00:00:00");
 		m_pvpMapSelectLastAge = PlayerPrefs.GetInt(PvPMapSelectLastAgeKey, 0);
 		m_homeVoiceLastTimeZone = PlayerPrefs.GetInt(kHomeVoiceLastTimeZone, 0);
 		m_CoopPasscode = PlayerPrefs.GetString(kCoopPasscode);
