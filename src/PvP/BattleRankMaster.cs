@@ -176,9 +176,9 @@ namespace PvP {
 			if (CacheData == null) {
 				CreateAllList();
 			}
-			// Accepts only 1 to Count-1, so this assumes rank ids run contiguously from 0 or 1;
-			// the highest rank id returns 0 when ids start at 0.
-			if (rankId >= CacheData.Count || rankId < 1) {
+			// Accepts only rank ids of 1 or more that exist in the cache; any other id
+			// returns 0.
+			if (!CacheData.ContainsKey(rankId) || rankId < 1) {
 				return 0;
 			}
 
