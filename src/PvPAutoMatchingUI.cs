@@ -132,13 +132,13 @@ public class PvPAutoMatchingUI : MonoBehaviour
                                             PhotonManager.OnJoinEvent = m_PhotonManager.JoinEventInJoinRoom;
                                             PhotonManager.OnLeaveEvent = m_PhotonManager.LeaveEventInJoinRoom;
 
-                                            // When already connected, the state stays Connect and
-                                            // this block reruns every frame without advancing.
+                                            // When already connected, no new connect is issued and
+                                            // the state advances to Connecting as well.
                                             if (!m_PhotonManager.IsConnected())
                                             {
                                                 m_PhotonManager.Connect();
-                                                SetState(State.Connecting);
                                             }
+                                            SetState(State.Connecting);
                                         });
 
         m_StateTable.Add(State.Connecting, () =>
@@ -351,10 +351,10 @@ public class PvPAutoMatchingUI : MonoBehaviour
 
         m_timeOutCount += Time.deltaTime;
 
-        // The counter is not reset and IsTimeOutUpdate stays true until Close runs, so this block
-        // and its message box are repeated on every frame until then.
+        // IsTimeOutUpdate is cleared on entry, so this block and its message box run once per open.
         if(m_timeOutCount >= TimeOutTime)
         {
+            IsTimeOutUpdate = false;
             m_MatchingWaitUI.StopBtn.SetEnable(false);
 
             if (TimeOutCallback != null)
