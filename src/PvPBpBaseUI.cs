@@ -407,7 +407,7 @@ public class PvPBpBaseUI : MonoBehaviour
 		}
 
 		// レベルダウンする場合
-		if( targetNowBp <= prevTargetBp && prevTargetBp > 0) {
+		if( targetNowBp < prevTargetBp && prevTargetBp > 0) {
 			targetNowBp = prevTargetBp;
 			isLevelDown = true;
 		}
