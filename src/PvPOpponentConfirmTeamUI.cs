@@ -99,6 +99,9 @@ public class PvPOpponentConfirmTeamUI : MonoBehaviour
 			m_characterUIs[i].Initilaize(multiData.Characters[i]);
 		}
 
+		//前回のモデルとキャッシュを解放する
+		Finish();
+
 		//触っているのが自分なら生成済みのを使う、相手なら生成する
 		if (multiData.UserID == StaticGameVarbs.PlayerUserStatus.UserID)
 		{
