@@ -478,8 +478,10 @@ public class QuestAllUI : MonoBehaviour
             for(int i = 0 ; i < MenuNum; i++)
                 DestroyScrollView(i);
 
-            // An empty or null list removes all rows and keeps the list as given. MenuNum keeps
-            // its old value.
+            // An empty or null list removes all rows and keeps the list as given. MenuNum and the
+            // icon set are emptied.
+            MenuNum = 0;
+            m_IconBundleList = new Dictionary<string, int>();
             m_QuestDataList = questList;
             return;
         }
@@ -606,7 +608,7 @@ public class QuestAllUI : MonoBehaviour
         //100小さければ 　0.0 でStart
 
         float widthPercent = MenuNum * Grid.cellHeight - ScrollView.panel.height;
-        m_cellhightpercent = (float)Grid.cellHeight /  widthPercent;
+        m_cellhightpercent = widthPercent > 0.0f ? (float)Grid.cellHeight /  widthPercent : 0.0f;
 
         // Input stays off until the pending focus completes in FocusAnimUpdate.
         if(focusquestId != 0)
@@ -773,6 +775,8 @@ public class QuestAllUI : MonoBehaviour
 
             m_OpenQuestIndex = i;
         }
+        // With no row to flash, the chase ends on the non-flash path.
+        if(m_OpenQuestIndex < 0) FlashFlag = false;
 
         if(MenuNum < m_OpenQuestIndex)
             return ;
