@@ -10,8 +10,8 @@ public static class QuestListMaster
 	// Hash形式でデータを保管
 	private static Dictionary<int, Dictionary<QuestDifficulty, List<QuestData>>> m_CacheData = null;
 	/// <summary>
-	/// Version per stage id. It is created lazily by IsVersion and nulled by CacheClear, so
-	/// CreateAllList needs IsVersion to have run first or its assignment throws.
+	/// Version per stage id. It is created lazily by IsVersion or CreateAllList and nulled by
+	/// CacheClear.
 	/// </summary>
 	private static Dictionary<int, long> Version { get; set; }
 
@@ -152,6 +152,10 @@ public static class QuestListMaster
 		// Json用データ整形
 		JsonNode json = JsonNode.Parse(MiniJSON.Json.Serialize(dict));
 
+		if(Version == null)
+		{
+			Version = new Dictionary<int, long>();
+		}
 		Version[stageId] = json["version"].Get<long>();
 		Console.Log(string.Format("QuestListMaster[{0}] ver.{1}", stageId, Version[stageId]));
 
@@ -229,9 +233,8 @@ public static class QuestListMaster
 	/// <param name="stageId">ステージID</param>
 	public static Dictionary<QuestDifficulty, List<QuestData>> GetQuestList(int stageId)
 	{
-		// m_CacheData is indexed here before the null check below, so a null cache throws and the
-		// CreateAllList branch cannot run.
-		if(!m_CacheData.ContainsKey(stageId))
+		// A null cache skips this check and is built by the CreateAllList branch below.
+		if(m_CacheData != null && !m_CacheData.ContainsKey(stageId))
 		{
 			return null;
 		}
@@ -252,7 +255,7 @@ public static class QuestListMaster
 	/// <param name="difficulty">難易度</param>
 	public static Dictionary<string, int> GetQuestBundleList(int stageId, QuestDifficulty difficulty)
 	{
-		if(!m_CacheData.ContainsKey(stageId))
+		if(m_CacheData != null && !m_CacheData.ContainsKey(stageId))
 		{
 			return null;
 		}
