@@ -111,15 +111,16 @@ using UnityEngine;
 
         private bool Close()
         {
-            // The callback is cleared after its one call so it cannot fire again on a second
-            // close.
-            if( this.m_closedAction != null )
-            {
-                this.m_closedAction();
-                this.m_closedAction = null;
-            }
+            // The callback is cleared before its one call so it cannot fire again on a second
+            // close, and it runs last.
+            Action closedAction = this.m_closedAction;
+            this.m_closedAction = null;
 
-            if( this.m_scale == null ) return false;
+            if( this.m_scale == null )
+            {
+                if( closedAction != null ) closedAction();
+                return false;
+            }
             this.m_scale.PlayReverse();
 
             if( this.m_shield != null )
@@ -128,6 +129,7 @@ using UnityEngine;
             }
             
             Toolbox.Get<SoundManager>().PlaySe( CloseSound );
+            if( closedAction != null ) closedAction();
             return true;
         }
 
