@@ -452,7 +452,7 @@ public class ResultCharacterLevelUpUI : MonoBehaviour
 				}
 			}
 		}
-		else if (!m_skillAnimation.IsPlaying)
+		else if (!m_skillAnimation.IsPlaying && !m_skillGrowthAnimation.IsPlaying)
 		{
 			PlaySe("Play_se_0103");
 			switch(CharaSkillCheck())
