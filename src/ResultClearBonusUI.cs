@@ -231,6 +231,7 @@ public class ResultClearBonusUI : MonoBehaviour
 		{
 			if(!m_ribbonPlayed)
 			{
+				m_ribbonAnimation.gameObject.SetActive(true);
 				m_ribbonAnimation.Play(false, null);
 			}
 			// Starts the animation if it was never started, so that jumping to the last frame has
@@ -241,6 +242,7 @@ public class ResultClearBonusUI : MonoBehaviour
 		{
 			if(!m_starFramePlayed)
 			{
+				m_starFrameAnimation.gameObject.SetActive(true);
 				m_starFrameAnimation.Play(false, null);
 			}
 			m_starFrameAnimation.SetFrame(m_starFrameAnimation.GetMaxFrame());
