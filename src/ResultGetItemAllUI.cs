@@ -381,11 +381,14 @@ public class ResultGetItemAllUI : MonoBehaviour
             m_dataUI.Reset();
         }
 
-        // m_tresureEffects is null until CreateDropItemAll builds it, so Reset must come after
-        // that call.
-        foreach(var effect in m_tresureEffects)
+        // m_tresureEffects is null until CreateDropItemAll builds it, so the effects are reset
+        // only once it exists.
+        if (m_tresureEffects != null)
         {
-            effect.Reset();
+            foreach(var effect in m_tresureEffects)
+            {
+                effect.Reset();
+            }
         }
     }
 
@@ -411,9 +414,12 @@ public class ResultGetItemAllUI : MonoBehaviour
         {
             tTresure.SkipMove();
         }
-        foreach (ResultGetItemEffectUI tEffect in m_tresureEffects)
+        if (m_tresureEffects != null)
         {
-            tEffect.SkipShowTresure();
+            foreach (ResultGetItemEffectUI tEffect in m_tresureEffects)
+            {
+                tEffect.SkipShowTresure();
+            }
         }
 
         m_counter = 0.0f;
