@@ -40,6 +40,11 @@ public class SampleJoinRoomScene : SceneBase, SceneRoom
 	/// </summary>
 	private int updateNameCounter;
 
+	/// <summary>
+	/// 表示中の参加プレイヤー名.
+	/// </summary>
+	private Dictionary<int, string> joinedPlayerNames;
+
 
 	/// <summary>
 	/// 入れるルームの名前.
@@ -184,24 +189,27 @@ public class SampleJoinRoomScene : SceneBase, SceneRoom
 			GUI.Label(new Rect(50, 280, 100, 25), "Num:", style);
 			GUI.TextField(new Rect(110, 280, 200, 25), photonManager.GetPlayerNum().ToString());
 			
-			// The list is drawn only on the frame the counter reaches 30, so the names show for
-			// one frame out of every 31.
-			if (updateNameCounter >= updateNameFrame)
+			// The names are fetched again when the counter reaches 30 and the list is drawn on
+			// every pass.
+			if (updateNameCounter >= updateNameFrame || joinedPlayerNames == null)
 			{
 				updateNameCounter = 0;
-				Dictionary<int, string> playerNames = photonManager.GetJoinedPlayerNames();
-				
-				GUI.Label(new Rect(50, 320, 100, 25), "List:", style);
-				int count = 0;
-				foreach (KeyValuePair<int, string> player in playerNames)
-				{
-					GUI.TextField(new Rect(110, 320 + count * 40, 200, 25), player.Value);
-					count++;
-				}
+				joinedPlayerNames = photonManager.GetJoinedPlayerNames();
 			}
 			else
 			{
 				updateNameCounter++;
+			}
+
+			if (joinedPlayerNames != null)
+			{
+				GUI.Label(new Rect(50, 320, 100, 25), "List:", style);
+				int count = 0;
+				foreach (KeyValuePair<int, string> player in joinedPlayerNames)
+				{
+					GUI.TextField(new Rect(110, 320 + count * 40, 200, 25), player.Value);
+					count++;
+				}
 			}
 		}
 
