@@ -373,9 +373,8 @@ public class SceneMultiBattle : BaseSceneBattle
 
 	System.Collections.IEnumerator WaitFinishBGMCoroutine()
 	{
-		// This requires BattleContinue to be set. A continued battle waits one frame, while a
-		// fresh one waits 0.75 seconds.
-		if( StaticGameVarbs.BattleContinue.IsContinued ){
+		// A continued battle waits one frame, while a fresh one waits 0.75 seconds.
+		if( StaticGameVarbs.BattleContinue != null && StaticGameVarbs.BattleContinue.IsContinued ){
 			yield return 0;
 		}else{
 			yield return new WaitForSeconds(0.75f);
