@@ -579,6 +579,10 @@ public class SceneMultiRoomLastConfirmation : SceneBase, SceneRoom
 					// ダウンロード失敗.
 					delegate()
 					{
+						// 失敗したユーザはキューに残し、次の更新で再度読み込む
+						ABManager.Release(NowBundleNames);
+						Application.targetFrameRate = 30;
+						m_JoinCreateEvent = true;
 					},
 					".bndl" );
         	}
