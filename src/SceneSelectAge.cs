@@ -323,6 +323,7 @@ public class SceneSelectAge : SceneBase
 					                                          data.Weapon.ModelId);
 					if (modelBean == null)
 					{
+						++listIndex;
 						continue;
 					}
 					// 最前面に配置
@@ -332,7 +333,7 @@ public class SceneSelectAge : SceneBase
 					// モデルセット
 					modelSet.modelBean = modelBean;
 					modelSet.animationPlayer = new CharacterAnimationPlayer(modelBean);
-					// listIndex moves forward only after a model has been created.
+					// listIndex moves forward for every character, whether or not its model was created.
 					++listIndex;
 				}
 			}
@@ -374,7 +375,7 @@ public class SceneSelectAge : SceneBase
 		// Taps are ignored until every model has been placed.
 		if (m_loadProcess != LoadProcess.Completed) return;
 		ModelSet modelSet = GetModelSet(a_age, a_index);
-		if (modelSet == null) return;
+		if (modelSet == null || modelSet.animationPlayer == null) return;
 		// An attack already playing is not restarted.
 		if (modelSet.animationPlayer.IsBodyPlaying(AnimationType.Attack)) return;
 		modelSet.animationPlayer.Play(AnimationType.Attack);
@@ -395,7 +396,7 @@ public class SceneSelectAge : SceneBase
 					// 配置先が無ければ以降の要素も存在しないのでブレイク。
 					break;
 				}
-				else
+				else if (modelSet.modelBean != null)
 				{
 					// 座標設定
 					Transform modelTransform = modelSet.modelBean.Body.transform;
