@@ -579,6 +579,23 @@ public class SceneSelectFriendLastConf : SceneBase
 				}
 			);
 		}
+		else
+		{
+			//ダウンロード中なら終わるのを待ってから再度ロードする
+			StartCoroutine(WaitLastConfirmationDownloads(AsyncBundleNames, finishcallback));
+		}
+	}
+
+	/// <summary>
+	/// ダウンロード中の処理が終わるのを待ってからロードを行う
+	/// </summary>
+	private IEnumerator WaitLastConfirmationDownloads(Dictionary<string, int> AsyncBundleNames, Action finishcallback)
+	{
+		while (AssetBundleManager.IsDownloading)
+		{
+			yield return 0;
+		}
+		AsyncLastConfirmationDownloads(AsyncBundleNames, finishcallback);
 	}
 
 	#region LastConfirmationModelCreate
