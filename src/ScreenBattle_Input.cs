@@ -371,13 +371,13 @@ public partial class ScreenBattle : GarbezaScreenBase
 
                 if ( hasEnoughHeart )
                 {
-                    // The index i is already a UI slot, yet SetDedMessageActive maps it again as
-                    // if it were a player index.
-                    SetDedMessageActive( i, isMychara, true );
+                    // The index i is a UI slot; SetDedMessageActive expects a player index, so it
+                    // is converted back first.
+                    SetDedMessageActive( GetPlayerNoWithEmpty( m_StartPlayerNumMax, i ), isMychara, true );
                 }
                 else
                 {
-                    SetDedMessageActive( i, isMychara, false );
+                    SetDedMessageActive( GetPlayerNoWithEmpty( m_StartPlayerNumMax, i ), isMychara, false );
                 }
             }
         }
