@@ -516,8 +516,8 @@ public class ScreenEvolutionProduction : GarbezaScreenBase
 		// released together with the rest in ReleaseBundle.
 		m_loadBundleList.Add("eff_tex");
 
-		// The failure callback only logs. m_isBundleLoadFinish then stays false, and OnInitialize
-		// never completes.
+		// The failure callback logs, drops the state to None and sets m_isBundleLoadFinish, so
+		// OnInitialize can still complete.
 		AssetBundleMgr.Download(m_loadBundleList.ToArray(), (AssetBundle[] bundles) =>
 		{
 			if ( initializeAction != null && initializeAction() == false )
@@ -536,6 +536,10 @@ public class ScreenEvolutionProduction : GarbezaScreenBase
 		}, () =>
 		{
 			Console.LogError("Bundles Load Miss", true);
+
+			SetState(StateType.None);
+
+			m_isBundleLoadFinish	= true;
 		});
 
 		return true;
