@@ -279,7 +279,7 @@ public partial class ScreenGacha : GarbezaScreenBase
         else {
             // When the list is rebuilt, old entries are destroyed. Unity performs Destroy at the
             // end of the frame, so they still exist while the new ones are added below.
-            foreach (Transform child in m_ScrollViewObj.transform) {
+            foreach (Transform child in m_Wrap.transform) {
                 UnityEngine.Object.Destroy(child.gameObject);
             }
         }
