@@ -917,7 +917,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 				// Models move from the pool to the display point here and back in
 				// StopRepeatProduction; the same conditions must hold in both places, or a model
 				// is left on screen.
-				if( m_costumeModelDictionary.ContainsKey( itemData.ModelId ) == true )
+				if( m_costumeModelDictionary.ContainsKey( itemData.ModelId ) == true && m_costumeModelDictionary[ itemData.ModelId ] != null )
 				{
 					ModelBean bean		= m_costumeModelDictionary[ itemData.ModelId ];
 					GarbezaUIUtility.SetChild( bean.Body, m_goCostumeParent );
@@ -946,7 +946,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 			break;
 		case ItemType.Weapon:
 			{
-				if( m_weaponModelDictionary.ContainsKey( itemData.ModelId ) == true )
+				if( m_weaponModelDictionary.ContainsKey( itemData.ModelId ) == true && m_weaponModelDictionary[ itemData.ModelId ] != null )
 				{
 					List<GameObject>	objectList	
 											= m_weaponModelDictionary[ itemData.ModelId ];
@@ -1069,7 +1069,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 			break;
 		case ItemType.Costume:
 			{
-				if( m_costumeModelDictionary.ContainsKey( itemData.ModelId ) == true )
+				if( m_costumeModelDictionary.ContainsKey( itemData.ModelId ) == true && m_costumeModelDictionary[ itemData.ModelId ] != null )
 				{
 					ModelBean bean	= m_costumeModelDictionary[ itemData.ModelId ];
 					GarbezaUIUtility.SetChild( bean.Body, m_goModelPool );
@@ -1080,7 +1080,7 @@ public class ScreenGachaResult : GarbezaScreenBase
 			break;
 		case ItemType.Weapon:
 			{
-				if( m_weaponModelDictionary.ContainsKey( itemData.ModelId ) == true )
+				if( m_weaponModelDictionary.ContainsKey( itemData.ModelId ) == true && m_weaponModelDictionary[ itemData.ModelId ] != null )
 				{
 					List<GameObject>	objectList	
 											= m_weaponModelDictionary[ itemData.ModelId ];
@@ -1414,15 +1414,19 @@ public class ScreenGachaResult : GarbezaScreenBase
 			if( item.Type == ItemType.Costume )
 			{
 				// Setting null marks the key as attempted. ContainsKey then returns true, so
-				// PlayRepeatProduction and StopRepeatProduction will read this null entry.
+				// PlayRepeatProduction and StopRepeatProduction also check this entry for null.
 				m_costumeModelDictionary[ item.ModelId ]
 									= null;
 			}
 			else
 			{
-				//m_weaponModelDictionary[ item.ModelId ] === m_weaponModelDictionary[ arrowId ] の可能性もあって、Containsキーチェックが有効ではないので、直接null入れる
-				m_weaponModelDictionary[ item.ModelId ]
-									= null;
+				// A weapon list that is already loaded (only the unit failed) is kept; otherwise null
+				// marks the key as attempted, and the repeat production skips the null entry.
+				if( m_weaponModelDictionary.ContainsKey( item.ModelId ) == false )
+				{
+					m_weaponModelDictionary[ item.ModelId ]
+										= null;
+				}
 			}
 
 			AssetBundleMgr.Release( bundleList.ToArray() );
