@@ -280,8 +280,7 @@ public class ScreenSelectFriend : GarbezaScreenBase
 
     // 詳細のステータスタイトルタブボタンUIの初期化
     m_detailTabBtnManager = DetailTabBtnAllUI.CreateUI(friendDetailObj);
-    // Tap-begin blocks input. The finish callback must turn it back on on every path except an
-    // unknown button name.
+    // Tap-begin blocks input. The finish callback must turn it back on on every path.
     for (int i = 0; i < m_detailTabBtnManager.StatusTitleBtn.Length; i++)
     {
       m_detailTabBtnManager.StatusTitleBtn[i].ClickCallback = (GarbezaUIButton button) =>
@@ -291,8 +290,7 @@ public class ScreenSelectFriend : GarbezaScreenBase
       m_detailTabBtnManager.StatusTitleBtn[i].FinishCallback = (GarbezaUIButton button) =>
       {
         // The tab is chosen by the GameObject name of the pressed button. A name outside the three
-        // cases returns early without turning input back on, because SetEventReceiver(true) is
-        // never reached.
+        // cases turns input back on and returns early.
         switch (button.name)
         {
           case "Status_OFF":
@@ -310,7 +308,11 @@ public class ScreenSelectFriend : GarbezaScreenBase
               m_statusType = STATUS_TAB_TYPE.COSTUME;
               break;
             }
-          default: return;
+          default:
+            {
+              ScreenManager.SetEventReceiver(true);
+              return;
+            }
         }
 
         CharaDataSet data = null;
