@@ -752,14 +752,12 @@ public class ScreenSingleSelectCharacter : GarbezaScreenBase
 				{
 					//プレイヤーデータに入っているキャラのアイコンをつける
 					AsyncIndicatorUpdate( currentId, beforeIndex );
-					
-					//イベントタップON
-					ScreenManager.SetEventReceiver( true );
-					return;
 				}
-				
-				//変更先にキャラのもでる、プレハブ、ステータスを配置する
-				m_currentScene.SetAttachModelAndPrm( currentId, beforeIndex );
+				else
+				{
+					//変更先にキャラのもでる、プレハブ、ステータスを配置する
+					m_currentScene.SetAttachModelAndPrm( currentId, beforeIndex );
+				}
 			}
 		}
 		
