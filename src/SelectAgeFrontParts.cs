@@ -123,7 +123,7 @@ public class SelectAgeFrontParts : MonoBehaviour {
     /// </summary>
     private void UpdateReserve()
     {
-        // The OR means any one of the three animations finishing lets the next step run.
+        // The next step runs only once all three animations have finished.
         if (!IsFinished())
         {
             return;
@@ -240,12 +240,12 @@ public class SelectAgeFrontParts : MonoBehaviour {
 
         if (m_womanSet != null)
         {
-            t_flag |= m_womanSet.isFinished;
+            t_flag &= m_womanSet.isFinished;
         }
 
         if (m_manSet != null)
         {
-            t_flag |= m_manSet.isFinished;
+            t_flag &= m_manSet.isFinished;
         }
 
         return t_flag;
