@@ -188,7 +188,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 
 						// The stored stamp is written only after the index reloads successfully.
 						// After a failure the old stamp stays, so the next check prompts again.
-						// finishAction is not called and the box is not closed on that path.
+						// On that path the box is still closed and finishAction still runs.
 						actionList [0] = () => {
 							Toolbox.Get<GarbezaScreenManager>().SetEventReceiver(false);
 							LoadIndicatorMgr.SetRun(true, LoadIndicatorManager.Type.Loading);
@@ -202,6 +202,7 @@ public partial class ServerConnectManager : IToolboxSingleton
 								(errorText) => {
 									Toolbox.Get<GarbezaScreenManager>().SetEventReceiver(true);
 									LoadIndicatorMgr.SetRun(false, LoadIndicatorManager.Type.Loading);
+									MessageBoxMgr.Close(finishAction);
 								});
 						};
 						// Stop the indicator and turn input back on so the player can press the
