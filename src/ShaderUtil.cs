@@ -557,7 +557,7 @@ public class ShaderUtil
 
 			// Recurse
 			if(child.childCount > 0)
-				_CollectMaterials(child.gameObject, ref rOut, null);
+				_CollectMaterials(child.gameObject, ref rOut, aExcludeNames);
 			
 			if(child.gameObject.GetComponent<Renderer>() != null)
 			{
