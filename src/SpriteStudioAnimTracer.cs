@@ -323,21 +323,16 @@ public class SpriteStudioAnimTracer : MonoBehaviour {
 	/// </summary>
 	public bool RemoveSSAnim(SsSprite anim)
 	{
-		SSTraceTarget match = null;
 		bool ret = false;
-		// Only the first entry for this sprite is removed. Other named-part entries added through
-		// AddSSAnimEx stay.
-		foreach( SSTraceTarget tg in this.m_traceList )
+		// Every entry for this sprite is removed, including named-part entries added through
+		// AddSSAnimEx.
+		foreach( SSTraceTarget tg in this.m_traceList.ToArray() )
 		{
 			if( tg.m_sprite == anim )
 			{
-				match = tg;
-				break;
+				this.m_traceList.Remove( tg );
+				ret = true;
 			}
-		}
-		if( match != null ) {
-			this.m_traceList.Remove( match );
-			ret = true;
 		}
 		return ret;
 	}
