@@ -310,6 +310,9 @@ public class SpriteStudioAnimUtility {
 		if(sspart._mgr.mChangeMaterialList.ContainsKey (sspart._mgr.GetComponent<Renderer>().material.name))
 		{
 			sspart._mgr.mChangeMaterialList.TryGetValue( sspart._mgr.GetComponent<Renderer>().material.name, out mateClone );
+			if( mateClone == null || mateClone.mainTexture != texData ) {
+				mateClone = new Material(sspart._mgr.GetComponent<Renderer>().material);
+			}
 		}else{
 			mateClone = new Material(sspart._mgr.GetComponent<Renderer>().material);
 		}
@@ -321,8 +324,8 @@ public class SpriteStudioAnimUtility {
 		bool res = sspart._mgr.mChangeMaterialList.ContainsKey(mateClone.name);
 		if( !res ) {											// 存在しない
 			sspart._mgr.mChangeMaterialList.Add(mateClone.name, mateClone );
-			sspart.ChangeMaterial( mateClone );
 		}
+		sspart.ChangeMaterial( mateClone );
 		
 		sspart.SetImageSize(texData.width, texData.height);
 		sspart._res.CalcUVs( 0, 0, 0, 0, false, 0, 0 );
