@@ -181,7 +181,7 @@ public class StageBaseDetailEventMenuUI : StageEventMenuUI
 				DorpInfoUIList[_playIndex].gameObject.SetActive(true);
 
 				//切り替え中の始めてる方から
-				DorpInfoUIList[_reverseIndex].AlphaListAllPlayReverse(false, null);
+				DorpInfoUIList[_playIndex].AlphaListAllPlayReverse(false, null);
 
 				//切り替える終わってる方
 				DorpInfoUIList[_playIndex].AlphaListAllPlayForward(
