@@ -1070,11 +1070,15 @@ public static class StaticGameVarbs
                     continue;
                 }
 
-                // Characters with no weapon are skipped. On a first build this leaves the list
-                // shorter than CharacterList, so later index writes may not line up.
+                // Characters with no weapon are skipped. On a first build an empty entry is added
+                // for them so the list stays matched to CharacterList by index.
                 if(CharacterList[i].Weapon == null)
                 {
                     // CharacterList[i].Weapon が設定されていないと進化到達タブから戻った時に落ちる。
+                    if(isCreate)
+                    {
+                        AsyncCharaDetailsBundleNames.Add(new Dictionary<string, int>());
+                    }
                     continue;
                 }
                 if(CharacterList[i].Chara.Id == charaId)
