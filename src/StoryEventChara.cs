@@ -103,6 +103,12 @@ public class StoryEventChara : MonoBehaviour
 		
 		// Applied here rather than in Create because m_tex only exists once Start has run.
 		SetFlip(this.Flip);
+		
+		if ( m_targetTime <= 0.0f && CreateCallback != null )
+		{
+			CreateCallback();
+			CreateCallback = null;
+		}
 	}
 	
 	/// <summary>
@@ -133,12 +139,13 @@ public class StoryEventChara : MonoBehaviour
 				// 処理が完了した
 				if ( m_finishCallback != null )
 				{
-					m_finishCallback();
+					System.Action finishCallback = m_finishCallback;
 					m_finishCallback = null;
+					finishCallback();
 				}
 				
-				// CreateCallback runs only once, at the end of the first fade to finish; after
-				// that it is null.
+				// CreateCallback runs only once, at the end of the first fade to finish, or in
+				// Start when no fade is set up; after that it is null.
 				if( CreateCallback != null )
 				{
 					CreateCallback();
