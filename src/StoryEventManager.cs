@@ -287,9 +287,10 @@ public class StoryEventManager : MonoBehaviour
         // BGM to stop; otherwise they run at the end of this method.
         if ( m_bgmChange )
         {
+            var bgmBundles = m_bgmBundleList.ToArray();
             Toolbox.Get<SoundManager>().StopBgmEvent(() =>
             {
-                foreach (var bundle in m_bgmBundleList)
+                foreach (var bundle in bgmBundles)
                 {
                     Toolbox.Get<SoundManager>().ReleaseBank(bundle);
                 }
@@ -587,7 +588,13 @@ public class StoryEventManager : MonoBehaviour
         if (analyzeJson == null)
         {
             Console.LogError("StoryEventManager::StateStoryAnalyze() json is null.");
-            // Returns without changing State, so this state runs again on every frame.
+            // Clears the state and reports the finish, so this state does not run again.
+            State = null;
+            if (FinishCallback != null)
+            {
+                FinishCallback(m_finishState);
+                FinishCallback = null;
+            }
             return;
         }
 
@@ -595,6 +602,12 @@ public class StoryEventManager : MonoBehaviour
         if (json == null)
         {
             Console.LogError("StoryEventManager::StateStoryAnalyze() story is null.");
+            State = null;
+            if (FinishCallback != null)
+            {
+                FinishCallback(m_finishState);
+                FinishCallback = null;
+            }
             return;
         }
 
@@ -812,6 +825,12 @@ public class StoryEventManager : MonoBehaviour
     private void StateCommandInitialize()
     {
         // CurrentCommand is non-null here only if the parsed list had at least one command.
+        if (CurrentCommand == null)
+        {
+            m_finishState = StoryEventFinish.Finish;
+            Stop();
+            return;
+        }
         CurrentCommand.OnInitialize();
         State = StateCommandExecute;
     }
