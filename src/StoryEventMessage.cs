@@ -48,8 +48,9 @@ public class StoryEventMessage : MonoBehaviour
                 m_targetTime = 0f;
                 if (m_finishCallback != null)
                 {
-                    m_finishCallback();
+                    System.Action callback = m_finishCallback;
                     m_finishCallback = null;
+                    callback();
                 }
             }
         }
