@@ -267,6 +267,7 @@ public static class SystemTextUtility
 			IDictionary data2 = (IDictionary)( data[key1] );
 			foreach( var key2 in data2.Keys )
 			{
+				string keyFormat2 = key2 as string;
 				string texts = data2[key2] as string;
 
 				if( string.IsNullOrEmpty( texts ) )
@@ -275,13 +276,13 @@ public static class SystemTextUtility
 				}
 				
 				// The first entry for a key wins; later duplicates only log a warning.
-				if( dictionary.ContainsKey( keyFormat1 ) )
+				if( dictionary.ContainsKey( keyFormat2 ) )
 				{
-					Console.LogWarning( "SystemTextUtility already exist [ " + keyFormat1 + " ]" );
+					Console.LogWarning( "SystemTextUtility already exist [ " + keyFormat2 + " ]" );
 					continue;
 				}
 
-				dictionary.Add( keyFormat1 , texts );
+				dictionary.Add( keyFormat2 , texts );
 			}
 		}
 	}
