@@ -15,6 +15,8 @@ public class TouchGridDrawer : MonoBehaviour
     private LineRenderer lineRenderer;
     // 描画する点の数
     private int vertexCount = 20;
+    // 円の半径
+    private float radius = 1.0f;
     private IEnumerator showCircleCoroutine;
     private void Start()
     {
@@ -25,6 +27,13 @@ public class TouchGridDrawer : MonoBehaviour
         lineRenderer.SetWidth(1.0F, 1.0F);
         // One extra point closes the loop when the last point repeats the first.
         lineRenderer.SetVertexCount(vertexCount + 1);
+        // Points are local so the ring follows the object's position; it lies on the ground (XZ) plane.
+        lineRenderer.useWorldSpace = false;
+        for (int i = 0; i <= vertexCount; i++)
+        {
+            float angle = 2f * Mathf.PI * i / vertexCount;
+            lineRenderer.SetPosition(i, new Vector3(Mathf.Cos(angle) * radius, 0f, Mathf.Sin(angle) * radius));
+        }
         circle.SetActive(false);
     }
 

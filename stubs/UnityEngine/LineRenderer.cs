@@ -9,6 +9,7 @@ namespace UnityEngine
 		public Color endColor { get; set; } = Color.white;
 		public float startWidth { get; set; } = 1f;
 		public float endWidth { get; set; } = 1f;
+		public bool useWorldSpace { get; set; } = true;
 
 		public int positionCount
 		{
