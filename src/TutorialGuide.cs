@@ -65,7 +65,7 @@ public class TutorialGuide : MonoBehaviour
         return this.m_directPoint;
     }
 
-    private void Start()
+    private void Awake()
     {
         Utility.ComponentNullCheckThrough( this.gameObject, out this.m_tweenOut );
         this.m_tweenLoop = this.transform.GetComponentInChildren<TweenPosition>();
@@ -131,6 +131,11 @@ public class TutorialGuide : MonoBehaviour
         if( this.m_active ) return;
         this.gameObject.SetActive( true );
         this.m_active = true;
+
+        if( this.m_tweenOut != null )
+        {
+            this.m_tweenOut.enabled = false;
+        }
 
         if( this.m_tweenIn != null )
         {
