@@ -500,6 +500,10 @@ public abstract class UnitController : BaseController {
 		case UnitParameter.Target.EnemyHeartMachine:
 			ChangeStateToAttackEnemyHeartMachineStart();
 			break;
+		//自軍ハートマシン
+		case UnitParameter.Target.PlayerHeartMachine:
+			ChangeStateToAttackPlayerHeartMachineStart();
+			break;
 		//目的没 or 行く場所無
 		default:
 			ChangeStatus (UnitStatus.IDLE);
