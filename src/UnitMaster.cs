@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using System.Collections;
 using System.Collections.Generic;
@@ -150,7 +151,7 @@ public static class UnitMaster
 		data.Hp = (int)parsedJson[keyId]["hp"].Get<long>();
 
 		float atkSpeedRate;
-		if(float.TryParse(parsedJson[keyId]["atkSpeedRate"].Get<string>(), out atkSpeedRate))
+		if(float.TryParse(parsedJson[keyId]["atkSpeedRate"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out atkSpeedRate))
 		{
 			data.AttackSpeedRate = atkSpeedRate;
 		}
