@@ -421,8 +421,8 @@ public class UnitParticleController : MonoBehaviour
 			}
 		}
 
-		// This replaces any relative speed set earlier with the scale ratio.
-		SetRelativeSpeed(relativeScale);
+		// This replaces any relative speed set earlier with the absolute scale.
+		SetRelativeSpeed(scalePercent / 100.0f);
 
 		// LifeTimeMax times a ratio above 1 overflows to infinity, which still compares as never
 		// finished.
