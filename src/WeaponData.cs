@@ -403,7 +403,7 @@ public class WeaponData{
 	//特殊攻撃テキスト取得
 	public string GetSpAtkText(){
 		string text = string.Empty;
-		if(SpAtk.Id != 0 && SpAtk.Type == SpAtkData.SpAtkType.TYPE0 ){
+		if(SpAtk.Id != 0 && SpAtk.Type == SpAtkData.SpAtkType.TYPE0 && SpAtk.TargetSizeList != null){
 			int size = SpAtk.TargetSizeList.Count;
 			for(int i = 0;i < size;i++){
 				UnitData.SIZE sizeType = SpAtk.TargetSizeList[i];
