@@ -131,6 +131,8 @@ public class WeaponIconUI : BaseIconUI
 	}
 	
 	public void SetSubIconTex(string TexName) {
+		if (UnitIconObj == null)
+			return;
 		Texture2D tex = null;
 		if (IconCacheLoader.AllCacheDict.TryGetValue(TexName, out tex)) {
 			SetSubIconTex(tex);
@@ -143,11 +145,13 @@ public class WeaponIconUI : BaseIconUI
 	}
 	
 	/// <summary>
-	/// Both textures are expected to exist. They are cleared before the object is destroyed.
+	/// Either texture may be missing. Those present are cleared before the object is destroyed.
 	/// </summary>
 	public void DestroyIcon() {
-		MainIconTex.mainTexture = null;
-		SubIconTex.mainTexture = null;
+		if (MainIconTex != null)
+			MainIconTex.mainTexture = null;
+		if (SubIconTex != null)
+			SubIconTex.mainTexture = null;
 		GameObject.Destroy(gameObject);
 	}
 
