@@ -70,6 +70,7 @@ public static class WeaponMaster
 		// 存在チェック
 		if(!list.ContainsKey(weaponId)) {
 			Console.LogError("WeaponMaster: WeaponData Not Found. ID:" + weaponId);
+			return null;
 		}
 
 		return ( new WeaponData(list[weaponId]) );
