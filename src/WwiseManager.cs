@@ -218,6 +218,7 @@ public class WwiseManager : IToolboxSingleton
         if (m_banks.ContainsKey(bankName))
         {
             SoundConsole.LogWarning("WwiseManager::LoadBankFromBytes() > m_banks contains key = " + bankName);
+            bank.Terminate();
         }
         else
         {
