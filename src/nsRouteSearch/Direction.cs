@@ -283,7 +283,7 @@ namespace nsRouteSearch
         /// <returns>현재 방향이 넘겨준 방향의 역방향 여부</returns>
         public static bool IsBack(Direction a_lastDirection, Direction a_nowDirection)
         {
-            return a_lastDirection.IsBack(a_nowDirection);
+            return a_nowDirection.IsBack(a_lastDirection);
         }
 
         public override int GetHashCode()
