@@ -344,13 +344,13 @@ public class SearchBase {
 			}
 
 			QueueData addQueue;
-			// targetStep is only filled in when a_toIndex is not a valid cell, which is the case
-			// in the overload that passes -1.
-			if(this.IsIndexValid(a_map, a_toIndex)){
-				// 最短経路が既知
+			// targetStep is only filled in when a_toIndex is a valid cell; the overload that
+			// passes -1 leaves it at 0.
+			if(!this.IsIndexValid(a_map, a_toIndex)){
+				// No target cell, so no goal distance
 				addQueue = a_nowData.MakeNext(a_map, a_fromIndex, tmpIndex, a_direct, direction);
 			}else{
-				// 最短経路が未知のためなるべく近づく
+				// Goal distance is added so the search moves toward the target
 				float targetStep = a_direct.GetDistance(a_map, tmpIndex, a_toIndex);
 				addQueue = a_nowData.MakeNext(a_map, a_fromIndex, tmpIndex, a_direct, direction, targetStep);
 			}
