@@ -826,7 +826,7 @@ public class MultiBattleBaseController
 			// The indices are cast to short for the table lookup, so grid indices must fit in a
 			// short.
 			List<short> ret = this.gridMap.GetShortSearch().GetObjectiveIndexList((short)aIndex, (short)bIndex);
-			if (ret.Count > 0) {
+			if (ret != null && ret.Count > 0) {
 				this.nodeList = new List<Node>();
 				foreach (short i in ret) {
 					Node node = new Node(this.gridMap.GetSimpleMap().GetX(i), this.gridMap.GetSimpleMap().GetY(i));
