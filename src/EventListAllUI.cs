@@ -123,6 +123,7 @@ public class EventListAllUI : MonoBehaviour
 		{
 			// An instant close jumps to the tween's from position, and the tween factor is set to
 			// match so a later PlayForward starts from the closed end.
+			TwPos.enabled = false;
 			gameObject.transform.localPosition = TwPos.from;
 			m_popupState = PopupState.Close;
 			TwPos.tweenFactor = 0f;
@@ -161,6 +162,7 @@ public class EventListAllUI : MonoBehaviour
 
 		if (!IsAnimation)	//アニメーションしなくていい
 		{
+			TwPos.enabled = false;
 			gameObject.transform.localPosition = TwPos.to;
 			m_popupState = PopupState.Open;
 			TwPos.tweenFactor = 1f;
