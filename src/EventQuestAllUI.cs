@@ -217,6 +217,7 @@ public class EventQuestAllUI : MonoBehaviour
         }
         if( IsAnimation == false )
         {
+            m_twPos.enabled = false;
             gameObject.transform.localPosition = m_twPos.@from;
             m_popupState = PopupState.Close;
             m_twPos.tweenFactor = 0.0f;
@@ -260,6 +261,7 @@ public class EventQuestAllUI : MonoBehaviour
 		}
         if( IsAnimation == false )
         {
+			m_twPos.enabled = false;
 			gameObject.transform.localPosition = m_twPos.to;
 			m_popupState = PopupState.Open;
 			m_twPos.tweenFactor = 1.0f;
