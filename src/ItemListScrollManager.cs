@@ -151,9 +151,9 @@ public class ItemListScrollManager : MonoBehaviour
 		{
 			m_listStartPoint = m_listNum - m_numListMax;
 		}
-		// A negative start means there are fewer rows than visible slots, so every icon is
-		// refreshed in place and the row objects are not moved.
-		if (m_listStartPoint < 0)
+		// With fewer rows than visible slots (the start then truncates to 0 or goes negative)
+		// every icon is refreshed in place and the row objects are not moved.
+		if (m_listStartPoint < 0 || m_listNum < m_numListMax)
 		{
 			ScrollUpdate();
 			return;
