@@ -564,7 +564,15 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 			()=>
 			{
 				Console.LogError("Error Weapon Model Load", true);
-
+				if( goIndicator != null)
+				{
+					goIndicator.transform.parent = null;
+					GameObject.Destroy( goIndicator);
+				}
+				if( m_weaponModelRegulation != null && loadCount == m_weaponLoadCount && IsEvolution())
+				{
+					SetEvoButtonEnable( true);
+				}
 			}, ".bndl");
 
 	}
@@ -696,6 +704,11 @@ public class ItemWeaponDetailUI : ItemDetailBaseUI
 			()=>
 			{
 				Console.LogError("Error Unit Model Load", true);
+				if( goIndicator != null)
+				{
+					goIndicator.transform.parent = null;
+					GameObject.Destroy( goIndicator);
+				}
 			}, ".bndl");
 	}
 
