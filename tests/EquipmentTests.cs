@@ -153,6 +153,8 @@ public class EquipmentTests
 			Player.Step(30);
 			string catalogue = Play.TapUntil("Cyclopedia", s => s.StartsWith("scene SceneItemList  screen ScreenItemList") && s.Contains("Num \"2003\""), 900);
 			Assert.Contains("Num \"1004\"", catalogue);
+			// The owned count: 7 of the 8 entries carried, counted once although the list is built with a partly filled row.
+			Assert.Contains("Num \"7/8\"", catalogue);
 		});
 	}
 
