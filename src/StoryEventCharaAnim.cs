@@ -132,8 +132,9 @@ public class StoryEventCharaAnim : MonoBehaviour
 				// 処理が完了した
 				if (m_finishCallback != null)
 				{
-					m_finishCallback();
+					System.Action finishCallback = m_finishCallback;
 					m_finishCallback = null;
+					finishCallback();
 				}
 			}
 		}
@@ -202,14 +203,15 @@ public class StoryEventCharaAnim : MonoBehaviour
 			{
 				EndShake(basePos);
 
-				if ( m_finishCallback != null )
-				{
-					m_finishCallback();
-				}
-
+				System.Action callback = m_finishCallback;
 				m_finishCallback = null;
 				// Clearing the delegate ends the shake; Update no longer calls it.
 				m_run = null;
+
+				if ( callback != null )
+				{
+					callback();
+				}
 			}
 		};
 	}
