@@ -503,7 +503,6 @@ public class MultiBattleUnitController : MultiBattleBaseController
 	//グリッド上で移動しきったね処理
 	protected void ArrivedAtDestination_()
 	{
-        // PlayerHeartMachine has no case here, so it falls through to idle.
         switch (myParameter.GetReservationTarget())
         {
             case UnitParameter.Target.Player:
@@ -517,6 +516,9 @@ public class MultiBattleUnitController : MultiBattleBaseController
                 break;
             case UnitParameter.Target.EnemyHeartMachine:
                 ChangeStateToAttackEnemyHeartMachineStart();
+                break;
+            case UnitParameter.Target.PlayerHeartMachine:
+                ChangeStateToAttackPlayerHeartMachineStart();
                 break;
             default:
                 ChangeStatus(MultiBattleTable.IDLE);
