@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 
 /// <summary>
 /// A unit (the soldiers a weapon summons), from the master data (UnitMaster) or a battle's
@@ -127,7 +128,7 @@ public class UnitData
 		Defense = (int)unitJson["def"].Get<long>();
 		Hp = (int)unitJson["hp"].Get<long>();
 		float atkSpeedRate;
-		if (float.TryParse(unitJson["atkSpeedRate"].Get<string>(), out atkSpeedRate))
+		if (float.TryParse(unitJson["atkSpeedRate"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out atkSpeedRate))
 		{
 			AttackSpeedRate = atkSpeedRate;
 		}
