@@ -1,6 +1,7 @@
 using System;
 using System.Collections;
 using System.Collections.Generic;
+using System.Globalization;
 using JsonFx.Json;
 using UnityEngine;
 
@@ -327,7 +328,7 @@ public partial class ServerConnectManager : IToolboxSingleton
                             // a RunSpeed of 2.5.
                             newItem.Unit.RunSpeed = (float)((int)unit["speed"].Get<long>() * 0.1f);
                             newItem.Unit.RunSpeedRank = unit["speedRank"].Get<string>();
-                            if (float.TryParse(unit["atkSpeedRate"].Get<string>(), out atkSpeed))
+                            if (float.TryParse(unit["atkSpeedRate"].Get<string>(), NumberStyles.Float, CultureInfo.InvariantCulture, out atkSpeed))
                             {
                                 newItem.Unit.AttackSpeedRate = atkSpeed;
                             }
