@@ -115,6 +115,17 @@ public class BattleTests
 			Play.StepUntil(s => first.transform.position.x > 8f && first.GetStatus() == BaseStatus.Idle, 300, 10);
 			Assert.Equal(new Vector3(8.5f, 1.6f, -5.5f).ToString(), first.transform.position.ToString());
 
+			// In order mode (the message button) a touch on the ground sends the others there: the helper walks to it, the
+			// controlled character stays where it is.
+			PlayerController helper = battle.Get<PlayerManager>().GetPlayerController(2);
+			Play.Tap("MsgBaseBtnAll/MsgBaseBtn", 30);
+			TouchGround(6.5f, -5.5f);
+			Play.StepUntil(s => helper.transform.position.x > 6f && helper.GetStatus() == BaseStatus.Idle, 600, 10);
+			Assert.Equal(new Vector3(8.5f, 1.6f, -5.5f).ToString(), first.transform.position.ToString());
+			Assert.Equal(BaseStatus.Idle, first.GetStatus());
+			Assert.Equal(new Vector3(6.5f, 1.6f, -5.5f).ToString(), helper.transform.position.ToString());
+			Play.Tap("MsgBaseBtnAll/MsgBaseBtn", 30);
+
 			IndividualUnitManager units = first.GetIndividualUnitManager();
 			Play.Tap("Character_01/CharaBase/UnitIconAll/UnitIcon", 90);
 			Assert.Equal(1, units.unitNum);
