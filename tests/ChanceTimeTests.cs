@@ -3,7 +3,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-// J14 chance time: every second reinforce gives the right (enhancementSend's count, chanceTime.json's grantEvery; a lost
+// Chance time: every second reinforce gives the right (enhancementSend's count, chanceTime.json's grantEvery; a lost
 // battle's is counted the same way). The reinforce result leads to the chance time; relaunched, the home asks to resume
 // it: OK opens it, NO ends it (endChanceTime) and goes home; the next right's chance draw plays its result and goes home,
 // the right used up.

@@ -1,7 +1,7 @@
 using UnityEngine;
 using Xunit;
 
-// The home's user profile (J28) and character detail (J22).
+// The home's user profile and character detail.
 public class CharacterTests
 {
 	// A press held for a second, as a finger on the castle does (its button answers a long press).
@@ -14,7 +14,7 @@ public class CharacterTests
 		go.SendMessage("OnPress", false);
 	}
 
-	// J28: a long press on the castle asks for the user log and opens the user detail (id, login days, rank); the name
+	// A long press on the castle asks for the user log and opens the user detail (id, login days, rank); the name
 	// (empty: the tutorial was skipped) is edited there, and closing the detail signs the new name on the server.
 	[Fact]
 	public void CastleOpensTheUserProfile()
@@ -47,7 +47,7 @@ public class CharacterTests
 		});
 	}
 
-	// J22: a long press on a home character opens its detail; ChangeAll opens the skill picker, another unlocked skill and
+	// A long press on a home character opens its detail; ChangeAll opens the skill picker, another unlocked skill and
 	// Decision send setSkill: the server keeps it and input is back on.
 	[Fact]
 	public void HomeCharacterDetailChangesTheSkill()

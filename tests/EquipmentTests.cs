@@ -3,7 +3,7 @@ using System.Text.Json;
 using UnityEngine;
 using Xunit;
 
-// The equipment menu: equip (J18), reinforce (J19), evolve and convert materials (J20), sell, lock and the catalogue (J21).
+// The equipment menu: equip, reinforce, evolve and convert materials, sell, lock and the catalogue.
 public class EquipmentTests
 {
 	// A press held for a second, as a finger does for a long tap.
@@ -30,7 +30,7 @@ public class EquipmentTests
 		return Play.ServerUser(dir, PlayerPreference.WoSID).GetProperty("Items").EnumerateArray().First(i => i.GetProperty("CarryId").GetInt32() == carryId);
 	}
 
-	// J18: ChangeEquipment lists the six characters; the first one's weapon button opens the item list of weapons, the
+	// ChangeEquipment lists the six characters; the first one's weapon button opens the item list of weapons, the
 	// spare staff there opens the compare pop-up, and its decision sends changeEquipItem. After a relaunch the character's
 	// detail (a long press on it in ChangeEquipment) shows the staff's range and attack type.
 	[Fact]
@@ -70,7 +70,7 @@ public class EquipmentTests
 		});
 	}
 
-	// J19: Reinforce lists the items; the first character's weapon, its detail's reinforce button, the material window,
+	// Reinforce lists the items; the first character's weapon, its detail's reinforce button, the material window,
 	// two whetstones (listed first once worn items are not put in front) and Reinforce: enhancementSend plays the
 	// production and shows the result; the server has the weapon's new level and EXP, less gold, and no whetstones.
 	[Fact]
@@ -110,7 +110,7 @@ public class EquipmentTests
 		});
 	}
 
-	// J21: BoxSell with only weapons shown (the filter): a whetstone locked in its detail is dimmed and a tap on it chooses
+	// BoxSell with only weapons shown (the filter): a whetstone locked in its detail is dimmed and a tap on it chooses
 	// nothing; the spare staff and another whetstone are sold (itemSaleSend: gold up, both gone, the owned count
 	// refreshed); leaving stores the lock (changeLockItem); Cyclopedia lists the catalogue (libraryUpdate).
 	[Fact]
@@ -158,7 +158,7 @@ public class EquipmentTests
 		});
 	}
 
-	// J20: EvolutionItem: the Evolution Stone, its check window and Yes: evoMaterialConversion turns five stones into a
+	// EvolutionItem: the Evolution Stone, its check window and Yes: evoMaterialConversion turns five stones into a
 	// crystal (the server's and the screen's counts change). Then Evolution with only weapons shown: the spare sword at its
 	// max level, its detail's evolve button and EvolutionButton: evoSend plays the production and returns to the
 	// equipment menu; the server has the sword as its evolved form and the materials used up.

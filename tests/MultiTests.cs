@@ -10,7 +10,7 @@ using Xunit;
 // (stubs/Player --no-servers) on the host's servers and its own data folder, driven by typed commands.
 public class MultiTests
 {
-	// Co-op (J12): the host opens a room for a quest (SelectStage → Multi → party → room), the guest finds it from the
+	// Co-op: the host opens a room for a quest (SelectStage → Multi → party → room), the guest finds it from the
 	// home (MultiSelectCharacter → party → SceneMultiParticipation) and joins; both see both in the room's slots; the
 	// host starts and both enter SceneMultiBattle, where the guest's summon and move act on the host, and the enemies
 	// act on both until the battle is lost on both, and the host's give-up ends it on both.

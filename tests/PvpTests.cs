@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Xunit;
 
-// PvP (J13) with two players: the host is the game in the test process, the guest a second start (MultiTests.Guest).
+// PvP with two players: the host is the game in the test process, the guest a second start (MultiTests.Guest).
 public class PvpTests
 {
 	// Both pick PvP from the home, their party and helper, then auto matching: the host finds no room and makes one,

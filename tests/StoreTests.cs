@@ -94,7 +94,7 @@ public class StoreTests
 		});
 	}
 
-	// J17: a quest whose stamina cost is more than the user has opens the header's stamina recovery window; its Yes pays
+	// A quest whose stamina cost is more than the user has opens the header's stamina recovery window; its Yes pays
 	// the rubies (staminaRuby) and the quest then opens. The user plays the stamina down in one run: two battles of Market
 	// Street's Extreme quest (9 of the 20 stamina each, a party of three), each given up, leave too little for a third.
 	[Fact]
