@@ -52,8 +52,8 @@ public class PvpMultiBattleSharedLogic
 		{
 			// The side check reads the payload before any change, so the index refers to the
 			// sender's layout.
-			bool flag = isOpponentSide(7);
-			if (flag)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyTapForMove;
 			}
@@ -61,8 +61,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.AttackEnemyHeartMachineToAll:
 		{
-			bool flag2 = isOpponentSide(5);
-			if (flag2)
+			bool opponentSide = isOpponentSide(5);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerHeartMachineToAll;
 				// The player-side event expects an extra leading value, so a 0 is inserted at
@@ -73,8 +73,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.SwapStatusToAttackEnemyHeartMachineToAll:
 		{
-			bool flag3 = isOpponentSide(5);
-			if (flag3)
+			bool opponentSide = isOpponentSide(5);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerHeartMachineToAll;
 				insertEntry(1, 0);
@@ -83,8 +83,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuildStrayHeartToOthers:
 		{
-			bool flag4 = isOpponentSide(7);
-			if (flag4)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyBuildStrayHeartToOthers;
 				// Position 2 is forced to 0 in the enemy form of this event.
@@ -94,8 +94,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DamageEnemyHeartMachineToOthers:
 		{
-			bool flag5 = isOpponentSide(4);
-			if (flag5)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DamagePlayerHeartMachineToOthers;
 				insertEntry(1, 0);
@@ -104,8 +104,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.SummonToOthers:
 		{
-			bool flag6 = isOpponentSide(3);
-			if (flag6)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemySummonToOthers;
 				// Position 3 is the same slot that was just checked for side; it is overwritten
@@ -116,8 +116,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PlayerSummonCompleteToOthers:
 		{
-			bool flag7 = isOpponentSide(3);
-			if (flag7)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemySummonCompleteToOthers;
 			}
@@ -125,8 +125,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PlayerUnitDeadToOthers:
 		{
-			bool flag8 = isOpponentSide(3);
-			if (flag8)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyUnitDeadToOthers;
 			}
@@ -135,8 +135,8 @@ public class PvpMultiBattleSharedLogic
 		case PhotonManager.MultiBattleEventCode.AttackEnemyToAll:
 		case PhotonManager.MultiBattleEventCode.CounterAttackEnemyToAll:
 		{
-			bool flag9 = isOpponentSide(5);
-			if (flag9)
+			bool opponentSide = isOpponentSide(5);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerToAll;
 				insertEntry(1, 0);
@@ -145,8 +145,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.SwapStatusToAttackEnemyToAll:
 		{
-			bool flag10 = isOpponentSide(5);
-			if (flag10)
+			bool opponentSide = isOpponentSide(5);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerToAll;
 				insertEntry(1, 0);
@@ -155,8 +155,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.GetDamageMod:
 		{
-			bool flag11 = isOpponentSide(6);
-			if (flag11)
+			bool opponentSide = isOpponentSide(6);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DamageEnemyToOthers;
 				// The damage event carries positions 1 and 2 in the opposite order from the
@@ -167,8 +167,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.TrailEnemy:
 		{
-			bool flag12 = isOpponentSide(7);
-			if (flag12)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.TrailPlayerToAll;
 				// As with the other attack events, a 0 at position 1 shifts the rest of the
@@ -179,10 +179,10 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DeadEnemyToOthers:
 		{
-			bool flag13 = isOpponentSide(2);
+			bool opponentSide = isOpponentSide(2);
 			// Dead and DeadEnemyToOthers map onto each other, so a mirrored event maps back to its
 			// original name.
-			if (flag13)
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.Dead;
 			}
@@ -190,8 +190,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.Dead:
 		{
-			bool flag14 = isOpponentSide(2);
-			if (flag14)
+			bool opponentSide = isOpponentSide(2);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DeadEnemyToOthers;
 			}
@@ -199,8 +199,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.OpenSkillToAll:
 		{
-			bool flag15 = isOpponentSide(6);
-			if (flag15)
+			bool opponentSide = isOpponentSide(6);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.OpenSkillEnemyToAll;
 			}
@@ -208,8 +208,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectDamageEnemyToAll:
 		{
-			bool flag16 = isOpponentSide(6);
-			if (flag16)
+			bool opponentSide = isOpponentSide(6);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectDamagePlayerToAll;
 			}
@@ -217,8 +217,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectDamagePlayerToAll:
 		{
-			bool flag17 = isOpponentSide(6);
-			if (flag17)
+			bool opponentSide = isOpponentSide(6);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectDamageEnemyToAll;
 			}
@@ -226,8 +226,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.StayToAll:
 		{
-			bool flag18 = isOpponentSide(4);
-			if (flag18)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyStayToAll;
 			}
@@ -235,8 +235,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.MoveToCenterForStayToAll:
 		{
-			bool flag19 = isOpponentSide(4);
-			if (flag19)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyMoveToCenterForStayToAll;
 			}
@@ -244,8 +244,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PlayerReviveToAll:
 		{
-			bool flag20 = isOpponentSide(5);
-			if (flag20)
+			bool opponentSide = isOpponentSide(5);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyReviveToAll;
 			}
@@ -253,8 +253,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DamageEnemyCastleToOthers:
 		{
-			bool flag21 = isOpponentSide(3);
-			if (flag21)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DamagePlayerCastleToAll;
 				// Position 3 was checked before the insert; after insertEntry that value sits at
@@ -265,8 +265,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.AttackEnemyCastleToAll:
 		{
-			bool flag22 = isOpponentSide(4);
-			if (flag22)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerCastleToAll;
 				insertEntry(1, 0);
@@ -275,8 +275,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.SwapStatusToAttackEnemyCastleToAll:
 		{
-			bool flag23 = isOpponentSide(4);
-			if (flag23)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.AttackPlayerCastleToAll;
 				insertEntry(1, 0);
@@ -285,8 +285,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.UnitDamageEnemyCastleToOthers:
 		{
-			bool flag24 = isOpponentSide(3);
-			if (flag24)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.UnitDamagePlayerCastleToAll;
 			}
@@ -294,8 +294,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.UnitDamageEnemyHeartMachineToOthers:
 		{
-			bool flag25 = isOpponentSide(4);
-			if (flag25)
+			bool opponentSide = isOpponentSide(4);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.UnitDamagePlayerHeartMachineToOthers;
 			}
@@ -303,8 +303,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.GainPlayerHeartToOthers:
 		{
-			bool flag26 = isOpponentSide(3);
-			if (flag26)
+			bool opponentSide = isOpponentSide(3);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.GainEnemyHeartToOthers;
 			}
@@ -312,8 +312,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.UpdateTrailTarget:
 		{
-			bool flag27 = isOpponentSide(7);
-			if (flag27)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.TrailPlayerToAll;
 				// Both values are read before either insert, because each insert shifts the keys
@@ -331,8 +331,8 @@ public class PvpMultiBattleSharedLogic
 		{
 			// Paired cases like this and the next one map each name onto the other, so applying
 			// the mapping twice restores the original code.
-			bool flag28 = isOpponentSide(8);
-			if (flag28)
+			bool opponentSide = isOpponentSide(8);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyHpRecoveryToAll;
 			}
@@ -340,8 +340,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.EnemyHpRecoveryToAll:
 		{
-			bool flag29 = isOpponentSide(8);
-			if (flag29)
+			bool opponentSide = isOpponentSide(8);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PlayerHpRecoveryToAll;
 			}
@@ -349,8 +349,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.RemoveEnemyBuffToAll:
 		{
-			bool flag30 = isOpponentSide(9);
-			if (flag30)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.RemovePlayerBuffToAll;
 			}
@@ -358,8 +358,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.RemovePlayerBuffToAll:
 		{
-			bool flag31 = isOpponentSide(9);
-			if (flag31)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.RemoveEnemyBuffToAll;
 			}
@@ -367,8 +367,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.RemoveEnemyDebuffToAll:
 		{
-			bool flag32 = isOpponentSide(9);
-			if (flag32)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.RemovePlayerDebuffToAll;
 			}
@@ -376,8 +376,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.RemovePlayerDebuffToAll:
 		{
-			bool flag33 = isOpponentSide(9);
-			if (flag33)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.RemoveEnemyDebuffToAll;
 			}
@@ -385,8 +385,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffPlayerPowerUpToAll:
 		{
-			bool flag34 = isOpponentSide(9);
-			if (flag34)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffEnemyPowerUpToAll;
 			}
@@ -394,8 +394,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffEnemyPowerUpToAll:
 		{
-			bool flag35 = isOpponentSide(9);
-			if (flag35)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffPlayerPowerUpToAll;
 			}
@@ -403,8 +403,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffPlayerRunSpeedUpToAll:
 		{
-			bool flag36 = isOpponentSide(9);
-			if (flag36)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffEnemyRunSpeedUpToAll;
 			}
@@ -412,8 +412,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffEnemyRunSpeedUpToAll:
 		{
-			bool flag37 = isOpponentSide(9);
-			if (flag37)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffPlayerRunSpeedUpToAll;
 			}
@@ -421,8 +421,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffPlayerDefenseUpToAll:
 		{
-			bool flag38 = isOpponentSide(9);
-			if (flag38)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffEnemyDefenseUpToAll;
 			}
@@ -430,8 +430,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffEnemyDefenseUpToAll:
 		{
-			bool flag39 = isOpponentSide(9);
-			if (flag39)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffPlayerDefenseUpToAll;
 			}
@@ -439,8 +439,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffPlayerSummonSpeedUpToAll:
 		{
-			bool flag40 = isOpponentSide(9);
-			if (flag40)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffEnemySummonSpeedUpToAll;
 			}
@@ -448,8 +448,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffEnemySummonSpeedUpToAll:
 		{
-			bool flag41 = isOpponentSide(9);
-			if (flag41)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffPlayerSummonSpeedUpToAll;
 			}
@@ -457,8 +457,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffPlayerPowerDownToAll:
 		{
-			bool flag42 = isOpponentSide(9);
-			if (flag42)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffEnemyPowerDownToAll;
 			}
@@ -466,8 +466,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffEnemyPowerDownToAll:
 		{
-			bool flag43 = isOpponentSide(9);
-			if (flag43)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffPlayerPowerDownToAll;
 			}
@@ -475,8 +475,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffPlayerRunSpeedDownToAll:
 		{
-			bool flag44 = isOpponentSide(9);
-			if (flag44)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll;
 			}
@@ -484,8 +484,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffEnemyRunSpeedDownToAll:
 		{
-			bool flag45 = isOpponentSide(9);
-			if (flag45)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffPlayerRunSpeedDownToAll;
 			}
@@ -493,8 +493,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffPlayerDefenseDownToAll:
 		{
-			bool flag46 = isOpponentSide(9);
-			if (flag46)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffEnemyDefenseDownToAll;
 			}
@@ -502,8 +502,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffEnemyDefenseDownToAll:
 		{
-			bool flag47 = isOpponentSide(9);
-			if (flag47)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffPlayerDefenseDownToAll;
 			}
@@ -511,8 +511,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffPlayerSummonSpeedDownToAll:
 		{
-			bool flag48 = isOpponentSide(9);
-			if (flag48)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll;
 			}
@@ -520,8 +520,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DebuffEnemySummonSpeedDownToAll:
 		{
-			bool flag49 = isOpponentSide(9);
-			if (flag49)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DebuffPlayerSummonSpeedDownToAll;
 			}
@@ -529,8 +529,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffPlayerInvincibleToAll:
 		{
-			bool flag50 = isOpponentSide(9);
-			if (flag50)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffEnemyInvincibleToAll;
 			}
@@ -538,8 +538,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.BuffEnemyInvincibleToAll:
 		{
-			bool flag51 = isOpponentSide(9);
-			if (flag51)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.BuffPlayerInvincibleToAll;
 			}
@@ -547,8 +547,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PoisonEnemyToAll:
 		{
-			bool flag52 = isOpponentSide(9);
-			if (flag52)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PoisonPlayerToAll;
 			}
@@ -556,8 +556,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PoisonPlayerToAll:
 		{
-			bool flag53 = isOpponentSide(9);
-			if (flag53)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PoisonEnemyToAll;
 			}
@@ -565,8 +565,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PoisonDamagePlayerToOthers:
 		{
-			bool flag54 = isOpponentSide(7);
-			if (flag54)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PoisonDamageToOthers;
 			}
@@ -574,8 +574,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraPlayerDefenseChangeToAll:
 		{
-			bool flag55 = isOpponentSide(9);
-			if (flag55)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraEnemyDefenseChangeToAll;
 			}
@@ -583,8 +583,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraEnemyDefenseChangeToAll:
 		{
-			bool flag56 = isOpponentSide(9);
-			if (flag56)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraPlayerDefenseChangeToAll;
 			}
@@ -592,8 +592,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraPlayerAttackChangeToAll:
 		{
-			bool flag57 = isOpponentSide(9);
-			if (flag57)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraEnemyAttackChangeToAll;
 			}
@@ -601,8 +601,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraEnemyAttackChangeToAll:
 		{
-			bool flag58 = isOpponentSide(9);
-			if (flag58)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraPlayerAttackChangeToAll;
 			}
@@ -610,8 +610,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraPlayerRunSpeedChangeToAll:
 		{
-			bool flag59 = isOpponentSide(9);
-			if (flag59)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraEnemyRunSpeedChangeToAll;
 			}
@@ -619,8 +619,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraEnemyRunSpeedChangeToAll:
 		{
-			bool flag60 = isOpponentSide(9);
-			if (flag60)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraPlayerRunSpeedChangeToAll;
 			}
@@ -628,8 +628,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.ChangePlayerHeartToAll:
 		{
-			bool flag61 = isOpponentSide(9);
-			if (flag61)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.ChangeEnemyHeartToAll;
 			}
@@ -637,8 +637,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.ChangeEnemyHeartToAll:
 		{
-			bool flag62 = isOpponentSide(9);
-			if (flag62)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.ChangePlayerHeartToAll;
 			}
@@ -646,8 +646,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraPlayerSummonSpeedChangeToAll:
 		{
-			bool flag63 = isOpponentSide(9);
-			if (flag63)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraEnemySummonSpeedChangeToAll;
 			}
@@ -655,8 +655,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PandoraEnemySummonSpeedChangeToAll:
 		{
-			bool flag64 = isOpponentSide(9);
-			if (flag64)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PandoraPlayerSummonSpeedChangeToAll;
 			}
@@ -664,8 +664,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.ChangePlayerHeartIncreaseToAll:
 		{
-			bool flag65 = isOpponentSide(9);
-			if (flag65)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll;
 			}
@@ -673,8 +673,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.ChangeEnemyHeartIncreaseToAll:
 		{
-			bool flag66 = isOpponentSide(9);
-			if (flag66)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.ChangePlayerHeartIncreaseToAll;
 			}
@@ -682,8 +682,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToOthers:
 		{
-			bool flag67 = isOpponentSide(9);
-			if (flag67)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyUnitDirectDamageToOthers;
 			}
@@ -691,8 +691,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.EnemyUnitDirectDamageToOthers:
 		{
-			bool flag68 = isOpponentSide(9);
-			if (flag68)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitDirectDamageToOthers;
 			}
@@ -700,8 +700,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.PlayerUnitHealToOthers:
 		{
-			bool flag69 = isOpponentSide(9);
-			if (flag69)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyUnitHealToOthers;
 			}
@@ -709,8 +709,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.EnemyUnitHealToOthers:
 		{
-			bool flag70 = isOpponentSide(9);
-			if (flag70)
+			bool opponentSide = isOpponentSide(9);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.PlayerUnitHealToOthers;
 			}
@@ -718,8 +718,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectDamagePlayerCastleToAll:
 		{
-			bool flag71 = isOpponentSide(7);
-			if (flag71)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectDamageEnemyCastleToAll;
 			}
@@ -727,8 +727,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectDamageEnemyCastleToAll:
 		{
-			bool flag72 = isOpponentSide(7);
-			if (flag72)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectDamagePlayerCastleToAll;
 			}
@@ -736,8 +736,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectRecoveryPlayerCastleToAll:
 		{
-			bool flag73 = isOpponentSide(7);
-			if (flag73)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectRecoveryEnemyCastleToAll;
 			}
@@ -745,8 +745,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.DirectRecoveryEnemyCastleToAll:
 		{
-			bool flag74 = isOpponentSide(7);
-			if (flag74)
+			bool opponentSide = isOpponentSide(7);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.DirectRecoveryPlayerCastleToAll;
 			}
@@ -756,8 +756,8 @@ public class PvpMultiBattleSharedLogic
 		{
 			// These toggle events are mirrored by actor number alone, not by a side field: only
 			// events from actor 2 are flipped.
-			bool flag75 = actorNr == 2;
-			if (flag75)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				// Any nonzero value becomes 0 and 0 becomes 1, so a value of 2 does not survive a
 				// round trip.
@@ -767,8 +767,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.EnemyTap02ToAll:
 		{
-			bool flag76 = actorNr == 2;
-			if (flag76)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[5] = (((int)dictionary[5] != 0) ? 0 : 1);
 			}
@@ -776,8 +776,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.EnemyCastleTap02ToAll:
 		{
-			bool flag77 = actorNr == 2;
-			if (flag77)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[4] = (((int)dictionary[4] != 0) ? 0 : 1);
 			}
@@ -785,8 +785,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.TapHeartMachine02ToAll:
 		{
-			bool flag78 = actorNr == 2;
-			if (flag78)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[5] = (((int)dictionary[5] != 0) ? 0 : 1);
 			}
@@ -794,8 +794,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.StrayHeartTap01ToAll:
 		{
-			bool flag79 = actorNr == 2;
-			if (flag79)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[7] = (((int)dictionary[7] != 0) ? 0 : 1);
 			}
@@ -803,8 +803,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.HeartMachineBuildCompleteToOthers:
 		{
-			bool flag80 = actorNr == 2;
-			if (flag80)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[3] = (((int)dictionary[3] != 0) ? 0 : 1);
 			}
@@ -812,8 +812,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.HeartMachineDestroyToOthers:
 		{
-			bool flag81 = actorNr == 2;
-			if (flag81)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[3] = (((int)dictionary[3] != 0) ? 0 : 1);
 			}
@@ -821,8 +821,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.GoBackWard:
 		{
-			bool flag82 = isOpponentSide(6);
-			if (flag82)
+			bool opponentSide = isOpponentSide(6);
+			if (opponentSide)
 			{
 				eventCode = PhotonManager.MultiBattleEventCode.EnemyGoBackWard;
 			}
@@ -830,8 +830,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.TapEvent:
 		{
-			bool flag83 = actorNr == 2;
-			if (flag83)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[2] = (((int)dictionary[2] != 0) ? 0 : 1);
 			}
@@ -839,8 +839,8 @@ public class PvpMultiBattleSharedLogic
 		}
 		case PhotonManager.MultiBattleEventCode.WaitStartTrail:
 		{
-			bool flag84 = actorNr == 2;
-			if (flag84)
+			bool fromSecondActor = actorNr == 2;
+			if (fromSecondActor)
 			{
 				dictionary[6] = (((int)dictionary[6] != 0) ? 0 : 1);
 			}
