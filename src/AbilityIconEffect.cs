@@ -44,19 +44,19 @@ public class AbilityIconEffect : MonoBehaviour
 		for (int i = 0; i < 4; i++)
 		{
 			string name = string.Format("Abi{0:D2}Anim", i + 1);
-			GarbezaSsSpritePlayer component;
-			if (!Utility.FindChildAndComponentNullCheck(base.gameObject, name, out component))
+			GarbezaSsSpritePlayer spritePlayer;
+			if (!Utility.FindChildAndComponentNullCheck(base.gameObject, name, out spritePlayer))
 			{
 				return;
 			}
-			m_AbilityPlayer[i] = component;
+			m_AbilityPlayer[i] = spritePlayer;
 			name = string.Format("Abi{0:D2}", i + 1);
-			UITexture component2;
-			if (!Utility.FindChildAndComponentNullCheck(base.gameObject, name, out component2))
+			UITexture texture;
+			if (!Utility.FindChildAndComponentNullCheck(base.gameObject, name, out texture))
 			{
 				return;
 			}
-			m_AbilityTexture[i] = component2;
+			m_AbilityTexture[i] = texture;
 		}
 		m_Isinitialized = true;
 	}

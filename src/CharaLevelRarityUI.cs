@@ -14,26 +14,26 @@ public class CharaLevelRarityUI : MonoBehaviour
 	private void Awake()
 	{
 		GameObject gameObject = null;
-		UILabel component = null;
-		bool flag = Utility.FindChildNullCheck(base.gameObject.transform, "LevelAll/LevelNum", out gameObject);
-		bool flag2 = Utility.ComponentNullCheck(gameObject, out component);
-		if (!flag || !flag2)
+		UILabel label = null;
+		bool childFound = Utility.FindChildNullCheck(base.gameObject.transform, "LevelAll/LevelNum", out gameObject);
+		bool componentFound = Utility.ComponentNullCheck(gameObject, out label);
+		if (!childFound || !componentFound)
 		{
 			return;
 		}
-		LevelNum = component;
-		flag = Utility.FindChildNullCheck(base.gameObject.transform, "WeaponRarityAll/WeaponRankNum1", out gameObject);
-		flag2 = Utility.ComponentNullCheck(gameObject, out component);
-		if (!flag || !flag2)
+		LevelNum = label;
+		childFound = Utility.FindChildNullCheck(base.gameObject.transform, "WeaponRarityAll/WeaponRankNum1", out gameObject);
+		componentFound = Utility.ComponentNullCheck(gameObject, out label);
+		if (!childFound || !componentFound)
 		{
 			return;
 		}
-		WepRarityNum = component;
-		flag = Utility.FindChildNullCheck(base.gameObject.transform, "CostumeRarityAll/CostumeRankNum1", out gameObject);
-		flag2 = Utility.ComponentNullCheck(gameObject, out component);
-		if (flag && flag2)
+		WepRarityNum = label;
+		childFound = Utility.FindChildNullCheck(base.gameObject.transform, "CostumeRarityAll/CostumeRankNum1", out gameObject);
+		componentFound = Utility.ComponentNullCheck(gameObject, out label);
+		if (childFound && componentFound)
 		{
-			CosRarityNum = component;
+			CosRarityNum = label;
 		}
 	}
 

@@ -200,29 +200,29 @@ public class DetailWepUniUI : MonoBehaviour
             }
 
             // パラメータ
-            GarbezaUIText obj2 = null;
-            ret = Utility.FindChildAndComponentNullCheck<GarbezaUIText>(statusTran.gameObject, name + "Num", out obj2);
+            GarbezaUIText numText = null;
+            ret = Utility.FindChildAndComponentNullCheck<GarbezaUIText>(statusTran.gameObject, name + "Num", out numText);
             if (ret == false) return;
 
             switch (name)
             {
                 case "Attack":
-                    m_wepAttack = obj2;
+                    m_wepAttack = numText;
                     break;
                 case "AttackSpeed":
-                    m_attackSpeed = obj2;
+                    m_attackSpeed = numText;
                     break;
                 case "Range":
-                    m_range = obj2;
+                    m_range = numText;
                     break;
                 case "Grade":
-                    m_grade = obj2;
+                    m_grade = numText;
                     break;
                 case "AttackType":
-                    m_type = obj2;
+                    m_type = numText;
                     break;
                 case "Level":
-                    m_level = obj2;
+                    m_level = numText;
                     break;
             } // switch (name)
         } // foreach (Transform statusTran in all.transform)

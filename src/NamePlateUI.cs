@@ -14,22 +14,22 @@ public class NamePlateUI : MonoBehaviour
 	private void Awake()
 	{
 		GameObject gameObject = null;
-		UILabel component = null;
-		UISprite component2 = null;
-		bool flag = Utility.FindChildNullCheck(base.gameObject.transform, "Number", out gameObject);
-		bool flag2 = Utility.ComponentNullCheck(gameObject, out component2);
-		if (!flag || !flag2)
+		UILabel label = null;
+		UISprite sprite = null;
+		bool childFound = Utility.FindChildNullCheck(base.gameObject.transform, "Number", out gameObject);
+		bool componentFound = Utility.ComponentNullCheck(gameObject, out sprite);
+		if (!childFound || !componentFound)
 		{
 			return;
 		}
-		NumberUI = component2;
-		flag = Utility.FindChildNullCheck(base.gameObject.transform, "Name", out gameObject);
-		flag2 = Utility.ComponentNullCheck(gameObject, out component);
-		if (!flag || !flag2)
+		NumberUI = sprite;
+		childFound = Utility.FindChildNullCheck(base.gameObject.transform, "Name", out gameObject);
+		componentFound = Utility.ComponentNullCheck(gameObject, out label);
+		if (!childFound || !componentFound)
 		{
 			return;
 		}
-		CharaName = component;
+		CharaName = label;
 		// NumberIndex may already be set before Awake runs; reapply it once the sprite is found.
 		if (NumberIndex != 0)
 		{

@@ -17,15 +17,15 @@ public class NiceUI : MonoBehaviour
 	{
 		GameObject obj;
 		UILabel	 niceTxt;
-		bool flag, flag2;
-		flag = false;
+		bool childFound, componentFound;
+		childFound = false;
 		
 		// If NiceNum is missing, obj is null when passed to ComponentNullCheck. NiceNum then stays
 		// null, and both display methods do nothing.
-		flag  = Utility.FindChildNullCheck( gameObject.transform, "NiceNum", out obj );
-		flag2 = Utility.ComponentNullCheck< UILabel >( obj, out niceTxt );
+		childFound  = Utility.FindChildNullCheck( gameObject.transform, "NiceNum", out obj );
+		componentFound = Utility.ComponentNullCheck< UILabel >( obj, out niceTxt );
 		
-		if( !flag || !flag2 ) {
+		if( !childFound || !componentFound ) {
 			return;
 		}
 		
