@@ -168,25 +168,25 @@ public class ClassRankListAllUI : MonoBehaviour
 	/// </summary>
 	public void FocusQuestIndex(int classRankId)
 	{
-		int num = -1;
+		int rankIndex = -1;
 		int battleRankMax = StaticGameVarbs.ServiceStatus.BattleRankMax;
 		for (int i = 0; i < ClassRankDataList.Count; i++)
 		{
 			if (classRankId == ClassRankDataList[i].RankId)
 			{
-				num = i;
+				rankIndex = i;
 			}
 		}
-		if (battleRankMax >= num)
+		if (battleRankMax >= rankIndex)
 		{
 			// Bar value counts back from 1 by one row per row below the target; for example
 			// BattleRankMax 20, index 4 gives 1 - 15 rows, clamped at 0.
-			float num2 = 1f - m_cellhightpercent * (float)(battleRankMax - (num + 1));
-			if (num2 < 0f)
+			float scrollValue = 1f - m_cellhightpercent * (float)(battleRankMax - (rankIndex + 1));
+			if (scrollValue < 0f)
 			{
-				num2 = 0f;
+				scrollValue = 0f;
 			}
-			ScrollBar.value = num2;
+			ScrollBar.value = scrollValue;
 		}
 	}
 }

@@ -201,27 +201,27 @@ public static class Console
         // When logging is disabled nothing is stored, for display or for forwarding.
         if (logEnable == true)
         {
-            string[] strArray = str.Split('\n');
-            for (int i = 0; i < strArray.Length; i++)
+            string[] lines = str.Split('\n');
+            for (int i = 0; i < lines.Length; i++)
             {
-                string str2 = strArray[i];
+                string line = lines[i];
                 int index = logStrings.Count;
                 // Insert at a fixed index keeps chunks in order; e.g. 120 chars give rows of 56,
                 // 56 and 8.
                 do
                 {
-                    if (str2.Length > LogWidth)
+                    if (line.Length > LogWidth)
                     {
-                        logStrings.Insert(index, str2.Substring(0, LogWidth) + "\n");
-                        str2 = str2.Remove(0, LogWidth);
+                        logStrings.Insert(index, line.Substring(0, LogWidth) + "\n");
+                        line = line.Remove(0, LogWidth);
                     }
                     else
                     {
-                        logStrings.Insert(index, str2 + "\n");
+                        logStrings.Insert(index, line + "\n");
                         break;
                     }
                 }
-                while (str2.Length > 0);
+                while (line.Length > 0);
             }
             int count = logStrings.Count - LogLine;
             if (count > 0)

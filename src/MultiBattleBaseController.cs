@@ -2460,17 +2460,17 @@ public class MultiBattleBaseController
 	// インデックスのグリッドに要素がない場合は、-1を必ず入れておかないとRemoveAtできない
 	public List<int> GetCharacterIndexList(int index, BaseController.GameSide side) {
 		if(side == BaseController.GameSide.Player){
-			List<int> list1 = this.enemyUnitManager.GetPositions();
-			List<int> list2 = this.playerUnitManager.GetPositions(index);
+			List<int> enemyPositions = this.enemyUnitManager.GetPositions();
+			List<int> playerPositions = this.playerUnitManager.GetPositions(index);
 			
-			list2.AddRange(list1);
-			return list2;
+			playerPositions.AddRange(enemyPositions);
+			return playerPositions;
 		}else{
-			List<int> list1 = this.enemyUnitManager.GetPositions(index);
-			List<int> list2 = this.playerUnitManager.GetPositions();
+			List<int> enemyPositions = this.enemyUnitManager.GetPositions(index);
+			List<int> playerPositions = this.playerUnitManager.GetPositions();
 			
-			list2.AddRange(list1);
-			return list2;
+			playerPositions.AddRange(enemyPositions);
+			return playerPositions;
 		}
 	}
 

@@ -1618,8 +1618,8 @@ public class MultiBattleCharacterController : MultiBattleBaseController
 	/// </summary>
 	public MultiBattleBaseController SelectTargetPlayerHeartMachine() {
 		float maxDistance, distanceRange;
-		Dictionary<int, float> list0 = MakeDistanceList(new Vector2(position.x, position.z), GetHeartPointList(BattleSide.Player), out maxDistance, out distanceRange);
-		if(list0.Count == 0) {
+		Dictionary<int, float> distances = MakeDistanceList(new Vector2(position.x, position.z), GetHeartPointList(BattleSide.Player), out maxDistance, out distanceRange);
+		if(distances.Count == 0) {
 			return null;
 		}
 
@@ -1628,14 +1628,14 @@ public class MultiBattleCharacterController : MultiBattleBaseController
 		// Starts below any priority so the first candidate always wins, as long as the priority
 		// tables return zero or more.
 		int maxPriority = -1;
-		foreach(KeyValuePair<int, float> pair0 in list0) {	// 近さ対象
+		foreach(KeyValuePair<int, float> entry in distances) {	// 近さ対象
 			// Scales distance so the nearest machine gets 1.0 and the farthest 0.0; e.g. distances
 			// 2, 5 and 8 give range 6 and rates 1.0, 0.5 and 0.0. When every machine is the same
 			// distance away the range is near zero, so the rate is forced to 0.0 instead of
 			// dividing by it.
-			var distanceRate = Utility.IsFloatEqual(distanceRange, 0.0f, 0.0001f) ? 0.0f : (maxDistance - list0[pair0.Key]) / distanceRange;
+			var distanceRate = Utility.IsFloatEqual(distanceRange, 0.0f, 0.0001f) ? 0.0f : (maxDistance - distances[entry.Key]) / distanceRange;
 			int priority = ThinkingEnemyData.instance.HeartMachinePriorityDistanceRate(distanceRate);
-			MultiBattleHeartMachineController heartMachine = heartMachines[pair0.Key];
+			MultiBattleHeartMachineController heartMachine = heartMachines[entry.Key];
 			float buildProgress = heartMachine.getBuildProgress();
 			// An unfinished machine is scored on how much build is left, e.g. 30% built passes
 			// 0.7; a finished one is scored on its HP ratio instead, so the two bonuses never add
@@ -1693,19 +1693,19 @@ public class MultiBattleCharacterController : MultiBattleBaseController
 	/// </summary>
 	public MultiBattleBaseController SelectTargetPlayerCharacter() {
 		float maxDistance, distanceRange;
-		Dictionary<int, float> list0 = MakeDistanceList(new Vector2(position.x, position.z), playerManager.GetCharacterGirdPosition(), out maxDistance, out distanceRange);
-		if(list0.Count == 0) {
+		Dictionary<int, float> distances = MakeDistanceList(new Vector2(position.x, position.z), playerManager.GetCharacterGirdPosition(), out maxDistance, out distanceRange);
+		if(distances.Count == 0) {
 			return null;
 		}
 		Dictionary<int, MultiBattleCharacterController> characterMachines = playerManager.GetCharacterControllerDictionary_();
 		MultiBattleBaseController target = null;
 		int maxPriority = -1;
-		foreach(KeyValuePair<int, float> pair0 in list0) {	// 近さ対象
+		foreach(KeyValuePair<int, float> entry in distances) {	// 近さ対象
 			// Same scaling as for machines: the nearest character rates 1.0 and the farthest 0.0,
 			// and a zero spread gives 0.0 for all.
-			float distanceRate = Utility.IsFloatEqual(distanceRange, 0.0f, 0.0001f) ? 0.0f : (maxDistance - list0[pair0.Key]) / distanceRange;
+			float distanceRate = Utility.IsFloatEqual(distanceRange, 0.0f, 0.0001f) ? 0.0f : (maxDistance - distances[entry.Key]) / distanceRange;
 			int priority = ThinkingEnemyData.instance.CharacterPriorityDistanceRate(distanceRate);
-			MultiBattleCharacterController characterMachine = characterMachines[pair0.Key];
+			MultiBattleCharacterController characterMachine = characterMachines[entry.Key];
 			// This divides by max HP, so a character whose max HP is zero would give NaN or
 			// infinity here.
 			float hpRate = (float)characterMachine.GetBaseParam().GetCurrentHp() / (float)characterMachine.GetBaseParam().GetMaxHp();

@@ -285,13 +285,13 @@ public class ScreenMultiParticipation : GarbezaScreenBase
 				}
 				// Split always returns at least one element, so the check above never fires. A
 				// name without '_' throws here instead.
-				int num2 = int.Parse(splitObjName[1]);
+				int roomNo = int.Parse(splitObjName[1]);
 
-				StaticGameVarbs.HostQuestData = currentScene.MultiRoomList[(num2 - 1)].QuestInfo;
+				StaticGameVarbs.HostQuestData = currentScene.MultiRoomList[(roomNo - 1)].QuestInfo;
 
 				currentScene.SendDoneButton(
-					currentScene.MultiRoomList[num2 - 1].RoomName,
-					currentScene.MultiRoomList[num2 - 1].LobbyName
+					currentScene.MultiRoomList[roomNo - 1].RoomName,
+					currentScene.MultiRoomList[roomNo - 1].LobbyName
 				);
 				ScreenManager.SetEventReceiver(true);
 			}; 

@@ -211,13 +211,13 @@ public partial class ServerConnectManager : IToolboxSingleton
 		// not queued twice.
 		if (callCount == 0)
 		{
-			int num = (int)reqId;
-			int num2 = (int)Utility.UnixTimeNow();
+			int requestId = (int)reqId;
+			int unixTime = (int)Utility.UnixTimeNow();
 			// Serial layout is the request id in hex (at least 2 digits), the low 32 bits of the
 			// Unix time in hex (at least 4 digits, usually 8), and the rolling counter in hex (at
 			// least 2 digits). For example, id 5 at time 0x5F000000 with counter 10 gives
 			// "055f0000000a". The widths are minimums, so the serial length can vary.
-			serial = num.ToString("x2") + num2.ToString("x4") + this.m_RequestCount.ToString("x2");
+			serial = requestId.ToString("x2") + unixTime.ToString("x4") + this.m_RequestCount.ToString("x2");
 			this.m_RequestCount++;
 			// The counter wraps after 255, so it always fits two hex digits. Two requests of the
 			// same id in the same second only collide if 256 requests were sent in between.
