@@ -77,7 +77,7 @@ public class HeartObjController : BaseController
 		//＊初期設定
 		//・HitObjReplacement保有(m_mdl非表示⇔表示)
 		//・m_mdlをChildである child_mdl(Wx2×19のみ)へ変更
-		string mdlPath = string.Format("{0}_mdl/{0}_mdl1", "obj2000");
+		string mdlPath = string.Format("{0}_mdl/{0}_mdl1", GameConst.HEART_MODEL);
 		bool result = Utility.FindChildNullCheck(transform, mdlPath, out m_heartModel);
 		if (!result) { Console.LogWarning("HeartObj Model Null.", true); }
 

@@ -64,7 +64,7 @@ public static class MultiBattleSharedLogic
 
 		battleData.Map.RouteAssetId              = GetConvertRouteId(battleData.Map.ModelId);
 		battleData.Map.GridAssetId               = GetConvertGridInfoId(battleData.Map.ModelId);
-		battleData.Map.HeartModelId              = "obj2000";
+		battleData.Map.HeartModelId              = GameConst.HEART_MODEL;
 		battleData.Map.ItemBoxModelId            = "obj3010";
 		battleData.Map.PandoraBoxModelId         = "obj3020";
 
@@ -161,7 +161,7 @@ public static class MultiBattleSharedLogic
 			
 			JsonNode heartNode						= Params[playerEnemyKeys[i]]["heart"];
 			bsio.Heart								= new HeartMachineData();
-			bsio.Heart.ModelId						= "obj2010";
+			bsio.Heart.ModelId						= GameConst.HEART_MACHINE_MODEL;
 			bsio.Heart.DefCarry						= (int)heartNode["defCarry"].Get<long>();
 			bsio.Heart.BuildCost					= (int)heartNode["cost"].Get<long>();
 			bsio.Heart.BuildTimeSec					= (int)heartNode["time"].Get<long>();

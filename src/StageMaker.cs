@@ -556,7 +556,7 @@ public class StageMaker
 		// the enemy with 400.
 		stageInfo.SetAgeType( AgeType.Past );
         stageInfo.SetRespawn(false);
-		stageInfo.SetHeartMachineModelName("obj2010");
+		stageInfo.SetHeartMachineModelName(GameConst.HEART_MACHINE_MODEL);
 		stageInfo.SetHeartMachineBuildCost(30);
 		stageInfo.SetHeartMachineBuildTime(15);
 		stageInfo.SetHeartMachineMaxHp(1000);
