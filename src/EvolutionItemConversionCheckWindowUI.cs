@@ -283,11 +283,10 @@ public class EvolutionItemConversionCheckWindowUI : MonoBehaviour
         if (!Utility.FindChildAndComponentNullCheck<InputShieldUI>(gameObject, "Shield", out m_shield))
         {
             Console.LogError("The path has been changed");
-            return;
         }
 
-        // Set only when every child lookup in Awake succeeded; all public methods refuse to run
-        // while it is false.
+        // Set only when every child lookup in Awake but the optional shield's succeeded; all
+        // public methods refuse to run while it is false.
         m_isCanInitialize = true;
     }
 
