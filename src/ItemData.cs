@@ -234,9 +234,8 @@ public class ItemData
     /// </summary>
     public void CreateItemFormat(JsonNode item, Dictionary<string, int> itemBundleNames = null)
     {
-        // The item node is indexed here before the null checks further down, so those checks never
-        // guard this read. A null "num" value leaves Num unchanged.
-        if (item["num"].Get<object>() != null)
+        // A null item node, like a null "num" value, leaves Num unchanged.
+        if (item != null && item["num"].Get<object>() != null)
             Num = (int)item["num"].Get<long>();
 
         // Type and Id must already be set, because the master lookups below are keyed on Id as a
