@@ -398,10 +398,10 @@ public abstract class ReinforceResultBaseUI : MonoBehaviour
 			m_levelUpAnimPlayer.UIParts.IsSpecialRenderQueue = true;
 			// Queue 10 is used here, while material effects use 95 and 100.
 			m_levelUpAnimPlayer.UIParts.SpecialRenderQueue = 10;
-		}
 
-		// 一時停止
-		m_levelUpAnimPlayer.Stop();
+			// 一時停止
+			m_levelUpAnimPlayer.Stop();
+		}
 	}
 
 	/// <summary>
