@@ -149,13 +149,13 @@ public class ResultDataAllUI : MonoBehaviour
     /// </summary>
     private void Forward3DDisplayParent(ModelType a_type, GameObject a_modelData)
     {
+        // 表示中のモデルを入れ替え
+        Reverse3DDisplayParent(a_type);
+
         if (a_modelData == null)
         {
             return;
         }
-
-        // 表示中のモデルを入れ替え
-        Reverse3DDisplayParent(a_type);
 
         switch (a_type)
         {
