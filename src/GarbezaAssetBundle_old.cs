@@ -369,7 +369,7 @@ public class GarbezaAssetBundleDictionary
 		bool isCrcFile = manager != null ? manager.IsCrcFile : false;
 
 		// Lines starting with "!" are encoded and are expanded into the six fields. Plain lines
-		// must have at least four columns, yet field 5 is read as the CRC.
+		// must have all six columns, as field 5 is read as the CRC.
 		IEnumerable<string[]> list = CSVReader.Parser(text, CSVReader.DefaultSeparator, (CSVReader.Options.Sort));
 		foreach (string[] data in list)
 		{
@@ -382,7 +382,7 @@ public class GarbezaAssetBundleDictionary
 			}
 			else
 			{
-				if (data.Length < 4)
+				if (data.Length < 6)
 				{
 					GarbezaAssetBundleConsole.LogWarning("FileList format error: " + data[0]);
 					// A malformed plain line stops the whole registration, and the lines after it
@@ -753,7 +753,7 @@ public class GarbezaAssetBundleDictionary
 
 		foreach( string [] data in list )
 		{
-			if( data.Length < 4 ) {
+			if( data.Length < (int)BundleListValue.End ) {
 				GarbezaAssetBundleConsole.LogWarning("AssetBundleList format error: "+ data[0] );
 				break;
 			}
