@@ -46,15 +46,14 @@ public class EffectController : ParticleController
 
     void OnBecameVisible()
     {
-        // When noErase is set, the effect keeps playing through visibility changes. Otherwise
-        // either change stops it.
+        // Coming into view leaves the effect playing. Going out of view stops it, unless noErase
+        // is set.
         if (m_noErase == true)
         {
             return;
         }
 
         // 見えるようになったとき
-        Stop();
     }
 
     void OnBecameInvisible()
