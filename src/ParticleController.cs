@@ -439,6 +439,8 @@ public class ParticleController : MonoBehaviour
 		// Scale is relative to the last applied percent: 100 to 150 gives 1.5, then 150 to 75
 		// gives 0.5.
 		float scale = (float)scalePercent / (float)m_scalePercent;
+		// Each object is moved and scaled once, however many of these components it holds.
+		HashSet<Transform> scaled = new HashSet<Transform>();
 		
 		// アニメーターのスケール設定.
 		if (m_animators != null)
@@ -448,7 +450,7 @@ public class ParticleController : MonoBehaviour
 				if (m_animators[i] != null)
 				{
 					GameObject target = m_animators[i].gameObject;
-					if (target == null) continue;
+					if (target == null || !IsScaleTarget(target.transform, scaled)) continue;
 					target.transform.localPosition *= scale;
 					target.transform.localScale *= scale;
 				}
@@ -462,7 +464,7 @@ public class ParticleController : MonoBehaviour
 			{
 				GameObject target = m_animations[i].gameObject;
 				
-				if (target == null) continue;
+				if (target == null || !IsScaleTarget(target.transform, scaled)) continue;
 				target.transform.localPosition *= scale;
 				target.transform.localScale *= scale;
 			}
@@ -490,8 +492,11 @@ public class ParticleController : MonoBehaviour
 				m_particleSystems[i].startSpeed *= scale;
 				m_particleSystems[i].startSize *= scale;
 				
-				m_particleSystems[i].transform.localScale *= scale;
-				m_particleSystems[i].transform.localPosition *= scale;
+				if (IsScaleTarget(m_particleSystems[i].transform, scaled))
+				{
+					m_particleSystems[i].transform.localScale *= scale;
+					m_particleSystems[i].transform.localPosition *= scale;
+				}
 			}
 		}
 		
@@ -500,6 +505,26 @@ public class ParticleController : MonoBehaviour
 		transform.localPosition = m_position;
 		
 		m_scalePercent = scalePercent;
+	}
+	
+	/// <summary>
+	/// Whether SetScalePercent moves and scales this object: not when it did so already, nor when
+	/// the object lies under another object holding one of these components, as it then moves and
+	/// grows with that one.
+	/// </summary>
+	private bool IsScaleTarget(Transform target, HashSet<Transform> scaled)
+	{
+		for (Transform parent = target.parent; parent != null; parent = parent.parent)
+		{
+			Transform above = parent;
+			if (Array.Exists(m_animators, component => component != null && component.transform == above)
+				|| Array.Exists(m_animations, component => component != null && component.transform == above)
+				|| Array.Exists(m_particleSystems, component => component != null && component.transform == above))
+			{
+				return false;
+			}
+		}
+		return scaled.Add(target);
 	}
 	
 	/// <summary>
