@@ -278,14 +278,14 @@ public class ScreenMultiSelectCharacter : ScreenSingleSelectCharacter
 		
 		if (m_MultiPassEnabled)
 		{
-			m_EditButton.SetEnable(false, false);
+			m_EditButton.SetEnable(true, false);
 			m_LockButton.SpriteName = "other_0022";
 			m_KeyIconSprite.spriteName = ICON_LOCK;
 			m_PassWordText.TextColor = m_EnabledColor;
 		}
 		else
 		{
-			m_EditButton.SetEnable(true, false);
+			m_EditButton.SetEnable(false, false);
 			m_LockButton.SpriteName = "b_button_base";
 			m_KeyIconSprite.spriteName = ICON_UNLOCK;
 			m_PassWordText.TextColor = m_DisableColor;

@@ -116,7 +116,8 @@ public class MultiTests
 		});
 	}
 
-	// A co-op passcode must be four digits: two are refused with the game's dialog, and the party screen stays.
+	// A co-op passcode must be four digits: two are refused with the game's dialog, and the party screen stays; its edit
+	// button then opens the keypad for a right one.
 	[Fact]
 	public void CoopPasscodeOfTwoDigitsIsRefused()
 	{
@@ -136,6 +137,12 @@ public class MultiTests
 			Player.Step(120);
 			Assert.StartsWith("scene SceneMultiSelectCharacter", Player.Screen());
 			Assert.Equal(PlayType.MultiCoop, StaticGameVarbs.NowPlayType);
+			// The locked passcode's edit button opens the keypad again: the code is put right.
+			Play.Tap("SingleBtnAll/Btn_1", 30);
+			Play.Tap("EditButton", 30);
+			Assert.StartsWith("typed", Player.TypeText("EditButton", "1234"));
+			Player.Step(30);
+			Assert.Contains("PassNum \"1234\"", Player.Screen());
 		});
 	}
 
