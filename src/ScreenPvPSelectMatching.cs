@@ -521,7 +521,7 @@ public class ScreenPvPSelectMatching : GarbezaScreenBase
         if (m_MultiPassEnabled)
         {
             // ロックがONなら表示更新
-            m_EditButton.SetEnable(false);
+            m_EditButton.SetEnable(true);
             m_LockButton.SpriteName = "other_0022";
             m_KeyIconSprite.spriteName = ICON_LOCK;
             m_PassWordText.TextColor = m_EnabledColor;
@@ -529,7 +529,7 @@ public class ScreenPvPSelectMatching : GarbezaScreenBase
         else
         {
             // ロックがOFFなら表示更新
-            m_EditButton.SetEnable(true);
+            m_EditButton.SetEnable(false);
             m_LockButton.SpriteName = "b_button_base";
             m_KeyIconSprite.spriteName = ICON_UNLOCK;
             m_PassWordText.TextColor = m_DisableColor;

@@ -115,7 +115,8 @@ public class PvpTests
 		});
 	}
 
-	// A PvP passcode must be four digits: with two, the search for an opponent is refused with the game's dialog.
+	// A PvP passcode must be four digits: with two, the search for an opponent is refused with the game's dialog; the
+	// edit button then opens the keypad for a right one.
 	[Fact]
 	public void PvpPasscodeOfTwoDigitsIsRefused()
 	{
@@ -131,6 +132,12 @@ public class PvpTests
 			Assert.Contains("Text \"txt_sys_0026\"", refused);
 			Player.Step(120);
 			Assert.StartsWith("scene ScenePvPSelectMatching", Player.Screen());
+			// The locked passcode's edit button opens the keypad again: the code is put right.
+			Play.Tap("SingleBtnAll/Btn_1", 30);
+			Play.Tap("EditButton", 30);
+			Assert.StartsWith("typed", Player.TypeText("EditButton", "1234"));
+			Player.Step(30);
+			Assert.Contains("PassNum \"1234\"", Player.Screen());
 		});
 	}
 
