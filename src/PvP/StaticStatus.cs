@@ -203,12 +203,13 @@ namespace PvP
         }
         else
         {
-          // Assumes the battle scene is current here, as its state is read without a check.
+          // With no battle scene current yet, the leave counts as one while the battle loads.
           var battleScene = Toolbox.Get<SceneManager>().CurrentScene as SceneMultiBattle;
+          var gameState = battleScene != null ? battleScene.GetGameState() : GameStatus.Init;
           Console.LogWarning(string.Format("PvP LeaveEvent: SenderID={0} GameStatus={1} IsRematchInterval={2}",
-            senderId, battleScene.GetGameState(), IsRematchInterval));
+            senderId, gameState, IsRematchInterval));
           //Pvpバトル終了後、ステージ退出処理を含む
-          if (battleScene.GetGameState() <= GameStatus.BattleWin || battleScene.GetGameState() == GameStatus.WaitPvPRematch || IsRematchInterval)
+          if (gameState <= GameStatus.BattleWin || gameState == GameStatus.WaitPvPRematch || IsRematchInterval)
           {
             Console.LogWarning("PvP IsLoadingDisconnect = true");
             IsLoadingDisconnect = true;
