@@ -271,10 +271,7 @@ public class ItemBoxController : BaseController {
 			this.boxManager.DiffItemTotalNum = this.TargetTotalNum;
 
 			this.boxManager.RemoveItemBox(this.ItemBoxId);
+			this.DropState = null;
 		}
-		
-		// The state is cleared after a single pass, so the count-up runs on only one frame
-		// whatever the branch.
-		this.DropState = null;
 	}
 }
