@@ -883,17 +883,17 @@ public class SceneCharacterStatus : SceneBase
 		
 		int tabIndex = (int)currentScreen.StatusType;
 		
-		//右ドラッグ量の分だけ回転加算されているものが戻せないので戻せる様にする
-		m_SelectObj.CharaObj.transform.localRotation = m_CharaDefRotArray[tabIndex];
-		m_SelectObj.UnitlObj.transform.localRotation = m_UnitlDefRotArray[tabIndex];
-		m_SelectObj.UnitmObj.transform.localRotation = m_UnitmDefRotArray[tabIndex];
-		m_SelectObj.UnitsObj.transform.localRotation = m_UnitsDefRotArray[tabIndex];
-		
 		//初回の場合
 		if (m_SelectObj == null)
 		{
 			m_SelectObj = m_SelectObjs[tabIndex];
 		}
+		
+		//右ドラッグ量の分だけ回転加算されているものが戻せないので戻せる様にする
+		m_SelectObj.CharaObj.transform.localRotation = m_CharaDefRotArray[tabIndex];
+		m_SelectObj.UnitlObj.transform.localRotation = m_UnitlDefRotArray[tabIndex];
+		m_SelectObj.UnitmObj.transform.localRotation = m_UnitmDefRotArray[tabIndex];
+		m_SelectObj.UnitsObj.transform.localRotation = m_UnitsDefRotArray[tabIndex];
 		
 		// Only the weapon tab toggles between the character and the unit view; the other tabs stop
 		// after the rotation reset.
