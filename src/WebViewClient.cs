@@ -108,8 +108,8 @@ public class WebViewClient : MonoBehaviour
     }
 
     /// <summary>
-    /// m_IsHide guards against a second Close while hiding. The close action and the rebuild run
-    /// only when a close action is set, and only once the hide finishes.
+    /// m_IsHide guards against a second Close while hiding. Once the hide finishes, the close action
+    /// runs when one is set, then the view is rebuilt.
     /// </summary>
     public static void Close(bool isLinkClose = false)
     {
@@ -118,18 +118,18 @@ public class WebViewClient : MonoBehaviour
         {
             instance.m_IsHide = true;
 
-            if (instance.m_CloseAction != null)
+            instance.m_WebViewObject.Hide(false, UniWebViewTransitionEdge.None, 0.0f, () =>
             {
-                instance.m_WebViewObject.Hide(false, UniWebViewTransitionEdge.None, 0.0f, () =>
+                if (instance.m_CloseAction != null)
                 {
                     instance.m_CloseAction(isLinkClose);
                     // アクションを破棄
                     instance.m_CloseAction = null;
+                }
 
-                    // 一度 Destroy して再生成する
-                    instance.ReInitialize();
-                });
-            }
+                // 一度 Destroy して再生成する
+                instance.ReInitialize();
+            });
         }
     }
 
