@@ -85,7 +85,7 @@ public class ScreenMock : GarbezaScreenBase
 		m_charaButton.FinishCallback =
 			delegate(GarbezaUIButton button)
 			{
-                m_abilityCutInEffect.playFlashAnimation(null);
+                m_abilityCutInEffectController.PlayFlashAnimation(null);
             };
 		Utility.DisableMultipleInput(m_charaButton);
 
