@@ -516,10 +516,9 @@ public class ParticleController : MonoBehaviour
 	{
 		for (Transform parent = target.parent; parent != null; parent = parent.parent)
 		{
-			Transform above = parent;
-			if (Array.Exists(m_animators, component => component != null && component.transform == above)
-				|| Array.Exists(m_animations, component => component != null && component.transform == above)
-				|| Array.Exists(m_particleSystems, component => component != null && component.transform == above))
+			if (Array.Exists(m_animators, component => component != null && component.transform == parent)
+				|| Array.Exists(m_animations, component => component != null && component.transform == parent)
+				|| Array.Exists(m_particleSystems, component => component != null && component.transform == parent))
 			{
 				return false;
 			}
